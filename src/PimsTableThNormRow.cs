@@ -1,0 +1,142 @@
+namespace Belnelia.SupplyChain.PIMS.PimsModelData
+{
+    using Belnelia.SupplyChain.PIMS.DotNETUtil;
+    using Belnelia.SupplyChain.PIMS.ModelContainer;
+    using System;
+
+    /// <summary>
+    /// A row of a table with date/time columns; its Name is its row index, not a cell value.
+    /// </summary>
+    public class PimsTableThNormRow : PimsTableRow
+    {
+        protected string text;
+
+        public PimsTableThNormRow(PimsTable parTable, XDataRow pXDataRow, int rowIdx) : base(parTable, pXDataRow, rowIdx)
+        {
+            this.text = "";
+        }
+
+        /// <summary>
+        /// Returns false when neither column gives a value. With both, the result is the Date's day
+        /// with the Time's time of day, for example Date 5 May 08:00 and Time 14:30 give 5 May
+        /// 14:30. With only one, that value is returned as it is.
+        /// </summary>
+        public bool GetDateTimeValue(out DateTime mergedDT)
+        {
+            mergedDT = DateTime.Now;
+            bool flag = false;
+            bool flag2 = false;
+            DateTime time = DateTime.Now;
+            DateTime time2 = DateTime.Now;
+            // A column counts only if it is typed DateTime; other types are ignored without error.
+            if ((base.xRow.ParentTable.Columns["Date"] != null) && (base.xRow.ParentTable.Columns["Date"].ColumnType == typeof(DateTime)))
+            {
+                object obj2 = base.xRow["Date"];
+                if (obj2 != null)
+                {
+                    time = (DateTime) obj2;
+                    flag = true;
+                }
+            }
+            if ((base.xRow.ParentTable.Columns["Time"] != null) && (base.xRow.ParentTable.Columns["Time"].ColumnType == typeof(DateTime)))
+            {
+                object obj3 = base.xRow["Time"];
+                if (obj3 != null)
+                {
+                    time2 = (DateTime) obj3;
+                    flag2 = true;
+                }
+            }
+            if (!flag && !flag2)
+            {
+                return false;
+            }
+            if (flag)
+            {
+                mergedDT = time;
+                if (flag2)
+                {
+                    mergedDT = mergedDT.AddHours((double) -time.Hour);
+                    mergedDT = mergedDT.AddMinutes((double) -time.Minute);
+                    mergedDT = mergedDT.AddSeconds((double) -time.Second);
+                    mergedDT = mergedDT.AddMilliseconds((double) -time.Millisecond);
+                    mergedDT = mergedDT.AddHours((double) time2.Hour);
+                    mergedDT = mergedDT.AddMinutes((double) time2.Minute);
+                    mergedDT = mergedDT.AddSeconds((double) time2.Second);
+                    mergedDT = mergedDT.AddMilliseconds((double) time2.Millisecond);
+                }
+            }
+            else
+            {
+                mergedDT = time2;
+            }
+            return true;
+        }
+
+        public bool SetTextValue(string colname, string sval)
+        {
+            if (base.xRow.ParentTable.Columns[colname] == null)
+            {
+                return false;
+            }
+            // Only string-typed columns are written; false also means the column is missing.
+            if (base.xRow.ParentTable.Columns[colname].ColumnType == typeof(string))
+            {
+                base.xRow[colname] = sval;
+                return true;
+            }
+            return false;
+        }
+
+        public string TextValue(string colname)
+        {
+            object obj2;
+            // The exact name is tried first; otherwise a column whose upper-cased name equals
+            // colname is used, which matches only when colname is itself upper case.
+            if (base.xRow.ParentTable.Columns[colname] == null)
+            {
+                foreach (XDataColumn column in base.xRow.ParentTable.Columns.ColList)
+                {
+                    if (column.Name.ToUpper() == colname)
+                    {
+                        obj2 = base.xRow[column.Name];
+                        if ((obj2 != null) && (obj2 is string))
+                        {
+                            return (string) obj2;
+                        }
+                        // A missing column, a null cell or a non-string value all give "" and not
+                        // null.
+                        return "";
+                    }
+                }
+                return "";
+            }
+            obj2 = base.xRow[colname];
+            if ((obj2 != null) && (obj2 is string))
+            {
+                return (string) obj2;
+            }
+            return "";
+        }
+
+        public override string Name
+        {
+            get
+            {
+                return base.rowIndex.ToString();
+            }
+        }
+
+        public override string Text
+        {
+            get
+            {
+                return this.text;
+            }
+            set
+            {
+                this.text = value;
+            }
+        }
+    }
+}

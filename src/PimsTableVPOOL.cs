@@ -1,0 +1,266 @@
+namespace Belnelia.SupplyChain.PIMS.PimsModelData
+{
+    using Belnelia.SupplyChain.PIMS.ManagedXLP;
+    using System;
+    using System.Collections;
+    using System.Runtime.CompilerServices;
+
+    public class PimsTableVPOOL : PimsTableStandard
+    {
+        public PimsTableVPOOL(PimsModel Model, Array Data) : base(Model, "VPOOL", Data)
+        {
+        }
+
+        protected PimsTableVPOOL()
+        {
+        }
+
+        /// <summary>
+        /// Creates per-period equality rows "G" + row name + suffix for each VPOOL column that
+        /// needs them. No variables or coefficients are added here.
+        /// </summary>
+        public override bool Generate()
+        {
+            string strName;
+            bool flag = false;
+            bool flag2 = true;
+            PimsTableRow row = null;
+            PimsTableRow row2 = null;
+            bool flag3 = base.Generate();
+            if ((base.Rows.RowList.Count == 0) && (base.Columns.ColumnList.Count == 0))
+            {
+                return flag3;
+            }
+            PimsTable table = base.m_ParentModel.GetTable("VPNOT");
+            foreach (PimsTableColumn column in base.Columns)
+            {
+                // A column qualifies if some row is not in SELL, or is in SELL but VPNOT's SELL
+                // row holds zero or less for the column.
+                flag = false;
+                foreach (PimsTableRow row3 in column.SparseRowEntries)
+                {
+                    row = base.m_ParentModel.SELL.Rows[row3.Name];
+                    if (row != null)
+                    {
+                        if (table != null)
+                        {
+                            // row2 is never reset for each row, so a value found earlier stays in
+                            // use when VPNOT is absent.
+                            row2 = table.Rows["SELL"];
+                        }
+                        if ((row2 != null) && (row2[column.Name] <= 0.0))
+                        {
+                            flag = true;
+                            continue;
+                        }
+                        continue;
+                    }
+                    flag = true;
+                }
+                if (!flag)
+                {
+                    continue;
+                }
+                // The first submodel that has a column for every row of this column supplies the
+                // suffix, taken from up to three characters after the first letter of its name;
+                // the "Svpl" and "vpl" submodels are skipped.
+                foreach (PimsTableSubmodel submodel in base.m_ParentModel.Submodels)
+                {
+                    flag2 = true;
+                    foreach (PimsTableRow row5 in column.SparseRowEntries)
+                    {
+                        if (submodel.Columns[row5.Name] == null)
+                        {
+                            flag2 = false;
+                        }
+                    }
+                    if ((flag2 && (submodel.TableName != "Svpl")) && (submodel.TableName != "vpl"))
+                    {
+                        foreach (PimsTableRow row6 in column.SparseRowEntries)
+                        {
+                            foreach (PimsPeriod period in base.m_ParentModel.Tags.PeriodTagList)
+                            {
+                                XLPEquation equation;
+                                // Example: row "ABC" and submodel "SCRU" give "G" + "abc" + "CRU",
+                                // then the period name if the model is periodic, then the model
+                                // name.
+                                strName = base.m_ParentModel.nameConcat(new string[] { "G", row6.Name.ToLower(), submodel.TableName.Substring(1, Math.Min(submodel.TableName.Length - 1, 3)) });
+                                if (base.m_ParentModel.IsPeriodic)
+                                {
+                                    strName = base.m_ParentModel.nameConcat(new string[] { strName, period.Name });
+                                }
+                                strName = base.m_ParentModel.nameConcat(new string[] { strName, base.m_ParentModel.Name });
+                                equation = base.m_ParentModel.pXLP.MakeAddReturnEquation(strName);
+                                equation.Type = XLPConstraintType.E_EQ;
+                            }
+                        }
+                        break;
+                    }
+                    flag2 = false;
+                }
+                // With no matching submodel, the BLNMIX columns of each row supply the suffix
+                // instead, with the VPNOT "S" + column rows able to exclude a blend.
+                if (!flag2)
+                {
+                    foreach (PimsTableRow row7 in column.SparseRowEntries)
+                    {
+                        flag2 = false;
+                        PimsTableRow row8 = base.m_ParentModel.BLNMIX.Rows[row7.Name];
+                        if (row8 != null)
+                        {
+                            foreach (PimsTableColumn column2 in row8.SparseColumnEntries)
+                            {
+                                XLPEquation equation2;
+                                if (table != null)
+                                {
+                                    row2 = table.Rows[base.m_ParentModel.nameConcat(new string[] { "S", column2.Name.ToLower() })];
+                                    if ((row2 != null) && (row2[column.Name] <= 0.0))
+                                    {
+                                        continue;
+                                    }
+                                }
+                                // flag2 is reset for each row, so each row gets equations for its
+                                // first blend that VPNOT does not exclude.
+                                if (flag2)
+                                {
+                                    continue;
+                                }
+                                foreach (PimsPeriod period2 in base.m_ParentModel.Tags.PeriodTagList)
+                                {
+                                    strName = base.m_ParentModel.nameConcat(new string[] { "G", row7.Name.ToLower(), column2.Name });
+                                    if (base.m_ParentModel.IsPeriodic)
+                                    {
+                                        strName = base.m_ParentModel.nameConcat(new string[] { strName, period2.Name });
+                                    }
+                                    strName = base.m_ParentModel.nameConcat(new string[] { strName, base.m_ParentModel.Name });
+                                    equation2 = base.m_ParentModel.pXLP.MakeAddReturnEquation(strName);
+                                    equation2.Type = XLPConstraintType.E_EQ;
+                                    flag2 = true;
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            return flag3;
+        }
+
+        /// <summary>
+        /// Row keyword indices whose rows carry a system meaning; every other row is a material
+        /// row.
+        /// </summary>
+        public override void LoadSystemKeys()
+        {
+            ArrayList list = new ArrayList();
+            list.Add(0x3f);
+            list.Add(0x40);
+            list.Add(0x41);
+            foreach (int num in list)
+            {
+                this.systemRowKeys.Add(base.m_ParentModel.Keys[num], num);
+            }
+        }
+
+        public override void ParseRowColTags()
+        {
+            base.ParseRowColTags();
+            if (base.MainModel.Settings.ExtendedTags)
+            {
+                foreach (PimsTableRow row in base.Rows)
+                {
+                    object obj2 = this.systemRowKeys[row.Field[0]];
+                    if (obj2 != null)
+                    {
+                        row.SystemKey.Value = row.Field[0];
+                        row.RowTypeCode = (int) obj2;
+                        switch (((int) obj2))
+                        {
+                            case 0x3f:
+                                break;
+
+                            case 0x41:
+                                row.User.Add(row.Field[1]);
+                                break;
+
+                            case 0x40:
+                                row.Material.Add(row.Field[1]);
+                                break;
+                        }
+                    }
+                    else
+                    {
+                        row.Material.Add(row.Field[0]);
+                    }
+                }
+                foreach (PimsTableColumn column in base.Columns)
+                {
+                    column.Material.Add(column.Field[0]);
+                }
+            }
+            else
+            {
+                foreach (PimsTableRow row2 in base.Rows)
+                {
+                    if (this.systemRowKeys.ContainsKey(row2.Name))
+                    {
+                        row2.Field.Add(row2.Name);
+                        row2.SystemKey.Value = row2.Name;
+                        row2.RowTypeCode = (int) this.systemRowKeys[row2.SystemKey.Value];
+                    }
+                    else
+                    {
+                        string name = row2.Name;
+                        // Names shorter than four characters are never matched by keyword prefix
+                        // and become material rows.
+                        if (name.Length >= 4)
+                        {
+                            foreach (string str2 in this.systemRowKeys.Keys)
+                            {
+                                if (name.StartsWith(str2, false, base.m_ParentModel.englishCulture))
+                                {
+                                    row2.Field.Add(str2);
+                                    row2.SystemKey.Value = str2;
+                                    row2.RowTypeCode = (int) this.systemRowKeys[str2];
+                                    // Type 0x41 keeps the whole name as its user field; type 0x40
+                                    // keeps the part after the keyword as its material. Type 0x3f
+                                    // adds nothing.
+                                    switch (row2.RowTypeCode)
+                                    {
+                                        case 0x41:
+                                            row2.Field.Add(name);
+                                            row2.User.Add(row2.Field[1]);
+                                            break;
+
+                                        case 0x40:
+                                            row2.Field.Add(name.Substring(str2.Length));
+                                            row2.Material.Add(row2.Field[1]);
+                                            break;
+                                    }
+                                    break;
+                                }
+                            }
+                        }
+                        // A row type code still at -1 means no keyword matched, so the row is
+                        // taken as a material.
+                        if (row2.RowTypeCode == -1)
+                        {
+                            row2.Field.Add(row2.Name);
+                            row2.Material.Add(row2.Name);
+                        }
+                    }
+                }
+                foreach (PimsTableColumn column2 in base.Columns)
+                {
+                    column2.Field.Add(column2.Name);
+                    column2.Material.Add(column2.Name);
+                }
+            }
+        }
+
+        public override PimsTable ReplicateTable(string replicaName)
+        {
+            this.m_Clone = new PimsTableVPOOL();
+            return base.ReplicateTable(replicaName);
+        }
+    }
+}
