@@ -4,451 +4,11 @@ using System.Collections.Generic;
 using System.Linq;
 using Belnelia.SupplyChain.PIMS.PimsModelData.Collections;
 using BelneLia.Psc.PimsModelContainer;
-using Belnelia.SupplyChain.PIMS.PimsModelData.DataAccess.DataAccessTable;
 
 namespace Belnelia.SupplyChain.PIMS.PimsModelData
 {
-    [Serializable()]
-    public class PimsModel : PimsGlobalObject
+    public partial class PimsModel : PimsGlobalObject
     {
-        private bool ifDistillation;
-        private bool ifBlending;
-        private bool ifAlternate;
-
-        private PimsCaseCollection m_Cases;
-        
-        //Will be needed to replicated relevant parts of the Main Model
-        private PimsModel m_MainModel;
-        public int m_CurrentCase;
-
-
-        /// <summary>
-        /// Get and Set the MainModel
-        /// </summary>
-        public PimsModel MainModel
-        {
-            get { return m_MainModel; }
-            set { m_MainModel = value; }
-        }
-     
-        //A reference to all the users on the database. This is important for saving relative to all users
-        public User User;
-
-        public PimsSCDModel SCDModel
-        {
-            get { return Parent as PimsSCDModel; }
-        }
-        public PimsModelSettings Settings { get; set; }
-        public PimsTableCollection Tables { get; set; }
-        public PimsSubmodelCollection Submodels { get; set; }
-        public bool IsGlobal
-        {
-            get { return !IsPeriodic; }
-        }
-
-        public bool IsPeriodic
-        {
-            get
-            {
-                return this.Settings.PeriodicModel;
-            }
-        }
-
-        public PimsPeriod PeriodContext { get; set; }
-
-        public Dictionary<int, string> Keys
-        {
-            get
-            {
-                Dictionary<int, string> keys = new Dictionary<int, string>();
-                keys.Add(1, "TABLES");
-                keys.Add(2, "COLUMNS");
-                keys.Add(3, "OPERATION");
-                keys.Add(4, "ROWS");
-                keys.Add(5, "si");
-                keys.Add(6, "NODALBAL");
-                keys.Add(7, "UNITMAP");
-                keys.Add(8, "UPCOST");
-                keys.Add(9, "UPBHVY");
-                keys.Add(10, "UNIT");
-                keys.Add(11, "DOWNCOST");
-                keys.Add(12, "DOWNBHVY");
-                keys.Add(13, "TOPCOST");
-                keys.Add(14, "TOPBHVY");
-                keys.Add(15, "BOTCOST");
-                keys.Add(16, "BOTBHVY");
-                keys.Add(17, "UNITLOAD");
-                keys.Add(18, "PRODSTOR");
-                keys.Add(19, "TRANSSTOR");
-                keys.Add(20, "CURVE");
-                keys.Add(21, "CURVECST");
-                keys.Add(22, "CT");
-                keys.Add(23, "OPTIONS");
-                keys.Add(24, "ROWCLASS");
-                keys.Add(25, "PRODCAP");
-                keys.Add(26, "TRANSCAP");
-                keys.Add(27, "OPERATION");
-                keys.Add(28, "UNITCAP");
-                keys.Add(29, "SMINUNIT");
-                keys.Add(30, "PRODBLND");
-                keys.Add(31, "TRANSBLND");
-                keys.Add(32, "PRODPOOL");
-                keys.Add(33, "TRANSPOOL");
-                keys.Add(34, "PRODYD");
-                keys.Add(35, "TRANSYD");
-                keys.Add(36, "RPARTS");
-                keys.Add(37, "COLNAMES");
-                keys.Add(38, "COMPONENT");
-                keys.Add(39, "PROPERTY");
-                keys.Add(40, "ELASTIC");
-                keys.Add(41, "USTIC");
-                keys.Add(42, "MERGE");
-                keys.Add(43, "IO");
-                keys.Add(44, "ROWTYPE");
-                keys.Add(45, "LP_BLEND");
-                keys.Add(46, "CALCAPI");
-                keys.Add(47, "NONATM");
-                keys.Add(48, "PROCLIM");
-                keys.Add(49, "PROPMIX");
-                keys.Add(50, "BLNSPEC");
-                keys.Add(51, "CUTS");
-                keys.Add(52, "LGRID");
-                keys.Add(53, "CRDCUTS");
-                keys.Add(54, "LNEW");
-                keys.Add(55, "LKINK");
-                keys.Add(56, "LCOST");
-                keys.Add(57, "LBHVY");
-                keys.Add(58, "RECIPE");
-                keys.Add(59, "DEPPARMS");
-                keys.Add(60, "LYIELD");
-                keys.Add(61, "ATMDISTL");
-                keys.Add(62, "METALBND");
-                keys.Add(63, "ROWMAP");
-                keys.Add(64, "CRDYIELDS");
-                keys.Add(65, "VACDISTL");
-                keys.Add(66, "PRODDIST");
-                keys.Add(67, "DEEMED");
-                keys.Add(68, "DEMAND");
-                keys.Add(69, "BOUNDS");
-                keys.Add(70, "ALLOCSUM");
-                keys.Add(71, "BUY");
-                keys.Add(72, "SELL");
-                keys.Add(73, "BLENDS");
-                keys.Add(74, "INTERACT");
-                keys.Add(76, "ADDITIVE");
-                keys.Add(77, "PGUESS");
-
-                keys.Add(88, "PRICE");
-                keys.Add(90, "SUPPLY");
-
-                keys.Add(94, "EXCEP");
-                keys.Add(95, "EXCEP2");
-                keys.Add(100, "BLNRPART");
-                keys.Add(101, "BINV");
-                keys.Add(102, "PINV");
-                keys.Add(103, "BME1");
-                keys.Add(104, "BME2");
-                keys.Add(105, "BME3");
-                keys.Add(106, "BSR");
-                keys.Add(107, "BDV");
-                keys.Add(108, "BINV");
-                keys.Add(113, "PROPDRNK");
-                keys.Add(116, "RPARTMAX");
-                keys.Add(118, "NETWORK");
-                keys.Add(120, "LTYPE");
-                keys.Add(123, "LINE");
-                keys.Add(125, "DENSITY");
-                keys.Add(126, "LPROPT");
-                keys.Add(127, "MOVELIM");
-                keys.Add(134, "TLEVEL");
-                keys.Add(136, "OPERDATA");
-                keys.Add(137, "OPERPRIC");
-                keys.Add(138, "OPERSPEC");
-                keys.Add(141, "PPTPROPD");
-                keys.Add(142, "PPTLINKS");
-                keys.Add(143, "PPTBHVY");
-                keys.Add(145, "QCFLOW");
-                keys.Add(147, "LPDMAP");
-                keys.Add(148, "RFG");
-                keys.Add(149, "ALTTAGS");
-                keys.Add(154, "BLNKYDYS");
-                keys.Add(155, "PROPRDCT");
-                keys.Add(160, "LPKLIM");
-                keys.Add(163, "PCOMPT");
-                keys.Add(167, "RECCATEG");
-                keys.Add(168, "RECLIMIT");
-                keys.Add(169, "RECMATMX");
-                keys.Add(170, "RECMODES");
-                keys.Add(171, "RECREWDF");
-                keys.Add(172, "RECTRGT");
-                keys.Add(177, "REACTION");
-                keys.Add(178, "RCONST");
-                keys.Add(179, "REACTPM");
-                keys.Add(181, "RECIPEPM");
-                keys.Add(182, "PWLBH");
-                keys.Add(183, "PWLLP");
-                keys.Add(187, "PARTITION");
-                keys.Add(188, "PARTMX");
-                keys.Add(193, "TMC");
-                keys.Add(195, "BLNYLD");
-                keys.Add(196, "BLNMIP");
-                keys.Add(199, "EXCVALUE");
-                keys.Add(200, "XPROCESS");
-                keys.Add(201, "LUBEOPER");
-                keys.Add(202, "LUBEPROD");
-                keys.Add(203, "LUBEPROP");
-                keys.Add(205, "UNITYLD");
-                keys.Add(210, "XSCHED");
-                keys.Add(211, "XQLIM");
-
-                keys.Add(212, "RECSELEX");
-
-                keys.Add(220, "KINETIC_FACTORS");
-                keys.Add(222, "REACTION_PARMS");
-                keys.Add(224, "PETTUNE");
-
-                keys.Add(230, "PPTSTEP");
-                keys.Add(232, "BLNCOEFF");
-
-                keys.Add(240, "CORRELATION");
-                keys.Add(241, "CORRPRJCT");
-                keys.Add(242, "CORRDEFN");
-                keys.Add(244, "CORRFACT");
-
-                keys.Add(250, "CRUDELMT");
-                keys.Add(256, "CORRSUM");
-
-                keys.Add(258, "PWLLPAD");
-
-                keys.Add(259, "PWLLPADELTA");
-
-                keys.Add(260, "UNITADJ");
-                keys.Add(261, "UNITGAIN");
-
-                keys.Add(263, "INFEAS");
-
-                keys.Add(271, "CORRSLCK");
-
-                keys.Add(272, "BLENDADJ");
-                keys.Add(273, "BLENDGAIN");
-
-                keys.Add(274, "RMOPT");
-
-                keys.Add(276, "RMPARM");
-                keys.Add(281, "RMPLIST");
-
-                keys.Add(287, "RMMAPABML");
-
-                keys.Add(291, "RMABML");
-                keys.Add(292, "RMRFG");
-
-                keys.Add(300, "BLNMIXOPT");
-
-                keys.Add(305, "ViolPredictions");
-                keys.Add(306, "TUNAUTO");
-
-                keys.Add(400, "SCDTOREG");
-
-                keys.Add(599, "PIMSVER2");
-
-                keys.Add(600, "KERNELT");
-                keys.Add(601, "PIMSAUTO");
-                keys.Add(603, "SCDLPV1");
-                keys.Add(604, "SCDLPV5");
-                keys.Add(605, "SCDLPV5R");
-
-                keys.Add(650, "OPTP");
-                keys.Add(655, "OPTR");
-
-                keys.Add(800, "MARKETS");
-                keys.Add(801, "MODELS");
-                keys.Add(802, "SUPPLYNODE");
-                keys.Add(803, "BUYSTATIONS");
-                keys.Add(804, "DISTNODES");
-                keys.Add(805, "PROCESSMODELS");
-                keys.Add(806, "PROCESSUNITS");
-                keys.Add(807, "TIES");
-                keys.Add(808, "PIPELINES");
-
-                return keys;
-            }
-        }
-
-        public PimsTable BUY
-        {
-            get { return this.GetTable("BUY"); }
-        }
-
-        public PimsTable SELL
-        {
-            get { return this.GetTable("SELL"); }
-        }
-
-        public PimsTable DISABLE
-        {
-            get { return this.GetTable("DISABLE"); }
-        }
-
-        public PimsTable SUBMODS
-        {
-            get { return this.GetTable("SUBMODS"); }
-        }
-
-        public PimsTable ASSAYLIB
-        {
-            get { return this.GetTable("ASSAYLIB"); }
-        }
-
-        public PimsTable BLENDS
-        {
-            get { return this.GetTable("BLENDS"); }
-        }
-
-        public PimsTable BLNMIX
-        {
-            get { return this.GetTable("BLNMIX"); }
-        }
-
-        public PimsTable BLNSPEC
-        {
-            get { return this.GetTable("BLNSPEC"); }
-        }
-
-        public PimsTable ADDITIVE
-        {
-            get { return this.GetTable("ADDITIVE"); }
-        }
-
-        public PimsTable PGUESS
-        {
-            get { return this.GetTable("PGUESS"); }
-        }
-
-        public PimsTable NONLIN
-        {
-            get { return this.GetTable("NONLIN"); }
-        }
-
-        public PimsTable CURVE
-        {
-            get { return this.GetTable("CURVE"); }
-        }
-
-        public PimsTable REPORT
-        {
-            get { return this.GetTable("REPORT"); }
-        }
-
-        public PimsTable ROWS
-        {
-            get { return this.GetTable("ROWS"); }
-        }
-
-        public PimsTable ALTTAGS
-        {
-            get { return this.GetTable("ALTTAGS"); }
-        }
-
-        public PimsTable INTERACT
-        {
-            get { return this.GetTable("INTERACT"); }
-        }
-
-        public PimsTable MIP
-        {
-            get { return this.GetTable("MIP"); }
-        }
-
-        public PimsTable PSPAN
-        {
-            get { return this.GetTable("PSPAN"); }
-        }
-
-        public PimsTable CRDDISTL
-        {
-            get { return this.GetTable("CRDDISTL"); }
-        }
-
-        public PimsTable CRDCUTS
-        {
-            get { return this.GetTable("CRDCUTS"); }
-        }
-
-        public PimsTable ASSAYS
-        {
-            get { return this.GetTable("ASSAYS"); }
-        }
-
-        public PimsTable ATMDISTL
-        {
-            get { return this.GetTable("ATMDISTL"); }
-        }
-
-        public PimsTable VACDISTL
-        {
-            get { return this.GetTable("VACDISTL"); }
-        }
-
-        public PimsTable VPOOL
-        {
-            get { return this.GetTable("VPOOL"); }
-        }
-
-        public PimsTable UPOOL
-        {
-            get { return this.GetTable("UPOOL"); }
-        }
-
-        public PimsTable ABML
-        {
-            get { return this.GetTable("ABML"); }
-        }
-
-        public PimsTable ABMLSUBF
-        {
-            get { return this.GetTable("ABMLSUBF"); }
-        }
-
-        public PimsTable PERIODS
-        {
-            get { return this.GetTable("PERIODS"); }
-        }
-
-        public PimsTable PINV
-        {
-            get { return this.GetTable("PINV"); }
-        }
-
-        public PimsTable PROCLIM
-        {
-            get { return this.GetTable("PROCLIM"); }
-        }
-
-        public PimsTable DEMALLOC
-        {
-            get { return this.GetTable("DEMALLOC"); }
-        }
-
-        public PimsTable DEMAND
-        {
-            get { return this.GetTable("DEMAND"); }
-        }
-
-        public PimsTable MARKETS
-        {
-            get { return this.GetTable("MARKETS"); }
-        }
-
-        public PimsTable MODELS
-        {
-            get { return this.GetTable("MODELS"); }
-        }
-
-        public PimsTable SUPPLY
-        {
-            get { return this.GetTable("SUPPLY"); }
-        }
-
         /* Process proclim data 
          * This method performs the steps for translation of PROCLIM rows/columns into separate ROWS/COLUMNS 
          * that will then be sent for solving.
@@ -481,14 +41,14 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 // A REPORT cell left at BigM (unset) defaults to 1.0, so the ">= 0.0" tests below
                 // treat every unmarked PROCLIM row as active; only an explicit negative REPORT
                 // value excludes a row.
-                if (pRow[frep] == PimsTableRow.BigM)
+                if (pRow[frep] == PimsTable.EMPTYVAL)
                     pRow[frep] = 1.0;
 
                 // Every PROCLIM row with a PENALTY starts in this dictionary; rows that get
                 // matched to a submodel and penalised there are removed below, and whatever
                 // remains is penalised against ROWS afterwards. A row listed twice in PROCLIM
                 // would make Add throw on the duplicate key.
-                if (pRow["PENALTY"] != PimsTableRow.BigM)
+                if (pRow["PENALTY"] != PimsTable.EMPTYVAL)
                     ProclimPenaltiesNotUsedInSubmodels.Add(pRow, true);
             }
 
@@ -525,7 +85,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
                                 // BigM marks an empty cell, so a PENALTY of BigM means no penalty
                                 // columns are built and the limit stays as plain rows.
-                                if (pcost != PimsTableRow.BigM)
+                                if (pcost != PimsTable.EMPTYVAL)
                                 {
                                     PimsTableRow procrow = rows.AddRow("Epenrow");
                                     bool pflag = false;
@@ -542,7 +102,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                     {
                                         this.PeriodContext = period;
 
-                                        if (procRow.MAX != PimsTableRow.BigM && ! pflag)
+                                        if (procRow.MAX != PimsTable.EMPTYVAL && ! pflag)
                                         {
                                             PimsTableRow epenr;
                                             PimsTableColumn epenc = null;
@@ -583,7 +143,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                     foreach (PimsPeriod period in this.Tags.PeriodTagList)
                                     {
                                         this.PeriodContext = period;
-                                        if (procRow.MIN != PimsTableRow.BigM && ! pflag)
+                                        if (procRow.MIN != PimsTable.EMPTYVAL && ! pflag)
                                         {
                                             PimsTableRow epenr = null;
                                             PimsTableColumn epenc = null;
@@ -617,7 +177,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                     // Only cells that are actually set (not BigM) are copied; free
                                     // columns get no entry in ELIM, but they still appear in GLIM
                                     // and LLIM.
-                                    if (sbsRow[prc] != PimsTableRow.BigM)
+                                    if (sbsRow[prc] != PimsTable.EMPTYVAL)
                                     {
                                         // Fill a LHS, and 2 RHSs. RHS 1 , and RHS 2.
                                         if (this.IsFreeColumn(nameConcat(subm.TableName, prc.Name)) == false)
@@ -699,7 +259,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
                                 double pcost = procRow["PENALTY"];
 
-                                if (pcost != PimsTableRow.BigM)
+                                if (pcost != PimsTable.EMPTYVAL)
                                 {
                                     PimsTableRow procrow = rows.AddRow("Epenrow");
                                     bool pflag = false;
@@ -710,7 +270,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                     {
                                         this.PeriodContext = period;
 
-                                        if (procRow.MAX != PimsTableRow.BigM && ! pflag)
+                                        if (procRow.MAX != PimsTable.EMPTYVAL && ! pflag)
                                         {
                                             PimsTableRow epenr = null;
                                             PimsTableColumn epenc = null;
@@ -743,7 +303,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                     {
                                         this.PeriodContext = period;
 
-                                        if (procRow.MIN != PimsTableRow.BigM && ! pflag)
+                                        if (procRow.MIN != PimsTable.EMPTYVAL && ! pflag)
                                         {
                                             PimsTableRow epenr = null;
                                             PimsTableColumn epenc = null;
@@ -804,7 +364,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                         {
                             this.PeriodContext = period;
 
-                            if (prow.MAX != PimsTableRow.BigM && ! pflag)
+                            if (prow.MAX != PimsTable.EMPTYVAL && ! pflag)
                             {
                                 PimsTableRow epenr = null;
                                 PimsTableColumn epenc = null;
@@ -838,7 +398,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                         if (rows1.Rows[nameConcat("LLIM", prow.User.Value)] != null)
                         {
                             this.PeriodContext = period;
-                            if (prow.MIN != PimsTableRow.BigM && ! pflag)
+                            if (prow.MIN != PimsTable.EMPTYVAL && ! pflag)
                             {
                                 PimsTableRow epenr = null;
                                 PimsTableColumn epenc = null;
@@ -879,7 +439,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                         {
                             this.PeriodContext = period;
 
-                            if (prow.MAX != PimsTableRow.BigM && ! pflag)
+                            if (prow.MAX != PimsTable.EMPTYVAL && ! pflag)
                             {
                                 PimsTableRow epenr = null;
                                 PimsTableColumn epenc = null;
@@ -914,7 +474,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                     foreach (PimsPeriod period in this.Tags.PeriodTagList)
                     {
                         this.PeriodContext = period;
-                        if (prow.MIN != PimsTableRow.BigM && ! pflag)
+                        if (prow.MIN != PimsTable.EMPTYVAL && ! pflag)
                         {
                             PimsTableRow epenr = null;
                             PimsTableColumn epenc = null;
@@ -987,7 +547,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                             if (! disabledoubleerror284 && subtemp != null) // Table 'SUBMODS' has disabled a table which does not exist
                             {
                                 // An entry whose DISABLE cell is set is not reported as missing.
-                                if (dcol == null || psubrow[dcol] == PimsTableRow.BigM)   // Only error if disabled attribute is off
+                                if (dcol == null || psubrow[dcol] == PimsTable.EMPTYVAL)   // Only error if disabled attribute is off
                                 {
                                     bool flag = false;
                                     string tempStr = "";
@@ -1211,7 +771,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 {		// If any blendspec processed, need blnspec file
                     string blendTableName = "BLNSPEC";
 
-                    if (blendRow["SPEC"] != PimsTableRow.BigM)
+                    if (blendRow["SPEC"] != PimsTable.EMPTYVAL)
                     {
                         if (!HaveTable(blendTableName))
                         {
