@@ -10,6 +10,14 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 	public class PimsMaterial : PimsTag
 	{
 		/// <summary>
+		/// Values of the GROUP entry that mark a root variable; 99 is a tank.
+		/// </summary>
+		public enum RootVarKeys
+		{
+			Tank = 99,
+		}
+
+		/// <summary>
 		/// 1.0E30 is the value this code treats as unset, as SetIVol also shows.
 		/// </summary>
 		protected double dVTW = 1.0E30;

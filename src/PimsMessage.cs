@@ -25,6 +25,32 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 		private bool isSuppressed;
 		private bool isDeleted;
 
+		/// <summary>
+		/// Colours given to a message whose level was changed by the WarnDown or WarnUp commands;
+		/// they are the warning (1) and error (2) colours.
+		/// </summary>
+		public enum MessageType
+		{
+			ERROR_TO_WARNING = 1,
+			WARNING_TO_ERROR = 2,
+		}
+
+		/// <summary>
+		/// A message that names no table, row or column and takes no arguments.
+		/// </summary>
+		public PimsMessage(string msID)
+			: this(msID, new string[0], "", "")
+		{
+		}
+
+		/// <summary>
+		/// A message that names only its tables and takes no arguments.
+		/// </summary>
+		public PimsMessage(string msID, string[] msTable)
+			: this(msID, msTable, "", "")
+		{
+		}
+
 		public PimsMessage(string msID, string[] msTable,
 			string msRow, string msCol, params string[] msArgs)
 		{

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Belnelia.SupplyChain.PIMS.SupplyChainData.Xml;
 using PimsReporting;
 
 namespace Belnelia.SupplyChain.PIMS.PimsModelData {

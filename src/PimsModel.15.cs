@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
-using PimsReporting.PimsTables;
 using BelneLia.Psc.PimsModelContainer;
-using BelneLia.Economics.Managed;
 
 namespace Belnelia.SupplyChain.PIMS.PimsModelData
 {

@@ -424,7 +424,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                         {
                             // Only the last level's name is checked against the quality tags, not
                             // every level.
-                            PimsAdditiveLevel aAdditiveLevel = (PimsAdditiveLevel)aAdditiveQual.AdditiveLevels[aLevelCount - 1];
+                            aAdditiveLevel = (PimsAdditiveLevel)aAdditiveQual.AdditiveLevels[aLevelCount - 1];
                             if (Tags.Qualities(aAdditiveLevel.Name) == null)
                             {
                                 PimsMessage aMessage = new PimsMessage("IDS_E220", new string[0], "", "", aAdditiveLevel.Name);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections;
 using Belnelia.SupplyChain.DotNet.Util;
 using Belnelia.SupplyChain.PIMS.ManagedXLP;
-using Belnelia.SupplyChain.PIMS.PimsModelData.BPMPreSolver;
 
 namespace Belnelia.SupplyChain.PIMS.PimsModelData
 {

@@ -98,10 +98,10 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                 if (pimsTableRow[pimsTableColumn] == 1E+30 || pimsTableRow[pimsTableColumn] == 999.0)
                                 {
                                     num = num2;
-                                    PimsTableColumnSparseEnumerator sparseRowEntries = pimsTableColumn.SparseRowEntries;
+                                    IEnumerator sparseRowEntries = pimsTableColumn.SparseRowEntries.GetEnumerator();
                                     while (sparseRowEntries.MoveNext())
                                     {
-                                        PimsTableRow current = sparseRowEntries.Current;
+                                        PimsTableRow current = (PimsTableRow)sparseRowEntries.Current;
                                         if (current[pimsTableColumn] != 1E+30 && current[pimsTableColumn] != 999.0 && num > current[pimsTableColumn])
                                         {
                                             num = current[pimsTableColumn];
@@ -117,10 +117,10 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                 if (pimsTableRow2[pimsTableColumn] == 1E+30 || pimsTableRow2[pimsTableColumn] == 999.0)
                                 {
                                     num = 0.0 - num2;
-                                    PimsTableColumnSparseEnumerator sparseRowEntries = pimsTableColumn.SparseRowEntries;
+                                    IEnumerator sparseRowEntries = pimsTableColumn.SparseRowEntries.GetEnumerator();
                                     while (sparseRowEntries.MoveNext())
                                     {
-                                        PimsTableRow current2 = sparseRowEntries.Current;
+                                        PimsTableRow current2 = (PimsTableRow)sparseRowEntries.Current;
                                         if (current2[pimsTableColumn] != 1E+30 && current2[pimsTableColumn] != 999.0 && num < current2[pimsTableColumn])
                                         {
                                             num = current2[pimsTableColumn];
@@ -159,10 +159,10 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                 {
                                     double num5 = 1E+30;
                                     double num6 = -1E+30;
-                                    PimsTableColumnSparseEnumerator sparseRowEntries = pimsTableColumn.SparseRowEntries;
+                                    IEnumerator sparseRowEntries = pimsTableColumn.SparseRowEntries.GetEnumerator();
                                     while (sparseRowEntries.MoveNext())
                                     {
-                                        PimsTableRow current3 = sparseRowEntries.Current;
+                                        PimsTableRow current3 = (PimsTableRow)sparseRowEntries.Current;
                                         if (current3[pimsTableColumn] != 1E+30 && current3[pimsTableColumn] != 999.0)
                                         {
                                             if (current3[pimsTableColumn] < num5 && current3[pimsTableColumn] != -1E+10)
@@ -209,10 +209,10 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                 {
                                     double num8 = 1E+30;
                                     double num9 = -1E+30;
-                                    PimsTableColumnSparseEnumerator sparseRowEntries = pimsTableColumn.SparseRowEntries;
+                                    IEnumerator sparseRowEntries = pimsTableColumn.SparseRowEntries.GetEnumerator();
                                     while (sparseRowEntries.MoveNext())
                                     {
-                                        PimsTableRow current4 = sparseRowEntries.Current;
+                                        PimsTableRow current4 = (PimsTableRow)sparseRowEntries.Current;
                                         if (current4[pimsTableColumn] != 1E+30 && current4[pimsTableColumn] != 999.0)
                                         {
                                             if (current4[pimsTableColumn] < num8 && current4[pimsTableColumn] != -1E+10)
@@ -259,10 +259,10 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                             {
                                 double num11 = 1E+30;
                                 double num12 = -1E+30;
-                                PimsTableColumnSparseEnumerator sparseRowEntries = pimsTableColumn.SparseRowEntries;
+                                IEnumerator sparseRowEntries = pimsTableColumn.SparseRowEntries.GetEnumerator();
                                 while (sparseRowEntries.MoveNext())
                                 {
-                                    PimsTableRow current5 = sparseRowEntries.Current;
+                                    PimsTableRow current5 = (PimsTableRow)sparseRowEntries.Current;
                                     if (current5[pimsTableColumn] != 1E+30 && current5[pimsTableColumn] != 999.0)
                                     {
                                         if (current5[pimsTableColumn] < num11 && current5[pimsTableColumn] != -1E+10)
@@ -310,10 +310,10 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                             {
                                 double num13 = 1E+30;
                                 double num14 = -1E+30;
-                                PimsTableColumnSparseEnumerator sparseRowEntries = pimsTableColumn.SparseRowEntries;
+                                IEnumerator sparseRowEntries = pimsTableColumn.SparseRowEntries.GetEnumerator();
                                 while (sparseRowEntries.MoveNext())
                                 {
-                                    PimsTableRow current6 = sparseRowEntries.Current;
+                                    PimsTableRow current6 = (PimsTableRow)sparseRowEntries.Current;
                                     if (current6[pimsTableColumn] != 1E+30 && current6[pimsTableColumn] != 999.0)
                                     {
                                         if (current6[pimsTableColumn] < num13 && current6[pimsTableColumn] != -1E+10)
@@ -720,7 +720,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 string text2 = abmlCorrTag.InProps[abmlCorrTag.nInProps - 1];
                 checked
                 {
-                    PimsTableRowEnumerator enumerator = pOOLPROPTable.Rows.GetEnumerator();
+                    IEnumerator enumerator = pOOLPROPTable.Rows.GetEnumerator();
                     while (enumerator.MoveNext())
                     {
                         PimsTableRow pimsTableRow = (PimsTableRow)enumerator.Current;
@@ -980,10 +980,10 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                         {
                             continue;
                         }
-                        PimsTableColumnSparseEnumerator sparseRowEntries = pimsTableColumn.SparseRowEntries;
+                        IEnumerator sparseRowEntries = pimsTableColumn.SparseRowEntries.GetEnumerator();
                         while (sparseRowEntries.MoveNext())
                         {
-                            PimsTableRow current = sparseRowEntries.Current;
+                            PimsTableRow current = (PimsTableRow)sparseRowEntries.Current;
                             num6 = current[pimsTableColumn];
                             num5 = current[pimsTableColumn2];
                             if (!(num5 == 1E+30))
@@ -1043,10 +1043,10 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                     // Every entry in the spec rows widens the range. The same else-if pattern
                     // applies, so a value above the current maximum is never also tested as a
                     // minimum.
-                    PimsTableRowSparseEnumerator sparseColumnEntries = pimsTableRow.SparseColumnEntries;
+                    IEnumerator sparseColumnEntries = pimsTableRow.SparseColumnEntries.GetEnumerator();
                     while (sparseColumnEntries.MoveNext())
                     {
-                        PimsTableColumn current2 = sparseColumnEntries.Current;
+                        PimsTableColumn current2 = (PimsTableColumn)sparseColumnEntries.Current;
                         num6 = pimsTableRow[current2];
                         if (num2 == 1E+30)
                         {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Xml.Linq;
 using Belnelia.SupplyChain.PIMS.PimsModelData;
 using System.Data;
-using Belnelia.SupplyChain.PIMS.PimsModelData.PimsTableSchemaX;
 
 namespace Belnelia.SupplyChain.PIMS.PimsModelData
 {

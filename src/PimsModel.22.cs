@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using Belnelia.SupplyChain.PIMS.ManagedXLP;
-using Belnelia.SupplyChain.PIMS.PimsModelContainer.Entities;
-using Belnelia.SupplyChain.PIMS.PimsModelData.Base;
 using Belnelia.SupplyChain.PIMS.PimsModelData.Collections;
-using Belnelia.SupplyChain.PIMSPLUS;
 
 namespace Belnelia.SupplyChain.PIMS.PimsModelData
 {

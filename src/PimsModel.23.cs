@@ -6,7 +6,6 @@ using System.Data.OleDb;
 using Belnelia.SupplyChain.PIMS.ManagedXLP;
 using System.Data.Common;
 using System.Data.Odbc;
-using Belnelia.SupplyChain.PIMS.DotNetUtil;
 using System.Diagnostics;
 using System.Windows.Forms;
 using PimsReporting;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 using Belnelia.SupplyChain.PIMS.PimsModelData.Delegates;
 
-using APCModelContainer;
 
 namespace Belnelia.SupplyChain.PIMS.PimsModelData
 {

@@ -7,8 +7,6 @@ using System.Security.AccessControl;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using Belnelia.SupplyChain.PIMS.ManagedXLP;
-using Belnelia.SupplyChain.PIMS.PimsReporting;
-using Belnelia.SupplyChain.PIMS.PimsFlexCel;
 
 namespace Belnelia.SupplyChain.PIMS.PimsModelData
 {

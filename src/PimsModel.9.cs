@@ -1,12 +1,8 @@
 using System;
 using System.Collections;
 using System.Windows.Forms;
-using Belnelia.SupplyChain.PIMS.Common;
-using Belnelia.SupplyChain.PIMS.Common.PO;
 using Belnelia.SupplyChain.PIMS.ManagedLIB;
 using Belnelia.SupplyChain.PIMS.ManagedXLP;
-using Belnelia.SupplyChain.PIMS.PimsModelContainer;
-using Belnelia.SupplyChain.PIMS.PimsReporting;
 
 #pragma warning disable 618 // So that we can call obsolete methods within this class without getting obsolete annotation
 

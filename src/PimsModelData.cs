@@ -4,7 +4,6 @@ using System.ServiceModel;
 using System.Linq;
 using System.Diagnostics.CodeAnalysis;
 using Belnelia.SupplyChain.PIMS.ManagedXLP;
-using Belnelia.SupplyChain.PIMS.PimsReporting;
 using System.Windows.Forms;
 
 namespace Belnelia.SupplyChain.PIMS.PimsModelData

@@ -7,7 +7,6 @@ using System.Xml.Linq;
 using System.Diagnostics.CodeAnalysis;
 
 using BelneLia.Psc.PimsModelContainer;
-using Belnelia.SupplyChain.DotNet.Util;
 using Belnelia.SupplyChain.PIMS.PimsModelData.Delegates;
 
 namespace Belnelia.SupplyChain.PIMS.PimsModelData
@@ -1503,7 +1502,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
         {
             get
             {
-                if (m_pModel.DbInfoInput.DatabaseType == DatabaseType.None)
+                if (m_pModel.DbInfoInput.DatabaseType == DatabaseType.ADO_NOT)
                 {
                     return false;
                 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
 using System.Collections;
-using Belnelia.SupplyChain.DotNet.Util;
 
 namespace Belnelia.SupplyChain.PIMS.PimsModelData
 {

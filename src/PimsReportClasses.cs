@@ -3,7 +3,6 @@ using System.ComponentModel;
 using Belnelia.SupplyChain.PIMS;
 using System.Collections;
 using System.Windows.Forms;
-using Belnelia.SupplyChain.PIMS.ScdManagedWrapper;
 using Belnelia.SupplyChain.PIMS.ManagedXLP;
 
 namespace Belnelia.SupplyChain.PIMS.PimsModelData

@@ -87,6 +87,14 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
     {
       get { return _scdAccess.ScdXlpManager; }
     }
+
+    /// <summary>
+    /// Returns the SCD engine object of this model.
+    /// </summary>
+    public CSCDWrapper ScdWrapper
+    {
+      get { return _scdAccess; }
+    }
     #endregion XLP Wrapper
 
     #endregion Properties

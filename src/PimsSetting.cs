@@ -4,6 +4,13 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 {
     public class PimsSetting
     {
+        /// <summary>
+        /// Setting names, in upper case, that CASE tables treat specially.
+        /// </summary>
+        public const string FIXBAL = "FIXBAL";
+        public const string GENERATEON = "GENERATEON";
+        public const string MINOBJ = "MINOBJ";
+
         private string settingID;
         private Type dotNetType;
         private PimsSettingTypes settingType;

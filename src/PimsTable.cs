@@ -14,7 +14,6 @@ using System.Windows.Forms;
 using System.Xml.Linq;
 
 using ManagedLIB;
-using ManagedLIBPlnInterface;
 
 using BelneLia.Psc.PimsModelContainer;
 using PimsReporting;

@@ -1,6 +1,5 @@
 using System;
 
-using PimsModelContainer;
 using Belnelia.SupplyChain.PIMS.ManagedXLP;
 
 namespace Belnelia.SupplyChain.PIMS.PimsModelData

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 
-using PimsModelContainer;
 using Belnelia.SupplyChain.PIMS.ManagedXLP;
 
 namespace Belnelia.SupplyChain.PIMS.PimsModelData

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Text.RegularExpressions;
 
-using PimsModelContainer;
 
 using Belnelia.SupplyChain.PIMS.ManagedXLP;
 

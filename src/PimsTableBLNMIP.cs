@@ -37,10 +37,10 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 			base.ParseColumnTag(pCol);
 			if (this.MainModel.Settings.ExtendedTags)
 			{
-				if (PimsTableBLNMIP.systemColumnKeys.ContainsKey(pCol.Field[0]))
+				if (this.systemColumnKeys.ContainsKey(pCol.Field[0]))
 				{
 					pCol.SystemKey.Value = pCol.Field[0];
-					pCol.ColumnTypeCode = (int)PimsTableBLNMIP.systemColumnKeys[pCol.SystemKey.Value];
+					pCol.ColumnTypeCode = (int)this.systemColumnKeys[pCol.SystemKey.Value];
 				}
 				else
 				{
@@ -58,16 +58,16 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 			{
 				// In short-tag mode a system key column is recognised either by exact name or,
 				// below, by name prefix with the remainder taken as the period.
-				if (PimsTableBLNMIP.systemColumnKeys.ContainsKey(pCol.Name))
+				if (this.systemColumnKeys.ContainsKey(pCol.Name))
 				{
 					pCol.Field.Add(pCol.Name);
 					pCol.SystemKey.Value = pCol.Name;
-					pCol.ColumnTypeCode = (int)PimsTableBLNMIP.systemColumnKeys[pCol.SystemKey.Value];
+					pCol.ColumnTypeCode = (int)this.systemColumnKeys[pCol.SystemKey.Value];
 				}
 				else
 				{
 					string columnName = pCol.Name;
-					foreach (string key in PimsTableBLNMIP.systemColumnKeys.Keys)
+					foreach (string key in this.systemColumnKeys.Keys)
 					{
 						// Prefix match is case-sensitive under the model's English culture; the
 						// first matching key wins, so key order decides when one key is a prefix
@@ -76,7 +76,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 						{
 							pCol.Field.Add(key);
 							pCol.SystemKey.Value = key;
-							pCol.ColumnTypeCode = (int)PimsTableBLNMIP.systemColumnKeys[key];
+							pCol.ColumnTypeCode = (int)this.systemColumnKeys[key];
 							pCol.Period.Value = pCol.Name.Substring(key.Length);
 							// Field[1] is set by index, so this relies on the base parse having
 							// left at least two fields; otherwise the indexer throws.
@@ -119,10 +119,9 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 			keyIndexes.Add(78);
 			foreach (int keyIndex in keyIndexes)
 			{
-				// Registers keys 77 and 78 of the model's key list in a static dictionary shared
-				// by all instances, so a second call with the same keys throws on the duplicate
-				// Add.
-				PimsTableBLNMIP.systemColumnKeys.Add(this.m_ParentModel.Keys[keyIndex], keyIndex);
+				// Registers keys 77 and 78 of the model's key list in this table's dictionary, so a
+				// second call with the same keys throws on the duplicate Add.
+				this.systemColumnKeys.Add(this.m_ParentModel.Keys[keyIndex], keyIndex);
 			}
 		}
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Belnelia.SupplyChain.PIMS.PimsModelContainer;
 using PimsReporting;
 using Belnelia.SupplyChain.PIMS.ManagedXLP;
 

@@ -17,6 +17,11 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
         /// </summary>
         private const int CapacityVariableKeyIndex = 5;
 
+        /// <summary>
+        /// An empty cell, the same value as EMPTYVAL.
+        /// </summary>
+        private const double NULLVAL = 1e30;
+
         public PimsTableCAPS(PimsModel Model, System.Array Data) : base(Model, "CAPS", Data)
         {
             // Fixes where this table's entries sort in the validation report.

@@ -1,6 +1,5 @@
 using System;
 
-using PimsModelContainer;
 
 namespace Belnelia.SupplyChain.PIMS.PimsModelData
 {

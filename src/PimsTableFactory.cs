@@ -12,7 +12,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 		/// Maps a table name from the spreadsheet input to the table class that parses it; a name
 		/// that matches no case falls through to submodel, assay, grid or plain handling.
 		/// </summary>
-		public static PimsTable CreatePimsTable( PimsModel Model, String PimsTableName, Array Data )
+		public static PimsTable CreatePimsTable( PimsModel Model, String PimsTableName, Array Data = null )
 		{
 			// The match is exact and case-sensitive, so a lower-case or padded name skips every
 			// case and reaches the default branch.

@@ -90,7 +90,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                             // The suffix is a period only in periodic mode. In other modes it is
                             // kept as a user field.
                             switch (MainModel.Settings.PimsMode) {
-                                case PIMSMode.Periodic:
+                                case PimsMode.Periodic:
                                     pRow.Period.Value = rem;
                                     break;
                                 default:

@@ -1,6 +1,5 @@
 using System;
 using Belnelia.SupplyChain.PIMS.ManagedXLP;
-using BelneLia.Util;
 
 namespace Belnelia.SupplyChain.PIMS.PimsModelData
 {

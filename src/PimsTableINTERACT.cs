@@ -3,7 +3,6 @@ using System.Collections;
 using Belnelia.SupplyChain.PIMS.PimsModelData;
 using Belnelia.SupplyChain.PIMS.ManagedXLP;
 using Belnelia.SupplyChain.PIMS.ManagedLIB;
-using Belnelia.SupplyChain.PIMS.PimsReporting;
 
 
 namespace Belnelia.SupplyChain.PIMS.PimsModelData

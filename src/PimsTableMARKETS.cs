@@ -1,7 +1,6 @@
 using System;
 using Belnelia.SupplyChain.PIMS.ManagedXLP;
 using Belnelia.SupplyChain.PIMS.PimsModelData;
-using Belnelia.SupplyChain.PIMS.PimsReporting;
 
 namespace Belnelia.SupplyChain.PIMS.PimsModelData
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Xml.Serialization;
 using System.Collections;
-using Belnelia.SupplyChain.PIMS.DotNetUtil;
 
 using Belnelia.SupplyChain.PIMS.ManagedLIB;
 using Belnelia.SupplyChain.PIMS.ManagedXLP;

@@ -19,7 +19,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 			/// parsing and validation is left to the base class and the overrides below.
 			/// </summary>
 			public PimsTablePBLNSPEC(PimsModel Model, Array/*string[,]*/ Data) 
-				: base(Model,PimsTableStrings.PBLNSPEC,Data){
+				: base(Model,TableNames.PBLNSPEC,Data){
 
 			}
 
@@ -218,7 +218,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 				// value is never copied onto a row that is about to be deleted.
 				this.ClearDeletedRows();
 
-				PimsTable scaleTable = Model.GetTable(PimsTableStrings.SCALE);
+				PimsTable scaleTable = Model.GetTable(TABLENAME.SCALE);
 				if (scaleTable != null && scaleTable.Rows.RowList.Count > 0)
 				{
 					// The SCALE table's column for this key supplies a scale per quality; a
@@ -264,7 +264,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
 				//1) Computes linear terms representing inventory differences for specified qualities
 
-                PimsTable blnxxx = m_ParentModel.GetTable(PimsTableStrings.BLNXXX);
+                PimsTable blnxxx = m_ParentModel.GetTable(TABLENAME.BLNXXX);
                 // colSpec is null when Validate added no scale column; every use below checks for
                 // that.
                 PimsTableColumn colSpec = Columns[m_ParentModel.Keys[PIMSKey.SCAL2INTER] ];
@@ -329,7 +329,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                 }
                                             idxper++;
                                         }
-                                        PimsRecursion r = m_ParentModel.GetRecursion(PimsTableStrings.SPG, rMix.Name);
+                                        PimsRecursion r = m_ParentModel.GetRecursion("SPG", rMix.Name);
                                         PimsTableColumn col;
                                         double sp;
                                         if (r != null && r.Initials.Count > 0)
@@ -340,18 +340,18 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                             // example v = 1.0 and Initials = {0.75, 0.78} give
                                             // 0.75 in the second period.
                                             if (idxper > 0 && r.Initials.Count >= idxper)
-                                                sp = v * r.Initials[idxper - 1];
+                                                sp = v * (double)r.Initials[idxper - 1];
                                             else
                                             {
                                                 PimsTableRow pg = m_ParentModel.PGUESS.Rows[rMix.Name];
-                                                col = m_ParentModel.PGUESS.Columns[PimsTableStrings.SPG];
+                                                col = m_ParentModel.PGUESS.Columns["SPG"];
                                                 if (pg != null && col != null && pg[col] != EMPTYVAL && Math.Abs(pg[col]) != 999)
                                                 {
                                                     sp = v * pg[col];
                                                 }
                                                 else
                                                 {
-                                                    sp = v * r.Initials[0];
+                                                    sp = v * (double)r.Initials[0];
                                                 }
                                             }
                                         }
@@ -402,7 +402,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                             else 
                                             {
                                                 nblvar_quality = m_ParentModel.pXLP.MakeAddReturnVariable(m_ParentModel.nameConcat("INVT", rMix.Name, prevPeriod.Name, m_ParentModel.Name));
-                                                r = m_ParentModel.GetRecursion(PimsTableStrings.SPG, rMix.Name);
+                                                r = m_ParentModel.GetRecursion("SPG", rMix.Name);
                                                 XLPVariable sp_var;
                                                 if (r != null)
                                                 {
@@ -468,24 +468,24 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 												}
 											idxper++;
 										}
-										PimsRecursion r = m_ParentModel.GetRecursion(PimsTableStrings.SPG, rMix.Name);
+										PimsRecursion r = m_ParentModel.GetRecursion("SPG", rMix.Name);
 										PimsTableColumn col;
 										double sp;
 										if (r != null && r.Initials.Count > 0)
 										{
 											if (idxper > 0 && r.Initials.Count >= idxper)
-												sp = v*r.Initials[idxper - 1];
+												sp = v*(double)r.Initials[idxper - 1];
 											else
 											{
 												PimsTableRow pg = m_ParentModel.PGUESS.Rows[rMix.Name];
-												col = m_ParentModel.PGUESS.Columns[PimsTableStrings.SPG];
+												col = m_ParentModel.PGUESS.Columns["SPG"];
 												if (pg != null && col != null && pg[col] != EMPTYVAL && Math.Abs(pg[col]) != 999)
 												{
 													sp = v * pg[col];
 												}
 												else
 												{
-													sp = v * r.Initials[0];
+													sp = v * (double)r.Initials[0];
 												}
 											}
 										}
@@ -535,7 +535,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 											else 
 											{
 												nblvar_quality= m_ParentModel.pXLP.MakeAddReturnVariable(m_ParentModel.nameConcat("INVT",rMix.Name,prevPeriod.Name,m_ParentModel.Name));
-												r = m_ParentModel.GetRecursion(PimsTableStrings.SPG, rMix.Name);
+												r = m_ParentModel.GetRecursion("SPG", rMix.Name);
 												XLPVariable sp_var;
 												if (r != null)
 												{
@@ -795,24 +795,24 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 														idxper2++;
 													}
 
-													PimsRecursion r = m_ParentModel.GetRecursion(PimsTableStrings.SPG, rMix.Name);
+													PimsRecursion r = m_ParentModel.GetRecursion("SPG", rMix.Name);
 													PimsTableColumn col;
 													double sp;
 													if (r != null && r.Initials.Count > 0)
 													{
 														if (idxper2 > 0 && r.Initials.Count >= idxper2)
-															sp = v * r.Initials[idxper2 - 1];
+															sp = v * (double)r.Initials[idxper2 - 1];
 														else
 														{
 															PimsTableRow pg = m_ParentModel.PGUESS.Rows[rMix.Name];
-															col = m_ParentModel.PGUESS.Columns[PimsTableStrings.SPG];
+															col = m_ParentModel.PGUESS.Columns["SPG"];
 															if (pg != null && col != null && pg[col] != EMPTYVAL && Math.Abs(pg[col]) != 999)
 															{
 																sp = v * pg[col];
 															}
 															else
 															{
-																sp = v * r.Initials[0];
+																sp = v * (double)r.Initials[0];
 															}
 														}
 													}
@@ -832,7 +832,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 													if (r != null && r.Initials.Count > 0)
 													{
 														if (idxper2 > 0 && r.Initials.Count >= idxper2)
-															qi = r.Initials[idxper2 - 1];
+															qi = (double)r.Initials[idxper2 - 1];
 														else
 														{
 															PimsTableRow pg = m_ParentModel.PGUESS.Rows[rMix.Name];
@@ -843,7 +843,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 															}
 															else
 															{
-																qi = r.Initials[0];
+																qi = (double)r.Initials[0];
 															}
 														}
 													}
@@ -886,7 +886,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 														else 
 														{
 															nblvar_quality = m_ParentModel.pXLP.MakeAddReturnVariable(m_ParentModel.nameConcat("INVT", rMix.Name, prevPeriod.Name, m_ParentModel.Name));
-															r = m_ParentModel.GetRecursion(PimsTableStrings.SPG, rMix.Name);
+															r = m_ParentModel.GetRecursion("SPG", rMix.Name);
 															XLPVariable sp_var;
 															if (r != null)
 															{
@@ -933,14 +933,14 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 													PimsMaterial rmaterial = m_ParentModel.Tags.Materials(rBLN.Name);
 													nblvar_quality = m_ParentModel.pXLP.MakeAddReturnVariable(m_ParentModel.nameConcat("B", rBLN.Name, rMix.Name, tag.PeriodName, m_ParentModel.Name));
 													PimsRecursion r = m_ParentModel.GetRecursion(strval, rmaterial.Name);
-													PimsRecursion rsp = m_ParentModel.GetRecursion(PimsTableStrings.SPG, rmaterial.Name);
+													PimsRecursion rsp = m_ParentModel.GetRecursion("SPG", rmaterial.Name);
 													// Weight qualities scale each blend term by specific
 													// gravity: a fixed BLNxxx gravity times v if one is
 													// given, else the component's VTW.
 													double spi = rmaterial.VTW;
-													if (blnxxx[rBLN.Name, PimsTableStrings.SPG] != PimsTable.EMPTYVAL)
+													if (blnxxx[rBLN.Name, "SPG"] != PimsTable.EMPTYVAL)
 													{
-														spi = v * blnxxx[rBLN.Name, PimsTableStrings.SPG];
+														spi = v * blnxxx[rBLN.Name, "SPG"];
 													}
 													// The term type depends on which recurse: neither
 													// gives a linear term, only gravity gives blend ×
@@ -1010,24 +1010,24 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 														idxper2++;
 													}
 
-													PimsRecursion r = m_ParentModel.GetRecursion(PimsTableStrings.SPG, rMix.Name);
+													PimsRecursion r = m_ParentModel.GetRecursion("SPG", rMix.Name);
 													PimsTableColumn col;
 													double sp;
 													if (r != null && r.Initials.Count > 0)
 													{
 														if (idxper2 > 0 && r.Initials.Count >= idxper2)
-															sp = v * r.Initials[idxper2 - 1];
+															sp = v * (double)r.Initials[idxper2 - 1];
 														else
 														{
 															PimsTableRow pg = m_ParentModel.PGUESS.Rows[rMix.Name];
-															col = m_ParentModel.PGUESS.Columns[PimsTableStrings.SPG];
+															col = m_ParentModel.PGUESS.Columns["SPG"];
 															if (pg != null && col != null && pg[col] != EMPTYVAL && Math.Abs(pg[col]) != 999)
 															{
 																sp = v * pg[col];
 															}
 															else
 															{
-																sp = v * r.Initials[0];
+																sp = v * (double)r.Initials[0];
 															}
 														}
 													}
@@ -1044,7 +1044,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 													if (r != null && r.Initials.Count > 0)
 													{
 														if (idxper2 > 0 && r.Initials.Count >= idxper2)
-															qi = r.Initials[idxper2 - 1];
+															qi = (double)r.Initials[idxper2 - 1];
 														else
 														{
 															PimsTableRow pg = m_ParentModel.PGUESS.Rows[rMix.Name];
@@ -1055,7 +1055,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 															}
 															else
 															{
-																qi = r.Initials[0];
+																qi = (double)r.Initials[0];
 															}
 														}
 													}
@@ -1097,7 +1097,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 														else 
 														{
 															nblvar_quality = m_ParentModel.pXLP.MakeAddReturnVariable(m_ParentModel.nameConcat("INVT", rMix.Name, prevPeriod.Name, m_ParentModel.Name));
-															r = m_ParentModel.GetRecursion(PimsTableStrings.SPG, rMix.Name);
+															r = m_ParentModel.GetRecursion("SPG", rMix.Name);
 															XLPVariable sp_var;
 															if (r != null)
 															{
@@ -1158,7 +1158,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 bool modifiedSpec = false;
                 // The property-to-index conversion writes into a ZBLNSPEC replica first, and this
                 // table is only rebuilt if at least one row changed.
-                PimsTable table = ReplicateTable(PimsTableStrings.ZBLNSPEC);
+                PimsTable table = ReplicateTable(TABLENAME.ZBLNSPEC);
                 foreach (PimsTableRow row in Rows)
                 {
                     if (row.Name.StartsWith("X", false, m_ParentModel.englishCulture) || row.Name.StartsWith("N", false, m_ParentModel.englishCulture))

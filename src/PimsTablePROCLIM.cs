@@ -21,6 +21,9 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
         private const int KEY_INDEX_MAX = 22;
         private const int KEY_INDEX_PENALTY = 56;
         private const int KEY_INDEX_REPORT = 35;
+        private const string COLUMN_MIN = "MIN";
+        private const string COLUMN_MAX = "MAX";
+        private const string COLUMN_PENALTY = "PENALTY";
 
         /// <summary>
         /// PimsTablePROCLIM constructor
@@ -276,11 +279,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 // access.
                 if (row.Name.Length < 4)
                 {
-                    msg = new PimsMessage("IDS_W034_1");
-                    msg.TableNames = new string[1] { m_TableName };
-                    msg.RowName = row.Name;
-                    msg.Source = "";
-                    msg.ObjectNames = new string[2] { row.Name, m_TableName };
+                    msg = new PimsMessage("IDS_W034_1", new string[1] { m_TableName }, row.Name, "", new string[2] { row.Name, m_TableName });
                     PimsSession.Singleton.PimsMessages.Add(msg);
                     continue;
                 }
@@ -296,11 +295,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
                 if (row.Name.Substring(0, 1) != "Z")//warn if not starting with "Z"
                 {
-                    msg = new PimsMessage("IDS_W909");
-                    msg.TableNames = new string[1] { this.TableName };
-                    msg.RowName = row.Name;
-                    msg.Source = "";
-                    msg.ObjectNames = new string[1] { row.Name };
+                    msg = new PimsMessage("IDS_W909", new string[1] { this.TableName }, row.Name, "", new string[1] { row.Name });
                     PimsSession.Singleton.PimsMessages.Add(msg);
                 }
 
@@ -310,11 +305,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 { // PROCLIM Quality Material
                     if (m_ParentModel.Tags.Qualities(row.Field[1]) == null)
                     {
-                        msg = new PimsMessage("IDS_E684");
-                        msg.TableNames = new string[1] { this.TableName };
-                        msg.RowName = row.Name;
-                        msg.Source = "";
-                        msg.ObjectNames = new string[2] { row.Name, this.TableName };
+                        msg = new PimsMessage("IDS_E684", new string[1] { this.TableName }, row.Name, "", new string[2] { row.Name, this.TableName });
                         PimsSession.Singleton.PimsMessages.Add(msg);
                         bVal = false;
                         continue;
@@ -328,11 +319,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                     pModel = Model.Tags.Models(row.Plant.Value);
                     if (pModel == null)
                     {
-                        msg = new PimsMessage("IDS_W720");
-                        msg.TableNames = new string[2] { this.TableName, "MODELS" };
-                        msg.RowName = row.Name;
-                        msg.Source = "";
-                        msg.ObjectNames = new string[3] { this.TableName, row.Name, row.Plant.Value };
+                        msg = new PimsMessage("IDS_W720", new string[2] { this.TableName, "MODELS" }, row.Name, "", new string[3] { this.TableName, row.Name, row.Plant.Value });
                         PimsSession.Singleton.PimsMessages.Add(msg);
                         bVal = false;
                         continue;
@@ -341,11 +328,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                     pTable = pModel.GetTable(TableName);
                     if (pTable == null)
                     {
-                        msg = new PimsMessage("IDS_W721");
-                        msg.TableNames = new string[1] { this.TableName };
-                        msg.RowName = row.Name;
-                        msg.Source = "";
-                        msg.ObjectNames = new string[3] { this.TableName, row.Name, pModel.ModelName };
+                        msg = new PimsMessage("IDS_W721", new string[1] { this.TableName }, row.Name, "", new string[3] { this.TableName, row.Name, pModel.ModelName });
                         PimsSession.Singleton.PimsMessages.Add(msg);
                         bVal = false;
                         continue;
@@ -373,11 +356,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
                     if (pRow == null)
                     {
-                        msg = new PimsMessage("IDS_W722");
-                        msg.TableNames = new string[1] { this.TableName };
-                        msg.RowName = row.Name;
-                        msg.Source = "";
-                        msg.ObjectNames = new string[3] { this.TableName, row.Name, pModel.ModelName };
+                        msg = new PimsMessage("IDS_W722", new string[1] { this.TableName }, row.Name, "", new string[3] { this.TableName, row.Name, pModel.ModelName });
                         PimsSession.Singleton.PimsMessages.Add(msg);
                         bVal = false;
                         continue;
@@ -395,11 +374,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                     {
                         bVal = false;
 
-                        msg = new PimsMessage("IDS_E646");
-                        msg.TableNames = new string[1] { this.TableName };
-                        msg.RowName = row.Name;
-                        msg.Source = "";
-                        msg.ObjectNames = new string[2] { row.Name, this.TableName };
+                        msg = new PimsMessage("IDS_E646", new string[1] { this.TableName }, row.Name, "", new string[2] { row.Name, this.TableName });
                         PimsSession.Singleton.PimsMessages.Add(msg);
                     }
 
@@ -422,22 +397,14 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                             if ((min == EMPTYVAL && pMin != EMPTYVAL && max < pMin)
                                 || (max == EMPTYVAL && pMax != EMPTYVAL && min > pMax))
                             {
-                                msg = new PimsMessage("IDS_E646");
-                                msg.TableNames = new string[1] { this.TableName };
-                                msg.RowName = row.Name;
-                                msg.Source = "";
-                                msg.ObjectNames = new string[2] { row.Name, this.TableName };
+                                msg = new PimsMessage("IDS_E646", new string[1] { this.TableName }, row.Name, "", new string[2] { row.Name, this.TableName });
                                 PimsSession.Singleton.PimsMessages.Add(msg);
                                 bVal = false;
                             }
                         // mark the limit to be imposed on the PIMS model. No linking with other PIMS models required
                         if (pMin == 1e+30 && min != 1e+30 && min != 0)
                         {
-                            msg = new PimsMessage("IDS_W026_2");
-                            msg.TableNames = new string[1] { this.TableName };
-                            msg.RowName = row.Name;
-                            msg.ObjectNames = new string[2] { this.TableName, row.Name };
-                            msg.Source = "MIN";
+                            msg = new PimsMessage("IDS_W026_2", new string[1] { this.TableName }, row.Name, "MIN", new string[2] { this.TableName, row.Name });
                             PimsSession.Singleton.PimsMessages.Add(msg);
                             bVal = false;
                         }
@@ -450,11 +417,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                         // Unlike MIN, any MAX is rejected when the submodel has none.
                         if (pMax == 1e+30 && max != 1e+30)
                         {
-                            msg = new PimsMessage("IDS_W026_3");
-                            msg.TableNames = new string[1] { this.TableName };
-                            msg.RowName = row.Name;
-                            msg.ObjectNames = new string[2] { this.TableName, row.Name };
-                            msg.Source = "MAX";
+                            msg = new PimsMessage("IDS_W026_3", new string[1] { this.TableName }, row.Name, "MAX", new string[2] { this.TableName, row.Name });
                             PimsSession.Singleton.PimsMessages.Add(msg);
                             bVal = false;
                         }
@@ -515,11 +478,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                         {
                             globalMsgPrinted = true;
 
-                            msg = new PimsMessage("IDS_W716_1");
-                            msg.TableNames = new string[2] { this.TableName, pimsTableSubmodel.TableName };
-                            msg.RowName = row.Name;
-                            msg.Source = "";
-                            msg.ObjectNames = new string[2] { row.Name, pimsTableSubmodel.TableName };
+                            msg = new PimsMessage("IDS_W716_1", new string[2] { this.TableName, pimsTableSubmodel.TableName }, row.Name, "", new string[2] { row.Name, pimsTableSubmodel.TableName });
                             PimsSession.Singleton.PimsMessages.Add(msg);
                             break;
                         }
@@ -527,11 +486,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                         {
                             globalMsgPrinted = true;
 
-                            msg = new PimsMessage("IDS_W716");
-                            msg.TableNames = new string[2] { this.TableName, pimsTableSubmodel.TableName };
-                            msg.RowName = row.Name;
-                            msg.Source = "";
-                            msg.ObjectNames = new string[2] { row.Name, pimsTableSubmodel.TableName };
+                            msg = new PimsMessage("IDS_W716", new string[2] { this.TableName, pimsTableSubmodel.TableName }, row.Name, "", new string[2] { row.Name, pimsTableSubmodel.TableName });
                             PimsSession.Singleton.PimsMessages.Add(msg);
                             break;
                         }

@@ -651,7 +651,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             // Some Reports use old column format just like SX{MAT}{TOMAT}.  This format was changed 
             // to SX{MAT}_{TOMAT} for the Class-1 node generation code. This code looks for sx data in this
             // format and removes it with a message.
-           foreach (var col in Columns)
+           foreach (PimsTableColumn col in Columns)
             {
                 if (!systemColumnKeys.ContainsKey(col.Name))
                 {
@@ -668,7 +668,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             }
 
             // Make sure we don't have unknown rowtypes in the table
-            foreach (var pRow in Rows)
+            foreach (PimsTableRow pRow in Rows)
             {
                 if (pRow.SystemKey.Value == "CCAP" || pRow.SystemKey.Value == "UBAL" || pRow.SystemKey.Value == "VBAL" ||
                     pRow.SystemKey.Value == "WBAL" || pRow.SystemKey.Value == "E" || pRow.SystemKey.Value == "e" ||
@@ -686,7 +686,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             }
 
             // validate ROWS table
-            foreach (var pRow in Rows)
+            foreach (PimsTableRow pRow in Rows)
             {
                 // R rows may not carry MIN, MAX or FREE. Each offending entry is blanked, reported
                 // once per column, and the result set to false.
@@ -724,7 +724,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
                 if (dwCol != null)
                 {
-                    foreach (var pRow in Rows)
+                    foreach (PimsTableRow pRow in Rows)
                     {
                         if ((pRow.SystemKey.Value == "R" || pRow.SystemKey.Value == "E" || pRow.SystemKey.Value == "L" ||
                              pRow.SystemKey.Value == "G" || pRow.SystemKey.Value == "N" || pRow.SystemKey.Value == "X") &&

@@ -100,7 +100,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 if (systemColumnKeys.ContainsKey(pCol.Field[0]))
                 {
                     pCol.SystemKey.Value = pCol.Field[0];
-                    pCol.ColumnTypeCode = systemColumnKeys[pCol.SystemKey.Value];
+                    pCol.ColumnTypeCode = (int)systemColumnKeys[pCol.SystemKey.Value];
                     // In extended tags, the second field is the period of the column.
                     if (pCol.Field.Count > 1)
                     {
@@ -115,7 +115,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 {
                     pCol.Field.Add(pCol.Name);
                     pCol.SystemKey.Value = pCol.Name;
-                    pCol.ColumnTypeCode = systemColumnKeys[pCol.SystemKey.Value];
+                    pCol.ColumnTypeCode = (int)systemColumnKeys[pCol.SystemKey.Value];
                 }
                 else
                 {
@@ -129,7 +129,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                         {
                             pCol.Field.Add(str);
                             pCol.SystemKey.Value = str;
-                            pCol.ColumnTypeCode = systemColumnKeys[str];
+                            pCol.ColumnTypeCode = (int)systemColumnKeys[str];
                             pCol.Period.Value = pCol.Name.Substring(str.Length);
                             pCol.Field[1] = pCol.Period.Value;
                             break;

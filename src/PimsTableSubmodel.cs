@@ -22,7 +22,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
         private List<PimsSubmodelQuality> qualities;    // Qualities recorded for submodels
         /*******************************************/
 
-        public PimsTableSubmodel(PimsModel Model, string PimsTableName, Array Data)
+        public PimsTableSubmodel(PimsModel Model, string PimsTableName, Array Data = null)
             : base(Model, PimsTableName, Data)
         {
             report = 1;

@@ -1,7 +1,5 @@
 namespace Belnelia.SupplyChain.PIMS.PimsModelData
 {
-    using Belnelia.SupplyChain.PIMS.DotNETUtil;
-    using Belnelia.SupplyChain.PIMS.ModelContainer;
     using System;
 
     /// <summary>

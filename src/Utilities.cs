@@ -52,7 +52,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             #region Model Specific New Model Specific - MPIMS Monthly Periodicity Modification
             // For StandAlone and MPIMS models, every period-specific row and column of
             // modifications is removed in place, so the caller's modifications table is changed.
-            if (modelType == PimsModelType.StandAlone || modelType == PimsModelType.MPIMS)
+            if (modelType == PimsModelType.PIMS || modelType == PimsModelType.MPIMS)
             {
                 foreach (PimsTableRow modRow in modifications.Rows)
                     if (modRow.Period.Value != null)

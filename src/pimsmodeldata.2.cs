@@ -7,8 +7,6 @@ using System.Data;
 
 using BelneLia.Psc.PimsModelContainer;
 using Belnelia.SupplyChain.PIMS.ManagedXLP;
-using Belnelia.SupplyChain.PIMS.Common.CommonLIC;
-using PIMSModelData.Properties;
 
 namespace Belnelia.SupplyChain.PIMS.PimsModelData
 {

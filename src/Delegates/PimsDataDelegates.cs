@@ -1,4 +1,3 @@
-using Belnelia.SupplyChain.PIMS.PimsModelData.Core;
 using System.Threading;
 namespace Belnelia.SupplyChain.PIMS.PimsModelData.Delegates
 {

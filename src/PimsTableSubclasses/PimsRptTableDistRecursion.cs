@@ -4,7 +4,6 @@ using System.Linq;
 using Belnelia.SupplyChain.PIMS.PimsModelData;
 using Belnelia.SupplyChain.PIMS.PimsModelData.PimsTableSubclasses;
 using Belnelia.SupplyChain.PIMS.PimsModelData.Util;
-using Belnelia.Psc.PimsModelContainer;
 
 namespace Belnelia.SupplyChain.PIMS.PimsModelData.PimsTableSubclasses {
     /// <summary>

@@ -47,7 +47,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.PimsTableSubclasses
             dataTable.Columns.Add(new DataColumn("P/S", typeof(string)));
             dataTable.Columns.Add(new DataColumn("BLND", typeof(string)));
 
-            foreach (var submodel in pimsModel.Submodels)
+            foreach (PimsTable submodel in pimsModel.Submodels)
             {
                 // Submodel table names become column names, so two submodels with the same table
                 // name would make DataTable reject the duplicate column.
@@ -118,7 +118,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.PimsTableSubclasses
                 dataRow["BLND"] = BLNDStr;
 
                 var DispStr = "";
-                foreach (var submodel in pimsModel.Submodels)
+                foreach (PimsTable submodel in pimsModel.Submodels)
                 {
                     // Both-ways use is tested first; checking Consumed alone first would hide it
                     // behind "+".

@@ -1,0 +1,56 @@
+// Stand-in for the reporting library's table list (PimsReporting assembly): the tables (or pages)
+// that make up one report section.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace PimsReporting
+{
+    public class TableDataList : IEnumerable, ICloneable
+    {
+        private readonly List<TableData> m_Tables = new List<TableData>();
+
+        public TableDataList()
+        {
+            IsFormatedNeeded = true;
+        }
+
+        /// <summary>True while the list still has to be laid out into pages (PagingTableReport).</summary>
+        public bool IsFormatedNeeded { get; set; }
+
+        public TableData this[int index]
+        {
+            get { return m_Tables[index]; }
+        }
+
+        /// <summary>Appends a new, empty table.</summary>
+        public TableData AddTable()
+        {
+            TableData table = new TableData();
+            m_Tables.Add(table);
+            return table;
+        }
+
+        public void AddTable(TableData table)
+        {
+            m_Tables.Add(table);
+        }
+
+        /// <summary>A deep copy: changing the copy's tables, rows or cells leaves this list unchanged.</summary>
+        public object Clone()
+        {
+            TableDataList copy = new TableDataList();
+            copy.IsFormatedNeeded = IsFormatedNeeded;
+            foreach (TableData table in m_Tables)
+            {
+                copy.m_Tables.Add(table.CloneData());
+            }
+            return copy;
+        }
+
+        public IEnumerator GetEnumerator()
+        {
+            return m_Tables.GetEnumerator();
+        }
+    }
+}

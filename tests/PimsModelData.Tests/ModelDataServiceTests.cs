@@ -1,0 +1,269 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.ServiceModel;
+using Belnelia.SupplyChain.PIMS.PimsModelData.AODataServer.Callback;
+using Xunit;
+
+namespace Belnelia.SupplyChain.PIMS.PimsModelData.Tests
+{
+    /// <summary>
+    /// The server's jobs run through AOModelDataService on tests/TestModel, in a client's order.
+    /// </summary>
+    public class ModelDataServiceTests
+    {
+        private static readonly string[] s_InputTables = { "BUY", "SELL", "SUBMODS", "SCD1", "CAPS", "ROWS", "BLENDS", "BLNMIX", "BLNSPEC", "BLNPROP" };
+
+        #region Jobs
+
+        [Fact]
+        public void LoadData_ReadsEveryTableAndReportsTheCases()
+        {
+            using (ServiceSession s = new ServiceSession())
+            {
+                LoadDataEndedEventArgs ended = s.LoadData();
+
+                Assert.False(ended.LoadError, ended.ErrorMessage + " " + string.Join(" | ", s.Errors));
+                Assert.Equal(new[] { 1, 2 }, ended.CasesToGenerate);
+                Assert.Superset(s_InputTables.ToHashSet(), s.Tables().ToHashSet());
+            }
+        }
+
+        [Fact]
+        public void OpenModel_DropsTheModelLoadedBefore()
+        {
+            using (ServiceSession s = new ServiceSession().Loaded())
+            {
+                s.Service.OpenModel("PimsModel", Path.Combine(s.ModelFolder, "PimsModel.pimx"));
+
+                Assert.Empty(s.Tables());
+            }
+        }
+
+        [Fact]
+        public void GetBasicModelInfo_DescribesTheCasesAndTheTableFiles()
+        {
+            using (ServiceSession s = new ServiceSession().Loaded())
+            {
+                string name;
+                string[] title, period, settingName, settingText, tableXML;
+                int[] number, loadSol, loadXlp, saveSol, saveXlp, modifies, generate, generateKeyword, fbrKeyword, expertKeyword, settingOffset;
+                double[] settingValue;
+                s.Service.GetBasicModelInfo(out name, out title, out number, out loadSol, out loadXlp, out saveSol, out saveXlp,
+                                            out modifies, out period, out generate, out generateKeyword, out fbrKeyword,
+                                            out expertKeyword, out settingOffset, out settingName, out settingText,
+                                            out settingValue, out tableXML);
+
+                Assert.Equal("PimsModel", name);
+                Assert.Equal(new[] { 1, 2 }, number);
+                Assert.Equal(new[] { "Higher Brent price", "Diesel demand up, crude unit debottlenecked" }, title);
+                Assert.Equal(new[] { 0, 1 }, modifies);
+                Assert.Equal(11, tableXML.Length);
+                Assert.Contains(tableXML, x => x.Contains("<Name>BUY</Name>") && x.Contains("Supply.xlsx"));
+            }
+        }
+
+        [Fact]
+        public void LoadCases_ReloadsTheCasesFromTheGivenSheet()
+        {
+            using (ServiceSession s = new ServiceSession().Loaded())
+            {
+                LoadCasesEndedEventArgs ended = s.Run(() => s.Service.LoadCasesAsync(true, false, string.Empty, new[] { "Cases.xlsx" }, new[] { "CASE" })).LoadCasesArgs;
+
+                Assert.False(ended.LoadError, ended.ErrorMessage + " " + string.Join(" | ", s.Errors));
+                Assert.Equal(new[] { 1, 2 }, ended.CasesToGenerate);
+                Assert.Equal("88", s.Cell("BUY", 1, "BRT", "COST"));
+            }
+        }
+
+        [Fact]
+        public void ValidateModel_PassesTheTestModel()
+        {
+            using (ServiceSession s = new ServiceSession().Loaded())
+            {
+                ValidateModelEndedEventArgs ended = s.Run(() => s.Service.ValidateModelAsync(false, false, string.Empty)).ValidateModelArgs;
+
+                Assert.False(ended.ValidateError, ended.ErrorMessage + " " + string.Join(" | ", s.Errors));
+                Assert.False(ended.Canceled);
+            }
+        }
+
+        [Fact]
+        public void GenerateModel_ValidatesAndGeneratesTheBaseModel()
+        {
+            using (ServiceSession s = new ServiceSession().Loaded())
+            {
+                GenerateModelEndedEventArgs ended = s.Run(() => s.Service.GenerateModelAsync(new string[0], 1)).GenerateModelArgs;
+
+                Assert.False(ended.GenerateError, ended.ErrorMessage + " " + string.Join(" | ", s.Errors));
+                Assert.False(ended.Canceled);
+            }
+        }
+
+        [Fact]
+        public void ProcessCases_GeneratesTheBaseAndStacksBothCases()
+        {
+            using (ServiceSession s = new ServiceSession().Loaded())
+            {
+                ProcessCasesEndedEventArgs ended = s.Run(() => s.Service.ProcessCasesAsync(new[] { 0, 1, 2 }, new string[0], 1, false, true, false, false)).ProcessCasesArgs;
+
+                Assert.False(ended.ProcessError, ended.ErrorMessage + " " + string.Join(" | ", s.Errors));
+                Assert.Equal(new[] { 0, 1, 2 }, ended.CasesToGenerate);
+            }
+        }
+
+        [Fact]
+        public void TableQueries_ReturnTheSheetValuesAndTheCaseChanges()
+        {
+            using (ServiceSession s = new ServiceSession().Loaded())
+            {
+                string[] columns;
+                int[] counts;
+                s.Service.GetModelTableColumnsInfo("BUY", out columns, out counts);
+                DataTable sell;
+                s.Service.GetModelTableData("SELL", out sell);
+                string[] listed;
+                int nListed;
+                s.Service.GetModelListData("TABLES", out listed, out nListed);
+
+                Assert.Equal("84", s.Cell("BUY", 0, "BRT", "COST"));
+                Assert.Equal("88", s.Cell("BUY", 1, "BRT", "COST"));
+                Assert.Equal("30", s.Cell("SELL", 0, "DSL", "MAX"));
+                Assert.Equal("40", s.Cell("SELL", 2, "DSL", "MAX"));
+                Assert.Equal(new[] { "COST", "MIN", "MAX" }, columns.Intersect(new[] { "COST", "MIN", "MAX" }));
+                Assert.Equal(4, sell.Rows.Count);
+                Assert.Equal(s.Tables(), listed);
+            }
+        }
+
+        [Fact]
+        public void CrossReferences_NameTheTablesOfARowAndOfEachTag()
+        {
+            using (ServiceSession s = new ServiceSession().Loaded())
+            {
+                s.Run(() => s.Service.ValidateModelAsync(false, false, string.Empty));
+                string[] rowTables;
+                bool extendedTags;
+                s.Service.GetRowTableReferences("LCRDMIX", out rowTables, out extendedTags);
+                string[] materials, submodels;
+                string[][] materialTables, submodelTables;
+                s.Service.GetMaterialsTableReferences(out materials, out materialTables);
+                s.Service.GetSubModelsTableReferences(out submodels, out submodelTables);
+
+                Assert.Contains("ROWS", rowTables);
+                Assert.Contains("BUY", materialTables[Array.IndexOf(materials, "BRT")]);
+                Assert.Contains("SUBMODS", submodelTables[Array.IndexOf(submodels, "SCD1")]);
+            }
+        }
+
+        [Fact]
+        public void SelectedCase_IsTheOneTheTableQueriesShow()
+        {
+            using (ServiceSession s = new ServiceSession().Loaded())
+            {
+                s.Service.SetSelectedCase(2);
+                s.Service.SetSelectedModel("PimsModel");
+                string[] columns;
+                int[] counts;
+                s.Service.GetModelTableColumnsInfo("CAPS", out columns, out counts);
+                DataTable sell;
+                s.Service.GetModelTableData("SELL", out sell);
+
+                Assert.DoesNotContain("MIN", columns);
+                Assert.Equal(40.0, Convert.ToDouble(sell.Select("ROWNAMES = 'DSL'").Single()["MAX"]));
+            }
+        }
+
+        [Fact]
+        public void DestroyXLPObject_UnloadsTheModel()
+        {
+            using (ServiceSession s = new ServiceSession().Loaded())
+            {
+                s.Run(() => s.Service.GenerateModelAsync(new string[0], 1));
+
+                s.Service.DestroyXLPObject();
+                int[] caseNumbers;
+                string[] caseNames;
+                s.Service.GetModelCasesInfo(out caseNumbers, out caseNames);
+
+                Assert.Empty(s.Tables());
+                Assert.Empty(caseNumbers);
+            }
+        }
+
+        #endregion
+
+        #region Rules and error paths
+
+        [Fact]
+        public void CancelDuringLoad_EndsCanceledAndKeepsTheModelLoadedBefore()
+        {
+            using (ServiceSession s = new ServiceSession().Loaded())
+            {
+                s.OnMessage = m => s.Service.CancelCurrentTask();
+
+                LoadDataEndedEventArgs ended = s.LoadData();
+
+                Assert.True(ended.Canceled);
+                Assert.True(ended.LoadError);
+                Assert.Equal("84", s.Cell("BUY", 0, "BRT", "COST"));
+            }
+        }
+
+        [Fact]
+        public void MissingTableFile_IsALoadErrorAndTheOtherTablesLoad()
+        {
+            using (ServiceSession s = new ServiceSession())
+            {
+                File.Delete(Path.Combine(s.ModelFolder, "Blending.xlsx"));
+
+                LoadDataEndedEventArgs ended = s.LoadData();
+
+                Assert.True(ended.LoadError);
+                Assert.Contains(s.Errors, m => m.Contains("BLENDS") && m.Contains("Blending.xlsx"));
+                Assert.Equal("84", s.Cell("BUY", 0, "BRT", "COST"));
+            }
+        }
+
+        [Fact]
+        public void UnknownCaseNumber_IsAProcessErrorAndIsNotGenerated()
+        {
+            using (ServiceSession s = new ServiceSession().Loaded())
+            {
+                ProcessCasesEndedEventArgs ended = s.Run(() => s.Service.ProcessCasesAsync(new[] { 0, 99 }, new string[0], 1, false, true, false, false)).ProcessCasesArgs;
+
+                Assert.True(ended.ProcessError);
+                Assert.Equal(new[] { 0 }, ended.CasesToGenerate);
+                Assert.Contains(s.Errors, m => m.Contains("99"));
+            }
+        }
+
+        [Fact]
+        public void LoadBeforeOpenModel_EndsWithALoadError()
+        {
+            using (ServiceSession s = new ServiceSession(open: false))
+            {
+                LoadDataEndedEventArgs ended = s.LoadData();
+
+                Assert.True(ended.LoadError);
+                Assert.False(ended.Canceled);
+                Assert.Empty(s.Tables());
+            }
+        }
+
+        [Fact]
+        public void StepAfterCloseModel_IsTheContractsFault()
+        {
+            using (ServiceSession s = new ServiceSession())
+            {
+                s.Service.CloseModel();
+
+                FaultException<ApplicationException> fault = Assert.Throws<FaultException<ApplicationException>>(() => s.Service.LoadDataAsync(true, false, false));
+                Assert.Equal("Please call OpenModel first.", fault.Detail.Message);
+            }
+        }
+
+        #endregion
+    }
+}
