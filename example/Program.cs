@@ -18,7 +18,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Example
 
         private static int Main(string[] args)
         {
-            string modelFile = Directory.GetFiles(args[0], "*.pimx")[0];
+            string modelFile = Directory.GetFiles(Path.GetFullPath(args[0]), "*.pimx")[0];
             string modelName = Path.GetFileNameWithoutExtension(modelFile);
 
             AOModelDataCallback callback = new AOModelDataCallback();
@@ -62,19 +62,21 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Example
             Console.WriteLine("Cases: {0}", string.Join(", ", caseNames));
             service.GetModelTablesInfo(out tableNames);
             Console.WriteLine("Tables: {0}", string.Join(", ", tableNames));
+            Console.WriteLine("Tables with rows:");
             foreach (string table in tableNames)
             {
-                service.GetModelTableColumnsInfo(table, out columnNames, out elementCounts);
                 string[][] cells;
                 int nRow, nCol;
                 service.GetTableData(table, 0, out cells, out nRow, out nCol);
-                Console.WriteLine("  {0}: {1} x {2}, columns {3}", table, nRow, nCol, string.Join(" ", columnNames));
-                if (cells != null && nRow > 1)
+                if (cells == null || nRow < 2)
                 {
-                    bool extendedTags;
-                    service.GetRowTableReferences(cells[1][0], out tableRefs, out extendedTags);
-                    Console.WriteLine("    row {0} is in {1}", cells[1][0], string.Join(" ", tableRefs));
+                    continue;
                 }
+                service.GetModelTableColumnsInfo(table, out columnNames, out elementCounts);
+                Console.WriteLine("  {0}: {1} x {2}, columns {3}", table, nRow, nCol, string.Join(" ", columnNames));
+                bool extendedTags;
+                service.GetRowTableReferences(cells[1][0], out tableRefs, out extendedTags);
+                Console.WriteLine("    row {0} is in {1}", cells[1][0], string.Join(" ", tableRefs));
             }
 
             string[] names;

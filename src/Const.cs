@@ -247,7 +247,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 { (int)StringCode.eQInverseEquation, "eQInverseEquation" },
 
                 // Keys.RowTypes / Keys.ColumnTypes (CAPS)
-                { (int)Keys.RowTypes.ctMCR, "M" },
+                { (int)Keys.RowTypes.ctMCR, "C" },  // CAPS rows are C + capacity (PimsTableSubmodel.cs)
                 { (int)Keys.ColumnTypes.ctCAP, "CAP" },
 
                 // PimsModel.Key (MIP, MODELS)

@@ -93,7 +93,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 pRow.SystemKey.Add(key);
                 pRow.RowTypeCode = (int)Keys.RowTypes.ctMCR;
                 // Without extended tags, the first character of the name is the row key and the
-                // next up to three characters are the capacity tag. For "MCRUA" the capacity is
+                // next up to three characters are the capacity tag. For "CCRUA" the capacity is
                 // "CRU" and the suffix is "A". A name of length 1 gives an empty capacity.
                 if ( pRow.Name.Length < 4 )
                 {

@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Xml.Linq;
+using Belnelia.SupplyChain.PIMS.ManagedLIB;
 using Belnelia.SupplyChain.PIMS.ManagedXLP;
 using Belnelia.SupplyChain.PIMS.PimsModelData.AODataServer;
 using Belnelia.SupplyChain.PIMS.PimsModelData.Utility;
@@ -213,6 +214,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
             model.FullModelPath = pmf.ModelDir;
             model.MainModel = model;
             model.User = m_User;
+            model.pLib = new ConnectToLib();
 
             PimsSession.Singleton.ResetCounters(model);
             PimsSession.Singleton.PimsMessages.Clear();
@@ -616,8 +618,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
         }
 
         /// <summary>
-        /// Tables that validation added to the model (internal tables built from the input
-        /// tables), in the order they were made.
+        /// Hands the validation messages to the client and returns the tables validation added
+        /// to the model (the internal tables built from the input tables that hold data).
         /// </summary>
         public string[] GetNewTablesFromValidateModel()
         {
@@ -642,7 +644,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
             }
             foreach (PimsTable table in m_Model.Tables)
             {
-                if (!m_Model.OriginalTables.Contains(table.TableName) && !tables.Contains(table.TableName))
+                if (table.Rows.RowList.Count > 0 && !m_Model.OriginalTables.Contains(table.TableName)
+                    && !tables.Contains(table.TableName))
                 {
                     tables.Add(table.TableName);
                 }
@@ -743,6 +746,21 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
                     continue;
                 }
 
+                // Every case the case MODIFIES must exist.
+                int missingCase = 0;
+                for (PimsCase c = pCase; c.Modifies > 0 && missingCase == 0; c = model.Tags.Cases(c.Modifies))
+                {
+                    if (model.Tags.Cases(c.Modifies) == null)
+                    {
+                        missingCase = c.Modifies;
+                    }
+                }
+                if (missingCase > 0)
+                {
+                    OnNotifyMessage(2, string.Format(AOResources.ErrorInXLPCaseStackingParentDoesNotExist, missingCase));
+                    continue;
+                }
+
                 // A case that needs its own matrix, or whose parent has none yet, is generated in
                 // full; its matrix is kept for the cases stacked on it.
                 int parentNumber = model.GetParentCaseNumber(pCase);
@@ -778,24 +796,36 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
             // Tables look up the base matrix objects through the model's manager, and the case
             // manager records its edits against that matrix.
             model.pXLP = parentXLP;
+            PimsModelProcessor.SetObjectiveRows(model, parentXLP);
+
+            // The case carries the changes of the cases it MODIFIES down to the parent, oldest
+            // first, so a later case's entry wins.
+            List<PimsCase> chain = new List<PimsCase>();
+            for (PimsCase c = pCase; c != null && c.CaseNumber != parentNumber; c = c.Modifies > 0 ? model.Tags.Cases(c.Modifies) : null)
+            {
+                chain.Insert(0, c);
+            }
 
             bool bOk = true;
             List<string> errMsgs = new List<string>();
             List<string> warMsgs = new List<string>();
-            foreach (ModifiedTables tbl in pCase.Tables)
+            foreach (PimsCase c in chain)
             {
-                if (!tbl.Table.Modify(pCase, parentCase, errMsgs, warMsgs))
-                {
-                    bOk = false;
-                }
-            }
-            foreach (PimsModelCase modelCase in pCase.ModelCases)
-            {
-                foreach (ModifiedTables tbl in modelCase.ModelTables)
+                foreach (ModifiedTables tbl in c.Tables)
                 {
                     if (!tbl.Table.Modify(pCase, parentCase, errMsgs, warMsgs))
                     {
                         bOk = false;
+                    }
+                }
+                foreach (PimsModelCase modelCase in c.ModelCases)
+                {
+                    foreach (ModifiedTables tbl in modelCase.ModelTables)
+                    {
+                        if (!tbl.Table.Modify(pCase, parentCase, errMsgs, warMsgs))
+                        {
+                            bOk = false;
+                        }
                     }
                 }
             }
@@ -814,7 +844,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
             }
             if (!bOk)
             {
-                OnNotifyMessage(2, string.Format(AOResources.ErrorInXLPCaseStackingModification, pCase.CaseNumber));
+                OnNotifyMessage(2, string.Format(AOResources.ErrorInXLPCaseStackingParent, parentNumber));
                 return false;
             }
 

@@ -14,7 +14,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
     /// in PimsSession.Singleton.PimsMessages (and written to the ERRMSG workbook beside the
     /// model); the caller hands them on to its client.
     /// </summary>
-    public class PimsModelProcessor
+    public static class PimsModelProcessor
     {
         // Row type code of a free (non-constraining) row, as PimsTableROWS uses it.
         private const int FreeRow = 5;
@@ -69,10 +69,20 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
             cancelToken.ThrowIfCancellationRequested();
 
             model.RemoveDisabledSubmodels();
+            model.HandleInfeasibilityBreakers();
             model.ProcessLimits();
+            if (model.IfDistillation)
+            {
+                model.ProcessCrudeUnits();
+                model.GenDst();
+            }
+            model.GetAdditives();
+            model.GenInt();
             model.GenRec();
             // BLNXXX, the working copy of BLNPROP that blending and the purchase tables read.
             model.ConBlnd();
+            model.SetQualityScaleFactors();
+            model.SetWeightQualities();
             cancelToken.ThrowIfCancellationRequested();
 
             if (!model.Tables.Validate())
@@ -222,26 +232,16 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
                 subModel.pXLP = xlp;
             }
 
-            // ObjEqns[0] is the objective; periodic models add one objective row per period at
-            // [period + 1]. MINOBJ collects every cost term as well.
+            // MINOBJ collects every cost term as well as the objective rows.
             XLPEquation minObj = xlp.MakeAddReturnEquation("MINOBJ");
             minObj.Type = FreeRow;
-            model.ObjEqns = new List<XLPEquation>();
-            XLPEquation objFn = xlp.MakeAddReturnEquation("OBJFN");
-            objFn.Type = FreeRow;
-            model.ObjEqns.Add(objFn);
-            if (model.IsPeriodic)
-            {
-                foreach (PimsPeriod period in model.Tags.PeriodTagList)
-                {
-                    XLPEquation periodObj = xlp.MakeAddReturnEquation(model.nameConcat("OBJFN", period.PeriodName));
-                    periodObj.Type = FreeRow;
-                    model.ObjEqns.Add(periodObj);
-                }
-            }
+            SetObjectiveRows(model, xlp);
             model.TempboundVars = new List<XLPVariable>();
             model.ComplementSets = new List<CompSet>();
             cancelToken.ThrowIfCancellationRequested();
+
+            // Penalty structures change the tables, so they come before the tables generate.
+            model.AddAutomaticPenalties();
 
             bool bGenerated = GenerateTable(model, "ROWS");
             if (!model.Tables.Generate())
@@ -260,6 +260,35 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
 
             model.m_bErrorGenerate = !bGenerated;
             session.AdjustMessages(true);
+        }
+
+        /// <summary>
+        /// Points model.ObjEqns at the objective rows of the matrix, making them when missing:
+        /// ObjEqns[0] is the objective (OBJFN) and periodic models add one objective row per
+        /// period at [period + 1]. Case stacking uses it to find the rows of the parent matrix.
+        /// </summary>
+        internal static void SetObjectiveRows(PimsModel model, XLPManager xlp)
+        {
+            List<string> names = new List<string>();
+            names.Add("OBJFN");
+            if (model.IsPeriodic)
+            {
+                foreach (PimsPeriod period in model.Tags.PeriodTagList)
+                {
+                    names.Add(model.nameConcat("OBJFN", period.PeriodName));
+                }
+            }
+            model.ObjEqns = new List<XLPEquation>();
+            foreach (string name in names)
+            {
+                XLPEquation objective = xlp.FindEquationObject(name);
+                if (objective == null)
+                {
+                    objective = xlp.MakeAddReturnEquation(name);
+                    objective.Type = FreeRow;
+                }
+                model.ObjEqns.Add(objective);
+            }
         }
 
         private static bool GenerateTable(PimsModel model, string tableName)

@@ -1,8 +1,10 @@
 using System;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.ServiceModel;
+using System.Xml.Linq;
 using Belnelia.SupplyChain.PIMS.PimsModelData.AODataServer.Callback;
 using Xunit;
 
@@ -59,7 +61,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Tests
                 Assert.Equal(new[] { 1, 2 }, number);
                 Assert.Equal(new[] { "Higher Brent price", "Diesel demand up, crude unit debottlenecked" }, title);
                 Assert.Equal(new[] { 0, 1 }, modifies);
-                Assert.Equal(11, tableXML.Length);
+                Assert.Equal(XDocument.Load(Path.Combine(s.ModelFolder, "PimsModel.pimx")).Descendants("Table").Count(), tableXML.Length);
                 Assert.Contains(tableXML, x => x.Contains("<Name>BUY</Name>") && x.Contains("Supply.xlsx"));
             }
         }
@@ -86,6 +88,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Tests
 
                 Assert.False(ended.ValidateError, ended.ErrorMessage + " " + string.Join(" | ", s.Errors));
                 Assert.False(ended.Canceled);
+                Assert.Contains("BLNXXX", ended.NewTables);
             }
         }
 
@@ -131,7 +134,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Tests
                 Assert.Equal("88", s.Cell("BUY", 1, "BRT", "COST"));
                 Assert.Equal("30", s.Cell("SELL", 0, "DSL", "MAX"));
                 Assert.Equal("40", s.Cell("SELL", 2, "DSL", "MAX"));
-                Assert.Equal(new[] { "COST", "MIN", "MAX" }, columns.Intersect(new[] { "COST", "MIN", "MAX" }));
+                Assert.Equal(new[] { "COST", "MIN", "MAX" }, columns);
                 Assert.Equal(4, sell.Rows.Count);
                 Assert.Equal(s.Tables(), listed);
             }
@@ -158,20 +161,22 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Tests
         }
 
         [Fact]
-        public void SelectedCase_IsTheOneTheTableQueriesShow()
+        public void SelectedModelAndCase_AreTheOnesTheTableQueriesShow()
         {
             using (ServiceSession s = new ServiceSession().Loaded())
             {
-                s.Service.SetSelectedCase(2);
-                s.Service.SetSelectedModel("PimsModel");
-                string[] columns;
-                int[] counts;
-                s.Service.GetModelTableColumnsInfo("CAPS", out columns, out counts);
-                DataTable sell;
-                s.Service.GetModelTableData("SELL", out sell);
+                Func<string> dieselMax = () =>
+                {
+                    DataTable sell;
+                    s.Service.GetModelTableData("SELL", out sell);
+                    return Convert.ToString(sell.Rows.Cast<DataRow>().Single(r => Equals(r[0], "DSL"))["MAX"], CultureInfo.InvariantCulture);
+                };
 
-                Assert.DoesNotContain("MIN", columns);
-                Assert.Equal(40.0, Convert.ToDouble(sell.Select("ROWNAMES = 'DSL'").Single()["MAX"]));
+                s.Service.SetSelectedModel("PimsModel");
+                s.Service.SetSelectedCase(2);
+                Assert.Equal("40", dieselMax());
+                s.Service.SetSelectedCase(0);
+                Assert.Equal("30", dieselMax());
             }
         }
 
