@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.ServiceModel;
 using System.Xml.Linq;
+using Belnelia.SupplyChain.PIMS.ManagedXLP;
 using Belnelia.SupplyChain.PIMS.PimsModelData.AODataServer.Callback;
 using Xunit;
 
@@ -98,9 +99,16 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Tests
             using (ServiceSession s = new ServiceSession().Loaded())
             {
                 GenerateModelEndedEventArgs ended = s.Run(() => s.Service.GenerateModelAsync(new string[0], 1)).GenerateModelArgs;
+                XLPManager xlp = s.Model.pXLP;
 
                 Assert.False(ended.GenerateError, ended.ErrorMessage + " " + string.Join(" | ", s.Errors));
                 Assert.False(ended.Canceled);
+                // BUY's MAX and COST, SCD1's yield, CAPS's MAX and the ROWS row reach the matrix.
+                Assert.Equal(50, xlp.FindVariableObject("PURCBRT").UpperBnd);
+                Assert.Equal(-84, xlp.FindNonZeroObject(xlp.FindEquationObject("OBJFN"), xlp.FindVariableObject("PURCBRT")).Value);
+                Assert.Equal(-0.02, xlp.FindNonZeroObject(xlp.FindEquationObject("WBALLPG"), xlp.FindVariableObject("SCD1ARL")).Value);
+                Assert.Equal(100, xlp.FindVariableObject("CCAPCD1").UpperBnd);
+                Assert.Equal(3, xlp.FindEquationObject("LCRDMIX").Type);
             }
         }
 
@@ -111,8 +119,17 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Tests
             {
                 ProcessCasesEndedEventArgs ended = s.Run(() => s.Service.ProcessCasesAsync(new[] { 0, 1, 2 }, new string[0], 1, false, true, false, false)).ProcessCasesArgs;
 
+                XLPManager baseXlp = s.Model.pXLP;
+                XLPManager case2 = s.Model.Cases.GetCaseByNumber(2).CaseMgr.ApplyEdits();
+
                 Assert.False(ended.ProcessError, ended.ErrorMessage + " " + string.Join(" | ", s.Errors));
                 Assert.Equal(new[] { 0, 1, 2 }, ended.CasesToGenerate);
+                // Case 2 stacks its own bounds on case 1's Brent price; the base keeps its own.
+                Assert.Equal(-88, case2.FindNonZeroObject(case2.FindEquationObject("OBJFN"), case2.FindVariableObject("PURCBRT")).Value);
+                Assert.Equal(40, case2.FindVariableObject("SELLDSL").UpperBnd);
+                Assert.Equal(110, case2.FindVariableObject("CCAPCD1").UpperBnd);
+                Assert.Equal(-84, baseXlp.FindNonZeroObject(baseXlp.FindEquationObject("OBJFN"), baseXlp.FindVariableObject("PURCBRT")).Value);
+                Assert.Equal(30, baseXlp.FindVariableObject("SELLDSL").UpperBnd);
             }
         }
 

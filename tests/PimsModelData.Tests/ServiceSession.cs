@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Belnelia.SupplyChain.PIMS.PimsModelData.AODataServer;
 using Belnelia.SupplyChain.PIMS.PimsModelData.AODataServer.Callback;
@@ -43,6 +44,16 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Tests
             if (open)
             {
                 Service.OpenModel("PimsModel", Path.Combine(ModelFolder, "PimsModel.pimx"));
+            }
+        }
+
+        /// <summary>The loaded model, as the service's helper hands it to in-process callers.</summary>
+        public PimsModel Model
+        {
+            get
+            {
+                FieldInfo helper = typeof(AOModelDataService).GetField("m_Helper", BindingFlags.NonPublic | BindingFlags.Instance);
+                return ((AOModelAsyncHelper)helper.GetValue(Service)).GetPimsModelObject();
             }
         }
 
