@@ -85,11 +85,14 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Tests
         {
             using (ServiceSession s = new ServiceSession().Loaded())
             {
-                ValidateModelEndedEventArgs ended = s.Run(() => s.Service.ValidateModelAsync(false, false, string.Empty)).ValidateModelArgs;
+                ValidateModelEndedEventArgs ended = s.Run(() => s.Service.ValidateModelAsync(true, false, "Validation")).ValidateModelArgs;
 
                 Assert.False(ended.ValidateError, ended.ErrorMessage + " " + string.Join(" | ", s.Errors));
                 Assert.False(ended.Canceled);
                 Assert.Contains("BLNXXX", ended.NewTables);
+                Assert.True(File.Exists(Path.Combine(s.ModelFolder, "ERRMSG.xlsx")));
+                string report = File.ReadAllText(Path.Combine(s.ModelFolder, "Validation.txt"));
+                Assert.Matches(@"ARL\s+Arab Light crude\s+60\.0000", report);
             }
         }
 
@@ -217,6 +220,27 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Tests
         #endregion
 
         #region Rules and error paths
+
+        [Fact]
+        public void BlendWithoutItsBLNMIXColumn_FailsValidationWithE020()
+        {
+            using (ServiceSession s = new ServiceSession())
+            {
+                // A broken copy of the BLNMIX sheet: its URG column renamed, so blend URG has no recipe.
+                string file = Path.Combine(s.ModelFolder, "Blending.xlsx");
+                IAspenWorkbook book = new CommonWorkbook().getWorkbook(file, false);
+                object[,] cells = book.getAspenSheet("BLNMIX").GetUsedRange();
+                int col = Enumerable.Range(0, cells.GetLength(1)).Single(c => (string)cells[0, c] == "URG");
+                book.getAspenSheet("BLNMIX").SetCellValue(0, col, "UXX");
+                book.Save(file);
+                s.Loaded();
+
+                ValidateModelEndedEventArgs ended = s.Run(() => s.Service.ValidateModelAsync(false, false, string.Empty)).ValidateModelArgs;
+
+                Assert.True(ended.ValidateError);
+                Assert.Contains(s.Errors, m => m.Contains("E020") && m.Contains("URG"));
+            }
+        }
 
         [Fact]
         public void CancelDuringLoad_EndsCanceledAndKeepsTheModelLoadedBefore()
