@@ -106,9 +106,9 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 { 53, "PHASE" },            // KeyCode.PHASE
                 { 54, "EQUATION" },         // KeyCode.YIELD
                 { 56, "PENALTY" },          // Keys.ColumnTypes.ctRCT
-                { 57, "KEY57" },
+                { 57, "ATMTWR" },           // CRDDISTL/ATMDISTL tower row (ProcessCrudeUnits, SCD fractionator)
                 { 58, "KEY58" },
-                { 59, "KEY59" },
+                { 59, "EST" },              // CRDDISTL/ATMDISTL crude charge rows ("EST" + crude)
                 { 60, "KEY60" },
                 { 61, "KEY61" },
                 { 62, "Z" },                // PROCLIM rows

@@ -76,6 +76,14 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
                 model.ProcessCrudeUnits();
                 model.GenDst();
             }
+            // The SCD run sets the PGUESS guesses and recursion initials of the crude cuts, and
+            // GenRec sets the property bounds of the SCD model it leaves, so it comes before both.
+            model.DestroySCD();
+            model.iSCDModelOption = model.Settings.SCDModelOption;
+            if (!model.GenScd(false, AddNotifiedMessage))
+            {
+                bValid = false;
+            }
             model.GetAdditives();
             model.GenInt();
             model.GenRec();
@@ -94,6 +102,16 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
             model.CheckMaterialTags();
             model.AddRatios();
             return bValid;
+        }
+
+        /// <summary>
+        /// The message channel of the model-level steps: each message goes to the session
+        /// messages as a free-text SCD warning (IDS_W772, the message GenScd posts its own SCD
+        /// failures with); the step's result tells whether it failed.
+        /// </summary>
+        private static void AddNotifiedMessage(int status, string strMessage)
+        {
+            PimsSession.Singleton.PimsMessages.Add(new PimsMessage("IDS_W772", new string[0], "", "", strMessage));
         }
 
         /// <summary>
@@ -248,6 +266,10 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
             {
                 bGenerated = false;
             }
+            if (!GenerateScd(model, xlp))
+            {
+                bGenerated = false;
+            }
             cancelToken.ThrowIfCancellationRequested();
             foreach (string tableName in new string[] { "TRANSFER", "PINV", "NONLIN", "XBOUNDS", "BOUNDS" })
             {
@@ -288,6 +310,33 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
                     objective.Type = FreeRow;
                 }
                 model.ObjEqns.Add(objective);
+            }
+        }
+
+        /// <summary>
+        /// Puts the crude-distillation (SCD) model that validation configured (GenScd) into the
+        /// matrix, in the form model.iSCDModelOption asks for: the SCD model's own matrix appended
+        /// (open form), or the closed-form input columns and output rows, with the external
+        /// variables for the extended closed form. Nothing when the model has no SCD model;
+        /// false when the SCD matrix cannot be appended.
+        /// </summary>
+        private static bool GenerateScd(PimsModel model, XLPManager xlp)
+        {
+            if (model.SCDModel == null)
+            {
+                return true;
+            }
+            switch (model.iSCDModelOption)
+            {
+                case PimsSCDModel.OPEN_FORM_MODEL:
+                    return model.SCDModel.AugmentXLP(xlp, model.Name);
+                case PimsSCDModel.CLOSED_FORM_EXT_MODEL:
+                    model.AddSCDClosedFormEquations();
+                    model.AddSCDClosedFormExtEquations();
+                    return true;
+                default:
+                    model.AddSCDClosedFormEquations();
+                    return true;
             }
         }
 

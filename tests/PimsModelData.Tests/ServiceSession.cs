@@ -15,7 +15,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Tests
 {
     /// <summary>
     /// One client session as the server runs it: the service class with the callback object WCF
-    /// would hand it, connected and (by default) opened on its own copy of tests/TestModel.
+    /// would hand it, connected and (by default) opened on its own copy of tests/TestModel (or of
+    /// the model folder named).
     /// </summary>
     internal sealed class ServiceSession : IDisposable
     {
@@ -29,10 +30,10 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Tests
         private readonly AutoResetEvent m_Ended = new AutoResetEvent(false);
         private NotifyEventArgs m_LastEnded;
 
-        public ServiceSession(bool open = true)
+        public ServiceSession(bool open = true, string model = "TestModel")
         {
             Directory.CreateDirectory(ModelFolder);
-            foreach (string file in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TestModel")))
+            foreach (string file in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, model)))
             {
                 File.Copy(file, Path.Combine(ModelFolder, Path.GetFileName(file)));
             }
