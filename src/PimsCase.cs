@@ -52,15 +52,6 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 m_Period = period;
                 m_Plant = plant;
             }
-
-            public double Factor { get { return m_Factor; } }
-            public VType Type { get { return m_Type; } }
-            public string Material { get { return m_Material; } }
-            public string Capacity { get { return m_Capacity; } }
-            public string User { get { return m_User; } }
-            public string Quality { get { return m_Quality; } }
-            public string Period { get { return m_Period; } }
-            public string Plant { get { return m_Plant; } }
         }
 
         #region Members

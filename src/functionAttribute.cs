@@ -9,19 +9,15 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class functionAttribute : Attribute
     {
+        private readonly string m_Reading, m_Parsing, m_Error, m_Done, m_PerformanceName;
+
         public functionAttribute(string reading, string parsing, string error, string done, string performanceName)
         {
-            Reading = reading;
-            Parsing = parsing;
-            Error = error;
-            Done = done;
-            PerformanceName = performanceName;
+            m_Reading = reading;
+            m_Parsing = parsing;
+            m_Error = error;
+            m_Done = done;
+            m_PerformanceName = performanceName;
         }
-
-        public string Reading { get; }
-        public string Parsing { get; }
-        public string Error { get; }
-        public string Done { get; }
-        public string PerformanceName { get; }
     }
 }
