@@ -7,13 +7,13 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
     {
         /// <summary>
         /// Bound type passed to the case manager's AddVarBoundEdit: -1 lower, 0 fixed, +1 upper,
-        /// the same codes the other callers pass as literals.
+        /// the codes of XMAX1SensitivityTypes.
         /// </summary>
         public static class CaseOperations
         {
-            public const short MINVAR = -1;
-            public const short FREEZEVAR = 0;
-            public const short MAXVAR = 1;
+            public const short MINVAR = (short)XMAX1SensitivityTypes.MIN;
+            public const short FREEZEVAR = (short)XMAX1SensitivityTypes.FIXED;
+            public const short MAXVAR = (short)XMAX1SensitivityTypes.MAX;
         }
     }
 }

@@ -6,8 +6,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
     public static class Constants
     {
         /// <summary>
-        /// An empty table cell, the same value as PimsTable.EMPTYVAL.
+        /// An empty table cell, PimsTable.EMPTYVAL.
         /// </summary>
-        public const double UNDEFINED = 1e30;
+        public static readonly double UNDEFINED = PimsTable.EMPTYVAL;
     }
 }

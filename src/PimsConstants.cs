@@ -6,13 +6,13 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
     public static class PimsConstants
     {
         /// <summary>
-        /// An empty table cell, the same value as PimsTable.EMPTYVAL.
+        /// An empty table cell, PimsTable.EMPTYVAL.
         /// </summary>
-        public const double NO_VALUE = 1e30;
+        public static readonly double NO_VALUE = PimsTable.EMPTYVAL;
 
         /// <summary>
-        /// A missing value, the same value as PimsTable.EMPTYVAL.
+        /// A missing value, PimsTable.EMPTYVAL.
         /// </summary>
-        public const double RMISS = 1e30;
+        public static readonly double RMISS = PimsTable.EMPTYVAL;
     }
 }

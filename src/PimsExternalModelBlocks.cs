@@ -9,14 +9,12 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
     public class PimsExternalModelBlocks
     {
         private string m_Name;
-        private string m_Path;
         private int m_Type;
         private bool m_IsSuppressed;
 
         public PimsExternalModelBlocks(string name, string path, int type, bool suppressed)
         {
             m_Name = name;
-            m_Path = path;
             m_Type = type;
             m_IsSuppressed = suppressed;
         }

@@ -9,39 +9,25 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
     [Serializable()]
     public class PimsExternalModelVariables
     {
-        private string m_Type;
         private string m_Name;
         private string m_PimsName;
         private double m_Min;
         private double m_Max;
-        private double m_ObjFn;
         private double m_Initial;
         private bool m_IsIndependent;
-        private bool m_IsFixed;
-        private bool m_IsExpanded;
         private double m_Value;
-        private bool m_DisplayInternalName;
-        private int m_Index;
-        private int m_Spec;
 
         public PimsExternalModelVariables(string type, string name, string pimsName, double min, double max,
                                           double objfn, double initial, bool isIndependent, bool isFixed,
                                           bool isExpanded, double value, bool displayInternalName, int index, int spec)
         {
-            m_Type = type;
             m_Name = name;
             m_PimsName = pimsName;
             m_Min = min;
             m_Max = max;
-            m_ObjFn = objfn;
             m_Initial = initial;
             m_IsIndependent = isIndependent;
-            m_IsFixed = isFixed;
-            m_IsExpanded = isExpanded;
             m_Value = value;
-            m_DisplayInternalName = displayInternalName;
-            m_Index = index;
-            m_Spec = spec;
         }
 
         public string Name

@@ -7,19 +7,19 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
         #region Constants
 
         /// <summary>
-        /// A missing value in a table cell, the same value as PimsTable.EMPTYVAL.
+        /// A missing value in a table cell, PimsTable.EMPTYVAL.
         /// </summary>
-        public const double NOVALUE = 1e30;
+        public static readonly double NOVALUE = PimsTable.EMPTYVAL;
 
         /// <summary>
-        /// A missing value in a table cell, the same value as PimsTable.EMPTYVAL.
+        /// A missing value in a table cell, PimsTable.EMPTYVAL.
         /// </summary>
-        public const double NA8 = 1e30;
+        public static readonly double NA8 = PimsTable.EMPTYVAL;
 
         /// <summary>
-        /// A placeholder entry (999) that is passed over like a missing value.
+        /// A placeholder entry (999, PimsTable.X999) that is passed over like a missing value.
         /// </summary>
-        public const double IGN8 = 999;
+        public static readonly double IGN8 = PimsTable.X999;
 
         /// <summary>
         /// Suffixes of the lower and upper bound columns and rows.
@@ -27,7 +27,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
         public const string SHORT_MIN = "MIN";
         public const string SHORT_MAX = "MAX";
 
-        public const string TABLE_PROCLIM = "PROCLIM";
+        public const string TABLE_PROCLIM = TableNames.PROCLIM;
 
         /// <summary>
         /// Names of the system variables and keys read by the SCD model.

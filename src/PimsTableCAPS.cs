@@ -18,9 +18,9 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
         private const int CapacityVariableKeyIndex = 5;
 
         /// <summary>
-        /// An empty cell, the same value as EMPTYVAL.
+        /// An empty cell, EMPTYVAL.
         /// </summary>
-        private const double NULLVAL = 1e30;
+        private static readonly double NULLVAL = EMPTYVAL;
 
         public PimsTableCAPS(PimsModel Model, System.Array Data) : base(Model, "CAPS", Data)
         {

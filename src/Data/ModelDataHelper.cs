@@ -33,7 +33,6 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
         private PimsModel m_SelectedModel = null;
         private int m_SelectedCase = 0;
 
-        private bool m_bGenerated = false;
         private bool m_bErrorReported = false;
 
         // Write times of the model file and of every table workbook at the last load.
@@ -96,10 +95,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
         /// </summary>
         public bool BeenGenerated
         {
-            get { return m_bGenerated; }
             set
             {
-                m_bGenerated = value;
                 if (value && m_Model != null)
                 {
                     ReportSessionMessages(m_Model);
@@ -284,7 +281,6 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
             m_SelectedCase = 0;
             m_ModelFileReader = pmf;
             m_LoadedFileTimes = fileTimes;
-            m_bGenerated = false;
 
             OnNotifyMessage(0, string.Format(AOResources.ModelLoadedTime, m_ModelFile,
                                              (DateTime.Now - start).ToString()));
@@ -298,22 +294,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
         private void LoadTableSheet(PimsModel model, PimsModelTableFile tableFile, string file, string fullPath, string sheetName)
         {
             string tableName = tableFile.TableName;
-            object[,] data;
-            try
-            {
-                data = SheetDataReader.ReadSheet(fullPath, sheetName);
-            }
-            catch (Exception ex)
-            {
-                OnNotifyMessage(2, string.Format(AOResources.TableLoadingError, tableName, file, sheetName) + " " + ex.Message);
-                return;
-            }
+            object[,] data = ReadTableSheet(tableName, file, fullPath, sheetName);
             if (data == null)
-            {
-                OnNotifyMessage(2, string.Format(AOResources.TableLoadingError, tableName, file, sheetName));
-                return;
-            }
-            if (data.GetLength(0) == 0)
             {
                 return;
             }
@@ -349,6 +331,30 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
             {
                 model.LoadedTables.Add(tableName);
             }
+        }
+
+        /// <summary>
+        /// Reads one sheet of a table. A sheet that cannot be read is reported; null is returned
+        /// for it and for an empty sheet.
+        /// </summary>
+        private object[,] ReadTableSheet(string tableName, string file, string fullPath, string sheetName)
+        {
+            object[,] data;
+            try
+            {
+                data = SheetDataReader.ReadSheet(fullPath, sheetName);
+            }
+            catch (Exception ex)
+            {
+                OnNotifyMessage(2, string.Format(AOResources.TableLoadingError, tableName, file, sheetName) + " " + ex.Message);
+                return null;
+            }
+            if (data == null)
+            {
+                OnNotifyMessage(2, string.Format(AOResources.TableLoadingError, tableName, file, sheetName));
+                return null;
+            }
+            return data.GetLength(0) == 0 ? null : data;
         }
 
         /// <summary>
@@ -433,22 +439,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
                 string sheet = (strCaseSheets != null && i < strCaseSheets.Length) ? strCaseSheets[i] : "";
                 OnNotifyMessage(0, string.Format(AOResources.LoadingTable, "CASE"));
 
-                object[,] data = null;
-                try
-                {
-                    data = SheetDataReader.ReadSheet(SheetDataReader.GetFullPath(modelDir, file), sheet);
-                }
-                catch (Exception ex)
-                {
-                    OnNotifyMessage(2, string.Format(AOResources.TableLoadingError, "CASE", file, sheet) + " " + ex.Message);
-                    continue;
-                }
-                if (data == null)
-                {
-                    OnNotifyMessage(2, string.Format(AOResources.TableLoadingError, "CASE", file, sheet));
-                    continue;
-                }
-                if (data.GetLength(0) > 0)
+                object[,] data = ReadTableSheet("CASE", file, SheetDataReader.GetFullPath(modelDir, file), sheet);
+                if (data != null)
                 {
                     model.LoadTableCASE(file, sheet, data, OnNotifyMessage);
                 }
@@ -580,19 +572,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
             List<string> xmlTables = new List<string>();
             if (m_ModelFileReader != null)
             {
-                foreach (PimsModelTableFile tableFile in m_ModelFileReader.TableList.Values)
+                foreach (XElement xmlTable in m_ModelFileReader.GetXDocument().Root.Element("Tables").Elements("Table"))
                 {
-                    XElement xmlTable = new XElement("Table", new XElement("Name", tableFile.TableName));
-                    foreach (KeyValuePair<string, PimsTableSheetList> spreadSheet in tableFile.SpreadSheets)
-                    {
-                        foreach (KeyValuePair<string, bool> sheet in spreadSheet.Value.Sheets)
-                        {
-                            string file = sheet.Key != "" ? spreadSheet.Key + "[" + sheet.Key + "]" : spreadSheet.Key;
-                            xmlTable.Add(new XElement("File", file));
-                            xmlTable.Add(new XElement("Enabled", sheet.Value ? "1" : "0"));
-                        }
-                    }
-                    xmlTable.Add(new XElement("TableType", Convert.ToInt32(tableFile.TableType)));
                     xmlTables.Add(xmlTable.ToString(SaveOptions.DisableFormatting));
                 }
             }
@@ -613,7 +594,6 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
             DestroyMatrices();
             m_Model.RestoreModel();
             m_Model.IsValidated = false;
-            m_bGenerated = false;
             m_ReportedMessages.Clear();
         }
 
@@ -628,11 +608,6 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
                 return new string[0];
             }
             ReportSessionMessages(m_Model);
-            return NewTables();
-        }
-
-        private string[] NewTables()
-        {
             List<string> tables = new List<string>();
             foreach (object table in m_Model.NewInternalTables)
             {
@@ -660,12 +635,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
 
         public void OnGenerateModelCancelled()
         {
-            if (m_Model == null)
-            {
-                return;
-            }
             DestroyMatrices();
-            m_bGenerated = false;
         }
 
         /// <summary>
@@ -707,8 +677,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
                 if (caseNumber == 0)
                 {
                     OnNotifyMessage(0, AOResources.ProcessingBaseCase);
-                    DestroyMatrices();
-                    model.RestoreModel();
+                    ClearValidatedModel();
                     model.m_CurrentCase = 0;
                     validateModel(model, ct);
                     model.IsValidated = true;
@@ -854,8 +823,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
 
         private void AddNewTables(List<string> newTables)
         {
-            ReportSessionMessages(m_Model);
-            foreach (string table in NewTables())
+            foreach (string table in GetNewTablesFromValidateModel())
             {
                 if (!newTables.Contains(table))
                 {
@@ -870,11 +838,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
             {
                 return;
             }
-            DestroyMatrices();
-            m_Model.RestoreModel();
+            ClearValidatedModel();
             m_Model.m_CurrentCase = 0;
-            m_Model.IsValidated = false;
-            m_bGenerated = false;
         }
 
         /// <summary>
@@ -924,7 +889,6 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
             m_SelectedCase = 0;
             m_ModelFileReader = null;
             m_LoadedFileTimes.Clear();
-            m_bGenerated = false;
         }
         #endregion
 
@@ -1043,14 +1007,6 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
             if (m_Model != null)
             {
                 m_Model.DestroySCD();
-                if (m_Model.caseCollections != null)
-                {
-                    foreach (XLPCaseCollection collection in m_Model.caseCollections.Values)
-                    {
-                        collection.DestroyCollection();
-                    }
-                    m_Model.caseCollections.Clear();
-                }
             }
             DropModel();
         }
@@ -1100,7 +1056,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
             RowTableReference reference;
             if (model.RowTableReferences.TryGetValue(row, out reference))
             {
-                refs = reference.ReferenceTableNames.Cast<object>().Select(o => o.ToString()).ToArray();
+                refs = References(reference.ReferenceTableNames);
             }
         }
 
@@ -1113,16 +1069,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
 
         public void GetModelTablesInfo(out string[] tableNames)
         {
-            List<string> names = new List<string>();
-            PimsModel model = CurrentModel;
-            if (model != null)
-            {
-                foreach (PimsTable table in model.Tables)
-                {
-                    names.Add(table.TableName);
-                }
-            }
-            tableNames = names.ToArray();
+            int n;
+            GetModelListData("TABLES", out tableNames, out n);
         }
 
         public void GetModelTableColumnsInfo(string table, out string[] colNames, out int[] colElementCounts)
@@ -1154,30 +1102,22 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
 
         public void GetMaterialsTableReferences(out string[] names, out string[][] refs)
         {
-            List<PimsMaterial> tags = CurrentModel == null ? new List<PimsMaterial>() : CurrentModel.Tags.MaterialList;
-            names = tags.Select(t => t.Name).ToArray();
-            refs = tags.Select(t => References(t.TableReferenceList)).ToArray();
+            TagReferences(CurrentModel == null ? new List<PimsMaterial>() : CurrentModel.Tags.MaterialList, out names, out refs);
         }
 
         public void GetQualitiesTableReferences(out string[] names, out string[][] refs)
         {
-            List<PimsQuality> tags = CurrentModel == null ? new List<PimsQuality>() : CurrentModel.Tags.QualityList;
-            names = tags.Select(t => t.Name).ToArray();
-            refs = tags.Select(t => References(t.TableReferenceList)).ToArray();
+            TagReferences(CurrentModel == null ? new List<PimsQuality>() : CurrentModel.Tags.QualityList, out names, out refs);
         }
 
         public void GetUtilitiesTableReferences(out string[] names, out string[][] refs)
         {
-            List<PimsUtility> tags = CurrentModel == null ? new List<PimsUtility>() : CurrentModel.Tags.UtilityList;
-            names = tags.Select(t => t.Name).ToArray();
-            refs = tags.Select(t => References(t.TableReferenceList)).ToArray();
+            TagReferences(CurrentModel == null ? new List<PimsUtility>() : CurrentModel.Tags.UtilityList, out names, out refs);
         }
 
         public void GetCapacitiesTableReferences(out string[] names, out string[][] refs)
         {
-            List<PimsCapacity> tags = CurrentModel == null ? new List<PimsCapacity>() : CurrentModel.Tags.CapacityList;
-            names = tags.Select(t => t.Name).ToArray();
-            refs = tags.Select(t => References(t.TableReferenceList)).ToArray();
+            TagReferences(CurrentModel == null ? new List<PimsCapacity>() : CurrentModel.Tags.CapacityList, out names, out refs);
         }
 
         /// <summary>
@@ -1206,6 +1146,15 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
             }
             names = subNames.ToArray();
             refs = subRefs.ToArray();
+        }
+
+        /// <summary>
+        /// Each tag with the tables that reference it.
+        /// </summary>
+        private static void TagReferences(IEnumerable<PimsGlobalObject> tags, out string[] names, out string[][] refs)
+        {
+            names = tags.Select(t => t.Name).ToArray();
+            refs = tags.Select(t => References(t.TableReferenceList)).ToArray();
         }
 
         private static string[] References(IEnumerable tableReferenceList)

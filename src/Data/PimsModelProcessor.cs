@@ -5,6 +5,7 @@ using System.Threading;
 using Belnelia.SupplyChain.PIMS.ManagedXLP;
 using Belnelia.SupplyChain.PIMS.PimsModelData.PimsTableSubclasses;
 using Belnelia.SupplyChain.PIMS.PimsModelData.Util;
+using Belnelia.SupplyChain.PIMS.PimsModelData.Utility;
 
 namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
 {
@@ -38,13 +39,12 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
         }
 
         /// <summary>
-        /// Validates the changes of a case: the model is validated with the case as its current
+        /// Validates the changes of a case: the caller has made the case the model's current
         /// case, so every table is checked as the case sees it.
         /// </summary>
         public static void ValidateCaseModifications(PimsCase pCase, CancellationToken cancelToken)
         {
             PimsModel model = pCase.PimsModel.MainModel != null ? pCase.PimsModel.MainModel : pCase.PimsModel;
-            model.m_CurrentCase = pCase.CaseNumber;
             ValidateModelCase(model, cancelToken);
         }
 
@@ -172,7 +172,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
             {
                 fileName += ".txt";
             }
-            using (StreamWriter writer = new StreamWriter(ReportPath(model, fileName)))
+            using (StreamWriter writer = new StreamWriter(SheetDataReader.GetFullPath(model.FullModelPath, fileName)))
             {
                 writer.WriteLine(Helper.GetValidationreportTitle("00000"));
                 writer.WriteLine();
@@ -216,15 +216,6 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
                 }
             }
             return true;
-        }
-
-        private static string ReportPath(PimsModel model, string fileName)
-        {
-            if (fileName.Contains(":\\") || fileName.Contains("\\\\"))
-            {
-                return fileName;
-            }
-            return model.FullModelPath + fileName;
         }
         #endregion
 

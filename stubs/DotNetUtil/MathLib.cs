@@ -5,7 +5,6 @@
 //
 // The result is Success for a point inside the table, LessThanMin / GreaterThanMax for a point
 // beyond either end.
-using System;
 using Belnelia.SupplyChain.PIMS;
 
 namespace Belnelia.SupplyChain.DotNet.Util

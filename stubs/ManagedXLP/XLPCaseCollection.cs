@@ -1,5 +1,6 @@
 // Stand-in for the case collection of the maker's ManagedXLP matrix library (case stacking): the
 // base matrix of a run and its linear copy, released together when the model is cleaned up.
+// Nothing in this build fills PimsModel.caseCollections, so no collection holds a matrix.
 namespace Belnelia.SupplyChain.PIMS.ManagedXLP
 {
     /// <summary>
@@ -7,58 +8,25 @@ namespace Belnelia.SupplyChain.PIMS.ManagedXLP
     /// </summary>
     public class XLPCaseCollection
     {
-        #region Fields
-
-        private XLPManager m_BaseXLP;
-        private XLPManager m_LinearXLP;
-
-        #endregion
-
-        #region Constructors
-
-        /// <summary>Holds the base matrix and its linear copy (either may be null).</summary>
-        public XLPCaseCollection(XLPManager baseXlp, XLPManager linearXlp)
-        {
-            m_BaseXLP = baseXlp;
-            m_LinearXLP = linearXlp;
-        }
-
-        #endregion
-
         #region Properties
 
         /// <summary>The base matrix, null after <see cref="DestroyCollection"/>.</summary>
-        public XLPManager BaseXLP
-        {
-            get { return m_BaseXLP; }
-        }
+        public XLPManager BaseXLP { get; private set; }
 
         /// <summary>The linear copy, null after <see cref="DestroyCollection"/>.</summary>
-        public XLPManager LinearXLP
-        {
-            get { return m_LinearXLP; }
-        }
+        public XLPManager LinearXLP { get; private set; }
 
         #endregion
 
         #region Methods
 
         /// <summary>
-        /// Drops both matrices; the caller destroys them first (PimsModel.CleanUp), which this
-        /// does for any still alive.
+        /// Drops both matrices; the caller destroys them first (PimsModel.CleanUp).
         /// </summary>
         public void DestroyCollection()
         {
-            if (m_BaseXLP != null && m_BaseXLP.Ptr != System.IntPtr.Zero)
-            {
-                m_BaseXLP.DestroyXLP();
-            }
-            if (m_LinearXLP != null && m_LinearXLP.Ptr != System.IntPtr.Zero)
-            {
-                m_LinearXLP.DestroyXLP();
-            }
-            m_BaseXLP = null;
-            m_LinearXLP = null;
+            BaseXLP = null;
+            LinearXLP = null;
         }
 
         #endregion

@@ -1,10 +1,10 @@
-// Stand-in for the recorded case edit of the maker's ManagedXLP case manager (case stacking).
+// A case edit as recorded by the XLPCaseManager stand-in (case stacking); not used outside it.
 namespace Belnelia.SupplyChain.PIMS.ManagedXLP
 {
     /// <summary>
     /// One change a case makes to the base matrix, recorded by <see cref="XLPCaseManager"/>.
     /// </summary>
-    public class XLPCaseEdit
+    internal class XLPCaseEdit
     {
         /// <summary>What the edit changes.</summary>
         public enum Kind

@@ -1,7 +1,6 @@
 // Stand-in for the case manager of the maker's ManagedXLP matrix library (case stacking). A case
 // records its changes against the base matrix; ApplyEdits gives the case's own matrix: a copy of
 // the base with those changes applied in the order they were recorded.
-using System;
 using System.Collections.Generic;
 
 namespace Belnelia.SupplyChain.PIMS.ManagedXLP
@@ -28,31 +27,11 @@ namespace Belnelia.SupplyChain.PIMS.ManagedXLP
 
         #endregion
 
-        #region Properties
-
-        /// <summary>The edits in recording order.</summary>
-        public IReadOnlyList<XLPCaseEdit> Edits
-        {
-            get { return m_Edits; }
-        }
-
-        /// <summary>Number of recorded edits.</summary>
-        public int EditCount
-        {
-            get { return m_Edits.Count; }
-        }
-
-        #endregion
-
         #region Recording
 
         /// <summary>Sets a bound of the column: -1 lower, +1 upper, 0 fixes it (both bounds).</summary>
         public void AddVarBoundEdit(XLPVariable variable, short boundType, double value)
         {
-            if (boundType < -1 || boundType > 1)
-            {
-                throw new ArgumentOutOfRangeException(nameof(boundType), boundType, "Bound type must be -1, 0 or +1.");
-            }
             m_Edits.Add(new XLPCaseEdit(XLPCaseEdit.Kind.VarBound, null, variable, null, boundType, value));
         }
 

@@ -127,14 +127,7 @@ namespace Belnelia.SupplyChain.PIMS.ManagedXLP
         /// <summary>Returns the column of that name, creating it (bounds 0..1e20, value 0) if absent.</summary>
         public XLPVariable MakeAddReturnVariable(string name)
         {
-            XLPVariable variable;
-            if (!m_VariableByName.TryGetValue(name, out variable))
-            {
-                variable = new XLPVariable(name, m_Variables.Count);
-                m_VariableByName.Add(name, variable);
-                m_Variables.Add(variable);
-            }
-            return variable;
+            return GetOrAdd(m_VariableByName, m_Variables, name, () => new XLPVariable(name, m_Variables.Count));
         }
 
         /// <summary>Same as <see cref="MakeAddReturnVariable"/>.</summary>
@@ -160,14 +153,7 @@ namespace Belnelia.SupplyChain.PIMS.ManagedXLP
         /// <summary>Returns the row of that name, creating it (type 2, RHS 0) if absent.</summary>
         public XLPEquation MakeAddReturnEquation(string name)
         {
-            XLPEquation equation;
-            if (!m_EquationByName.TryGetValue(name, out equation))
-            {
-                equation = new XLPEquation(name, m_Equations.Count);
-                m_EquationByName.Add(name, equation);
-                m_Equations.Add(equation);
-            }
-            return equation;
+            return GetOrAdd(m_EquationByName, m_Equations, name, () => new XLPEquation(name, m_Equations.Count));
         }
 
         /// <summary>Same as <see cref="MakeAddReturnEquation"/>.</summary>
@@ -196,6 +182,19 @@ namespace Belnelia.SupplyChain.PIMS.ManagedXLP
             return equation;
         }
 
+        /// <summary>The object stored under <paramref name="key"/>, made and appended to <paramref name="list"/> if absent.</summary>
+        private static T GetOrAdd<TKey, T>(Dictionary<TKey, T> byKey, List<T> list, TKey key, Func<T> make)
+        {
+            T item;
+            if (!byKey.TryGetValue(key, out item))
+            {
+                item = make();
+                byKey.Add(key, item);
+                list.Add(item);
+            }
+            return item;
+        }
+
         #endregion
 
         #region Coefficients
@@ -214,16 +213,16 @@ namespace Belnelia.SupplyChain.PIMS.ManagedXLP
         /// <summary>Sets or replaces the linear coefficient of the pair; zero is kept as an entry.</summary>
         public void SetLinearNonZeroEntry(XLPEquation equation, XLPVariable variable, double value)
         {
-            XLPNonZero nonZero = GetOrAddNonZero(equation, variable);
-            nonZero.Value = value;
-            nonZero.IsLinear = true;
+            NewXLPLinearNonZero(equation, variable, value);
         }
 
         /// <summary>Sets or replaces the linear coefficient of the pair and returns the entry.</summary>
         public XLPNonZero NewXLPLinearNonZero(XLPEquation equation, XLPVariable variable, double value)
         {
-            SetLinearNonZeroEntry(equation, variable, value);
-            return FindNonZeroObject(equation, variable);
+            XLPNonZero nonZero = GetOrAddNonZero(equation, variable);
+            nonZero.Value = value;
+            nonZero.IsLinear = true;
+            return nonZero;
         }
 
         /// <summary>By names: the row and column are made if absent.</summary>
@@ -250,28 +249,19 @@ namespace Belnelia.SupplyChain.PIMS.ManagedXLP
             return new XLPNonLinearModel(this);
         }
 
-        internal XLPNonZero GetOrAddNonZero(XLPEquation equation, XLPVariable variable)
+        private XLPNonZero GetOrAddNonZero(XLPEquation equation, XLPVariable variable)
         {
-            XLPNonZero nonZero;
-            if (!m_NonZeroByPair.TryGetValue((equation, variable), out nonZero))
-            {
-                nonZero = new XLPNonZero(equation, variable);
-                m_NonZeroByPair.Add((equation, variable), nonZero);
-                m_NonZeros.Add(nonZero);
-            }
-            return nonZero;
+            return GetOrAdd(m_NonZeroByPair, m_NonZeros, (equation, variable), () => new XLPNonZero(equation, variable));
         }
 
-        private XLPNonlinearity AddProductTerm(XLPNonlinearity.Kind form, XLPEquation equation, double coefficient, params XLPVariable[] variables)
+        private void AddProductTerm(XLPNonlinearity.Kind form, XLPEquation equation, double coefficient, params XLPVariable[] variables)
         {
-            XLPNonlinearity term = new XLPNonlinearity(form, equation, coefficient);
+            XLPNonlinearity term = Register(form, equation, coefficient);
             foreach (XLPVariable variable in variables)
             {
                 term.AddVariable(variable);
             }
-            m_Nonlinearities.Add(term);
             GetOrAddNonZero(equation, variables[0]).AddTerm(term);
-            return term;
         }
 
         #endregion
@@ -289,19 +279,13 @@ namespace Belnelia.SupplyChain.PIMS.ManagedXLP
         /// <summary>Makes and registers the output <paramref name="outputIndex"/> of a blend correlation.</summary>
         public XLPNonlinearity MakeNonLinearityFastBML(string correlationName, short outputIndex, XLPEquation equation, double coefficient)
         {
-            XLPNonlinearity nonlinearity = Register(XLPNonlinearity.Kind.BML, equation, coefficient);
-            nonlinearity.Name = correlationName;
-            nonlinearity.OutputIndex = outputIndex;
-            return nonlinearity;
+            return RegisterOutput(XLPNonlinearity.Kind.BML, correlationName, outputIndex, equation, coefficient);
         }
 
         /// <summary>Makes and registers a wrapped blend correlation output.</summary>
         public XLPNonlinearity MakeNonLinearityFastWRAP(string correlationName, short outputIndex, XLPEquation equation, double coefficient)
         {
-            XLPNonlinearity nonlinearity = Register(XLPNonlinearity.Kind.WRAP, equation, coefficient);
-            nonlinearity.Name = correlationName;
-            nonlinearity.OutputIndex = outputIndex;
-            return nonlinearity;
+            return RegisterOutput(XLPNonlinearity.Kind.WRAP, correlationName, outputIndex, equation, coefficient);
         }
 
         /// <summary>Makes and registers an expression nonlinearity.</summary>
@@ -316,10 +300,7 @@ namespace Belnelia.SupplyChain.PIMS.ManagedXLP
         /// <summary>Makes and registers the output <paramref name="index"/> of the crude-distillation closed form.</summary>
         public XLPNonlinearity MakeNonLinearityFastSCD(string name, short index, XLPEquation equation, double coefficient)
         {
-            XLPNonlinearity nonlinearity = Register(XLPNonlinearity.Kind.SCD, equation, coefficient);
-            nonlinearity.Name = name;
-            nonlinearity.OutputIndex = index;
-            return nonlinearity;
+            return RegisterOutput(XLPNonlinearity.Kind.SCD, name, index, equation, coefficient);
         }
 
         /// <summary>Appends a column to the nonlinearity.</summary>
@@ -334,13 +315,9 @@ namespace Belnelia.SupplyChain.PIMS.ManagedXLP
             nonlinearity.AddValue(value);
         }
 
-        /// <summary>Registers the nonlinearity in this matrix (once; the Make calls already do).</summary>
+        /// <summary>Activates the nonlinearity; the Make calls already registered it, so nothing is left to do.</summary>
         public void AddNonLinearity(XLPNonlinearity nonlinearity)
         {
-            if (!m_Nonlinearities.Contains(nonlinearity))
-            {
-                m_Nonlinearities.Add(nonlinearity);
-            }
         }
 
         /// <summary>Makes a new special ordered set.</summary>
@@ -361,6 +338,14 @@ namespace Belnelia.SupplyChain.PIMS.ManagedXLP
         {
             XLPNonlinearity nonlinearity = new XLPNonlinearity(form, equation, coefficient);
             m_Nonlinearities.Add(nonlinearity);
+            return nonlinearity;
+        }
+
+        private XLPNonlinearity RegisterOutput(XLPNonlinearity.Kind form, string name, short outputIndex, XLPEquation equation, double coefficient)
+        {
+            XLPNonlinearity nonlinearity = Register(form, equation, coefficient);
+            nonlinearity.Name = name;
+            nonlinearity.OutputIndex = outputIndex;
             return nonlinearity;
         }
 
@@ -457,7 +442,7 @@ namespace Belnelia.SupplyChain.PIMS.ManagedXLP
             }
             foreach (XLPNonlinearity from in source.m_Nonlinearities)
             {
-                XLPNonlinearity to = new XLPNonlinearity(from.Form, Map(from.Equation), from.Coefficient);
+                XLPNonlinearity to = Register(from.Form, Map(from.Equation), from.Coefficient);
                 to.FunctionType = from.FunctionType;
                 to.Name = from.Name;
                 to.Expression = from.Expression;
@@ -470,7 +455,6 @@ namespace Belnelia.SupplyChain.PIMS.ManagedXLP
                 {
                     to.AddValue(value);
                 }
-                m_Nonlinearities.Add(to);
                 if (from.Form == XLPNonlinearity.Kind.Bilinear || from.Form == XLPNonlinearity.Kind.Trilinear)
                 {
                     GetOrAddNonZero(to.Equation, to.Variables[0]).AddTerm(to);

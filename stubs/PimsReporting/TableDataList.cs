@@ -10,12 +10,7 @@ namespace PimsReporting
     {
         private readonly List<TableData> m_Tables = new List<TableData>();
 
-        public TableDataList()
-        {
-            IsFormatedNeeded = true;
-        }
-
-        /// <summary>True while the list still has to be laid out into pages (PagingTableReport).</summary>
+        /// <summary>Set by the report tables once a list is laid out; nothing here reads it.</summary>
         public bool IsFormatedNeeded { get; set; }
 
         public TableData this[int index]
@@ -40,7 +35,6 @@ namespace PimsReporting
         public object Clone()
         {
             TableDataList copy = new TableDataList();
-            copy.IsFormatedNeeded = IsFormatedNeeded;
             foreach (TableData table in m_Tables)
             {
                 copy.m_Tables.Add(table.CloneData());

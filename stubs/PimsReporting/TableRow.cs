@@ -14,7 +14,7 @@ namespace PimsReporting
             get { return m_Cells; }
         }
 
-        /// <summary>True for a heading row (repeated at the top of every page).</summary>
+        /// <summary>True for a heading row.</summary>
         public bool AsHead { get; set; }
 
         /// <summary>Cell by position; a missing position throws IndexOutOfRangeException, as the

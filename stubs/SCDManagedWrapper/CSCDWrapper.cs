@@ -1,7 +1,7 @@
 // Stand-in for the crude-distillation (SCD) engine behind CSCDModel._scdAccess (SCDManagedWrapper
 // assembly), called by PimsSCDModel.cs and, as PimsSCDModel.ScdWrapper, by PimsModel.23.cs.
 // The engine itself (assay blending, cut-point and property calculation) is not part of this
-// build. This stand-in stores the configuration it is given, answers from it, and generates the
+// build. This stand-in keeps the parts of the configuration it answers from, and generates the
 // closed-form variables it describes in its own XLPManager; it evaluates nothing:
 //  - closed-form inputs are the crude feed rates (bounds DEFLTFLOWLOBND/DEFLTFLOWUPBND, value the
 //    rate estimate), the named cut points (ECP bounds, value the default ECP) and the varied
@@ -29,16 +29,12 @@ namespace SCDManagedWrapper
 
         private readonly Dictionary<string, string> m_preferences = new Dictionary<string, string>();
         private readonly HashSet<string> m_propertyTypes = new HashSet<string>();
-        private readonly Dictionary<string, double[]> m_propertyRanges = new Dictionary<string, double[]>();
-        private readonly Dictionary<string, List<double[]>> m_microCutSlates = new Dictionary<string, List<double[]>>();
-        private readonly Dictionary<string, Dictionary<string, double[]>> m_crudeAssays = new Dictionary<string, Dictionary<string, double[]>>();
         private readonly Dictionary<string, string> m_crudeFeeds = new Dictionary<string, string>();
         private readonly Dictionary<string, double> m_feedRates = new Dictionary<string, double>();
-        private readonly Dictionary<string, List<string>> m_crudeMixes = new Dictionary<string, List<string>>();
-        private readonly Dictionary<string, int> m_columns = new Dictionary<string, int>();
+        private readonly HashSet<string> m_crudeMixes = new HashSet<string>();
+        private readonly HashSet<string> m_columns = new HashSet<string>();
         private readonly Dictionary<string, string> m_columnFeeds = new Dictionary<string, string>();
         private readonly HashSet<string> m_cuts = new HashSet<string>();
-        private readonly HashSet<string> m_pureComponents = new HashSet<string>();
         private readonly Dictionary<string, ScdVariable> m_cutPoints = new Dictionary<string, ScdVariable>();
         private readonly Dictionary<string, ScdVariable[]> m_splits = new Dictionary<string, ScdVariable[]>();
         private readonly List<ScdVariable> m_cutProperties = new List<ScdVariable>();
@@ -88,16 +84,12 @@ namespace SCDManagedWrapper
             }
             m_preferences.Clear();
             m_propertyTypes.Clear();
-            m_propertyRanges.Clear();
-            m_microCutSlates.Clear();
-            m_crudeAssays.Clear();
             m_crudeFeeds.Clear();
             m_feedRates.Clear();
             m_crudeMixes.Clear();
             m_columns.Clear();
             m_columnFeeds.Clear();
             m_cuts.Clear();
-            m_pureComponents.Clear();
             m_cutPoints.Clear();
             m_splits.Clear();
             m_cutProperties.Clear();
@@ -126,7 +118,6 @@ namespace SCDManagedWrapper
         public int AddPropertyTypeDefinition2(string propName, int blendRule, double minVal, double maxVal)
         {
             m_propertyTypes.Add(propName);
-            m_propertyRanges[propName] = new double[] { minVal, maxVal };
             return OK;
         }
 
@@ -138,25 +129,21 @@ namespace SCDManagedWrapper
 
         public int AddMicroCutSlateDefinition(string slateName, int slateID)
         {
-            m_microCutSlates[slateName] = new List<double[]>();
             return OK;
         }
 
         public int AddMicroCutDefToSlate(string slateName, string cutName, double midPercent, double fvt, bool pureComponent)
         {
-            m_microCutSlates[slateName].Add(new double[] { midPercent, fvt });
             return OK;
         }
 
         public int AddCrudeDefinition(string crudeName, int microCutSlateID)
         {
-            m_crudeAssays[crudeName] = new Dictionary<string, double[]>();
             return OK;
         }
 
         public int AddCrudeAssayProperty(string crudeName, string propName, double[] valArray)
         {
-            m_crudeAssays[crudeName][propName] = (double[])valArray.Clone();
             return OK;
         }
 
@@ -174,19 +161,18 @@ namespace SCDManagedWrapper
 
         public int AddCrudeMixDefinition(string crudeMixName)
         {
-            m_crudeMixes[crudeMixName] = new List<string>();
+            m_crudeMixes.Add(crudeMixName);
             return OK;
         }
 
         public int AddCrudeMixSource(string crudeMixName, string mixSourceName, int mixSourceType)
         {
-            m_crudeMixes[crudeMixName].Add(mixSourceName);
             return OK;
         }
 
         public int AddColumnDefinition(string colName, string description, int columnType)
         {
-            m_columns[colName] = columnType;
+            m_columns.Add(colName);
             return OK;
         }
 
@@ -215,10 +201,6 @@ namespace SCDManagedWrapper
 
         public int SetPureComponent(string componentName, bool isPure)
         {
-            if (isPure)
-                m_pureComponents.Add(componentName);
-            else
-                m_pureComponents.Remove(componentName);
             return OK;
         }
 
@@ -284,11 +266,11 @@ namespace SCDManagedWrapper
             string spgProperty;
             if (!m_preferences.TryGetValue("SPGRPROPID", out spgProperty) || !m_propertyTypes.Contains(spgProperty))
                 return -1;
-            foreach (string column in m_columns.Keys)
+            foreach (string column in m_columns)
             {
                 string feed;
                 if (!m_columnFeeds.TryGetValue(column, out feed)
-                    || !(m_crudeFeeds.ContainsKey(feed) || m_crudeMixes.ContainsKey(feed)
+                    || !(m_crudeFeeds.ContainsKey(feed) || m_crudeMixes.Contains(feed)
                          || m_splits.ContainsKey(feed) || m_cuts.Contains(feed)))
                     return 1;
             }
