@@ -717,7 +717,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Data
 
                 // Every case the case MODIFIES must exist.
                 int missingCase = 0;
-                for (PimsCase c = pCase; c.Modifies > 0 && missingCase == 0; c = model.Tags.Cases(c.Modifies))
+                for (PimsCase c = pCase; missingCase == 0 && c.Modifies > 0; c = model.Tags.Cases(c.Modifies))
                 {
                     if (model.Tags.Cases(c.Modifies) == null)
                     {

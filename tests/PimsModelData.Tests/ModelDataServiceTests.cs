@@ -273,15 +273,19 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Tests
         }
 
         [Fact]
-        public void UnknownCaseNumber_IsAProcessErrorAndIsNotGenerated()
+        public void CasesThatCantBeStacked_AreProcessErrorsAndTheOthersAreGenerated()
         {
             using (ServiceSession s = new ServiceSession().Loaded())
             {
-                ProcessCasesEndedEventArgs ended = s.Run(() => s.Service.ProcessCasesAsync(new[] { 0, 99 }, new string[0], 1, false, true, false, false)).ProcessCasesArgs;
+                // Sheet ORPHAN: cases 10 and 30, and case 20 that MODIFIES a case 15 that doesn't exist.
+                s.Run(() => s.Service.LoadCasesAsync(true, false, string.Empty, new[] { "Cases.xlsx" }, new[] { "ORPHAN" }));
+
+                ProcessCasesEndedEventArgs ended = s.Run(() => s.Service.ProcessCasesAsync(new[] { 10, 20, 99, 30 }, new string[0], 1, false, true, false, false)).ProcessCasesArgs;
 
                 Assert.True(ended.ProcessError);
-                Assert.Equal(new[] { 0 }, ended.CasesToGenerate);
-                Assert.Contains(s.Errors, m => m.Contains("99"));
+                Assert.Equal(new[] { 10, 30 }, ended.CasesToGenerate);
+                Assert.Contains(s.Errors, m => m.Contains("(15)"));
+                Assert.Contains(s.Errors, m => m.Contains("(99)"));
             }
         }
 
