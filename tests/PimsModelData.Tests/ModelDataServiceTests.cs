@@ -97,6 +97,29 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Tests
         }
 
         [Fact]
+        public void ValidateModel_FillsBLNXXXFromThePropertyFormulas()
+        {
+            using (ServiceSession s = new ServiceSession(open: false))
+            {
+                string file = Path.Combine(s.ModelFolder, "PimsModel.pimx");
+                XDocument pimx = XDocument.Load(file);
+                pimx.Root.Add(XElement.Parse(
+                    "<Formulas><Formula><PropertyName>MON</PropertyName><Expression>RON - 10 + 0.5 * RVP</Expression>" +
+                    "<Ranges><StartingRanges><StartingRange>50</StartingRange><StartingRange>0</StartingRange></StartingRanges>" +
+                    "<EndingRanges><EndingRange>110</EndingRange><EndingRange>60</EndingRange></EndingRanges></Ranges></Formula></Formulas>"));
+                pimx.Save(file);
+                s.Service.OpenModel("PimsModel", file);
+                s.Loaded();
+
+                ValidateModelEndedEventArgs ended = s.Run(() => s.Service.ValidateModelAsync(false, false, string.Empty)).ValidateModelArgs;
+
+                Assert.False(ended.ValidateError, ended.ErrorMessage + " " + string.Join(" | ", s.Errors));
+                Assert.Equal("79.75", s.Cell("BLNXXX", 0, "NAP", "MON"));
+                Assert.Equal("109", s.Cell("BLNXXX", 0, "NC4", "MON"));
+            }
+        }
+
+        [Fact]
         public void GenerateModel_ValidatesAndGeneratesTheBaseModel()
         {
             using (ServiceSession s = new ServiceSession().Loaded())
