@@ -18,6 +18,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.AODataServer
 		//  ==============================================
 		private ModelDataHelper modelData;
 		private CancellationTokenSource curCancelSource = null;
+		private User userType;
 		private bool bLoadError;							 
 		private string cABMLoption = "<BML_OPTION_KEY>";
 
@@ -48,6 +49,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.AODataServer
 								  Delegates.ProcessCasesEndedDelegate onProcessCasesEnded, User userType)
 		{
 				modelData = new ModelDataHelper(userType);
+			this.userType = userType;
 
 			this.OnValidateModelCase = onValidateModelCase;
 			this.OnValidateCaseModifications = onValidateCaseModifications;
@@ -192,14 +194,18 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.AODataServer
 		
 		public void OpenModel(string mdlName, string mdlFullPath)
 		{
+			if (modelData == null)
+			{
+				modelData = new ModelDataHelper(userType);
+			}
 			modelData.OpenModel(mdlName, mdlFullPath);
 		}
 
 		public void CloseModel()
 		{
 			// Every later query then traces "Please call OpenModel first." and returns its empty
-			// defaults, and a later async step throws from RegisterEventHandlers; OpenModel itself
-			// would throw a NullReferenceException, since the helper is not recreated here.
+			// defaults, and a later async step throws from RegisterEventHandlers, until OpenModel
+			// creates a new helper.
 			modelData = null;
 			System.GC.Collect();
 		}
@@ -213,9 +219,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.AODataServer
 			var cts = new CancellationTokenSource();
 			var cancelToken = cts.Token;
 			RegisterCurrentTask(cts);
-			// Passing the token to Task.Run means that if cancellation lands before the task
-			// starts, the body never runs, so no ended callback fires and the finally block never
-			// unregisters the source or the handlers.
+			// The token is not passed to Task.Run, so the body runs even if cancellation lands
+			// before the task starts, and the ended callback and finally block still run.
 			Task t = Task.Run(() =>
 			{
 
@@ -247,7 +252,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.AODataServer
 					UnregisterCurrentTask();
 					UnregisterEventHandlers();
 				}
-			}, cts.Token);
+			});
 
 		}
 
@@ -339,7 +344,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.AODataServer
 					UnregisterCurrentTask();
 					UnregisterEventHandlers();
 				}
-			}, cancelToken);
+			});
 		}
 
 		public void ValidateModelAsync(bool bCreateLog, bool bShowLog, string strLogName)
@@ -399,7 +404,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.AODataServer
 					UnregisterCurrentTask();
 					UnregisterEventHandlers();
 				}
-			}, cancelToken);
+			});
 		}
 
 		public void GenerateModelAsync(string[] strModelGen, int nSolution)
@@ -458,7 +463,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.AODataServer
 					UnregisterCurrentTask();
 					UnregisterEventHandlers();
 				}
-			}, cts.Token);
+			});
 		}
 
 		public void ProcessCasesAsync(int[] nCases, string[] strModelGen, int nSolution, bool bValidateOnly, bool bGenerate, bool bSolve, bool bApplyPenalties)
@@ -505,7 +510,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.AODataServer
 					UnregisterCurrentTask();
 					UnregisterEventHandlers();
 				}
-			}, cancelToken);
+			});
 		}
 
 		public void GetTableData(string strTableName, int nCase, out string[][] strArray, out int nRow, out int nCol)

@@ -326,7 +326,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Tests
         }
 
         [Fact]
-        public void StepAfterCloseModel_IsTheContractsFault()
+        public void StepAfterCloseModel_IsTheContractsFaultUntilTheModelIsOpenedAgain()
         {
             using (ServiceSession s = new ServiceSession())
             {
@@ -334,6 +334,10 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Tests
 
                 FaultException<ApplicationException> fault = Assert.Throws<FaultException<ApplicationException>>(() => s.Service.LoadDataAsync(true, false, false));
                 Assert.Equal("Please call OpenModel first.", fault.Detail.Message);
+
+                s.Service.OpenModel("PimsModel", Path.Combine(s.ModelFolder, "PimsModel.pimx"));
+                s.Loaded();
+                Assert.Equal("84", s.Cell("BUY", 0, "BRT", "COST"));
             }
         }
 
