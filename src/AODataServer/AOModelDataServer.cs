@@ -272,6 +272,9 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.AODataServer
 
                         case TaskStatus.RanToCompletion:
                             isProxyCreated = this.createProxyTask.Result;
+
+                            this.createProxyTask.Dispose();
+                            this.createProxyTask = null;
                             break;
 
                         default:
@@ -544,9 +547,16 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.AODataServer
             // so the session stays alive. The loop ends when the stop event fires or the proxy is
             // cleared.
             int sleepTimeoutInSeconds = this.timeoutInSeconds / 2;
-            while (this.proxy != null && !this.stopEvent.WaitOne(sleepTimeoutInSeconds * 1000))
+            try
             {
-                this.proxy.KeepAlive();
+                while (this.proxy != null && !this.stopEvent.WaitOne(sleepTimeoutInSeconds * 1000))
+                {
+                    this.proxy.KeepAlive();
+                }
+            }
+            catch (Exception ex)
+            {
+                Trace.WriteLine(string.Format("Exception caught in AOModelDataClient.SendKeepAlive. {0}", ex));
             }
         }
 
