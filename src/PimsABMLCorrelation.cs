@@ -97,7 +97,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             // the loops below add to fresh collections.
             PimsABMLCorrelation newObj = new PimsABMLCorrelation(this.Name);
 
-            // The slack count is not copied, so the clone keeps the constructor value of zero.
+            // The slack count and the other scalar values are copied from the source.
+            newObj.nSlacks = this.nSlacks;
             newObj.nCoeffs = this.nCoeffs;
             newObj.nCorrIndex = this.nCorrIndex;
             newObj.nCorrType = this.nCorrType;
