@@ -3,6 +3,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 	/// <summary>
 	/// A named crude-unit value, where 1E+30 marks it as not set.
 	/// </summary>
+	[System.Serializable]
 	public class PimsCrudeUnitTagValue
 	{
 		private string tagName;
