@@ -121,6 +121,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 						// yields only A.
 						if (nextSlash > 0 && nextSpace > 0 && nextSlash < nextSpace)
 							nextSpace = nextSlash - 1;
+						else if (nextSpace > 0)
+							nextSpace = nextSpace - 1;
 						if (nextSpace < 0)
 							nextSpace = this.messageText.Length - 1;
 						string strTemp;
