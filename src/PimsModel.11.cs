@@ -701,7 +701,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData {
                                 else {
                                     // A BLNPROP value for the target means its property is given
                                     // directly, so no derived recursion is created for it.
-                                    if (tBlnprop[tRow.Field[0], tCol.Name] != 1e30) {
+                                    if (tBlnprop != null && tBlnprop[tRow.Field[0], tCol.Name] != 1e30) {
                                         tMessage = new PimsMessage("IDS_W054", new string[] { "BLNXXX" }, tRow.Name, tCol.Name, tCol.Name, tRow.Field[0]);
                                         PimsSession.Singleton.PimsMessages.Add(tMessage);
                                     }
@@ -854,7 +854,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData {
         /// </summary>
         public void AugmentEXCLSPG() {
             PimsTable tAssays = Tables["BLNXXX"];
-            PimsTableColumn colSPGAssays = tAssays.Columns["SPG"];
+            PimsTableColumn colSPGAssays = tAssays?.Columns["SPG"];
 
             // A row needs gravity conversion when its quality basis (weight or volume) differs
             // from the model basis.
@@ -873,7 +873,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData {
                                         // Materials that have an SPG recursion or an assay SPG
                                         // value can already be converted, so only the rest are
                                         // excluded.
-                                        if (spgRec == null && tAssays[tCol.Name, colSPGAssays.Name] == 1e30) {
+                                        if (spgRec == null && (colSPGAssays == null || tAssays[tCol.Name, colSPGAssays.Name] == 1e30)) {
                                             if (subT.IsCrudeSubmodel) {
                                                 String str = nameConcat(new string[] { "R", "SPG", tRow.Field[2] });
                                                 if (subT[str, tCol.Name] != 1e30) {
@@ -929,7 +929,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData {
                                 bool tIsWeightSpec = tSpec.WeightQuality;
                                 if (tIsVolumeSpec != tIsWeightSpec) {
                                     PimsRecursion spgRec = GetRecursion("SPG", tRow.Field[2]);
-                                    if (spgRec == null && tAssays[tRow.Field[2], colSPGAssays.Name] == 1e30) {
+                                    if (spgRec == null && (colSPGAssays == null || tAssays[tRow.Field[2], colSPGAssays.Name] == 1e30)) {
                                         // For Z rows, the G and L rows of the same quality and
                                         // material are excluded together.
                                         for (int i = 0; i < 2; i++) {
