@@ -461,7 +461,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 foreach (PimsTableRow aRow in aPt.Rows)
                 {
                     PimsTableRow holdingRow = holdingTable.Rows[aRow.Name];
-                    if (holdingRow == null) { continue; }
+                    if (holdingRow == null || holdingRow.Text != pName) { continue; }
 
                     holdingRow["PRIORITY"] = aRow[aPc];
                     holdingRow["MAX"] = aRow["MAX"];
