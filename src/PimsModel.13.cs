@@ -253,7 +253,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                             strNew += modelName;
 
                         // Copy fields to zBlnspec
-                        rZBlnspec = pBlnspec.Rows[strNew];
+                        rZBlnspec = pZBlnspec.Rows[strNew];
                         if (rZBlnspec == null)
                         {
                             rZBlnspec = pZBlnspec.AddRow(strNew);
@@ -418,7 +418,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                     // model name.
                                                     strNew = rBlnspec.Field[0] + prop.Name + rBlnspec.Field[2];
                                                 }
-                                                PimsTableRow rZBlnspec = pBlnspec.Rows[strNew];
+                                                PimsTableRow rZBlnspec = pZBlnspec.Rows[strNew];
                                                 PimsTableColumn zcol = pZBlnspec.Columns[column.Name];
                                                 if (rZBlnspec == null)
                                                 {
@@ -508,7 +508,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                     {
                                                         strNew = rBlnspec.Field[0] + prop.Name + rBlnspec.Field[2];
                                                     }
-                                                    PimsTableRow rZBlnspec = pBlnspec.Rows[strNew];
+                                                    PimsTableRow rZBlnspec = pZBlnspec.Rows[strNew];
                                                     PimsTableColumn zcol = pZBlnspec.Columns[column.Name];
                                                     if (rZBlnspec == null)
                                                     {
