@@ -54,12 +54,12 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                     {
                                         if (pPCALCRow.Field[0] == pQPOOLsRow.Name && pPCALCRow[thePCALCCol] != PimsTable.EMPTYVAL)
                                         {
-                                            // pPGUESSsRow is reassigned here and is not reset for
-                                            // later columns of the same QPOOL row, so a later
-                                            // column may be tested against the referenced stream's
-                                            // guess row.
-                                            pPGUESSsRow = pPGUESSs.Rows[pPCALCRow.Field[1]];
-                                            if (pPGUESSsRow != null && pPGUESSsRow[theQPOOLColumn.Name] != PimsTable.EMPTYVAL)
+                                            // The referenced stream's guess row is held in its
+                                            // own variable, so later columns of the same QPOOL
+                                            // row are still tested against the pool's own guess
+                                            // row.
+                                            PimsTableRow pRefGuessRow = pPGUESSs.Rows[pPCALCRow.Field[1]];
+                                            if (pRefGuessRow != null && pRefGuessRow[theQPOOLColumn.Name] != PimsTable.EMPTYVAL)
                                             {
                                                 found = true;
                                                 break;
@@ -1006,6 +1006,9 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             }
         }
 
+        // Materials whose VTW lookup through PCALC is currently in progress.
+        private ArrayList m_SPGGuessPath = new ArrayList();
+
         /// <summary>
         /// Get the specgrav from PGUESS (works if the PCALCULATED property does).
         /// Does not warn on anything.
@@ -1049,12 +1052,14 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                         if (pMtrl2 != null)
                         {
                             // We don't have the vtw for that material, go find it recursively.
-                            if (pMtrl2.VTW == PimsTable.EMPTYVAL)
+                            if (pMtrl2.VTW == PimsTable.EMPTYVAL && pMtrl2 != pMtrl && !m_SPGGuessPath.Contains(pMtrl2))
                             {
                                 // The source material's VTW is resolved first through the same
                                 // lookup, so chained PCALC rows are followed through their
-                                // sources.
+                                // sources. A material already on the lookup path is not entered again.
+                                m_SPGGuessPath.Add(pMtrl);
                                 GetSPGfromPGUESS(pMtrl2, dXVTW);
+                                m_SPGGuessPath.Remove(pMtrl);
                             }
 
                             // If we can't retrieve VTW for the target, or don't have a scaling factor then we can't continue
@@ -1079,7 +1084,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                         pPguessRow = PGUESS.Rows[pRow.Field[1]];
 
                         // Does PGUESS have the required column and row, with sparse data?
-                        if (pPguessRow == null || pPguessRow[pUnitsSPGCol] == PimsTable.EMPTYVAL)
+                        if (pPguessRow == null || pPguessRow[pUnitsSPGCol] == PimsTable.EMPTYVAL || pRow["SPG"] == PimsTable.EMPTYVAL)
                         {
                             break;
                         }
