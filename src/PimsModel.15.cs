@@ -620,8 +620,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 			PimsMessage message;
 			List<PimsExpert> newTagList = new List<PimsExpert>();
 			List<PimsExpert> todeleteTagList = new List<PimsExpert>();
-			// Expanded rules are numbered from count + 1, so their keys do not collide with the
-			// original numbers.
+			// Expanded rules are numbered from count + 1, skipping any number already used as a
+			// key, so their keys do not collide with the original numbers.
 			int start = Tags.ExpertTagList.Count + 1;
 			foreach (PimsExpert expertTag in Tags.ExpertTagList)
 			{
@@ -668,6 +668,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 						{
 							string refPeriod = pTag.PeriodName;
 
+							while (Tags.ExpertTagHash.ContainsKey(start.ToString())) start++;
 							PimsExpert tempTag = new PimsExpert(start.ToString());
 							tempTag.Period = refPeriod;
 							start++;
