@@ -541,13 +541,14 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                     PimsTableRow aNewRow;
                     foreach (PimsTableColumn aOrgInteractC in aOrgInteract.Columns)
                     {
+                        aLastProcess = "";
                         foreach (PimsTableRow aOrgInteractR in aOrgInteract.Rows)
                         {
                             if (aOrgInteractR[aOrgInteractC] != PimsConstants.NO_VALUE)
                             {
                                 // A process header row with a zero entry is emitted only when
                                 // Field[0] changes. This assumes the rows for one process are
-                                // adjacent, and aLastProcess is not reset between columns.
+                                // adjacent, and aLastProcess is reset at the start of each column.
                                 if (aLastProcess != aOrgInteractR.Field[0])
                                 {
                                     aRowIndex = nameConcat(aOrgInteractC.Name, aOrgInteractR.Field[0]);
