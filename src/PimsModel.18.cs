@@ -213,7 +213,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 										}
 									}
 								}
-								else
+								else if (oBMLCorr != null)
 								{
 									//resolve important input properties
 									//care must be taken to resolve the input props
@@ -307,16 +307,16 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 										// built for that period. It is cleared at the end of the
 										// method.
 										PeriodContext = period;
-										inProp = nameConcat(inProp, period.PeriodName);
+										string key = nameConcat(inProp, period.PeriodName);
 										// If there are no periods, this loop never runs and no
 										// entry is added.
-										if (!CETOPROP.ContainsKey(inProp))
+										if (!CETOPROP.ContainsKey(key))
 										{
-											CETOPROP.Add(inProp, r1[col]);
+											CETOPROP.Add(key, r1[col]);
 										}
 										else if (same)
 										{
-											CETOPROP[inProp] = r1[col];
+											CETOPROP[key] = r1[col];
 										}
 									}
 								}
