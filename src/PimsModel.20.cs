@@ -561,6 +561,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                     }
                                                     // After the enforced error, the warning below is not
                                                     // also issued for this period.
+                                                    i++;
                                                     continue;
                                                 }
                                             }
@@ -584,6 +585,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                         }
                                     }
                                 }
+
+                                i++;
                             }
                         }
                     }
