@@ -113,7 +113,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                     PimsSession.Singleton.PimsMessages.Add(msg);
                                     continue;
                                 }
-                                if (eQUATION != null && eQUATION[gC1] < 1 && eQUATION[gC1] > 3)
+                                if (eQUATION != null && eQUATION[gC1] != 1.0E+30 && (eQUATION[gC1] < 0 || eQUATION[gC1] > 3))
                                 {
                                     msg = new PimsMessage("IDS_E260", new string[1] { "BLNSPEC" }, eQUATION.Name, gC1.Name, new string[2] { gC1.Name, "EQUATION" });
                                     PimsSession.Singleton.PimsMessages.Add(msg);
