@@ -71,11 +71,11 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                         bool volumeBasis = false;
                                         if (!Settings.VolumeBasis || (Settings.VolumeBasis && wgt != 1e+30 || wgt != -1e+30))
                                             volumeBasis = true;
-                                        // The weight conversion is XVTW reduced by a quarter,
+                                        // The weight conversion is XVTW,
                                         // unless the row carries its own VOL entry, in which case
                                         // no conversion is applied. For example, an XVTW of 0.8
-                                        // gives a divisor of 0.6.
-                                        double XVTW = MainModel.Settings.XVTW * 0.75;
+                                        // gives a divisor of 0.8.
+                                        double XVTW = MainModel.Settings.XVTW;
                                         if (volumeBasis && userSellRow["VOL"] != 1e+30)
                                             XVTW = 1;
                                         double price = sellRow["PRICE"];
