@@ -1280,7 +1280,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                        // swing cut's FVT.
                                        if (qualNameX == "IVT")
                                        {
-                                          valOut = Math.Min(d1, od1);
+                                          valOut = ckrow[kcol] == Constants.UNDEFINED ? d1 : Math.Min(d1, od1);
                                        }
                                        if (qualNameX == "FVT")
                                        {
