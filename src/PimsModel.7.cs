@@ -450,7 +450,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 						// The period's FIX quantity has to fit inside the tank receipt limits.
 						// Each MIN and MAX is clipped to FIX, and the largest MAX is tracked so it
 						// can absorb any shortfall.
-						if(fixx != 0.0)
+						if(fixx != 0.0 && fixx != 1e+30)
 						{
 							double sum0 = -1e+30;
 							PimsTableColumn pcx0 = null;
