@@ -654,11 +654,10 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
 		    for (i = 0; i < TagList.Length; i++) 
             {
-			    // GetTable is assumed to return a table here, even one with no rows; a null would
-			    // throw on the row count.
+			    // GetTable returns null for a missing table, and such a table is skipped here.
 			    t1 = GetTable(TagList[i]);
 
-			    if (t1.Rows.RowList.Count > 0) 
+			    if (t1 != null && t1.Rows.RowList.Count > 0) 
                 {
                     // Any rows in these tables set nRecForm to 1; it is not incremented, so
                     // several filled tables still give 1.
@@ -671,7 +670,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
 		    // Non-linear recursion needs both NONLIN and CURVE to be non-empty, adding 2. With a
 		    // PGUESS row plus both of these, the result is 1 + 2 = 3.
-		    if (t2.Rows.RowList.Count > 0 && t3 != null && t3.Rows.RowList.Count > 0) 
+		    if (t2 != null && t2.Rows.RowList.Count > 0 && t3 != null && t3.Rows.RowList.Count > 0) 
 		    {
 			    nRecForm += 2;
 		    }
