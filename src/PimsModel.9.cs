@@ -33,9 +33,9 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                     t = GetTable("BLNXXX");
                 else
                     t = PINV;
-                // HaveTable is called on t.TableName, so t is assumed never to be null here even
-                // when GetTable finds no BLNXXX.
-                if (HaveTable(t.TableName))
+                // HaveTable is called on t.TableName only after t is checked, since GetTable
+                // returns null when there is no BLNXXX.
+                if (t != null && HaveTable(t.TableName))
                 {
                     foreach (PimsTableColumn tc in t.Columns)
                     {
