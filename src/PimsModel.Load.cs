@@ -1065,12 +1065,12 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                         PimsSetting objSetting = Settings.GetSetting(rowText);
                                         if (objSetting != null)
                                         {
-                                            // Unlike the block layout, a repeated setting within
-                                            // one case calls Dictionary.Add again, which throws.
+                                            // As in the block layout, a repeated setting within
+                                            // one case overwrites the earlier value.
                                             if (valueString != "")
-                                                lastPimsCase.CaseSettings.Add(objSetting, valueString);
+                                                lastPimsCase.CaseSettings[objSetting] = valueString;
                                             else
-                                                lastPimsCase.CaseSettings.Add(objSetting, textValue);
+                                                lastPimsCase.CaseSettings[objSetting] = textValue;
                                         }
                                     }
                                 }
@@ -1096,9 +1096,14 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                 // the base table.
                                 if (objModelCase != null && lastPimsCase.Tables[tableName].Table.Model.ModelName != objModelCase.Model.ModelName)
                                 {
-                                    // Create an override table in the model case
-                                    lastPimsTable = PimsTableFactory.CreatePimsTable(objModelCase.Model, tableName);
-                                    objModelCase.Add(lastPimsTable);
+                                    // Reuse or create an override table in the model case
+                                    if (objModelCase.ModelTables.Contains(tableName))
+                                        lastPimsTable = objModelCase.ModelTables[tableName].Table;
+                                    else
+                                    {
+                                        lastPimsTable = PimsTableFactory.CreatePimsTable(objModelCase.Model, tableName);
+                                        objModelCase.Add(lastPimsTable);
+                                    }
                                 }
                                 else
                                     lastPimsTable = lastPimsCase.Tables[tableName].Table;
