@@ -164,6 +164,11 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
         public PimsModel(string modelTag)
            : base(modelTag)
         {
+            // Dynamic collections.
+            m_Tables = new PimsTableCollection();
+            m_Submodels = new PimsSubmodelCollection();
+            m_keyTable = new Const();
+
             Initialize();
         }
 
