@@ -290,6 +290,10 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                         iRc = 0;
 
                                     }
+                                    else if (bml == null)
+                                    {
+                                        iRc = -1;
+                                    }
                                     else//Standard ABML Carbob correlation
                                     {
                                         iRc = bml.SetBMLInputProperties(dTemp.Length, dTemp);
@@ -446,7 +450,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                     || strCorrName == "CT50BLEND"
                     || strCorrName == "CT90BLEND"
                     || strCorrName == "CD86ONE90BLEND"
-                    || strCorrName == "CD68FROMPERCENTOFF")
+                    || strCorrName == "CD86FROMPERCENTOFF")
             {
                 PimsABMLCorrelation corr = Tags.ABMLCorrs(strCorrName);
                 int nCorrect = (int)Math.Floor(1d * corr.nInProps / 2d);
@@ -621,6 +625,10 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                     if (iBml >= 0)
                     {
                         bml = pXLP.MakeAddBMLCorrelationInstance(iBml);
+                    }
+                    if (bml == null)
+                    {
+                        continue;
                     }
                     // RON from blend comp is being calculated from octane property of blendstock instead of RONINT
                     // That was a problem previoulsy as well and data was removed or zero via xls or xlp calulations
