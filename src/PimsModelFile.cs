@@ -267,9 +267,9 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 }
                 else if (childName == "ExternalModels")
                 {
-                    // This overload only records that the section is present. Its options are read
-                    // by ProcessExternalModelsXml, which only the other overload calls.
-                    Model.m_bExternalModels = true;
+                    // ProcessExternalModelsXml records that the section is present and reads its
+                    // options.
+                    ProcessExternalModelsXml(childNode);
                 }
                 else if (childName == "MimiTables")
                 {
@@ -438,6 +438,12 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                         else
                         {
                             xmlValue = new XElement("Enabled", "0");
+                        }
+                        if (xmlTable.Element("File") != null)
+                        {
+                            xmlTable.Add(new XElement("TableType", System.Convert.ToInt32(kvp.Value.TableType)));
+                            xmlTablesSection.Add(xmlTable);
+                            xmlTable = new XElement("Table", new XElement("Name", tableName));
                         }
                         xmlTable.Add(xmlChild);
                         xmlTable.Add(xmlValue);
