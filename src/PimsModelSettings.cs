@@ -868,10 +868,9 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                     // key.
                     case "DatabaseOutputConnection":
                         DotNetUtil util = new DotNetUtil();
-                        // ToString is called on the stored value, so this throws
-                        // NullReferenceException if the connection setting was never given a
-                        // value.
-                        settingValue = util.EcryptString(settingValue.ToString(), "ENCRYPTION_KEY_PLACEHOLDER");
+                        // A connection setting that was never given a value is written empty.
+                        if (settingValue != null)
+                            settingValue = util.EcryptString(settingValue.ToString(), "ENCRYPTION_KEY_PLACEHOLDER");
                         break;
                     default:
                         break;
@@ -1330,7 +1329,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
         {
             get
             {
-                PimsSetting pimsSetting = (PimsSetting)(settingsHash["UseCplexOn"]);
+                PimsSetting pimsSetting = (PimsSetting)(settingsHash["UseCplex"]);
                 if (pimsSetting != null && pimsSetting.SettingValue != null)
                 {
                     // Setting is on
@@ -1344,7 +1343,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             }
             set
             {
-                PimsSetting pimsSetting = (PimsSetting)(settingsHash["UseCplexOn"]);
+                PimsSetting pimsSetting = (PimsSetting)(settingsHash["UseCplex"]);
                 if (pimsSetting != null)
                 {
                     if (value)
@@ -2700,7 +2699,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 if ((pimsSetting != null && pimsSetting.SettingValue != null) || (pimsSetting2 != null && pimsSetting2.SettingValue != null))
                 {
                     // Setting is on
-                    if (((int)pimsSetting.SettingValue == 1) || ((int)pimsSetting2.SettingValue == 1))
+                    if ((pimsSetting != null && pimsSetting.SettingValue != null && (int)pimsSetting.SettingValue == 1) || (pimsSetting2 != null && pimsSetting2.SettingValue != null && (int)pimsSetting2.SettingValue == 1))
                         return 1;
                     else
                         return 0; // Default value 
