@@ -138,7 +138,7 @@ public partial class PimsModel : PimsGlobalObject {
 			foreach (PimsTableThNormRow it in stattank.Rows) {
 				slice = it.TextValue("TimeSlice");
 				bool found = false;
-				foreach (PimsTableThNormRow it2 in sequence.Rows) {
+				if (sequence != null) foreach (PimsTableThNormRow it2 in sequence.Rows) {
 					if (it2.TextValue("TimeSlice") == slice) {
 						found = true;
 						break;
