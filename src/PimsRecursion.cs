@@ -296,11 +296,12 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
                 if (PCALCedVariable != null)
                 {
-                    // The bounds are mapped through A*x + B. With a negative A the mapped lower
-                    // bound ends up above the mapped upper bound, because no swap is done here,
-                    // unlike in GetRecursivePCALCBounds.
-                    PCALCedVariable.LowerBnd = (lowerBound * PS.PcalcA) + PS.PcalcB;
-                    PCALCedVariable.UpperBnd = (upperBound * PS.PcalcA) + PS.PcalcB;
+                    // The bounds are mapped through A*x + B. With a negative A the mapped ends
+                    // are swapped, as in GetRecursivePCALCBounds.
+                    double mappedLower = (lowerBound * PS.PcalcA) + PS.PcalcB;
+                    double mappedUpper = (upperBound * PS.PcalcA) + PS.PcalcB;
+                    PCALCedVariable.LowerBnd = Math.Min(mappedLower, mappedUpper);
+                    PCALCedVariable.UpperBnd = Math.Max(mappedLower, mappedUpper);
 
                     //Fix any GRG issues with this possibly cross tab based PCALCED reclevel
                     XLPEquation pcalcEquation = pXLP.FindEquationObject(PS.GetPcalcEqnName(Model, nPer));
