@@ -159,13 +159,14 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                     // the name: the first three characters are the quality, the
                                     // next up to three the material. If the rest is "SULAB", the
                                     // quality is "SUL" and the material is "AB". A remainder
-                                    // shorter than three characters throws in Substring.
-                                    pRow.Field.Add(val.Substring(0, 3));
+                                    // shorter than three characters becomes the quality alone.
+                                    int qlen = Math.Min(val.Length, 3);
+                                    pRow.Field.Add(val.Substring(0, qlen));
                                     // This caps the material part at three characters, so any
                                     // characters past the sixth of the remainder are dropped
                                     // rather than carried into the material.
-                                    int charsleft = Math.Min(val.Length - 3, 3);
-                                    pRow.Field.Add(val.Substring(3, charsleft));
+                                    int charsleft = Math.Min(val.Length - qlen, 3);
+                                    pRow.Field.Add(val.Substring(qlen, charsleft));
                                     pRow.Quality.Add(pRow.Field[1]);
                                     pRow.Material.Add(pRow.Field[2]);
                                 }
@@ -231,8 +232,9 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                     }
                                     else
                                     {
-                                        pRow.Field.Add(val.Substring(0, 3));
-                                        pRow.Field.Add(val.Substring(3));
+                                        int qlen = Math.Min(val.Length, 3);
+                                        pRow.Field.Add(val.Substring(0, qlen));
+                                        pRow.Field.Add(val.Substring(qlen));
                                         pRow.Quality.Add(pRow.Field[1]);
                                         pRow.SystemKey.Add(pRow.Field[2]);
                                     }
@@ -564,14 +566,6 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
                     if (blend["SPEC"] != PimsTable.EMPTYVAL)
                     {
-                        // The blend's column is added to BLNSPEC before the search below. If
-                        // AddColumn always appends a missing name, the missing-spec error can
-                        // never be raised.
-                        bspec.AddColumn(blend.Name);
-                    }
-
-                    if (blend["SPEC"] != PimsTable.EMPTYVAL)
-                    {
                         missing = true;
                         foreach (PimsTableColumn bsp in bspec.Columns)
                         {
@@ -589,6 +583,13 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                             PimsSession.Singleton.PimsMessages.Add(pThisError);
                             valid = false;
                         }
+                    }
+
+                    if (blend["SPEC"] != PimsTable.EMPTYVAL)
+                    {
+                        // The blend's column is added to BLNSPEC after the search above, so a
+                        // missing spec is still reported.
+                        bspec.AddColumn(blend.Name);
                     }
                 }
             }

@@ -266,6 +266,27 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Tests
         }
 
         [Fact]
+        public void BlendWithoutItsBLNSPECColumn_FailsValidationWithE270()
+        {
+            using (ServiceSession s = new ServiceSession())
+            {
+                // A broken copy of the BLNSPEC sheet: its URG column renamed, so blend URG has no specifications.
+                string file = Path.Combine(s.ModelFolder, "Blending.xlsx");
+                IAspenWorkbook book = new CommonWorkbook().getWorkbook(file, false);
+                object[,] cells = book.getAspenSheet("BLNSPEC").GetUsedRange();
+                int col = Enumerable.Range(0, cells.GetLength(1)).Single(c => (string)cells[0, c] == "URG");
+                book.getAspenSheet("BLNSPEC").SetCellValue(0, col, "UXX");
+                book.Save(file);
+                s.Loaded();
+
+                ValidateModelEndedEventArgs ended = s.Run(() => s.Service.ValidateModelAsync(false, false, string.Empty)).ValidateModelArgs;
+
+                Assert.True(ended.ValidateError);
+                Assert.Contains(s.Errors, m => m.Contains("E270") && m.Contains("URG"));
+            }
+        }
+
+        [Fact]
         public void CancelDuringLoad_EndsCanceledAndKeepsTheModelLoadedBefore()
         {
             using (ServiceSession s = new ServiceSession().Loaded())
