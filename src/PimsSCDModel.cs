@@ -2618,9 +2618,9 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
               ecpLo = r[c_t95min];
             if (c_t95max != null)
               ecpHi = r[c_t95max];
-            if (c_t90min != null)
+            if (c_t90min != null && r[c_t90min] != PimsModel.NOVALUE)
               ecpLo = r[c_t90min];
-            if (c_t90max != null)
+            if (c_t90max != null && r[c_t90max] != PimsModel.NOVALUE)
               ecpHi = r[c_t90max];
             if (ecpLo != PimsModel.NOVALUE && ecpHi != PimsModel.NOVALUE)
               ecpEst = (ecpLo + ecpHi) / 2.0;
@@ -3009,7 +3009,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 // 25/75 over the two cuts before the first nonzero one.
                 if (intges < 100.0)
                 {
-                  if (itca == 0) {inps[0] = 100.0 - intges;}
+                  if (itca == 0) {inps[0] = inps[0] + (100.0 - intges);}
                   else if (itca == 1) {inps[0] = 100.0 - intges; }
                   else
                   {
