@@ -1946,7 +1946,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 {
                     remColumns.Add(pimsCol);
                 }
-                else if (pimsCol.Period != null)
+                else if (pimsCol.Period.Value != null)
                 {
                     // Columns tagged for any other period are dropped.
                     if (pimsCol.Period.Value != periodTag)
