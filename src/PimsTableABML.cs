@@ -914,6 +914,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 pABmlCorr = m_ParentModel.Tags.AddABML(strBml);
                 pABmlCorr.nCorrIndex = nCorrIndex;
                 pABmlCorr.nCorrType = nCorrType;
+                pABmlCorr.nSlacks = nSlacks;
                 pABmlCorr.nInProps = nInProps;
                 pABmlCorr.nOutProps = nOutProps;
                 pABmlCorr.nCoeffs = nCoeffs;
@@ -1397,7 +1398,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 foreach (PimsABMLCorrelation pAC in m_ParentModel.Tags.ABMLCorrTagList)
                 {
                     strBml = pAC.Name.ToUpper();
-                    if ( strBml == "CRVP" || strBml == "CT10BLEND" || strBml == "CT50BLEND" || strBml == "CT90BLEND" || strBml == "CD86ONE90BLEND" || strBml == "CD68FROMPERCENTOFF" )
+                    if ( strBml == "CRVP" || strBml == "CT10BLEND" || strBml == "CT50BLEND" || strBml == "CT90BLEND" || strBml == "CD86ONE90BLEND" || strBml == "CD86FROMPERCENTOFF" )
                     {
                         // The middle input slot is floor(nInProps / 2); with 7 inputs that is
                         // index 3, with 6 inputs index 3 as well, so odd and even counts both land
@@ -2078,7 +2079,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                                 // new tag.
                                                                 if (pBmlCorr.Offset[i] != 0.0 || pBmlCorr.Scale[i] != 1.0
                                                                     || (pBmlCorr.BlendOffset.ContainsKey(mtl.Name) && pBmlCorr.BlendOffset[mtl.Name][i] != 0.0)
-                                                                    || (pBmlCorr.BlendScale.ContainsKey(mtl.Name) && pBmlCorr.BlendScale[mtl.Name][i] != 0.0)
+                                                                    || (pBmlCorr.BlendScale.ContainsKey(mtl.Name) && pBmlCorr.BlendScale[mtl.Name][i] != 1.0)
                                                                     )
                                                                 {
                                                                     InProp = m_ParentModel.ABMLNewTag(pBmlCorr.InProps[i]);
@@ -2088,7 +2089,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                                     // An empty input slot is skipped, except for the
                                                                     // correlations that take the VOLETOH or mirrored
                                                                     // inputs.
-                                                                    if (strBmlCorr != "CRVP" && strBmlCorr != "CT10BLEND" && strBmlCorr != "CT50BLEND" && strBmlCorr != "CT90BLEND" && strBmlCorr != "CD86ONE90BLEND" && strBmlCorr != "CD68FROMPERCENTOFF")
+                                                                    if (strBmlCorr != "CRVP" && strBmlCorr != "CT10BLEND" && strBmlCorr != "CT50BLEND" && strBmlCorr != "CT90BLEND" && strBmlCorr != "CD86ONE90BLEND" && strBmlCorr != "CD86FROMPERCENTOFF")
                                                                         continue;
                                                                     // For these correlations an empty input slot above
                                                                     // the midpoint takes its name from the lower half.
