@@ -186,7 +186,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                         if (tag == oRow.Text.ToUpper())
                         {
                             //add an ABMLOption record for all options defined in this block
-                            for (int i = oRow.Index; i < this.Rows.RowList.Count; i++)
+                            for (int i = this.Rows.RowList.IndexOf(oRow) + 1; i < this.Rows.RowList.Count; i++)
                             {
                                 PimsTableRow oRow2 = (PimsTableRow)this.Rows.RowList[i];
                                 if (oRow2.Field[0] == this.m_ParentModel.Keys[135])
