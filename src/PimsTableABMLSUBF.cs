@@ -66,13 +66,13 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                     {
                         pRow.Field.Add(rowKey);
                         // The row name is cut into three fields: the key, three characters after
-                        // the key, and three characters from position 4. Generate uses Field[1] as
-                        // the output property and Field[2] as the blend. Names shorter than seven
-                        // characters throw here.
+                        // the key, and the three characters after those. Generate uses Field[1] as
+                        // the output property and Field[2] as the blend. Names shorter than the key
+                        // plus six characters throw here.
                         string str = pRow.Name.Substring(rowKey.Length, 3);
                         pRow.Field.Add(str);
-                        // Position 4 is fixed, so it assumes the key is four characters long.
-                        str = pRow.Name.Substring(4, 3);
+                        // The blend follows the three property characters.
+                        str = pRow.Name.Substring(rowKey.Length + 3, 3);
                         pRow.Field.Add(str);
                         break;
                     }
@@ -259,8 +259,10 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                 // This counts periods from zero, in the same order as
                                 // PeriodTagList, and is passed to recursion variable lookups.
                                 int indexOfGroup = 0;
+                                int periodCount = 0;
                                 foreach (PimsPeriod oPeriod in this.m_ParentModel.Tags.PeriodTagList)
                                 {
+                                    indexOfGroup = periodCount++;
                                     this.m_ParentModel.PeriodContext = oPeriod;
 
                                     //check for the blend+period XLPequation
@@ -359,8 +361,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
                                             // Unless a nonlinearity was built, the rest of this
                                             // period is skipped, including coefficients, inputs
-                                            // and the gain/bias link. indexOfGroup is not advanced
-                                            // on this path.
+                                            // and the gain/bias link. indexOfGroup is set again at
+                                            // the start of the next period.
                                             if (xlpNonLin == null) continue;
 
                                             // Special Ordered Set Type 2, defines variable as a piece wise linear funcion
@@ -509,9 +511,10 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                     if (optTag.ABMLCorrName == corTag.Name.ToUpper() && corTag.Coeffs[i] == optTag.OptionName)
                                                     {
                                                         // When the option has no value for this blend,
-                                                        // TryGetValue sets coefValue to 0, not EMPTYVAL, so
-                                                        // 0 is added as the coefficient.
-                                                        optTag.BlendValue.TryGetValue(oRow.Field[2], out coefValue);
+                                                        // coefValue is reset to EMPTYVAL so the correlation
+                                                        // value is used.
+                                                        if (!optTag.BlendValue.TryGetValue(oRow.Field[2], out coefValue))
+                                                            coefValue = PimsTable.EMPTYVAL;
                                                         break;
                                                     }
                                                 }
@@ -748,9 +751,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                             xlpVarOut2.Value = xlpVarIn.Value * gain;
                                         }
                                     }
-                                    // This is reached on every path except the continue statements
-                                    // above, which leave it behind the period for later recursion
-                                    // lookups.
+                                    // This is not reached after the continue statements above; the
+                                    // next period sets indexOfGroup from periodCount at its start.
                                     indexOfGroup++;
                                 }
                                 // One output match per correlation is enough. After breaking here
