@@ -1314,9 +1314,13 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                 }
                                             }
 
-                                            // This loop has no null check on the BLNMIX column,
-                                            // unlike the weight branch below.
+                                            // A member with no BLNMIX column adds no component
+                                            // terms.
                                             locCol = m_ParentModel.BLNMIX.Columns[locGroup.MemberList[pIndex].ToString()];
+                                            if (locCol == null)
+                                            {
+                                                continue;
+                                            }
                                             foreach (PimsTableRow tabRow2 in locCol.SparseRowEntries)
                                             {
                                                 xlpVar = m_ParentModel.pXLP.MakeAddReturnVariable(m_ParentModel.nameConcat("B", tabRow2.Name, locStr));
@@ -1426,6 +1430,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
                                         locCol = m_ParentModel.BLNMIX.Columns[locMaterial.Name];
 
+                                        if (locCol != null)
                                         foreach (PimsTableRow tabRow2 in locCol.SparseRowEntries)
                                         {
                                             PimsMaterial componentMaterial = m_ParentModel.Tags.Materials(tabRow2.Name);
@@ -1626,10 +1631,9 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                     Double vtwFactor = componentMaterial.VTW;
                                                     if (BLNMIX[tabRow2.Name, "SPG"] != EMPTYVAL)
                                                     {
-                                                        // In the group branch SPG is always multiplied by
-                                                        // XVTW, even for gas components, unlike the material
-                                                        // branch.
-                                                        vtwFactor = m_ParentModel.Settings.XVTW * BLNMIX[tabRow2.Name, "SPG"];
+                                                        // SPG is multiplied by the component's liquid or gas
+                                                        // factor, as in the material branch.
+                                                        vtwFactor = fromVTW * BLNMIX[tabRow2.Name, "SPG"];
                                                     }
                                                     if (pRec == null && spgRecNull == null)
                                                     {
