@@ -724,7 +724,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                 {
                                                     string colName = "COST" + pPerMod.PeriodName;
                                                     double value = pRow[colName];
-                                                    if (value != 1e+30)
+                                                    if (value != 1e+30 && value != -1e+30)
                                                     {
                                                         tstArray.Add(value);
                                                     }
@@ -914,7 +914,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                     {
                                                         string colName = "PRICE" + pPerMod.PeriodName;
                                                         double value = pRow[colName];
-                                                        if (value != 1e+30)
+                                                        if (value != 1e+30 && value != -1e+30)
                                                         {
                                                             tstArray1.Add(value);
                                                         }
@@ -1422,6 +1422,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
                         pReceiveBuy.Fix.Add(pPer.PeriodName, 0);
                         pReceiveBuy.Cost.Add(pPer.PeriodName, 1e30);
+                        pReceiveBuy.Time.Add(pPer.PeriodName, 0);
                     }
                 }
 
