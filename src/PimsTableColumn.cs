@@ -271,10 +271,11 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             set
             {
                 // The single-item properties use slot 0 of the related-variable list. The first
-                // set creates the list, and later sets replace slot 0 without adding.
-                if (relatedXLPVariableCollection == null)
+                // set creates the list if needed and adds to it, and later sets replace slot 0
+                // without adding.
+                if (relatedXLPVariableCollection == null || relatedXLPVariableCollection.Count == 0)
                 {
-                    relatedXLPVariableCollection = new List<XLPVariable>();
+                    if (relatedXLPVariableCollection == null) relatedXLPVariableCollection = new List<XLPVariable>();
                     relatedXLPVariableCollection.Add(value);
                 }
                 else
@@ -284,9 +285,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             }
             get 
             {
-                // Returns null only while the list was never created. If XLPVarCollection created
-                // it empty, indexing slot 0 throws.
-                if (relatedXLPVariableCollection == null)
+                // Returns null while the list was never created or is still empty.
+                if (relatedXLPVariableCollection == null || relatedXLPVariableCollection.Count == 0)
                     return null;
                 else
                     return relatedXLPVariableCollection[0];
@@ -298,9 +298,9 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             set
             {
                 // Same slot-0 scheme as XLPVar, applied to the related equations.
-                if (relatedXLPEquationCollection == null)
+                if (relatedXLPEquationCollection == null || relatedXLPEquationCollection.Count == 0)
                 {
-                    relatedXLPEquationCollection = new List<XLPEquation>();
+                    if (relatedXLPEquationCollection == null) relatedXLPEquationCollection = new List<XLPEquation>();
                     relatedXLPEquationCollection.Add(value);
                 }
                 else
@@ -310,7 +310,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             }
             get
             {
-                if (relatedXLPEquationCollection == null)
+                if (relatedXLPEquationCollection == null || relatedXLPEquationCollection.Count == 0)
                     return null;
                 else
                     return relatedXLPEquationCollection[0];
