@@ -653,7 +653,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                     // material has an SPG recursion. Without one, the
                                                     // material's VTW is used. With one, globalVtw is
                                                     // placed on the recursion variable's column.
-                                                    if(refMod.Settings.VolumeBasis && mat.ISell <= 0)
+                                                    if(refMod.Settings.VolumeBasis && mat != null && mat.ISell <= 0)
                                                     {
                                                         PimsRecursion rec = refMod.GetRecursion(TableConstants.SPG_T, poolRow.Name);
                                                         if (rec == null)
