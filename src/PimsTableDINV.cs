@@ -546,9 +546,9 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 						{
 							conversionFactor = 1.0 / dinvTag.VTW;
 						}
-						// This assumes the volume column exists, because its name is passed to the
-						// message.
-						PimsMessage message = new PimsMessage("IDS_W752",new string[]{TableName},dinvTag.Name,volumeColumn.Name
+						// The volume column name is passed to the message, or the volume key when
+						// the table has no such column.
+						PimsMessage message = new PimsMessage("IDS_W752",new string[]{TableName},dinvTag.Name,volumeColumn != null ? volumeColumn.Name : Model.Keys[43]
 							,new string[]{dinvTag.Name});
 						PimsSession.Singleton.PimsMessages.Add(message);
 					}
@@ -938,7 +938,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 												{
 													linv = Model.pXLP.GetXLPEquation(
 													Model.nameConcat(new string[]{"R",inventrecursion.QualityName,row.Material,period.Name,curDepot}));
-													xExtraInv = inventrecursion.GetXlpVar(Model,period1);
+													xExtraInv = inventrecursion.GetXlpVar(Model,period1-1);
 													// Fixed quality variables need no opening term, so
 													// the right side is set only when the quality can
 													// vary.
@@ -1153,7 +1153,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 												if(inventrecursion.PoolName != row.Material)
 													continue;
 												// Recursion variables here use index period1-1,
-												// while the opening terms above used index period1.
+												// as the opening terms above do.
 												xExtraInv = inventrecursion.GetXlpVar(m_ParentModel, period1-1);
 												if(xExtraInv.LowerBnd != xExtraInv.UpperBnd)
 												{
