@@ -825,8 +825,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                 }
                                                 else
                                                 {
-                                                    // This upper-bound fallback passes pRow.MIN.
-                                                    pimsCase.CaseMgr.AddVarBoundEdit(pVar, (short)ConstraintType.Upper, pRow.MIN);
+                                                    // This upper-bound fallback passes pRow.MAX.
+                                                    pimsCase.CaseMgr.AddVarBoundEdit(pVar, (short)ConstraintType.Upper, pRow.MAX);
                                                 }
                                             }
                                         }
