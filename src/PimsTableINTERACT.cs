@@ -365,7 +365,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                 if (hasSpecOrExcp)
                                 {
                                     rcrsn = m_ParentModel.GetRecursion(qualName, name);
-                                    if (rcrsn != null && xlpBlnd != null && xlpMatl != null)
+                                    if (rcrsn != null && currRcrsn != null && xlpBlnd != null && xlpMatl != null)
                                     {
                                         xlpEqn = m_ParentModel.pXLP.GetXLPEquation(m_ParentModel.nameConcat(
                                             new string[] { "R", qualName, name, pp.PeriodName, m_ParentModel.Name }));
