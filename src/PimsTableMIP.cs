@@ -110,9 +110,12 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                         if (pRow.Name.Substring(0, 4) == "SELL")
                         {
                             pRow.Field.Add(pRow.Name.Substring(0, 4));
-                            // Substring(4, 3) needs at least seven characters. A "SELL" name
-                            // shorter than that throws ArgumentOutOfRangeException.
-                            pRow.Field.Add(pRow.Name.Substring(4, 3));
+                            // Substring(4, 3) needs at least seven characters, so a shorter
+                            // "SELL" name keeps only the first field.
+                            if (pRow.Name.Length >= 7)
+                            {
+                                pRow.Field.Add(pRow.Name.Substring(4, 3));
+                            }
                         }
                         else
                         {
@@ -884,7 +887,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
             //  New deltacap algorithm
 
-            int deltaseq = 1000;
+            int deltaseq = 1000 + groupCounter;
             foreach (PimsTableRow row in Rows)
             {
                 m_ParentModel.PeriodContext = null;
@@ -901,7 +904,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                     if (colINVTBAL != PimsTable.EMPTYVAL || colCITRF != PimsTable.EMPTYVAL)
                     {
                         deltaseq++;
-                        string delidx = deltaseq.ToString().Substring(1, 3);
+                        string delidx = (deltaseq - 1000).ToString().PadLeft(3, '0');
                         XLPVariable varUpDelta = null;
 
                         // Cost is associated with weighting and delta caps
