@@ -532,14 +532,14 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                             {
                                 x[iCol] = Xrow[col];
                                 y[iCol++] = Yrow[col];
-                                // The range is taken from the Y row even though named for X.
-                                if (Yrow[col] > maxValueX)
+                                // The range is taken from the X row.
+                                if (Xrow[col] > maxValueX)
                                 {
-                                    maxValueX = Yrow[col];
+                                    maxValueX = Xrow[col];
                                 }
-                                if (Yrow[col] < minValueX)
+                                if (Xrow[col] < minValueX)
                                 {
-                                    minValueX = Yrow[col];
+                                    minValueX = Xrow[col];
                                 }
                             }
                         }
