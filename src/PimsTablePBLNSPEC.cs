@@ -234,13 +234,13 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 							{
 								foreach (PimsTableRow rowBLNSPEC in Rows)
 								{
-									// Only the first spec row whose quality equals the scale row
-									// name receives the value; other rows for the same quality
-									// keep an empty scale.
+									// Every spec row whose quality equals the scale row name
+									// receives the value, so minimum and maximum rows for the
+									// same quality are both scaled.
 									if(rowBLNSPEC.Field[1] == row.Name)
 									{
 										rowBLNSPEC[colSP] = row[polScaleCol];
-										break;
+										continue;
 									}
 								}
 							}
