@@ -121,10 +121,10 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 {
                     // Field[0] must be a BLNMIX row, and Field[1] a BLNMIX column. A row is
                     // reported once, on the first check it fails.
-                    if (pimsBLNMIX.Rows[pRow.Field[0]] == null)
+                    if (pRow.Field.Count < 2 || pimsBLNMIX.Rows[pRow.Field[0]] == null)
                     {
                         validate = false;
-                        PimsMessage pM = new PimsMessage("IDS_W651", new string[0], pRow.Name, "", pRow.Field[0], "PBONUS");
+                        PimsMessage pM = new PimsMessage("IDS_W651", new string[0], pRow.Name, "", pRow.Field.Count > 0 ? pRow.Field[0] : pRow.Name, "PBONUS");
                         PimsSession.Singleton.PimsMessages.Add(pM);
                         rowDeleteList.Add(pRow);
                     }
@@ -431,11 +431,10 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                             }
                                         }
                                     }
-                                    // This advances only when the period loop body runs; the
-                                    // period loop itself only continues for periods where Q
-                                    // exists.
-                                    periodCount++;
                                 }
+                                // This advances once for every period, whether or not Q
+                                // exists.
+                                periodCount++;
                             }
                         }
                     }
