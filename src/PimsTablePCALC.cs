@@ -227,7 +227,18 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
         public bool CheckCyclic(PimsTableRow pRow1, PimsTableRow pRowOrg, ArrayList rowsDone, ArrayList rowsToTest,
                                 out PimsTableRow pRowBad)
         {
+            return CheckCyclic(pRow1, pRowOrg, rowsDone, rowsToTest, new List<PimsTableRow>(), out pRowBad);
+        }
+
+        private bool CheckCyclic(PimsTableRow pRow1, PimsTableRow pRowOrg, ArrayList rowsDone, ArrayList rowsToTest,
+                                 List<PimsTableRow> rowsExpanded, out PimsTableRow pRowBad)
+        {
             pRowBad = null;
+            if (rowsExpanded.Contains(pRow1))
+            {
+                return false;
+            }
+            rowsExpanded.Add(pRow1);
             // A row is taken off rowsToTest when it is visited, so each row is expanded once per
             // search. Clearing the list on a hit stops the rest of the search.
             if (rowsToTest.Contains(pRow1))
@@ -272,7 +283,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             ArrayList rowsToTestCopy = (ArrayList)rowsToTest.Clone();
             foreach (PimsTableRow pR in rowsToTestCopy)
             {
-                bool cyclic = CheckCyclic(pR, pRowOrg, rowsDone, rowsToTest, out pRowBad);
+                bool cyclic = CheckCyclic(pR, pRowOrg, rowsDone, rowsToTest, rowsExpanded, out pRowBad);
                 if (cyclic)
                 {
                     return true;
