@@ -149,6 +149,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData {
                     {
                         PimsMessage pm = new PimsMessage("IDS_S235_1", new string[0], "", "", new string[0]);
                         PimsSession.Singleton.PimsMessages.Add(pm);
+                        return false;
                     }
                     break;
                 }
@@ -329,9 +330,9 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData {
                 }
             }
             this.ClearDeletedRows();
-            // lostblends is compared with the row count after deleted rows are cleared, so this
-            // only fires when no rows remain and nothing was lost, for example 0 == 0.
-            if (lostblends == Rows.RowList.Count)
+            // The table is rejected when no rows remain after deleted rows are cleared, for
+            // example when every blend was lost.
+            if (Rows.RowList.Count == 0)
             {
                 PimsMessage pm = new PimsMessage("IDS_W116", new string[0], "", "", new string[0]);
                 PimsSession.Singleton.PimsMessages.Add(pm);
