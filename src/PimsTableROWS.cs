@@ -245,11 +245,13 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                 break;
 
                             case 48:
-                                // Unlike the other cases, this one does not check the remainder's
-                                // length, so a remainder shorter than three characters makes
-                                // Substring throw.
-                                pRow.Field.Add(xrow.Substring(0, 3));
-                                pRow.User.Add(pRow.Field[1]);
+                                // Like the other cases, this one checks the remainder's length
+                                // before cutting the tag.
+                                if (xrow.Length >= 3)
+                                {
+                                    pRow.Field.Add(xrow.Substring(0, 3));
+                                    pRow.User.Add(pRow.Field[1]);
+                                }
                                 break;
 
                             case 62:
@@ -677,7 +679,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                     pRow.SystemKey.Value == "EPURC" || pRow.SystemKey.Value == "ESEL" || pRow.SystemKey.Value == "Etnv" ||
                     pRow.SystemKey.Value == "EVBL" || pRow.SystemKey.Value == "eVBL" || pRow.SystemKey.Value == "EWBL" ||
                     pRow.SystemKey.Value == "eWBL" || pRow.SystemKey.Value == "MINOBJ" || pRow.SystemKey.Value == "OBJFN" ||
-                    pRow.SystemKey.Value == "L" || pRow.SystemKey.Value == "G" || pRow.SystemKey.Value == "N" || pRow.SystemKey.Value == "X")
+                    pRow.SystemKey.Value == "L" || pRow.SystemKey.Value == "G" || pRow.SystemKey.Value == "N" || pRow.SystemKey.Value == "X" ||
+                    pRow.SystemKey.Value == "R")
                 {
                     //these are ok rows
                 }
@@ -810,7 +813,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 PimsTable pTable = new PimsTable(Model, "ROWADD");
                 foreach (PimsTableColumn pCol2 in Columns)
                 {
-                    if (pCol2.Name.Length > 4)
+                    if (pCol2.Name.Length >= 7)
                         if (pCol2.Name.Substring(0, 4) == "PURC" || pCol2.Name.Substring(0, 4) == "SELL")
                         {
                             // Columns whose three-character tag is a utility are left untouched.
