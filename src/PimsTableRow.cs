@@ -398,6 +398,10 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                     relatedXLPVariableCollection = new List<XLPVariable>();
                     relatedXLPVariableCollection.Add(value);
                 }
+                else if (relatedXLPVariableCollection.Count == 0)
+                {
+                    relatedXLPVariableCollection.Add(value);
+                }
                 else
                 {
                     relatedXLPVariableCollection[0] = value;
@@ -405,9 +409,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             }
             get
             {
-                // Returns null only while the list was never created. If the collection property
-                // created it empty, indexing slot 0 throws.
-                if (relatedXLPVariableCollection == null)
+                // Returns null while the list was never created or is still empty.
+                if (relatedXLPVariableCollection == null || relatedXLPVariableCollection.Count == 0)
                     return null;
                 else
                     return relatedXLPVariableCollection[0];
@@ -424,6 +427,10 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                     relatedXLPEquationCollection = new List<XLPEquation>();
                     relatedXLPEquationCollection.Add(value);
                 }
+                else if (relatedXLPEquationCollection.Count == 0)
+                {
+                    relatedXLPEquationCollection.Add(value);
+                }
                 else
                 {
                     relatedXLPEquationCollection[0] = value;
@@ -431,7 +438,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             }
             get 
             {
-                if (relatedXLPEquationCollection == null)
+                if (relatedXLPEquationCollection == null || relatedXLPEquationCollection.Count == 0)
                     return null;
                 else
                     return relatedXLPEquationCollection[0];
