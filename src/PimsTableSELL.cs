@@ -465,16 +465,16 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                             SPGRecursion = m_ParentModel.GetRecursion("SPG", AltMat.Name);
                             if (SPGRecursion == null)
                             {
-                                // The volume-based alternate path still writes to Mat's balance
-                                // equation; only the non-volume path writes to AltMat's.
-                                m_ParentModel.NewXLPLinearNonZero(Mat.GetBalanceEqn(m_ParentModel, periodCtr), XVar, 1 / VTW);
+                                // The volume-based alternate path writes to AltMat's balance
+                                // equation, as the non-volume path does.
+                                m_ParentModel.NewXLPLinearNonZero(AltMat.GetBalanceEqn(m_ParentModel, periodCtr), XVar, 1 / VTW);
                             }
                             else
                             {
                                 YVarSPG = SPGRecursion.GetXlpVar(m_ParentModel, periodCtr);
                                 PimsRecursion Inverse = SPGRecursion.GetRecInverse(m_ParentModel);
                                 YVar = Inverse.GetXlpVar(m_ParentModel, periodCtr);
-                                m_ParentModel.AddBilinearTerm(Mat.GetBalanceEqn(m_ParentModel, periodCtr), XVar, YVar, 1 / vtwBasis);
+                                m_ParentModel.AddBilinearTerm(AltMat.GetBalanceEqn(m_ParentModel, periodCtr), XVar, YVar, 1 / vtwBasis);
                             }
                         }
                         else
