@@ -838,12 +838,11 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                 if (mTag.TableReferenceList.Contains("GSUPPLY"))
                                 {
                                     double conversion = -1;
-                                    // This conversion reads subModel, so it assumes the plant is a
-                                    // submodel. A depot row whose global tag is in GSUPPLY with a
-                                    // different IBuy would reach it with subModel null.
+                                    // A depot row has no submodel, so it has no SPG recursion and
+                                    // uses the VTW-based factor.
                                     if (mTag.IBuy > subTag.IBuy)
                                     {
-                                        PimsRecursion r = subModel.GetRecursion("SPG", subTag.Name);
+                                        PimsRecursion r = subModel != null ? subModel.GetRecursion("SPG", subTag.Name) : null;
                                         if (r == null)
                                         {
                                             // First determine if the conversion factor deviated from the submodel standard
@@ -861,7 +860,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                     }
                                     else if (mTag.IBuy < subTag.IBuy)
                                     {
-                                        PimsRecursion r = subModel.GetRecursion("SPG", subTag.Name);
+                                        PimsRecursion r = subModel != null ? subModel.GetRecursion("SPG", subTag.Name) : null;
                                         if (r == null)
                                         {
                                             // First determine if the conversion factor deviated from the submodel standard
@@ -1167,9 +1166,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                             }
                             XLPVariable orcVar = Model.pXLP.FindVariableObject(loc);
                             // The supplementary variable is looked up in the case's model, not in
-                            // Model. rsdLabel keeps its value from the previous row when this row
-                            // is a group, so the lookup can hit an unrelated variable.
-                            XLPVariable rsdVar = pimsCase.PimsModel.pXLP.FindVariableObject(rsdLabel);
+                            // Model. Group rows have no supplementary variable.
+                            XLPVariable rsdVar = rLabel.StartsWith("PURC", false, m_ParentModel.englishCulture) ? pimsCase.PimsModel.pXLP.FindVariableObject(rsdLabel) : null;
 
                             if (orcVar == null)
                             {
