@@ -729,8 +729,12 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
         public PimsTableThNormRow AddRow()
         {
             // New row names follow the count, e.g. a table with 5 rows names the new row "6".
-            // After the gaps left by LoadTable this name can already exist.
+            // If that name is already taken, the next free number is used instead.
             int newRowNo = m_XTableData.Rows.Count+1;
+            while (m_XTableData.Rows[newRowNo.ToString()] != null)
+            {
+                newRowNo++;
+            }
             XDataRow newXRow = m_XTableData.AddRow(newRowNo.ToString());
             PimsTableThNormRow newRow = new PimsTableThNormRow(this,newXRow,newRowNo);
             newXRow.PimsRow = newRow;
@@ -742,8 +746,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
         {
             PimsTableThNormRow outputRow = AddRow();
             // Values are copied by column name, so srcRow must come from a table with the same
-            // columns. DateTime columns are copied through their text value, which the string
-            // AddData overload rejects for non-string columns, so those cells stay empty.
+            // columns. DateTime cells are copied as DateTime values.
             foreach (PimsTableColumn col in Columns)
             {
                 if (col.ColumnDataType == typeof(double))
@@ -756,7 +759,11 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 }
                 else if (col.ColumnDataType == typeof(System.DateTime))
                 {
-                    AddData(outputRow, col.Name, srcRow.TextValue(col.Name));
+                    object dateValue = srcRow.XTableRow[col.Name];
+                    if (dateValue is System.DateTime)
+                    {
+                        AddData(outputRow, col.Name, (System.DateTime)dateValue);
+                    }
                 }
             }
             return outputRow;
