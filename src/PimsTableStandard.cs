@@ -44,7 +44,6 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             int nrow = InputData.GetLength(0);
 
             int cstep = 1;
-            int rstep = 1;
 
             bool CastError = false;
             int ErrCount = 0;
@@ -55,21 +54,21 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             this.AddStringColumn("TEXT");
 
             hasTextCol = true;
-            // When the second header cell is "TEXT", data starts at column 2 and rstep becomes 0;
-            // otherwise rstep 1 shifts past the ROWNAME/TEXT columns added above. In both cases
-            // ColList[j + rstep] lines up with input column j.
+            // When the second header cell is "TEXT", data starts at column 2, otherwise at column 1.
+            // The table column for input column j is recorded in colPos[j] when its column is added.
             if (InputData[0, 1] != null && InputData[0, 1].ToString() == "TEXT")
             {
                 cstep = 2;
-                rstep = 0;
             }
 
             //First Load the columns..
 
+            int[] colPos = new int[ncol];
             for (int j = cstep; j < ncol; j++)
             {
                 if (InputData[0, j] != null)
                 {
+                    colPos[j] = this.m_XTableData.Columns.Count;
                     this.m_XTableData.AddColumn(InputData[0, j].ToString(), typeof(double));
                 }
 
@@ -99,9 +98,9 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                     for (int j = cstep; j < ncol; j++)
                     {
                         // Cells that begin with "*" are treated as comments and left empty;
-                        // ToString().Substring(0,1) throws on an empty string, and that throw is
+                        // an empty string fails conversion below, and that throw is
                         // caught as a cast error.
-                        if (InputData[0, j] != null && InputData[i, j] != null && InputData[i, j].ToString().Substring(0, 1) != "*")
+                        if (InputData[0, j] != null && InputData[i, j] != null && !InputData[i, j].ToString().StartsWith("*"))
                         {
                             try
                             {
@@ -112,17 +111,17 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                     // columns can store them.
                                     InputData[i, j] = DtTemp.ToOADate();
                                 }
-                                if (m_XTableData.Columns.ColList[j + rstep].ColumnType == typeof(double))
-                                    NewRow[m_XTableData.Columns.ColList[j + rstep].Name] = Convert.ToDouble(InputData[i, j]);
-                                else if (m_XTableData.Columns.ColList[j + rstep].ColumnType == typeof(DateTime))
-                                    NewRow[m_XTableData.Columns.ColList[j + rstep].Name] = Convert.ToDateTime(InputData[i, j]);
+                                if (m_XTableData.Columns.ColList[colPos[j]].ColumnType == typeof(double))
+                                    NewRow[m_XTableData.Columns.ColList[colPos[j]].Name] = Convert.ToDouble(InputData[i, j]);
+                                else if (m_XTableData.Columns.ColList[colPos[j]].ColumnType == typeof(DateTime))
+                                    NewRow[m_XTableData.Columns.ColList[colPos[j]].Name] = Convert.ToDateTime(InputData[i, j]);
                                 else
-                                    NewRow[m_XTableData.Columns.ColList[j + rstep].Name] = Convert.ToString(InputData[i, j]);
+                                    NewRow[m_XTableData.Columns.ColList[colPos[j]].Name] = Convert.ToString(InputData[i, j]);
                             }
                             catch
                             {
                                 CastError = true;
-                                string strDesc = "Invalid calculation in " + m_XTableData.TableName + ". Check entry at row " + NewRow.Name + ", column " + m_XTableData.Columns.ColList[j + rstep].Name + ".";
+                                string strDesc = "Invalid calculation in " + m_XTableData.TableName + ". Check entry at row " + NewRow.Name + ", column " + m_XTableData.Columns.ColList[colPos[j]].Name + ".";
                                 ErrCount++;
                                 Excps.Data.Add(ErrCount, strDesc);
                             }

@@ -287,6 +287,34 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Tests
         }
 
         [Fact]
+        public void BlankHeaderColumn_LeavesEachValueUnderItsOwnHeader()
+        {
+            using (ServiceSession s = new ServiceSession())
+            {
+                // The BUY sheet with an empty column inserted before MIN, so MIN and MAX move one column right.
+                string file = Path.Combine(s.ModelFolder, "Supply.xlsx");
+                IAspenWorkbook book = new CommonWorkbook().getWorkbook(file, false);
+                IAspenSheet sheet = book.getAspenSheet("BUY");
+                object[,] cells = sheet.GetUsedRange();
+                int min = Enumerable.Range(0, cells.GetLength(1)).Single(c => (string)cells[0, c] == "MIN");
+                for (int r = 0; r < cells.GetLength(0); r++)
+                {
+                    for (int c = cells.GetLength(1) - 1; c >= min; c--)
+                    {
+                        sheet.SetCellValue(r, c + 1, Convert.ToString(cells[r, c], CultureInfo.InvariantCulture));
+                    }
+                    sheet.SetCellValue(r, min, string.Empty);
+                }
+                book.Save(file);
+
+                s.Loaded();
+
+                Assert.Equal("84", s.Cell("BUY", 0, "BRT", "COST"));
+                Assert.Equal("50", s.Cell("BUY", 0, "BRT", "MAX"));
+            }
+        }
+
+        [Fact]
         public void CancelDuringLoad_EndsCanceledAndKeepsTheModelLoadedBefore()
         {
             using (ServiceSession s = new ServiceSession().Loaded())
