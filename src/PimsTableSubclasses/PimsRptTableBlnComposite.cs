@@ -54,7 +54,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.PimsTableSubclasses
                     // The cast throws InvalidCastException if the table named BLNXXX is not a
                     // PimsTableBLNPROP.
                     PimsTableBLNPROP pmtBlnXXX = (PimsTableBLNPROP)pimsTables.Find(t => t.TableName == "BLNXXX");
-                    pmtBlnXXX.BuildBlnXXXMap();
+                    if (pmtBlnXXX != null)
+                        pmtBlnXXX.BuildBlnXXXMap();
             
                     // Must combine BlnMix options with BlnSpec options 
                     MakeComposite(pimsTables);
@@ -282,6 +283,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.PimsTableSubclasses
                             //For Table BlenOption xxxxx Specs Max row 
                             foreach (PimsTableColumn pmt_col in blnPimsTable.Columns)
                             {
+                                if (pmt_col.Name.Equals("TEXT"))
+                                    continue;
                                 // The lookup uses the bare blend option name, because the table is
                                 // only renamed further down.
                                 double? nMax = pimsBlnSpecRef.GetBlenSpecMax(blnPimsTable.TableName, pmt_col.Name);
