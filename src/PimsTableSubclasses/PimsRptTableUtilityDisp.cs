@@ -359,14 +359,13 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.PimsTableSubclasses
                         bBeginIndex = true;
                     }
 
-                    // Short names get one leading space, so " P/S"; longer names are cut to 4
-                    // characters. A header of 2 characters or fewer stays short and the index
-                    // reads below throw.
+                    // Short names are padded with leading spaces to 4 characters, so " P/S"; longer
+                    // names are cut to 4 characters.
                     if (bBeginIndex)
                     {
                         if (cellText.Length < 4)
                         {
-                            cellText = " " + cellText;
+                            cellText = cellText.PadLeft(4);
                         }
 
                         if (cellText.Length > 4)
