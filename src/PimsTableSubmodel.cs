@@ -20,6 +20,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
         private bool disable;                    // true if submodel is disabled
         private bool crudeSubmodel;              // true if it is a crude submodel - and needs the recursions to be fixed
         private List<PimsSubmodelQuality> qualities;    // Qualities recorded for submodels
+        private List<string> m_PcalcInProgress = new List<string>();    // Materials on the current PCALC lookup chain
         /*******************************************/
 
         public PimsTableSubmodel(PimsModel Model, string PimsTableName, Array Data = null)
@@ -2571,9 +2572,10 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                             {
                                 pVar4 = m_ParentModel.pXLP.GetXLPVariable(m_ParentModel.nameConcat("QSPG", cName, pPer.PeriodName, m_ParentModel.Name));
                                 pVar3 = m_ParentModel.pXLP.GetXLPVariable(m_ParentModel.nameConcat("Q", Model.Keys[173], cName, pPer.PeriodName, m_ParentModel.Name));
-                                // If no SPG was found, zzz is 1e30 and this gives about 1e-30, so
-                                // the test below that looks for 1e30 no longer matches.
-                                zzz = 1 / zzz;              // Invert the SPG
+                                // If no SPG was found, zzz stays 1e30 so the tests below treat it
+                                // as empty.
+                                if (zzz != 1e30)
+                                    zzz = 1 / zzz;              // Invert the SPG
                                 pEquate = Model.pXLP.FindEquationObject(Model.nameConcat(Model.Keys[174], cName, pPer.PeriodName, m_ParentModel.Name));
                                 // Builds the equation SPG times inverse SPG equals 1 once per pool
                                 // and period, so the volume and weight variables stay consistent.
@@ -2808,11 +2810,19 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 {
                     foreach (PimsTableRow iRow in pCol.SparseRowEntries)
                     {
-                        if (iRow.Field[0] == strMat)  // Get other component in the table that we just found
+                        if (iRow.Field[0] == strMat && !m_PcalcInProgress.Contains(iRow.Field[1]))  // Get other component in the table that we just found
                         {
-                            // Recurses through PCALC pairs. A cycle of PCALC rows that refer back
-                            // to each other would recurse without end.
-                            rVal = UpdatePRowValue(strQual, iRow.Field[1]);  // Recursively look for it to get the value!
+                            // Recurses through PCALC pairs. Materials already on the current
+                            // lookup chain are not followed again.
+                            m_PcalcInProgress.Add(strMat);
+                            try
+                            {
+                                rVal = UpdatePRowValue(strQual, iRow.Field[1]);  // Recursively look for it to get the value!
+                            }
+                            finally
+                            {
+                                m_PcalcInProgress.Remove(strMat);
+                            }
                             if (rVal != 1e30 && rVal != 999)
                             {
                                 double consVal = 0;
