@@ -603,8 +603,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
         }
 
         /// <summary>
-        /// Returns the XDataRowEntry object, not its value, unlike the row and column indexers that
-        /// return ObjectValue.
+        /// Returns the cell's ObjectValue, like the row and column indexers.
         /// </summary>
         public object this[string rowName, string colName]
         {
@@ -618,7 +617,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 }
                 if ( row.ColCollection.ContainsKey(colName))
                 {       
-                    object result = row.ColCollection[ colName];
+                    object result = row.ColCollection[ colName].ObjectValue;
                     return result;
                 }
                 return null;
