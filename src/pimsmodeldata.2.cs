@@ -521,9 +521,9 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                     }
                     else
                     {
-                        if (xVal < xMin || Math.Abs(xVal - yMin) <= EPSILON)
+                        if (xVal < xMin || Math.Abs(xVal - xMin) <= EPSILON)
                             return yMin;
-                        if (xVal > xMax || Math.Abs(xVal - yMax) <= EPSILON)
+                        if (xVal > xMax || Math.Abs(xVal - xMax) <= EPSILON)
                             return yMax;
                     }
                     yVal = FindRoot(PropCalc.Name, PropCalc.PropertyExpression, yMin, yMax, xVal);
@@ -909,11 +909,11 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
             pLib.GetNonDefaultSettings(sFileName, "ALL", ref nonDefaultSetting);
 
-            // Convert.ToString of null gives an empty string, not null, so this branch always runs
-            // and an empty result makes doc.Load throw.
+            // Convert.ToString of null gives an empty string, not null, so an empty result is
+            // treated as having no settings to load.
             string sNonDefaultSetting = Convert.ToString(nonDefaultSetting);
 
-            if (sNonDefaultSetting != null)
+            if (!string.IsNullOrEmpty(sNonDefaultSetting))
             {
                 m_modelNonDefSetting = new DataTable("NonDefaultSetting");
                 m_modelNonDefSetting.Columns.AddRange(new DataColumn[]{new DataColumn("Section"),  
