@@ -360,14 +360,14 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.PimsTableSubclasses
                         bBeginIndex = true;
                     }
 
-                    // Short names are padded with one leading space, so 3-character names such as
+                    // Short names are padded with leading spaces to 4 characters, so names such as
                     // "P/S" become " P/S"; names longer than 4 are cut, so "BLND" stays whole and
                     // a submodel name of 6 keeps its first 4 characters.
                     if (bBeginIndex)
                     {
                         if (cellText.Length < 4)
                         {
-                            cellText = " " + cellText;
+                            cellText = cellText.PadLeft(4);
                         }
 
                         if (cellText.Length > 4)
@@ -375,8 +375,6 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.PimsTableSubclasses
                             cellText = cellText.Substring(0, 4);
                         }
 
-                        // A header of 2 characters or fewer is still shorter than 4 after padding,
-                        // which makes these index reads throw.
                         var quart = new Quart<string>(cellText[0].ToString(), cellText[1].ToString(),
                             cellText[2].ToString(), cellText[3].ToString());
                         vertLists.Add(quart);
