@@ -62,7 +62,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             foreach (PimsTableRow pard in pguess.Rows)
             {
                 // An inventory row takes priority. The buy check is then skipped for this pool.
-                if (HaveTable(pinv.TableName) && null != pinv.Rows[pard.Material])
+                if (null != pinv && HaveTable(pinv.TableName) && null != pinv.Rows[pard.Material])
                 {
                     negativePOOL.Add(pard.Material);
                     continue;
@@ -593,7 +593,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                         // B<pool><comp> column. The markers have the same meaning as in the cut
                         // map: -999 means the component's property is recursed, and -998 means it
                         // is calculated from a recursed property.
-                        newSet = blnxxxTable[mixqual, qualName];
+                        newSet = null != blnxxxTable ? blnxxxTable[mixqual, qualName] : 1.0E+30;
                         if (1.0E+30 == newSet)
                         {
                             rowName = nameConcat("R", qualName, mixqual);
@@ -636,7 +636,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             // An inventory joins the range with its own PINV value. The PGUESS value is used when
             // the inventory has no entry. A coefficient of 1 on the RBAL row stops the
             // zero-balance skip from dropping it.
-            if (0 < pinv.Columns.ColumnList.Count)
+            if (null != pinv && 0 < pinv.Columns.ColumnList.Count)
             {
                 foreach (PimsTableRow pard in submodel.Rows)
                 {
@@ -689,7 +689,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                         // range covers every period.
                         if (999.0 == pard[selectedtableColumn])
                         {
-                            newSet = blnxxxTable[selectedtableColumn.Field[1], pic.Name];
+                            newSet = null != blnxxxTable ? blnxxxTable[selectedtableColumn.Field[1], pic.Name] : 1.0E+30;
                             // Transferred qualities are left at 999, so they resolve through their
                             // recursed row, if any.
                             if ((1.0E+30 != newSet) && !(Tags.TransferredQualityList.Contains(
@@ -860,7 +860,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                         }
                         else if (C_WRONG == newSet)
                         {
-                            PimsTableColumn pardc = blnxxxTable.Columns[qualName];
+                            PimsTableColumn pardc = null != blnxxxTable ? blnxxxTable.Columns[qualName] : null;
                             if (null != pardc)
                             {
                                 newSet = blnxxxTable[selectedtableColumn.Field[1], pardc.Name];
