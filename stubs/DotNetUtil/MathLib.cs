@@ -1,6 +1,6 @@
 // Stand-in for the utility library's maths helpers (DotNetUtil assembly,
 // Belnelia.SupplyChain.DotNet.Util): piecewise-linear interpolation in a table of points, used
-// through PimsModel.Interpolate (PimsModel.17.cs) for quality indexes, property curves and BLNXXX
+// through PimsModel.Interpolate (PimsModel.Utilities.cs) for quality indexes, property curves and BLNXXX
 // data.
 //
 // The result is Success for a point inside the table, LessThanMin / GreaterThanMax for a point

@@ -1,8 +1,8 @@
 // Stand-in for the connection to the native property/formula library (ManagedLIB assembly). That
 // library is not part of this build: this stand-in evaluates property formulas with NCalc (so a
 // formula is written in NCalc's syntax, and its arguments are the expression's parameters in order
-// of first appearance) and reads no settings (PimsModel.19.cs GetPropCalcResult, PimsModelFile.cs
-// ProcessFormulasXml, pimsmodeldata.2.cs LoadNonDefaultSetting).
+// of first appearance) and reads no settings (PimsModel.ABMLBounds.cs GetPropCalcResult, PimsModelFile.cs
+// ProcessFormulasXml, PimsModel.PropertyCalc.cs LoadNonDefaultSetting).
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,6 +1,6 @@
 // Stand-in for the model container's file-name builder (PimsModelContainer assembly): the names of
 // the per-case files a model writes beside itself. Callers put the model folder in front
-// (pimsmodeldata.2.cs ReadSolutionFilFile, PimsModel.23.cs WriteExceptionLog). Case 0, the base
+// (PimsModel.PropertyCalc.cs ReadSolutionFilFile, PimsModel.ScdClosedForm.cs WriteExceptionLog). Case 0, the base
 // case, has the plain name; any other case has its number after the base name.
 namespace BelneLia.Psc.PimsModelContainer
 {

@@ -1,6 +1,6 @@
 // Stand-in for the crude-distillation (SCD) model base class (SCDManagedWrapper assembly).
 // PimsSCDModel derives from it and reaches the engine through _scdAccess (PimsSCDModel.cs); the
-// project exposes the same object as PimsSCDModel.ScdWrapper (PimsModel.23.cs).
+// project exposes the same object as PimsSCDModel.ScdWrapper (PimsModel.ScdClosedForm.cs).
 namespace SCDManagedWrapper
 {
     public class CSCDModel

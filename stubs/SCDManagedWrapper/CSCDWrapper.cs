@@ -1,5 +1,5 @@
 // Stand-in for the crude-distillation (SCD) engine behind CSCDModel._scdAccess (SCDManagedWrapper
-// assembly), called by PimsSCDModel.cs and, as PimsSCDModel.ScdWrapper, by PimsModel.23.cs.
+// assembly), called by PimsSCDModel.cs and, as PimsSCDModel.ScdWrapper, by PimsModel.ScdClosedForm.cs.
 // The engine itself (assay blending, cut-point and property calculation) is not part of this
 // build. This stand-in keeps the parts of the configuration it answers from, and generates the
 // closed-form variables it describes in its own XLPManager; it evaluates nothing:
