@@ -117,6 +117,10 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
                     IAspenWorkbook book = workbook.getWorkbook(fileName, true);
                     IAspenSheet sheet = book.getAspenSheet("ERRMSG");
+                    if (sheet == null)
+                    {
+                        return;
+                    }
 
                     // Header columns pair a model and a table label, up to four pairs after the
                     // row name and text.
