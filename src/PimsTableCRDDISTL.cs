@@ -52,12 +52,13 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                         case ByProdYieldCode:
                         case OverflowCode:
                         case PcYieldCode:
-                            // Assumes a second field is present; with a single field this index
-                            // throws, unlike the metal case, which checks the count.
-                            pRow.Utility.Add (pRow.Field[1]);
+                            // Like the metal case, a value is added only when a second field is present.
+                            if (pRow.Field.Count > 1)
+                                pRow.Utility.Add (pRow.Field[1]);
                             break;
                         case CrudeQuantityBblCode:
-                            pRow.Material.Add (pRow.Field[1]);
+                            if (pRow.Field.Count > 1)
+                                pRow.Material.Add (pRow.Field[1]);
                             break;
                     }
                 }
