@@ -43,7 +43,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                     return true;
                 case "XNLP_HOLDINGCOSTONCLOSINGINV":
                     return true;
-                // OPT-1356 Weighting parameters needs to regenerate the model.
+                // Weighting parameters needs to regenerate the model.
                 case "SMALL":
                     return true;
                 case "WSMALL":
@@ -61,10 +61,10 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 case "KEEPLOCL":
                     return true;
 
-                // OPT-2220 Activate SECAs in Pools
+                // Activate SECAs in Pools
                 case "XNLP_GO_USEGLOBALOPTIMIZATIONBOUNDING":
                     return true;
-                // OPT-1549 Enforce Regulatory Bounds
+                // Enforce Regulatory Bounds
                 case "XNLP_ENFORCEREGULATORYBOUNDS":
                     return true;
                 case "XNLP_ALLOWVPOOLZEROPURCHASE":
@@ -1185,7 +1185,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 						data.CrudeMode = tableRow.TextValue(Keys[152]);
 					}
 
-				    // OPT-1621 - Receive Base name with blank space truncates Full Name.
+				    // A Receive base name with a blank space keeps its full name.
 				    //			  Supports PIMS Keyword that may be used as a name prefix.
 
 				    foreach (PimsTableColumn col in receive_table.Columns.ColumnList)

@@ -545,7 +545,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                             if (sOEFF2 != "RVP" && sOEFF2 != "OXY")
                                                             {
                                                                 cOEFFDAT[s8++] = xCOST;
-                                                            } // B/#27390
+                                                            }
                                                         }
                                                         else if (RECID > 3 && RECID < 10)
                                                         {
@@ -1104,7 +1104,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                     // row with no period keeps its full name and an
                                                     // empty period id.
                                                     PimsRFG rFG = this.Tags.AddRFG(SRE.Name, sRFGNAME, gC1.Name, s, sREID, (int)RECID, iXC, iPOOL, iSPEC, cOEFF, cOEFFUNIT, COEFFNUM, cOEFFDAT, xPDAT, xPRAT, xSCAL, xOFFS, xMCAL, xMOFF);
-                                                }   // B#27525
+                                                }
                                             }
                                         }           // for each season
                                     }

@@ -368,7 +368,6 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
         /// </summary>
         public override bool ValidateDuringLoad(int nCase)
         {
-            // Bug# 4027 Start
             if (!MainModel.Settings.ExtendedTags)
             {
                 // Load Case should not be invoked multiple times
@@ -431,7 +430,6 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 // columns are removed.
                 ClearDeletedColumns();
             }
-            // Bug# 4027 End
             return true;
         }
         public override bool Validate()

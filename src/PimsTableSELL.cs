@@ -186,7 +186,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 if (Mat != null && m_ParentModel.Settings.VolumeBasis == false && SellRow["VPRICE"] != EMPTYVAL)
                     PriceBySPG = true;
 
-                // Bug 3669915 Must check if there are conflicting settings with VPRICE versus PRICE
+                // Must check if there are conflicting settings with VPRICE versus PRICE
 
                 bool hasDupePriceParams = false;
 
@@ -257,7 +257,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                     // in the group balance, and periodCtr must still advance.
                     if (Mat == null)
                     {
-                        // Implementing GP-76 Allowing Volume to Sell to a group
+                        // Allowing Volume to Sell to a group
 
                         PimsGroup Group = m_ParentModel.Tags.Groups(SellRow.Name);
                         if (Group != null)
@@ -348,7 +348,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                         // coefficient of 62.5.
                         if (SPGRecursion == null || (Mat.IVol > 0 && hasDupePriceParams))
                         {
-                            if (Mat.IVol > 0 && hasDupePriceParams) //Bug 3669915
+                            if (Mat.IVol > 0 && hasDupePriceParams)
                                 VTW = 1.0;
                             else if (Mat.BlendType == BlendType.Specification)
                             {
