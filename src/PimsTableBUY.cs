@@ -26,17 +26,17 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
         public override void LoadSystemKeys() {
             ArrayList keys = new ArrayList();
 
-            keys.Add(23);// Column.VOL;
-            keys.Add(22);// Column.WGT;
-            keys.Add(11);// Column.SPG;
-            keys.Add(7);// Column.COST;
+            keys.Add(Column.VOL);
+            keys.Add(Column.WGT);
+            keys.Add(Column.SPG);
+            keys.Add(Column.COST);
             keys.Add(18);// Column.API;
             keys.Add(46);// Column.VTW;
 
             keys.Add(43);// Column.PERIOD;
             keys.Add(2);// Column.MIN;
             keys.Add(3);// Column.MAX;
-            keys.Add(15);// Column.GROUP;
+            keys.Add(Column.GROUP);
             keys.Add(21);// Column.TIER;
             keys.Add(30);// Column.FIX;
             keys.Add(9);// Column.DELTABASE;
