@@ -680,9 +680,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                 col.SystemKey.Value = key;
                                 col.ColumnTypeCode = (int)systemColumnKeys[key];
                                 col.Period.Value = col.Name.Substring(key.Length);
-                                // This assumes Field.Add above left the key at index 0 and a slot
-                                // at index 1. The period is the text after the key, so a name
-                                // "MAX3" with key "MAX" gives period "3".
+                                // Field[1] takes the period; writing past the end of Field grows it. It is the text
+                                // after the key, so a name "MAX3" with key "MAX" gives period "3".
                                 col.Field[1] = col.Period.Value;
                                 break;
                             }

@@ -38,7 +38,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             }
 
 			// Assumes at least two tags. A row name without a leading Q or A leaves only one tag,
-			// so Field[1] would be out of range. An empty name already fails in Substring.
+			// so Field[1] reads null. An empty name already fails in Substring.
 			pRow.Quality.Value = pRow.Field[1];
 		}
 

@@ -78,8 +78,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 							pCol.SystemKey.Value = key;
 							pCol.ColumnTypeCode = (int)this.systemColumnKeys[key];
 							pCol.Period.Value = pCol.Name.Substring(key.Length);
-							// Field[1] is set by index, so this relies on the base parse having
-							// left at least two fields; otherwise the indexer throws.
+							// Field[1] takes the period; writing past the end of Field grows it.
 							pCol.Field[1] = pCol.Period.Value;
 							break;
 						}

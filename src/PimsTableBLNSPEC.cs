@@ -3166,7 +3166,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             string msg;
             string locBound;
             string season = "";
-            // A Field.Count below 3 throws here.
+            // Field[2] reads null when the row has fewer than three fields.
             if (pRow.Field[2] != null)
             {
                 season = pRow.Field[2];

@@ -159,8 +159,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                             pCol.SystemKey.Value = okey;
                             pCol.ColumnTypeCode = (int)systemColumnKeys[okey];
                             pCol.Period.Value = pCol.Name.Substring(okey.Length);
-                            // Field[1] is written by index, so this relies on Field already
-                            // holding an entry at index 1 besides the key just added.
+                            // Field[1] takes the period; writing past the end of Field grows it.
                             pCol.Field[1] = pCol.Period.Value;
                             break;
                         }

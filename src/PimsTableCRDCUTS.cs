@@ -77,9 +77,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                 c.SystemKey.Value = key;
                                 c.ColumnTypeCode = (int)systemColumnKeys[key];
                                 c.User.Value = c.Name.Substring (key.Length);
-                                // Field[1] is overwritten after the key was appended, so this
-                                // assumes the column already had one field before the key was
-                                // added.
+                                // Field[1] takes the suffix; writing past the end of Field grows it.
                                 c.Field[1] = c.User.Value;
                                 break;
                             }

@@ -205,9 +205,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                             pCol.SystemKey.Value = key;
                             pCol.ColumnTypeCode = (int)systemColumnKeys[key];
                             pCol.Period.Value = pCol.Name.Substring(key.Length);
-                            // This assigns to Field[1] rather than adding, so it requires the base
-                            // parse to have left at least two entries. Otherwise the indexer
-                            // throws ArgumentOutOfRangeException.
+                            // Field[1] takes the period; writing past the end of Field grows it.
                             pCol.Field[1] = pCol.Period.Value;
                             break;
                         }

@@ -144,9 +144,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 								// The text after the key is the period; for a header of key plus
 								// two characters, those two characters become the period.
 								col.Period.Value = col.Name.Substring(systemKey.Length);						
-								// This assumes the field list already holds a second entry after
-								// adding the key; the indexer writes over it rather than
-								// appending.
+								// Field[1] takes the period; writing past the end of Field grows it.
 								col.Field[1] = col.Period.Value;
 								break;
 							}

@@ -124,8 +124,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                             pCol.SystemKey.Value = sys;
                             pCol.ColumnTypeCode = (int)systemColumnKeys[sys];
                             pCol.Period.Value = pCol.Name.Substring(sys.Length);
-                            // This assumes Field already holds a second slot after the Add above;
-                            // the period overwrites it.
+                            // Field[1] takes the period; writing past the end of Field grows it.
                             pCol.Field[1] = pCol.Period.Value;
                             break;
                         }

@@ -228,8 +228,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                             // The period is whatever follows the key. An exact match returns
                             // earlier, so this suffix is non-empty.
                             pCol.Period.Value = pCol.Name.Substring(key.Length);
-                            // Assigns to index 1, so Field must already hold a second entry at
-                            // this point, or the assignment fails.
+                            // Field[1] takes the period; writing past the end of Field grows it.
                             pCol.Field[1] = pCol.Period.Value; 
                             return;
                         }
