@@ -430,7 +430,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             string crudeUnitName = crudeUnit.Name;
             PimsTable ldZAssay = PimsTableFactory.CreatePimsTable(this, "ASSAYS", null);
             string outAssayName = "ZASS" + crudeUnitName;
-            bool isKludged = false;
+            bool hasOverwrittenValue = false;
             foreach (PimsCrudeUnitTagValue rv in crudeUnit.CrudeCharges)
             {
                string crudeCharge = rv.TagName;
@@ -575,13 +575,13 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                  double val = assayentry[cdcol.Name];
                                  double old = ner[outCol.Name];
                                  // A later assay table that writes a different value into a cell
-                                 // already filled wins. isKludged makes that overlap be reported
+                                 // already filled wins. hasOverwrittenValue makes that overlap be reported
                                  // once per unit.
                                  if (val != Constants.UNDEFINED && val != old)
                                  {
                                     if (old != Constants.UNDEFINED)
                                     {
-                                       isKludged = true;
+                                       hasOverwrittenValue = true;
                                     }
                                     ner[outCol.Name] = val;
                                  }
@@ -604,7 +604,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             }
             fieldList.Clear();
 
-            if (isKludged == true)
+            if (hasOverwrittenValue == true)
             {
                PimsMessage msg = new PimsMessage("IDS_W002", new string[0], "", "", outAssayName);
                PimsSession.Singleton.PimsMessages.Add(msg);
@@ -1056,7 +1056,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                   // Collects the quality rows that each positive swing will need on the target
                   // cut, without duplicates, and adds them before the snapshot so the swing loop
                   // finds them.
-                  ArrayList cmdmy = new ArrayList();
+                  ArrayList extraRowNames = new ArrayList();
                   foreach (PimsTableRow crow in ldSWING.Rows)
                   {
                      cCrack = crow[coutcol];
@@ -1070,16 +1070,16 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                            if (prow.Field[0] == "I" && prow.Field[2] == colKey)
                            {
                               string modOutRowName = nameConcat("I", prow.Field[1], colOut);
-                              if (ldZAssay.Rows[modOutRowName] == null && cmdmy.Contains(modOutRowName) == false)
+                              if (ldZAssay.Rows[modOutRowName] == null && extraRowNames.Contains(modOutRowName) == false)
                               {
-                                 cmdmy.Add(modOutRowName);
+                                 extraRowNames.Add(modOutRowName);
                               }
                            }
                         }
                      }
                   }
 
-                  foreach (string rowExtraName in cmdmy)
+                  foreach (string rowExtraName in extraRowNames)
                   {
                      ldZAssay.AddRow(rowExtraName);
                   }

@@ -117,7 +117,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             PimsTableRow targetrow = null;
             PimsTableRow targetrowbal = null;
             PimsTableRow overrowbal = null;
-            PimsTableColumn tobins = null;
+            PimsTableColumn contributorColumn = null;
 
             // Submodel tables are scanned first and ROWS last. The ROWS table holds column names
             // without a table prefix, so it is handled separately below.
@@ -296,11 +296,11 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                             // of -3.0 with a balance of -2.0 gives 1.5.
                                             bound = bound / newSet;
                                         }
-                                        tobins = submodel.AddColumn(colName);
+                                        contributorColumn = submodel.AddColumn(colName);
                                         if (ffflag[colnum] || cutflag[colnum])
                                         {
                                             //this is a free or cut row so delete it
-                                            targetrow[tobins] = -777.0;
+                                            targetrow[contributorColumn] = -777.0;
                                             continue;
                                         }
                                         // Only a negative balance coefficient, meaning a draw into
@@ -309,7 +309,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                         // disables the bound.
                                         if (1.0E+30 == newSet || 0.0 <= newSet)
                                         {
-                                            targetrow[tobins] = -777.0;
+                                            targetrow[contributorColumn] = -777.0;
                                             continue;
                                         }
                                         rowName = nameConcat("R", crude, pic.Name);
@@ -318,13 +318,13 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                         // that crude's own R row.
                                         if (null != submodel.Rows[rowName])
                                         {
-                                            targetrow[tobins] = -999.0; // create a WARNING 
-                                            targetrowbal[tobins] = -newSet;
+                                            targetrow[contributorColumn] = -999.0; // create a WARNING 
+                                            targetrowbal[contributorColumn] = -newSet;
                                         }
                                         else
                                         {
-                                            targetrow[tobins] = bound;
-                                            targetrowbal[tobins] = -newSet;
+                                            targetrow[contributorColumn] = bound;
+                                            targetrowbal[contributorColumn] = -newSet;
                                             if (null != opidCol)
                                             {
                                                 // When PCALC derives this property from another one
@@ -340,7 +340,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                     rowName = nameConcat("R", crude, pltr.Field[1]);
                                                     if (null != submodel.Rows[rowName])
                                                     {
-                                                        targetrow[tobins] = -998.0;
+                                                        targetrow[contributorColumn] = -998.0;
                                                         break;
                                                     }
                                                 }
@@ -577,18 +577,18 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                     PimsTableColumn pic = blnmixTable.Columns[poolName];
                     if (null == pic)
                         continue;
-                    PimsQuality pimiq = m_Tags.Qualities(qualName);
+                    PimsQuality quality = m_Tags.Qualities(qualName);
                     string balName = "QVBL";
                     // Weight qualities use the weight blend balance, and volume qualities use the
                     // volume blend balance.
-                    if (pimiq.WeightQuality)
+                    if (quality.WeightQuality)
                         balName = "QWBL";
                     pard.Text = nameConcat(balName, poolName);
                     foreach (PimsTableRow mixrow in pic.SparseRowEntries)
                     {
                         string mixqual = mixrow.Name;
                         colName = nameConcat("B", poolName, mixqual);
-                        tobins = submodel.AddColumn(colName);
+                        contributorColumn = submodel.AddColumn(colName);
                         // Each mix component contributes its BLNXXX property through a
                         // B<pool><comp> column. The markers have the same meaning as in the cut
                         // map: -999 means the component's property is recursed, and -998 means it
@@ -629,7 +629,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                         {
                             newSet = 0.0;
                         }
-                        pard[tobins] = newSet;
+                        pard[contributorColumn] = newSet;
                     }
                 }
             }
@@ -654,11 +654,11 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                     }
                     if (1.0E+30 == newSet)
                         continue;
-                    tobins = submodel.AddColumn("PINV");
-                    pard[tobins] = newSet;
+                    contributorColumn = submodel.AddColumn("PINV");
+                    pard[contributorColumn] = newSet;
                     rowName = nameConcat("RBAL", poolName);
                     targetrowbal = submodel.AddRow(rowName);
-                    targetrowbal[tobins] = 1.0;
+                    targetrowbal[contributorColumn] = 1.0;
                 }
             }
 
@@ -813,7 +813,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                             {
                                 pardbc = pcalcb.Columns[qualName];
                             }
-                            bool trictrulesflag = false;
+                            bool sourceRangeFound = false;
                             foreach (PimsTableRow pardrow in pcalc.Rows)
                             {
                                 if (pardrow.Field[0] != selectedtableColumn.Field[1])
@@ -824,7 +824,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                     jrcrdrow = submodel.Rows[rowName];
                                     if ((null != jrcrdrow) && (1.0E+30 != jrcrdrow["QMIN"]))
                                     {
-                                        trictrulesflag = true;
+                                        sourceRangeFound = true;
                                         oldSet = pardrow[pardc];
                                         newSet = 0.0;
                                         if ((null != pardbc) && (1.0E+30 != pardbc[pardrow.Name]))
@@ -835,7 +835,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                     }
                                 }
                             }
-                            if (trictrulesflag)
+                            if (sourceRangeFound)
                             {
                                 // The calc is treated as linear, value = factor x source + offset,
                                 // with the offset taken from PCALCB. For example, a factor of 2
@@ -948,7 +948,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                     continue;
                 int qualcount = 0;
                 int colnum = 0;
-                bool zerob = false;
+                bool boundDisabled = false;
                 foreach (PimsTableColumn selectedtableColumn in pard.SparseColumnEntries)
                 {
                     colnum = selectedtableColumn.Index;
@@ -960,11 +960,11 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                     qualcount++;
                     if (-777.0 == newSet)
                     {
-                        zerob = true;
+                        boundDisabled = true;
                     }
                 }
 
-                if (zerob)
+                if (boundDisabled)
                 {
                     qualcount = -qualcount;
                 }

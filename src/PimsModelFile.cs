@@ -1173,7 +1173,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
                         Array arrayTemp = null;
 
-                        bool sucess = m_pModel.pLib.GetPropertyArgs(sName, sExpress, dblStarts, dblEnds, ref arrayTemp,
+                        bool gotArgs = m_pModel.pLib.GetPropertyArgs(sName, sExpress, dblStarts, dblEnds, ref arrayTemp,
                                                                     ref dblLowMin, ref dblHighMax);
 
                         // Argument labels are read from the first row of the 2-D array that pLib

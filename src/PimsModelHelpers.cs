@@ -1012,18 +1012,18 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                             if (found == false)
                             {
                                 // Check for mismatch
-                                int nones = 0;
+                                int poolMemberCount = 0;
                                 foreach (PimsTableRow j in vpools.Rows)
                                 {
                                     if (vpools[j, i] != 1e+30)
-                                        nones++;
+                                        poolMemberCount++;
                                 }
 
                                 // Counts the pool members that also have a BLNMIX value for this
                                 // material. If some but not all members have one, an error is
                                 // logged and the pool is skipped. If none do, it is skipped
                                 // without a message.
-                                int nonev = 0;
+                                int blendedMemberCount = 0;
                                 foreach (PimsTableRow j in spBkmxx.Rows)
                                 {
                                     if (spBkmxx[j, col2] != 1e+30)
@@ -1033,16 +1033,16 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                         if (tmpRow != null)
                                         {
                                             if (tmpRow[i] != 1e+30) // Make sure it is the virtual pool
-                                                nonev++;
+                                                blendedMemberCount++;
                                         }
                                     }
                                 }
 
                                 //no solution available
-                                if (nonev != 0)
+                                if (blendedMemberCount != 0)
                                 {
 
-                                    if (nonev != nones)
+                                    if (blendedMemberCount != poolMemberCount)
                                     {
                                         PimsMessage msg = new PimsMessage("IDS_E012",
                                             new string[] { }, "", "", new string[] { m.Name, i.Name });
@@ -1171,15 +1171,15 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                         if (found == false)
                         {
                             // Non "GPDEFVALUE" for this column 
-                            int nones = 0;
+                            int poolMemberCount = 0;
                             foreach (PimsTableRow row in vpools.Rows)
                             {
                                 if (row[i] != 1e+30)
-                                    nones++;
+                                    poolMemberCount++;
                             }
 
                             // Non "GPDEFVALUE" for this column 
-                            int nonev = 0;
+                            int consumedMemberCount = 0;
                             foreach (PimsTableRow row in vpools.Rows)
                             {
                                 if (row[i] != 1e+30)
@@ -1199,7 +1199,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                 if ((tmpRow.Field[0] == Keys[42] || tmpRow.Field[0] == Keys[45])
                                                     && tmpRow.Field[1] == row.Name)
                                                 {
-                                                    nonev++;
+                                                    consumedMemberCount++;
                                                 } // If it is my generated
                                             } // Value non zero
                                         } // For each tmpRow 
@@ -1207,11 +1207,11 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                 } // [i] non gpdefvalue
                             } // For each val 
 
-                            if (nonev != 0)
+                            if (consumedMemberCount != 0)
                             {
                                 // Consumption has to be all or nothing: a submodel that takes only
                                 // some of a pool's crudes gets an error and no generated rows.
-                                if (nonev != nones)
+                                if (consumedMemberCount != poolMemberCount)
                                 {
                                     // Pooling choice no given on one of column
                                     PimsMessage msg = new PimsMessage("IDS_E283",
@@ -1363,8 +1363,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             }
             foreach (PimsTableColumn k in vpools.Columns)
             {
-                int nones = 0;
-                int nonev = 0;
+                int poolMemberCount = 0;
+                int targetedMemberCount = 0;
 
                 foreach (PimsTableRow row in vpools.Rows)
                 {
@@ -1376,7 +1376,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                         }
                         else
                         {
-                            nones++;
+                            poolMemberCount++;
                         }
 
                         sellRow = pimsSELL.Rows[row.Name];
@@ -1408,22 +1408,22 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                             }
                             if (found)
                             {
-                                nonev++;
+                                targetedMemberCount++;
                             }
                         }
 
                     }
                 }
 
-                if (nonev != 0)
+                if (targetedMemberCount != 0)
                 {
                     // Links are made only when every counted crude has a nonzero target in every
                     // period. Otherwise an error is logged with both counts.
-                    if (nonev != nones)
+                    if (targetedMemberCount != poolMemberCount)
                     {
                         // Might be workable
                         PimsMessage msg = new PimsMessage("IDS_E608", new string[] { }, "", "",
-                            new string[] { nonev.ToString(), nones.ToString(), k.Name });
+                            new string[] { targetedMemberCount.ToString(), poolMemberCount.ToString(), k.Name });
                         PimsSession.Singleton.PimsMessages.Add(msg);
                     }
                     else // Normal situation 

@@ -2989,17 +2989,17 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                     ++j1;
                   }
                 }
-                double intges = 0.0;
-                int itca = 0;
+                double totalPercent = 0.0;
+                int leadingEmptyCuts = 0;
                 bool first2 = false;
                 int ic = 0;
                 while (ic < its)
                 {
-                  intges = intges + inps[ic];
+                  totalPercent = totalPercent + inps[ic];
                   if (inps[ic] <= 0.0)
                   {
                     if (!first2)
-                      ++itca;
+                      ++leadingEmptyCuts;
                   }
                   else
                     first2 = true;
@@ -3007,14 +3007,14 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 }
                 // Any shortfall from 100 is put on the light end: all of it to the first cut, or
                 // 25/75 over the two cuts before the first nonzero one.
-                if (intges < 100.0)
+                if (totalPercent < 100.0)
                 {
-                  if (itca == 0) {inps[0] = inps[0] + (100.0 - intges);}
-                  else if (itca == 1) {inps[0] = 100.0 - intges; }
+                  if (leadingEmptyCuts == 0) {inps[0] = inps[0] + (100.0 - totalPercent);}
+                  else if (leadingEmptyCuts == 1) {inps[0] = 100.0 - totalPercent; }
                   else
                   {
-                    inps[itca - 2] = (100.0 - intges) * .25;
-                    inps[itca - 1] = (100.0 - intges) * .75;
+                    inps[leadingEmptyCuts - 2] = (100.0 - totalPercent) * .25;
+                    inps[leadingEmptyCuts - 1] = (100.0 - totalPercent) * .75;
                   }
                 }
                 for (ic = 0; ic < its; ++ic)

@@ -264,12 +264,12 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
                 row.Material.Add(row.Field[0]);
                 row.Plant.Add(row.Field[1]);
-                PimsModel planter = Model.Tags.Models(row.Plant.Value);
-                if (planter != null) {
+                PimsModel plantModel = Model.Tags.Models(row.Plant.Value);
+                if (plantModel != null) {
                     // Each GBLNMIX row needs its material in the plant's BLNMIX columns. Otherwise
                     // the row is dropped, since Generate reads that column without a null check.
-                    if (planter.BLNMIX == null || planter.BLNMIX.Columns[row.Material] == null) {
-                        theMessage = new PimsMessage("IDS_W601", new string[] { TABLENAME.GBLNMIX, TABLENAME.BLNMIX, TABLENAME.GROUPS }, row.Name, "", new string[] { row.Material, planter.Name });
+                    if (plantModel.BLNMIX == null || plantModel.BLNMIX.Columns[row.Material] == null) {
+                        theMessage = new PimsMessage("IDS_W601", new string[] { TABLENAME.GBLNMIX, TABLENAME.BLNMIX, TABLENAME.GROUPS }, row.Name, "", new string[] { row.Material, plantModel.Name });
                         PimsSession.Singleton.PimsMessages.Add(theMessage);
                         returnValue = false;
                         row.MarkRowForDelete = true;

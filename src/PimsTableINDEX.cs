@@ -66,7 +66,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
         protected override void AddGlobalTags()
         {
             PimsTableRow lastRow = null;
-            int dectect = 1;
+            int pairPosition = 1;
 
             // Index lists are rebuilt from scratch, so a reload does not duplicate curves.
             m_ParentModel.Tags.QualityIndexList.Clear();
@@ -78,10 +78,10 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
                 // Every second row is marked as the index quality and paired with the row before
                 // it. With an odd count, the last row stays unpaired.
-                if (dectect == 2)
+                if (pairPosition == 2)
                 {
                     pQua.IndexQuality = true;
-                    dectect = 1;
+                    pairPosition = 1;
 
                     PimsQualityIndex pQuaInd = m_ParentModel.Tags.AddQualityIndex(pRow.Quality[0], lastRow.Quality[0], Columns.ColumnList.Count, this);
 
@@ -101,7 +101,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 }
                 else
                 {
-                    dectect = 2;
+                    pairPosition = 2;
                 }
 
                 lastRow = pRow;

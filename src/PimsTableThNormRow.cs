@@ -22,51 +22,51 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
         public bool GetDateTimeValue(out DateTime mergedDT)
         {
             mergedDT = DateTime.Now;
-            bool flag = false;
-            bool flag2 = false;
-            DateTime time = DateTime.Now;
-            DateTime time2 = DateTime.Now;
+            bool hasDate = false;
+            bool hasTime = false;
+            DateTime dateValue = DateTime.Now;
+            DateTime timeValue = DateTime.Now;
             // A column counts only if it is typed DateTime; other types are ignored without error.
             if ((base.xRow.ParentTable.Columns["Date"] != null) && (base.xRow.ParentTable.Columns["Date"].ColumnType == typeof(DateTime)))
             {
-                object obj2 = base.xRow["Date"];
-                if (obj2 != null)
+                object dateCell = base.xRow["Date"];
+                if (dateCell != null)
                 {
-                    time = (DateTime) obj2;
-                    flag = true;
+                    dateValue = (DateTime) dateCell;
+                    hasDate = true;
                 }
             }
             if ((base.xRow.ParentTable.Columns["Time"] != null) && (base.xRow.ParentTable.Columns["Time"].ColumnType == typeof(DateTime)))
             {
-                object obj3 = base.xRow["Time"];
-                if (obj3 != null)
+                object timeCell = base.xRow["Time"];
+                if (timeCell != null)
                 {
-                    time2 = (DateTime) obj3;
-                    flag2 = true;
+                    timeValue = (DateTime) timeCell;
+                    hasTime = true;
                 }
             }
-            if (!flag && !flag2)
+            if (!hasDate && !hasTime)
             {
                 return false;
             }
-            if (flag)
+            if (hasDate)
             {
-                mergedDT = time;
-                if (flag2)
+                mergedDT = dateValue;
+                if (hasTime)
                 {
-                    mergedDT = mergedDT.AddHours((double) -time.Hour);
-                    mergedDT = mergedDT.AddMinutes((double) -time.Minute);
-                    mergedDT = mergedDT.AddSeconds((double) -time.Second);
-                    mergedDT = mergedDT.AddMilliseconds((double) -time.Millisecond);
-                    mergedDT = mergedDT.AddHours((double) time2.Hour);
-                    mergedDT = mergedDT.AddMinutes((double) time2.Minute);
-                    mergedDT = mergedDT.AddSeconds((double) time2.Second);
-                    mergedDT = mergedDT.AddMilliseconds((double) time2.Millisecond);
+                    mergedDT = mergedDT.AddHours((double) -dateValue.Hour);
+                    mergedDT = mergedDT.AddMinutes((double) -dateValue.Minute);
+                    mergedDT = mergedDT.AddSeconds((double) -dateValue.Second);
+                    mergedDT = mergedDT.AddMilliseconds((double) -dateValue.Millisecond);
+                    mergedDT = mergedDT.AddHours((double) timeValue.Hour);
+                    mergedDT = mergedDT.AddMinutes((double) timeValue.Minute);
+                    mergedDT = mergedDT.AddSeconds((double) timeValue.Second);
+                    mergedDT = mergedDT.AddMilliseconds((double) timeValue.Millisecond);
                 }
             }
             else
             {
-                mergedDT = time2;
+                mergedDT = timeValue;
             }
             return true;
         }

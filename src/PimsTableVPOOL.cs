@@ -22,42 +22,42 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
         public override bool Generate()
         {
             string strName;
-            bool flag = false;
-            bool flag2 = true;
-            PimsTableRow row = null;
-            PimsTableRow row2 = null;
-            bool flag3 = base.Generate();
+            bool columnQualifies = false;
+            bool suffixFound = true;
+            PimsTableRow sellRow = null;
+            PimsTableRow vpnotRow = null;
+            bool baseResult = base.Generate();
             if ((base.Rows.RowList.Count == 0) && (base.Columns.ColumnList.Count == 0))
             {
-                return flag3;
+                return baseResult;
             }
             PimsTable table = base.m_ParentModel.GetTable("VPNOT");
             foreach (PimsTableColumn column in base.Columns)
             {
                 // A column qualifies if some row is not in SELL, or is in SELL but VPNOT's SELL
                 // row holds zero or less for the column.
-                flag = false;
+                columnQualifies = false;
                 foreach (PimsTableRow row3 in column.SparseRowEntries)
                 {
-                    row = base.m_ParentModel.SELL.Rows[row3.Name];
-                    if (row != null)
+                    sellRow = base.m_ParentModel.SELL.Rows[row3.Name];
+                    if (sellRow != null)
                     {
                         if (table != null)
                         {
-                            // row2 is never reset for each row, so a value found earlier stays in
+                            // vpnotRow is never reset for each row, so a value found earlier stays in
                             // use when VPNOT is absent.
-                            row2 = table.Rows["SELL"];
+                            vpnotRow = table.Rows["SELL"];
                         }
-                        if ((row2 != null) && (row2[column.Name] <= 0.0))
+                        if ((vpnotRow != null) && (vpnotRow[column.Name] <= 0.0))
                         {
-                            flag = true;
+                            columnQualifies = true;
                             continue;
                         }
                         continue;
                     }
-                    flag = true;
+                    columnQualifies = true;
                 }
-                if (!flag)
+                if (!columnQualifies)
                 {
                     continue;
                 }
@@ -66,15 +66,15 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 // the "Svpl" and "vpl" submodels are skipped.
                 foreach (PimsTableSubmodel submodel in base.m_ParentModel.Submodels)
                 {
-                    flag2 = true;
+                    suffixFound = true;
                     foreach (PimsTableRow row5 in column.SparseRowEntries)
                     {
                         if (submodel.Columns[row5.Name] == null)
                         {
-                            flag2 = false;
+                            suffixFound = false;
                         }
                     }
-                    if ((flag2 && (submodel.TableName != "Svpl")) && (submodel.TableName != "vpl"))
+                    if ((suffixFound && (submodel.TableName != "Svpl")) && (submodel.TableName != "vpl"))
                     {
                         foreach (PimsTableRow row6 in column.SparseRowEntries)
                         {
@@ -96,15 +96,15 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                         }
                         break;
                     }
-                    flag2 = false;
+                    suffixFound = false;
                 }
                 // With no matching submodel, the BLNMIX columns of each row supply the suffix
                 // instead, with the VPNOT "S" + column rows able to exclude a blend.
-                if (!flag2)
+                if (!suffixFound)
                 {
                     foreach (PimsTableRow row7 in column.SparseRowEntries)
                     {
-                        flag2 = false;
+                        suffixFound = false;
                         PimsTableRow row8 = base.m_ParentModel.BLNMIX.Rows[row7.Name];
                         if (row8 != null)
                         {
@@ -113,15 +113,15 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                 XLPEquation equation2;
                                 if (table != null)
                                 {
-                                    row2 = table.Rows[base.m_ParentModel.nameConcat(new string[] { "S", column2.Name.ToLower() })];
-                                    if ((row2 != null) && (row2[column.Name] <= 0.0))
+                                    vpnotRow = table.Rows[base.m_ParentModel.nameConcat(new string[] { "S", column2.Name.ToLower() })];
+                                    if ((vpnotRow != null) && (vpnotRow[column.Name] <= 0.0))
                                     {
                                         continue;
                                     }
                                 }
-                                // flag2 is reset for each row, so each row gets equations for its
+                                // suffixFound is reset for each row, so each row gets equations for its
                                 // first blend that VPNOT does not exclude.
-                                if (flag2)
+                                if (suffixFound)
                                 {
                                     continue;
                                 }
@@ -135,14 +135,14 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                     strName = base.m_ParentModel.nameConcat(new string[] { strName, base.m_ParentModel.Name });
                                     equation2 = base.m_ParentModel.pXLP.MakeAddReturnEquation(strName);
                                     equation2.Type = XLPConstraintType.E_EQ;
-                                    flag2 = true;
+                                    suffixFound = true;
                                 }
                             }
                         }
                     }
                 }
             }
-            return flag3;
+            return baseResult;
         }
 
         /// <summary>
@@ -168,12 +168,12 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             {
                 foreach (PimsTableRow row in base.Rows)
                 {
-                    object obj2 = this.systemRowKeys[row.Field[0]];
-                    if (obj2 != null)
+                    object rowTypeCode = this.systemRowKeys[row.Field[0]];
+                    if (rowTypeCode != null)
                     {
                         row.SystemKey.Value = row.Field[0];
-                        row.RowTypeCode = (int) obj2;
-                        switch (((int) obj2))
+                        row.RowTypeCode = (int) rowTypeCode;
+                        switch (((int) rowTypeCode))
                         {
                             case 0x3f:
                                 break;

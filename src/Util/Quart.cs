@@ -35,18 +35,18 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Util {
         }
 
         public override bool Equals(object obj) {
-            Quart<T> quarted = obj as Quart<T>;
+            Quart<T> other = obj as Quart<T>;
 
-            if (quarted == null) {
+            if (other == null) {
                 return false;
             }
 
             // Throws NullReferenceException when this instance holds a null member, although
             // GetHashCode tolerates nulls.
-            return m_first.Equals(quarted.m_first)
-                && m_second.Equals(quarted.m_second) 
-                && m_third.Equals(quarted.m_third) 
-                && m_fourth.Equals(quarted.m_fourth);
+            return m_first.Equals(other.m_first)
+                && m_second.Equals(other.m_second) 
+                && m_third.Equals(other.m_third) 
+                && m_fourth.Equals(other.m_fourth);
             
         }
 
