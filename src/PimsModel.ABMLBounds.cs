@@ -19,59 +19,59 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             {
                 return;
             }
-            bool flag = false;
+            bool createdXlp = false;
             // When no XLP instance is live, one is created just for this call and destroyed at the
             // end. An instance that already existed is left alive, and the flag records which of
             // the two cases applies.
             if (pXLP == null || pXLP.Ptr == IntPtr.Zero)
             {
-                flag = true;
+                createdXlp = true;
                 pXLP = new XLPManager(ModelName);
             }
             PimsTable xXXTable = GetTable("BLNXXX");
             // AddRow is used rather than a lookup, so both bound rows exist afterwards even if the
             // table did not have them before.
-            PimsTableRow pimsTableRow = xXXTable.AddRow(Keys[23]);
-            PimsTableRow pimsTableRow2 = xXXTable.AddRow(Keys[22]);
-            PimsTableColumn pimsTableColumn = null;
-            PimsTableColumn pimsTableColumn2 = null;
-            double num = 0.0;
+            PimsTableRow minRow = xXXTable.AddRow(Keys[23]);
+            PimsTableRow maxRow = xXXTable.AddRow(Keys[22]);
+            PimsTableColumn inputColumn = null;
+            PimsTableColumn targetColumn = null;
+            double extremeValue = 0.0;
             // 1E+10 is the start value for the minimum search, so any real table entry below it
             // replaces it. Its negative is the start value for the maximum search.
-            double num2 = 10000000000.0;
-            int order = 0;
-            int num3 = 1000;
+            double searchLimit = 10000000000.0;
+            int maxOrder = 0;
+            int minOrder = 1000;
             // Finds the lowest positive Order and the highest Order. Correlations are then
             // processed in ascending Order, so outputs bounded by an earlier correlation already
             // hold values when a later correlation reads them as inputs. Order 0 is never visited
             // unless every Order is 0 or above 1000.
             foreach (PimsABMLCorrelation abmlCorrTag in Tags.ABMLCorrTagList)
             {
-                if (abmlCorrTag.Order > order)
+                if (abmlCorrTag.Order > maxOrder)
                 {
-                    order = abmlCorrTag.Order;
+                    maxOrder = abmlCorrTag.Order;
                 }
-                if (abmlCorrTag.Order > 0 && abmlCorrTag.Order < num3)
+                if (abmlCorrTag.Order > 0 && abmlCorrTag.Order < minOrder)
                 {
-                    num3 = abmlCorrTag.Order;
+                    minOrder = abmlCorrTag.Order;
                 }
             }
-            int num4 = num3;
-            // Each pass handles every correlation whose Order equals num4. Orders that no
+            int passOrder = minOrder;
+            // Each pass handles every correlation whose Order equals passOrder. Orders that no
             // correlation uses just produce a pass that does nothing.
-            while (num4 <= order)
+            while (passOrder <= maxOrder)
             {
                 foreach (PimsABMLCorrelation abmlCorrTag2 in Tags.ABMLCorrTagList)
                 {
-                    if (abmlCorrTag2.Order != num4)
+                    if (abmlCorrTag2.Order != passOrder)
                     {
                         continue;
                     }
-                    string text = abmlCorrTag2.Name.ToUpper();
+                    string corrName = abmlCorrTag2.Name.ToUpper();
                     // These four correlation names are skipped entirely and get no bounds here.
-                    if (!(text == "EPA") && !(text == "CARB") && !(text == "CARB3") && !(text == "CARB3M"))
+                    if (!(corrName == "EPA") && !(corrName == "CARB") && !(corrName == "CARB3") && !(corrName == "CARB3M"))
                     {
-                        int bMLCorrelationIndex = pXLP.GetBMLCorrelationIndex(text);
+                        int bMLCorrelationIndex = pXLP.GetBMLCorrelationIndex(corrName);
                         XLPBMLCorrelation xLPBMLCorrelation = null;
                         // A negative index means the XLP library does not know this correlation.
                         // xLPBMLCorrelation stays null in that case, and the output property type
@@ -83,7 +83,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                         // Only correlations at the lowest Order have their input bounds taken from
                         // the data. Inputs of later correlations are expected to be outputs that
                         // earlier passes have already bounded.
-                        if (num4 == num3)
+                        if (passOrder == minOrder)
                         {
                             for (int i = 0; i < abmlCorrTag2.nInProps; i++)
                             {
@@ -91,53 +91,53 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                 {
                                     continue;
                                 }
-                                pimsTableColumn = xXXTable.AddColumn(abmlCorrTag2.InProps[i]);
+                                inputColumn = xXXTable.AddColumn(abmlCorrTag2.InProps[i]);
                                 // An empty lower bound becomes the smallest real value found in
                                 // that column across all rows. If the column has no real values,
                                 // the bound stays empty.
-                                if (pimsTableRow[pimsTableColumn] == 1E+30 || pimsTableRow[pimsTableColumn] == 999.0)
+                                if (minRow[inputColumn] == 1E+30 || minRow[inputColumn] == 999.0)
                                 {
-                                    num = num2;
-                                    IEnumerator sparseRowEntries = pimsTableColumn.SparseRowEntries.GetEnumerator();
+                                    extremeValue = searchLimit;
+                                    IEnumerator sparseRowEntries = inputColumn.SparseRowEntries.GetEnumerator();
                                     while (sparseRowEntries.MoveNext())
                                     {
-                                        PimsTableRow current = (PimsTableRow)sparseRowEntries.Current;
-                                        if (current[pimsTableColumn] != 1E+30 && current[pimsTableColumn] != 999.0 && num > current[pimsTableColumn])
+                                        PimsTableRow dataRow = (PimsTableRow)sparseRowEntries.Current;
+                                        if (dataRow[inputColumn] != 1E+30 && dataRow[inputColumn] != 999.0 && extremeValue > dataRow[inputColumn])
                                         {
-                                            num = current[pimsTableColumn];
+                                            extremeValue = dataRow[inputColumn];
                                         }
                                     }
-                                    if (num < num2)
+                                    if (extremeValue < searchLimit)
                                     {
-                                        pimsTableRow[pimsTableColumn] = num;
+                                        minRow[inputColumn] = extremeValue;
                                     }
                                 }
                                 // An empty upper bound becomes the largest real value found in the
                                 // column, which mirrors the lower-bound search above.
-                                if (pimsTableRow2[pimsTableColumn] == 1E+30 || pimsTableRow2[pimsTableColumn] == 999.0)
+                                if (maxRow[inputColumn] == 1E+30 || maxRow[inputColumn] == 999.0)
                                 {
-                                    num = 0.0 - num2;
-                                    IEnumerator sparseRowEntries = pimsTableColumn.SparseRowEntries.GetEnumerator();
+                                    extremeValue = 0.0 - searchLimit;
+                                    IEnumerator sparseRowEntries = inputColumn.SparseRowEntries.GetEnumerator();
                                     while (sparseRowEntries.MoveNext())
                                     {
-                                        PimsTableRow current2 = (PimsTableRow)sparseRowEntries.Current;
-                                        if (current2[pimsTableColumn] != 1E+30 && current2[pimsTableColumn] != 999.0 && num < current2[pimsTableColumn])
+                                        PimsTableRow dataRow = (PimsTableRow)sparseRowEntries.Current;
+                                        if (dataRow[inputColumn] != 1E+30 && dataRow[inputColumn] != 999.0 && extremeValue < dataRow[inputColumn])
                                         {
-                                            num = current2[pimsTableColumn];
+                                            extremeValue = dataRow[inputColumn];
                                         }
                                     }
-                                    if (num > 0.0 - num2)
+                                    if (extremeValue > 0.0 - searchLimit)
                                     {
-                                        pimsTableRow2[pimsTableColumn] = num;
+                                        maxRow[inputColumn] = extremeValue;
                                     }
                                 }
                                 // For D86FROMPERCENTOFF, a range that is inverted or has zero
                                 // width is replaced by the full span 0 to 100. Example: min 40 and
                                 // max 40 becomes min 0 and max 100.
-                                if (text == "D86FROMPERCENTOFF" && pimsTableRow2[pimsTableColumn] <= pimsTableRow[pimsTableColumn])
+                                if (corrName == "D86FROMPERCENTOFF" && maxRow[inputColumn] <= minRow[inputColumn])
                                 {
-                                    pimsTableRow[pimsTableColumn] = 0.0;
-                                    pimsTableRow2[pimsTableColumn] = 100.0;
+                                    minRow[inputColumn] = 0.0;
+                                    maxRow[inputColumn] = 100.0;
                                 }
                             }
                         }
@@ -145,7 +145,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                         // which assumes the inputs and outputs are listed in matching positions.
                         // Values of exactly -1E+10 are left out of the minimum and values of
                         // exactly 1E+10 are left out of the maximum.
-                        if (text == "CARBOB")
+                        if (corrName == "CARBOB")
                         {
                             for (int i = 0; i < abmlCorrTag2.nOutProps; i++)
                             {
@@ -153,42 +153,42 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                 {
                                     continue;
                                 }
-                                pimsTableColumn2 = xXXTable.AddColumn(abmlCorrTag2.OutProps[i]);
-                                pimsTableColumn = xXXTable.Columns[abmlCorrTag2.InProps[i]];
-                                if (pimsTableColumn != null && pimsTableColumn2 != null)
+                                targetColumn = xXXTable.AddColumn(abmlCorrTag2.OutProps[i]);
+                                inputColumn = xXXTable.Columns[abmlCorrTag2.InProps[i]];
+                                if (inputColumn != null && targetColumn != null)
                                 {
-                                    double num5 = 1E+30;
-                                    double num6 = -1E+30;
-                                    IEnumerator sparseRowEntries = pimsTableColumn.SparseRowEntries.GetEnumerator();
+                                    double colMin = 1E+30;
+                                    double colMax = -1E+30;
+                                    IEnumerator sparseRowEntries = inputColumn.SparseRowEntries.GetEnumerator();
                                     while (sparseRowEntries.MoveNext())
                                     {
-                                        PimsTableRow current3 = (PimsTableRow)sparseRowEntries.Current;
-                                        if (current3[pimsTableColumn] != 1E+30 && current3[pimsTableColumn] != 999.0)
+                                        PimsTableRow dataRow = (PimsTableRow)sparseRowEntries.Current;
+                                        if (dataRow[inputColumn] != 1E+30 && dataRow[inputColumn] != 999.0)
                                         {
-                                            if (current3[pimsTableColumn] < num5 && current3[pimsTableColumn] != -1E+10)
+                                            if (dataRow[inputColumn] < colMin && dataRow[inputColumn] != -1E+10)
                                             {
-                                                num5 = current3[pimsTableColumn];
+                                                colMin = dataRow[inputColumn];
                                             }
-                                            if (current3[pimsTableColumn] > num6 && current3[pimsTableColumn] != 10000000000.0)
+                                            if (dataRow[inputColumn] > colMax && dataRow[inputColumn] != 10000000000.0)
                                             {
-                                                num6 = current3[pimsTableColumn];
+                                                colMax = dataRow[inputColumn];
                                             }
                                         }
                                     }
                                     // The data minimum is copied only when a real value was found
                                     // and the target bound is still empty.
-                                    if (Math.Abs(num5) != 1E+30 && Math.Abs(num5) != 999.0 && (pimsTableRow[pimsTableColumn2] == 1E+30 || pimsTableRow[pimsTableColumn2] == 999.0))
+                                    if (Math.Abs(colMin) != 1E+30 && Math.Abs(colMin) != 999.0 && (minRow[targetColumn] == 1E+30 || minRow[targetColumn] == 999.0))
                                     {
-                                        pimsTableRow[pimsTableColumn2] = num5;
+                                        minRow[targetColumn] = colMin;
                                     }
-                                    if (Math.Abs(num6) != 1E+30 && Math.Abs(num6) != 999.0 && (pimsTableRow2[pimsTableColumn2] == 1E+30 || pimsTableRow2[pimsTableColumn2] == 999.0))
+                                    if (Math.Abs(colMax) != 1E+30 && Math.Abs(colMax) != 999.0 && (maxRow[targetColumn] == 1E+30 || maxRow[targetColumn] == 999.0))
                                     {
-                                        pimsTableRow2[pimsTableColumn2] = num6;
+                                        maxRow[targetColumn] = colMax;
                                     }
                                 }
                             }
                         }
-                        else if (text == "CARBOB2" || text == "CARBOB3" || text == "RBOB")
+                        else if (corrName == "CARBOB2" || corrName == "CARBOB3" || corrName == "RBOB")
                         {
                             // CARBOB2, CARBOB3 and RBOB use a fixed layout. Outputs 0 to 4 map to
                             // inputs 0 to 4. Output 5 gets the default range 0 to 40. Output 6
@@ -196,143 +196,143 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                             // with range 0 to 40. The next output takes the range of input 6. This
                             // layout relies on OutProps holding at least 8 entries and InProps at
                             // least 7.
-                            int num7 = 0;
-                            for (num7 = 0; num7 < 5; num7++)
+                            int outIndex = 0;
+                            for (outIndex = 0; outIndex < 5; outIndex++)
                             {
-                                if (abmlCorrTag2.OutProps[num7] == null)
+                                if (abmlCorrTag2.OutProps[outIndex] == null)
                                 {
                                     continue;
                                 }
-                                pimsTableColumn2 = xXXTable.AddColumn(abmlCorrTag2.OutProps[num7]);
-                                pimsTableColumn = xXXTable.Columns[abmlCorrTag2.InProps[num7]];
-                                if (pimsTableColumn2 != null && pimsTableColumn != null)
+                                targetColumn = xXXTable.AddColumn(abmlCorrTag2.OutProps[outIndex]);
+                                inputColumn = xXXTable.Columns[abmlCorrTag2.InProps[outIndex]];
+                                if (targetColumn != null && inputColumn != null)
                                 {
-                                    double num8 = 1E+30;
-                                    double num9 = -1E+30;
-                                    IEnumerator sparseRowEntries = pimsTableColumn.SparseRowEntries.GetEnumerator();
+                                    double colMin = 1E+30;
+                                    double colMax = -1E+30;
+                                    IEnumerator sparseRowEntries = inputColumn.SparseRowEntries.GetEnumerator();
                                     while (sparseRowEntries.MoveNext())
                                     {
-                                        PimsTableRow current4 = (PimsTableRow)sparseRowEntries.Current;
-                                        if (current4[pimsTableColumn] != 1E+30 && current4[pimsTableColumn] != 999.0)
+                                        PimsTableRow dataRow = (PimsTableRow)sparseRowEntries.Current;
+                                        if (dataRow[inputColumn] != 1E+30 && dataRow[inputColumn] != 999.0)
                                         {
-                                            if (current4[pimsTableColumn] < num8 && current4[pimsTableColumn] != -1E+10)
+                                            if (dataRow[inputColumn] < colMin && dataRow[inputColumn] != -1E+10)
                                             {
-                                                num8 = current4[pimsTableColumn];
+                                                colMin = dataRow[inputColumn];
                                             }
-                                            if (current4[pimsTableColumn] > num9 && current4[pimsTableColumn] != 10000000000.0)
+                                            if (dataRow[inputColumn] > colMax && dataRow[inputColumn] != 10000000000.0)
                                             {
-                                                num9 = current4[pimsTableColumn];
+                                                colMax = dataRow[inputColumn];
                                             }
                                         }
                                     }
-                                    if (Math.Abs(num8) != 1E+30 && Math.Abs(num8) != 999.0 && (pimsTableRow[pimsTableColumn2] == 1E+30 || pimsTableRow[pimsTableColumn2] == 999.0))
+                                    if (Math.Abs(colMin) != 1E+30 && Math.Abs(colMin) != 999.0 && (minRow[targetColumn] == 1E+30 || minRow[targetColumn] == 999.0))
                                     {
-                                        pimsTableRow[pimsTableColumn2] = num8;
+                                        minRow[targetColumn] = colMin;
                                     }
-                                    if (Math.Abs(num9) != 1E+30 && Math.Abs(num9) != 999.0 && (pimsTableRow2[pimsTableColumn2] == 1E+30 || pimsTableRow2[pimsTableColumn2] == 999.0))
+                                    if (Math.Abs(colMax) != 1E+30 && Math.Abs(colMax) != 999.0 && (maxRow[targetColumn] == 1E+30 || maxRow[targetColumn] == 999.0))
                                     {
-                                        pimsTableRow2[pimsTableColumn2] = num9;
+                                        maxRow[targetColumn] = colMax;
                                     }
                                 }
                             }
-                            // After the loop, num7 is 5. num10 keeps the input index (5) that is
+                            // After the loop, outIndex is 5. inIndex keeps the input index (5) that is
                             // shared by the next range-copied output.
-                            int num10 = num7;
-                            pimsTableColumn2 = xXXTable.AddColumn(abmlCorrTag2.OutProps[num7]);
-                            if (pimsTableColumn2 != null)
+                            int inIndex = outIndex;
+                            targetColumn = xXXTable.AddColumn(abmlCorrTag2.OutProps[outIndex]);
+                            if (targetColumn != null)
                             {
-                                if (pimsTableRow[pimsTableColumn2] == 1E+30 || pimsTableRow[pimsTableColumn2] == 999.0)
+                                if (minRow[targetColumn] == 1E+30 || minRow[targetColumn] == 999.0)
                                 {
-                                    pimsTableRow[pimsTableColumn2] = 0.0;
+                                    minRow[targetColumn] = 0.0;
                                 }
-                                if (pimsTableRow2[pimsTableColumn2] == 1E+30 || pimsTableRow2[pimsTableColumn2] == 999.0)
+                                if (maxRow[targetColumn] == 1E+30 || maxRow[targetColumn] == 999.0)
                                 {
-                                    pimsTableRow2[pimsTableColumn2] = 40.0;
+                                    maxRow[targetColumn] = 40.0;
                                 }
                             }
-                            // The output after the 0 to 40 slot reuses input num10, which is still
+                            // The output after the 0 to 40 slot reuses input inIndex, which is still
                             // 5, so two outputs share one input position.
-                            num7++;
-                            pimsTableColumn2 = xXXTable.AddColumn(abmlCorrTag2.OutProps[num7]);
-                            pimsTableColumn = xXXTable.Columns[abmlCorrTag2.InProps[num10]];
-                            if (pimsTableColumn2 != null && pimsTableColumn != null)
+                            outIndex++;
+                            targetColumn = xXXTable.AddColumn(abmlCorrTag2.OutProps[outIndex]);
+                            inputColumn = xXXTable.Columns[abmlCorrTag2.InProps[inIndex]];
+                            if (targetColumn != null && inputColumn != null)
                             {
-                                double num11 = 1E+30;
-                                double num12 = -1E+30;
-                                IEnumerator sparseRowEntries = pimsTableColumn.SparseRowEntries.GetEnumerator();
+                                double colMin = 1E+30;
+                                double colMax = -1E+30;
+                                IEnumerator sparseRowEntries = inputColumn.SparseRowEntries.GetEnumerator();
                                 while (sparseRowEntries.MoveNext())
                                 {
-                                    PimsTableRow current5 = (PimsTableRow)sparseRowEntries.Current;
-                                    if (current5[pimsTableColumn] != 1E+30 && current5[pimsTableColumn] != 999.0)
+                                    PimsTableRow dataRow = (PimsTableRow)sparseRowEntries.Current;
+                                    if (dataRow[inputColumn] != 1E+30 && dataRow[inputColumn] != 999.0)
                                     {
-                                        if (current5[pimsTableColumn] < num11 && current5[pimsTableColumn] != -1E+10)
+                                        if (dataRow[inputColumn] < colMin && dataRow[inputColumn] != -1E+10)
                                         {
-                                            num11 = current5[pimsTableColumn];
+                                            colMin = dataRow[inputColumn];
                                         }
-                                        if (current5[pimsTableColumn] > num12 && current5[pimsTableColumn] != 10000000000.0)
+                                        if (dataRow[inputColumn] > colMax && dataRow[inputColumn] != 10000000000.0)
                                         {
-                                            num12 = current5[pimsTableColumn];
+                                            colMax = dataRow[inputColumn];
                                         }
                                     }
                                 }
-                                if (Math.Abs(num11) != 1E+30 && Math.Abs(num11) != 999.0 && (pimsTableRow[pimsTableColumn2] == 1E+30 || pimsTableRow[pimsTableColumn2] == 999.0))
+                                if (Math.Abs(colMin) != 1E+30 && Math.Abs(colMin) != 999.0 && (minRow[targetColumn] == 1E+30 || minRow[targetColumn] == 999.0))
                                 {
-                                    pimsTableRow[pimsTableColumn2] = num11;
+                                    minRow[targetColumn] = colMin;
                                 }
-                                if (Math.Abs(num12) != 1E+30 && Math.Abs(num12) != 999.0 && (pimsTableRow2[pimsTableColumn2] == 1E+30 || pimsTableRow2[pimsTableColumn2] == 999.0))
+                                if (Math.Abs(colMax) != 1E+30 && Math.Abs(colMax) != 999.0 && (maxRow[targetColumn] == 1E+30 || maxRow[targetColumn] == 999.0))
                                 {
-                                    pimsTableRow2[pimsTableColumn2] = num12;
+                                    maxRow[targetColumn] = colMax;
                                 }
                             }
-                            num7++;
-                            if (text == "CARBOB2" || text == "CARBOB3")
+                            outIndex++;
+                            if (corrName == "CARBOB2" || corrName == "CARBOB3")
                             {
-                                pimsTableColumn2 = xXXTable.AddColumn(abmlCorrTag2.OutProps[num7]);
-                                if (pimsTableColumn2 != null)
+                                targetColumn = xXXTable.AddColumn(abmlCorrTag2.OutProps[outIndex]);
+                                if (targetColumn != null)
                                 {
-                                    if (pimsTableRow[pimsTableColumn2] == 1E+30 || pimsTableRow[pimsTableColumn2] == 999.0)
+                                    if (minRow[targetColumn] == 1E+30 || minRow[targetColumn] == 999.0)
                                     {
-                                        pimsTableRow[pimsTableColumn2] = 0.0;
+                                        minRow[targetColumn] = 0.0;
                                     }
-                                    if (pimsTableRow2[pimsTableColumn2] == 1E+30 || pimsTableRow2[pimsTableColumn2] == 999.0)
+                                    if (maxRow[targetColumn] == 1E+30 || maxRow[targetColumn] == 999.0)
                                     {
-                                        pimsTableRow2[pimsTableColumn2] = 40.0;
+                                        maxRow[targetColumn] = 40.0;
                                     }
                                 }
-                                num7++;
+                                outIndex++;
                             }
-                            // The final output maps to input num10 + 1, which is 6, whichever of
+                            // The final output maps to input inIndex + 1, which is 6, whichever of
                             // the three names is being processed.
-                            num10++;
-                            pimsTableColumn2 = xXXTable.AddColumn(abmlCorrTag2.OutProps[num7]);
-                            pimsTableColumn = xXXTable.Columns[abmlCorrTag2.InProps[num10]];
-                            if (pimsTableColumn2 != null && pimsTableColumn != null)
+                            inIndex++;
+                            targetColumn = xXXTable.AddColumn(abmlCorrTag2.OutProps[outIndex]);
+                            inputColumn = xXXTable.Columns[abmlCorrTag2.InProps[inIndex]];
+                            if (targetColumn != null && inputColumn != null)
                             {
-                                double num13 = 1E+30;
-                                double num14 = -1E+30;
-                                IEnumerator sparseRowEntries = pimsTableColumn.SparseRowEntries.GetEnumerator();
+                                double colMin = 1E+30;
+                                double colMax = -1E+30;
+                                IEnumerator sparseRowEntries = inputColumn.SparseRowEntries.GetEnumerator();
                                 while (sparseRowEntries.MoveNext())
                                 {
-                                    PimsTableRow current6 = (PimsTableRow)sparseRowEntries.Current;
-                                    if (current6[pimsTableColumn] != 1E+30 && current6[pimsTableColumn] != 999.0)
+                                    PimsTableRow dataRow = (PimsTableRow)sparseRowEntries.Current;
+                                    if (dataRow[inputColumn] != 1E+30 && dataRow[inputColumn] != 999.0)
                                     {
-                                        if (current6[pimsTableColumn] < num13 && current6[pimsTableColumn] != -1E+10)
+                                        if (dataRow[inputColumn] < colMin && dataRow[inputColumn] != -1E+10)
                                         {
-                                            num13 = current6[pimsTableColumn];
+                                            colMin = dataRow[inputColumn];
                                         }
-                                        if (current6[pimsTableColumn] > num14 && current6[pimsTableColumn] != 10000000000.0)
+                                        if (dataRow[inputColumn] > colMax && dataRow[inputColumn] != 10000000000.0)
                                         {
-                                            num14 = current6[pimsTableColumn];
+                                            colMax = dataRow[inputColumn];
                                         }
                                     }
                                 }
-                                if (Math.Abs(num13) != 1E+30 && Math.Abs(num13) != 999.0 && (pimsTableRow[pimsTableColumn2] == 1E+30 || pimsTableRow[pimsTableColumn2] == 999.0))
+                                if (Math.Abs(colMin) != 1E+30 && Math.Abs(colMin) != 999.0 && (minRow[targetColumn] == 1E+30 || minRow[targetColumn] == 999.0))
                                 {
-                                    pimsTableRow[pimsTableColumn2] = num13;
+                                    minRow[targetColumn] = colMin;
                                 }
-                                if (Math.Abs(num14) != 1E+30 && Math.Abs(num14) != 999.0 && (pimsTableRow2[pimsTableColumn2] == 1E+30 || pimsTableRow2[pimsTableColumn2] == 999.0))
+                                if (Math.Abs(colMax) != 1E+30 && Math.Abs(colMax) != 999.0 && (maxRow[targetColumn] == 1E+30 || maxRow[targetColumn] == 999.0))
                                 {
-                                    pimsTableRow2[pimsTableColumn2] = num14;
+                                    maxRow[targetColumn] = colMax;
                                 }
                             }
                             // Only the exact name CARBOB2 is matched here, case-sensitively,
@@ -342,137 +342,137 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                             // 7 onward get no upper bound at all.
                             if (abmlCorrTag2.Name == "CARBOB2" && abmlCorrTag2.nSlacks > 0)
                             {
-                                int num15 = 0;
-                                int num16 = abmlCorrTag2.nInProps - abmlCorrTag2.nSlacks;
-                                while (num16 < abmlCorrTag2.nInProps)
+                                int slackPosition = 0;
+                                int slackInIndex = abmlCorrTag2.nInProps - abmlCorrTag2.nSlacks;
+                                while (slackInIndex < abmlCorrTag2.nInProps)
                                 {
-                                    if (abmlCorrTag2.InProps[num16] != null)
+                                    if (abmlCorrTag2.InProps[slackInIndex] != null)
                                     {
-                                        pimsTableColumn2 = xXXTable.AddColumn(abmlCorrTag2.InProps[num16]);
-                                        if (pimsTableColumn2 != null)
+                                        targetColumn = xXXTable.AddColumn(abmlCorrTag2.InProps[slackInIndex]);
+                                        if (targetColumn != null)
                                         {
-                                            if (pimsTableRow[pimsTableColumn2] == 1E+30 || pimsTableRow[pimsTableColumn2] == 999.0)
+                                            if (minRow[targetColumn] == 1E+30 || minRow[targetColumn] == 999.0)
                                             {
-                                                pimsTableRow[pimsTableColumn2] = 0.0;
+                                                minRow[targetColumn] = 0.0;
                                             }
-                                            if (pimsTableRow2[pimsTableColumn2] == 1E+30 || pimsTableRow2[pimsTableColumn2] == 999.0)
+                                            if (maxRow[targetColumn] == 1E+30 || maxRow[targetColumn] == 999.0)
                                             {
-                                                switch (num15)
+                                                switch (slackPosition)
                                                 {
                                                     case 0:
-                                                        pimsTableRow2[pimsTableColumn2] = 100.0;
+                                                        maxRow[targetColumn] = 100.0;
                                                         break;
                                                     case 1:
-                                                        pimsTableRow2[pimsTableColumn2] = 220.0;
+                                                        maxRow[targetColumn] = 220.0;
                                                         break;
                                                     case 2:
-                                                        pimsTableRow2[pimsTableColumn2] = 330.0;
+                                                        maxRow[targetColumn] = 330.0;
                                                         break;
                                                     case 3:
-                                                        pimsTableRow2[pimsTableColumn2] = 50.0;
+                                                        maxRow[targetColumn] = 50.0;
                                                         break;
                                                     case 4:
-                                                        pimsTableRow2[pimsTableColumn2] = 10.0;
+                                                        maxRow[targetColumn] = 10.0;
                                                         break;
                                                     case 5:
-                                                        pimsTableRow2[pimsTableColumn2] = 10.0;
+                                                        maxRow[targetColumn] = 10.0;
                                                         break;
                                                     case 6:
-                                                        pimsTableRow2[pimsTableColumn2] = 100.0;
+                                                        maxRow[targetColumn] = 100.0;
                                                         break;
                                                 }
                                             }
                                         }
                                     }
-                                    num15++;
+                                    slackPosition++;
                                     // The checked block makes the increment throw on overflow. It
                                     // has no other effect on the loop.
                                     checked
                                     {
-                                        num16++;
+                                        slackInIndex++;
                                         continue;
                                     }
                                 }
                             }
                         }
-                        else if (text == "DON" || text == "DRIVEABILITYINDEX" || text == "D86ONE90BLEND" || text == "D86FROMPERCENTOFF" || text == "RVP" || text.StartsWith("GNDXR", false, englishCulture))
+                        else if (corrName == "DON" || corrName == "DRIVEABILITYINDEX" || corrName == "D86ONE90BLEND" || corrName == "D86FROMPERCENTOFF" || corrName == "RVP" || corrName.StartsWith("GNDXR", false, englishCulture))
                         {
                             // The named calculated correlations derive output bounds by evaluating
                             // the correlation itself at the input bounds. First, every input that
                             // has no BLNXXX column is counted and reported in one message.
-                            int num17 = 0;
+                            int missingInCount = 0;
                             for (int i = 0; i < abmlCorrTag2.nInProps; i++)
                             {
                                 if (abmlCorrTag2.InProps[i] != null)
                                 {
-                                    pimsTableColumn = xXXTable.Columns[abmlCorrTag2.InProps[i]];
-                                    if (pimsTableColumn == null)
+                                    inputColumn = xXXTable.Columns[abmlCorrTag2.InProps[i]];
+                                    if (inputColumn == null)
                                     {
-                                        num17++;
+                                        missingInCount++;
                                     }
                                 }
                             }
-                            if (num17 > 0)
+                            if (missingInCount > 0)
                             {
-                                string text2 = "";
+                                string missingInNames = "";
                                 for (int i = 0; i < abmlCorrTag2.nInProps; i++)
                                 {
                                     if (abmlCorrTag2.InProps[i] != null)
                                     {
-                                        pimsTableColumn = xXXTable.Columns[abmlCorrTag2.InProps[i]];
-                                        if (pimsTableColumn == null)
+                                        inputColumn = xXXTable.Columns[abmlCorrTag2.InProps[i]];
+                                        if (inputColumn == null)
                                         {
-                                            text2 = text2 + abmlCorrTag2.InProps[i] + " ";
+                                            missingInNames = missingInNames + abmlCorrTag2.InProps[i] + " ";
                                         }
                                     }
                                 }
-                                PimsMessage value = new PimsMessage("IDS_E632", new string[3] { "ABML", "BLNPROP", "ASSAY" }, "", "", new string[3] { abmlCorrTag2.Name, num17.ToString(), text2 });
-                                PimsSession.Singleton.PimsMessages.Add(value);
+                                PimsMessage missingInputsMessage = new PimsMessage("IDS_E632", new string[3] { "ABML", "BLNPROP", "ASSAY" }, "", "", new string[3] { abmlCorrTag2.Name, missingInCount.ToString(), missingInNames });
+                                PimsSession.Singleton.PimsMessages.Add(missingInputsMessage);
                             }
                             // Pass 0 evaluates the correlation at the input lower bounds and
                             // writes output lower bounds. Pass 1 does the same with the upper
                             // bounds.
                             for (int j = 0; j < 2; j++)
                             {
-                                PimsTableRow pimsTableRow3 = null;
+                                PimsTableRow boundRow = null;
                                 if (j == 0)
                                 {
-                                    pimsTableRow3 = pimsTableRow;
+                                    boundRow = minRow;
                                 }
                                 else if (j == 1)
                                 {
-                                    pimsTableRow3 = pimsTableRow2;
+                                    boundRow = maxRow;
                                 }
-                                bool flag2 = false;
-                                double[] array = new double[abmlCorrTag2.nInProps];
+                                bool hasUnsetInput = false;
+                                double[] inValues = new double[abmlCorrTag2.nInProps];
                                 for (int i = 0; i < abmlCorrTag2.nInProps; i++)
                                 {
                                     if (abmlCorrTag2.InProps[i] == null)
                                     {
                                         continue;
                                     }
-                                    pimsTableColumn = xXXTable.Columns[abmlCorrTag2.InProps[i]];
-                                    if (pimsTableColumn != null)
+                                    inputColumn = xXXTable.Columns[abmlCorrTag2.InProps[i]];
+                                    if (inputColumn != null)
                                     {
                                         // An input holding 999 is passed on as 1E+30. Only an
                                         // input holding a true 1E+30 makes the evaluation
                                         // impossible, and then the outputs fall back to the
                                         // defaults for their property type.
-                                        if (pimsTableRow3[pimsTableColumn] == 999.0 || pimsTableRow3[pimsTableColumn] == 1E+30)
+                                        if (boundRow[inputColumn] == 999.0 || boundRow[inputColumn] == 1E+30)
                                         {
-                                            array[i] = 1E+30;
-                                            if (pimsTableRow3[pimsTableColumn] == 1E+30)
+                                            inValues[i] = 1E+30;
+                                            if (boundRow[inputColumn] == 1E+30)
                                             {
-                                                flag2 = true;
+                                                hasUnsetInput = true;
                                             }
                                         }
                                         else
                                         {
-                                            array[i] = pimsTableRow3[pimsTableColumn];
+                                            inValues[i] = boundRow[inputColumn];
                                         }
                                     }
                                 }
-                                if (flag2)
+                                if (hasUnsetInput)
                                 {
                                     // When the evaluation is impossible, only the bound for the
                                     // current pass is filled. Pass 0 writes minimums and pass 1
@@ -481,21 +481,21 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                     {
                                         if (abmlCorrTag2.OutProps[k] != null)
                                         {
-                                            pimsTableColumn2 = xXXTable.Columns[abmlCorrTag2.OutProps[k]];
-                                            if (pimsTableColumn2 != null)
+                                            targetColumn = xXXTable.Columns[abmlCorrTag2.OutProps[k]];
+                                            if (targetColumn != null)
                                             {
-                                                int num18 = 20;
+                                                int propType = 20;
                                                 if (abmlCorrTag2.nCorrUser == 0 && xLPBMLCorrelation != null)
                                                 {
-                                                    num18 = xLPBMLCorrelation.GetBMLOutputPropertyType(k);
+                                                    propType = xLPBMLCorrelation.GetBMLOutputPropertyType(k);
                                                 }
-                                                if (j == 0 && (pimsTableRow[pimsTableColumn2] == 1E+30 || pimsTableRow[pimsTableColumn2] == 999.0))
+                                                if (j == 0 && (minRow[targetColumn] == 1E+30 || minRow[targetColumn] == 999.0))
                                                 {
-                                                    pimsTableRow[pimsTableColumn2] = GetABMLPropMin(num18);
+                                                    minRow[targetColumn] = GetABMLPropMin(propType);
                                                 }
-                                                if (j == 1 && (pimsTableRow2[pimsTableColumn2] == 1E+30 || pimsTableRow2[pimsTableColumn2] == 999.0))
+                                                if (j == 1 && (maxRow[targetColumn] == 1E+30 || maxRow[targetColumn] == 999.0))
                                                 {
-                                                    pimsTableRow2[pimsTableColumn2] = GetABMLPropMax(num18);
+                                                    maxRow[targetColumn] = GetABMLPropMax(propType);
                                                 }
                                             }
                                         }
@@ -507,27 +507,27 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                 // Inputs marked as empty are passed through unchanged.
                                 for (int i = 0; i < abmlCorrTag2.nInProps; i++)
                                 {
-                                    if (abmlCorrTag2.InProps[i] != null && Math.Abs(array[i]) != 999.0 && array[i] != 1E+30)
+                                    if (abmlCorrTag2.InProps[i] != null && Math.Abs(inValues[i]) != 999.0 && inValues[i] != 1E+30)
                                     {
-                                        array[i] = array[i] * abmlCorrTag2.Scale[i] + abmlCorrTag2.Offset[i];
+                                        inValues[i] = inValues[i] * abmlCorrTag2.Scale[i] + abmlCorrTag2.Offset[i];
                                     }
                                 }
-                                int num19 = 0;
-                                double[] array2 = new double[abmlCorrTag2.nOutProps];
+                                int status = 0;
+                                double[] outValues = new double[abmlCorrTag2.nOutProps];
                                 // GNDXR correlations that XLP does not know are evaluated locally.
                                 // Mode 1 evaluates the user expression. Mode 2 converts through
                                 // the matching quality index, in either direction depending on
                                 // whether the input is the quality name or the index name.
-                                if (xLPBMLCorrelation == null && text.StartsWith("GNDXR", false, englishCulture))
+                                if (xLPBMLCorrelation == null && corrName.StartsWith("GNDXR", false, englishCulture))
                                 {
                                     if (abmlCorrTag2.nCorrUser == 1 && abmlCorrTag2.nOutProps == 1)
                                     {
-                                        ArrayList arrayList = new ArrayList();
+                                        ArrayList calcArgs = new ArrayList();
                                         for (int l = 0; l < abmlCorrTag2.nInProps; l++)
                                         {
-                                            arrayList.Add(array[l]);
+                                            calcArgs.Add(inValues[l]);
                                         }
-                                        array2[0] = GetPropCalcResult(abmlCorrTag2.OutProps[0], abmlCorrTag2.PCExpression, arrayList);
+                                        outValues[0] = GetPropCalcResult(abmlCorrTag2.OutProps[0], abmlCorrTag2.PCExpression, calcArgs);
                                     }
                                     else if (abmlCorrTag2.nCorrUser == 2 && abmlCorrTag2.nOutProps == 1)
                                     {
@@ -536,19 +536,19 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                         {
                                             if (qualityIndex.QualityName == abmlCorrTag2.InProps[0])
                                             {
-                                                array2[0] = CalcFromIndex(qualityIndex.Name, array[0], 0, out result);
+                                                outValues[0] = CalcFromIndex(qualityIndex.Name, inValues[0], 0, out result);
                                                 if (result != InterpolationResult.EInterpolationResultOK)
                                                 {
-                                                    CalcFromIndexMessage(qualityIndex.Name, array[0], pimsTableRow3.Name, result);
+                                                    CalcFromIndexMessage(qualityIndex.Name, inValues[0], boundRow.Name, result);
                                                 }
                                                 break;
                                             }
                                             if (qualityIndex.Name == abmlCorrTag2.InProps[0])
                                             {
-                                                array2[0] = CalcFromIndex(qualityIndex.QualityName, array[0], 1, out result);
+                                                outValues[0] = CalcFromIndex(qualityIndex.QualityName, inValues[0], 1, out result);
                                                 if (result != InterpolationResult.EInterpolationResultOK)
                                                 {
-                                                    CalcFromIndexMessage(qualityIndex.QualityName, array[0], pimsTableRow3.Name, result);
+                                                    CalcFromIndexMessage(qualityIndex.QualityName, inValues[0], boundRow.Name, result);
                                                 }
                                                 break;
                                             }
@@ -556,14 +556,14 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                     }
                                     // The local path always reports success. An output that was
                                     // not computed therefore stays 0 and is written as the bound.
-                                    num19 = 0;
+                                    status = 0;
                                 }
                                 else
                                 {
                                     // This branch dereferences xLPBMLCorrelation, so it assumes
                                     // any correlation that does not start with GNDXR was found in
                                     // XLP.
-                                    num19 = xLPBMLCorrelation.SetBMLInputProperties(array.Length, array);
+                                    status = xLPBMLCorrelation.SetBMLInputProperties(inValues.Length, inValues);
                                     for (int l = 0; l < abmlCorrTag2.nCoeffs; l++)
                                     {
                                         if (abmlCorrTag2.Coeffs[l] != null && abmlCorrTag2.CoeffValues[l] != 1E+30)
@@ -584,18 +584,18 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                     // The status from BMLCalculate replaces the status from
                                     // setting the inputs. On a nonzero status, a message is
                                     // reported and this pass writes nothing.
-                                    num19 = xLPBMLCorrelation.BMLCalculate();
-                                    if (num19 == 0)
+                                    status = xLPBMLCorrelation.BMLCalculate();
+                                    if (status == 0)
                                     {
-                                        array2 = xLPBMLCorrelation.GetBMLOutputPropertyValues(array2.Length);
+                                        outValues = xLPBMLCorrelation.GetBMLOutputPropertyValues(outValues.Length);
                                     }
                                     else
                                     {
-                                        PimsMessage value2 = new PimsMessage("IDS_E624", new string[1] { "ABML" }, "", "", new string[2] { abmlCorrTag2.Name, pimsTableRow3.Name });
-                                        PimsSession.Singleton.PimsMessages.Add(value2);
+                                        PimsMessage calcFailedMessage = new PimsMessage("IDS_E624", new string[1] { "ABML" }, "", "", new string[2] { abmlCorrTag2.Name, boundRow.Name });
+                                        PimsSession.Singleton.PimsMessages.Add(calcFailedMessage);
                                     }
                                 }
-                                if (num19 != 0)
+                                if (status != 0)
                                 {
                                     continue;
                                 }
@@ -606,15 +606,15 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                         // Outputs are converted with value * Gain + Bias. Results
                                         // with a magnitude below 1E-4 are snapped to exactly 0 so
                                         // that rounding noise does not end up as a bound.
-                                        array2[m] = array2[m] * abmlCorrTag2.Gain[m] + abmlCorrTag2.Bias[m];
-                                        if (Math.Abs(array2[m]) < 0.0001)
+                                        outValues[m] = outValues[m] * abmlCorrTag2.Gain[m] + abmlCorrTag2.Bias[m];
+                                        if (Math.Abs(outValues[m]) < 0.0001)
                                         {
-                                            array2[m] = 0.0;
+                                            outValues[m] = 0.0;
                                         }
-                                        pimsTableColumn2 = xXXTable.Columns[abmlCorrTag2.OutProps[m]];
-                                        if (pimsTableColumn2 != null && array2[m] != 1E+30 && (pimsTableRow3[pimsTableColumn2] == 999.0 || pimsTableRow3[pimsTableColumn2] == 1E+30))
+                                        targetColumn = xXXTable.Columns[abmlCorrTag2.OutProps[m]];
+                                        if (targetColumn != null && outValues[m] != 1E+30 && (boundRow[targetColumn] == 999.0 || boundRow[targetColumn] == 1E+30))
                                         {
-                                            pimsTableRow3[pimsTableColumn2] = array2[m];
+                                            boundRow[targetColumn] = outValues[m];
                                         }
                                     }
                                 }
@@ -630,21 +630,21 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                 {
                                     continue;
                                 }
-                                pimsTableColumn2 = xXXTable.Columns[abmlCorrTag2.OutProps[m]];
-                                if (pimsTableColumn2 != null)
+                                targetColumn = xXXTable.Columns[abmlCorrTag2.OutProps[m]];
+                                if (targetColumn != null)
                                 {
-                                    int num20 = 20;
+                                    int propType = 20;
                                     if (abmlCorrTag2.nCorrUser == 0 && xLPBMLCorrelation != null)
                                     {
-                                        num20 = xLPBMLCorrelation.GetBMLOutputPropertyType(m);
+                                        propType = xLPBMLCorrelation.GetBMLOutputPropertyType(m);
                                     }
-                                    if (pimsTableRow[pimsTableColumn2] == 1E+30 || pimsTableRow[pimsTableColumn2] == 999.0)
+                                    if (minRow[targetColumn] == 1E+30 || minRow[targetColumn] == 999.0)
                                     {
-                                        pimsTableRow[pimsTableColumn2] = GetABMLPropMin(num20);
+                                        minRow[targetColumn] = GetABMLPropMin(propType);
                                     }
-                                    if (pimsTableRow2[pimsTableColumn2] == 1E+30 || pimsTableRow2[pimsTableColumn2] == 999.0)
+                                    if (maxRow[targetColumn] == 1E+30 || maxRow[targetColumn] == 999.0)
                                     {
-                                        pimsTableRow2[pimsTableColumn2] = GetABMLPropMax(num20);
+                                        maxRow[targetColumn] = GetABMLPropMax(propType);
                                     }
                                 }
                             }
@@ -658,18 +658,18 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                             {
                                 if (abmlCorrTag2.OutProps[m] != null)
                                 {
-                                    pimsTableColumn2 = xXXTable.AddColumn(abmlCorrTag2.OutProps[m]);
-                                    int iCnt = 20;
+                                    targetColumn = xXXTable.AddColumn(abmlCorrTag2.OutProps[m]);
+                                    int propType = 20;
                                     if (abmlCorrTag2.nCorrUser == 0 && xLPBMLCorrelation != null)
                                     {
-                                        iCnt = xLPBMLCorrelation.GetBMLOutputPropertyType(m);
-                                        if (pimsTableRow[pimsTableColumn2] == 1E+30 || pimsTableRow[pimsTableColumn2] == 999.0)
+                                        propType = xLPBMLCorrelation.GetBMLOutputPropertyType(m);
+                                        if (minRow[targetColumn] == 1E+30 || minRow[targetColumn] == 999.0)
                                         {
-                                            pimsTableRow[pimsTableColumn2] = GetABMLPropMin(iCnt);
+                                            minRow[targetColumn] = GetABMLPropMin(propType);
                                         }
-                                        if (pimsTableRow2[pimsTableColumn2] == 1E+30 || pimsTableRow2[pimsTableColumn2] == 999.0)
+                                        if (maxRow[targetColumn] == 1E+30 || maxRow[targetColumn] == 999.0)
                                         {
-                                            pimsTableRow2[pimsTableColumn2] = GetABMLPropMax(iCnt);
+                                            maxRow[targetColumn] = GetABMLPropMax(propType);
                                         }
                                     }
                                 }
@@ -679,11 +679,11 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 }
                 checked
                 {
-                    num4++;
+                    passOrder++;
                 }
             }
             // Only an XLP instance created at the top of this method is destroyed here.
-            if (flag)
+            if (createdXlp)
             {
                 pXLP.DestroyXLP();
                 pXLP = null;
@@ -704,47 +704,47 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             // pOOLPROPTable is dereferenced before its null check, so the check only has an effect
             // on the two columns.
             PimsTable pOOLPROPTable = GetTable("POOLPROP");
-            PimsTableColumn pimsTableColumn = pOOLPROPTable.Columns["QMIN"];
-            PimsTableColumn pimsTableColumn2 = pOOLPROPTable.Columns["QMAX"];
-            if (pOOLPROPTable == null || pimsTableColumn == null || pimsTableColumn2 == null)
+            PimsTableColumn qminColumn = pOOLPROPTable.Columns["QMIN"];
+            PimsTableColumn qmaxColumn = pOOLPROPTable.Columns["QMAX"];
+            if (pOOLPROPTable == null || qminColumn == null || qmaxColumn == null)
             {
                 return;
             }
             foreach (PimsABMLCorrelation abmlCorrTag in Tags.ABMLCorrTagList)
             {
-                string text = abmlCorrTag.Name.ToUpper();
-                if (!(text == "CARBOB") || abmlCorrTag.InProps[abmlCorrTag.nInProps - 1] == null)
+                string corrName = abmlCorrTag.Name.ToUpper();
+                if (!(corrName == "CARBOB") || abmlCorrTag.InProps[abmlCorrTag.nInProps - 1] == null)
                 {
                     continue;
                 }
-                string text2 = abmlCorrTag.InProps[abmlCorrTag.nInProps - 1];
+                string lastInProp = abmlCorrTag.InProps[abmlCorrTag.nInProps - 1];
                 checked
                 {
                     IEnumerator enumerator = pOOLPROPTable.Rows.GetEnumerator();
                     while (enumerator.MoveNext())
                     {
-                        PimsTableRow pimsTableRow = (PimsTableRow)enumerator.Current;
+                        PimsTableRow poolRow = (PimsTableRow)enumerator.Current;
                         // Substring(1, 3) throws for row names shorter than 4 characters. The
                         // checked block covers overflow only and does not guard against this.
-                        if (pimsTableRow.Name.Substring(1, 3) != text2)
+                        if (poolRow.Name.Substring(1, 3) != lastInProp)
                         {
                             continue;
                         }
-                        if (pimsTableRow[pimsTableColumn] == -1E+30)
+                        if (poolRow[qminColumn] == -1E+30)
                         {
-                            string text3 = pimsTableRow[pimsTableColumn].ToString();
-                            pimsTableRow[pimsTableColumn] = 4.0;
-                            string text4 = pimsTableRow[pimsTableColumn].ToString();
-                            PimsMessage value = new PimsMessage("IDS_W638", new string[1] { "ABML" }, "", "", new string[5] { "MIN", text2, text3, text4, abmlCorrTag.Name });
-                            PimsSession.Singleton.PimsMessages.Add(value);
+                            string oldMin = poolRow[qminColumn].ToString();
+                            poolRow[qminColumn] = 4.0;
+                            string newMin = poolRow[qminColumn].ToString();
+                            PimsMessage minMessage = new PimsMessage("IDS_W638", new string[1] { "ABML" }, "", "", new string[5] { "MIN", lastInProp, oldMin, newMin, abmlCorrTag.Name });
+                            PimsSession.Singleton.PimsMessages.Add(minMessage);
                         }
-                        if (pimsTableRow[pimsTableColumn2] > 10.0)
+                        if (poolRow[qmaxColumn] > 10.0)
                         {
-                            string text5 = pimsTableRow[pimsTableColumn2].ToString();
-                            pimsTableRow[pimsTableColumn2] = 10.0;
-                            string text6 = pimsTableRow[pimsTableColumn2].ToString();
-                            PimsMessage value2 = new PimsMessage("IDS_W638", new string[1] { "ABML" }, "", "", new string[5] { "MAX", text2, text5, text6, abmlCorrTag.Name });
-                            PimsSession.Singleton.PimsMessages.Add(value2);
+                            string oldMax = poolRow[qmaxColumn].ToString();
+                            poolRow[qmaxColumn] = 10.0;
+                            string newMax = poolRow[qmaxColumn].ToString();
+                            PimsMessage maxMessage = new PimsMessage("IDS_W638", new string[1] { "ABML" }, "", "", new string[5] { "MAX", lastInProp, oldMax, newMax, abmlCorrTag.Name });
+                            PimsSession.Singleton.PimsMessages.Add(maxMessage);
                         }
                     }
                 }
@@ -896,17 +896,17 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
         /// </summary>
         public double GetPropCalcResult(string propName, string propExpression, ArrayList dArgs)
         {
-            double[] array = new double[dArgs.Count];
+            double[] argValues = new double[dArgs.Count];
             checked
             {
                 for (int i = 0; i < dArgs.Count; i++)
                 {
-                    array.SetValue(RuntimeHelpers.GetObjectValue(dArgs[i]), i);
+                    argValues.SetValue(RuntimeHelpers.GetObjectValue(dArgs[i]), i);
                 }
                 double rValue = 0.0;
                 // A failed evaluation leaves rValue at 0, because the return status is not
                 // checked.
-                pLib.GetPropertyValue(propName, propExpression, array, ref rValue);
+                pLib.GetPropertyValue(propName, propExpression, argValues, ref rValue);
                 return rValue;
             }
         }
@@ -923,15 +923,15 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             {
                 return;
             }
-            double num = 0.0;
-            double num2 = 0.0;
-            double num3 = 0.0;
-            double num4 = 0.0;
-            double num5 = 0.0;
-            double num6 = 0.0;
-            bool flag = true;
-            ArrayList arrayList = new ArrayList();
-            ArrayList arrayList2 = new ArrayList();
+            double rangeStart = 0.0;
+            double rangeEnd = 0.0;
+            double argStart = 0.0;
+            double argEnd = 0.0;
+            double argValue = 0.0;
+            double propValue = 0.0;
+            bool allArgsRanged = true;
+            ArrayList startArgs = new ArrayList();
+            ArrayList endArgs = new ArrayList();
             PimsTable bLNXXXTable = GetTable("BLNXXX");
             foreach (PimsPropertyCalculator propCalcTag in Tags.PropCalcTagList)
             {
@@ -941,129 +941,129 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 {
                     continue;
                 }
-                flag = true;
-                num = 1E+30;
-                num2 = 1E+30;
-                num3 = 1E+30;
-                num4 = 1E+30;
-                arrayList.Clear();
-                arrayList2.Clear();
+                allArgsRanged = true;
+                rangeStart = 1E+30;
+                rangeEnd = 1E+30;
+                argStart = 1E+30;
+                argEnd = 1E+30;
+                startArgs.Clear();
+                endArgs.Clear();
                 for (int i = 0; i < propCalcTag.NArgs; i++)
                 {
                     if (propCalcTag.StartRanges[i] == 1E+30)
                     {
-                        flag = false;
+                        allArgsRanged = false;
                         break;
                     }
-                    arrayList.Add(propCalcTag.StartRanges[i]);
-                    arrayList2.Add(propCalcTag.EndRanges[i]);
+                    startArgs.Add(propCalcTag.StartRanges[i]);
+                    endArgs.Add(propCalcTag.EndRanges[i]);
                 }
                 // When every argument has a start range, the calculation is evaluated at the
                 // vector of start ranges and at the vector of end ranges. Nothing sorts these, so
                 // a decreasing expression yields start > end.
-                if (flag)
+                if (allArgsRanged)
                 {
-                    num = GetPropCalcResult(propCalcTag.Name, propCalcTag.PropertyExpression, arrayList);
-                    num2 = GetPropCalcResult(propCalcTag.Name, propCalcTag.PropertyExpression, arrayList2);
+                    rangeStart = GetPropCalcResult(propCalcTag.Name, propCalcTag.PropertyExpression, startArgs);
+                    rangeEnd = GetPropCalcResult(propCalcTag.Name, propCalcTag.PropertyExpression, endArgs);
                 }
                 else if (propCalcTag.NArgs == 1 && bLNXXXTable.Rows.RowList.Count > 0 && bLNXXXTable.Columns.ColumnList.Count > 0)
                 {
-                    PimsTableColumn pimsTableColumn = bLNXXXTable.Columns[propCalcTag.Name];
-                    if (pimsTableColumn == null)
+                    PimsTableColumn calcColumn = bLNXXXTable.Columns[propCalcTag.Name];
+                    if (calcColumn == null)
                     {
                         continue;
                     }
                     for (int i = 0; i < propCalcTag.NArgs; i++)
                     {
-                        PimsTableColumn pimsTableColumn2 = bLNXXXTable.Columns[propCalcTag.StrArgs[i]];
-                        if (pimsTableColumn2 == null)
+                        PimsTableColumn argColumn = bLNXXXTable.Columns[propCalcTag.StrArgs[i]];
+                        if (argColumn == null)
                         {
                             continue;
                         }
-                        IEnumerator sparseRowEntries = pimsTableColumn.SparseRowEntries.GetEnumerator();
+                        IEnumerator sparseRowEntries = calcColumn.SparseRowEntries.GetEnumerator();
                         while (sparseRowEntries.MoveNext())
                         {
-                            PimsTableRow current = (PimsTableRow)sparseRowEntries.Current;
-                            num6 = current[pimsTableColumn];
-                            num5 = current[pimsTableColumn2];
-                            if (!(num5 == 1E+30))
+                            PimsTableRow dataRow = (PimsTableRow)sparseRowEntries.Current;
+                            propValue = dataRow[calcColumn];
+                            argValue = dataRow[argColumn];
+                            if (!(argValue == 1E+30))
                             {
                                 // Because of this else-if chain, a row that sets a new maximum
                                 // skips the minimum test. The very first value, however, seeds
                                 // both.
-                                if (num2 == 1E+30)
+                                if (rangeEnd == 1E+30)
                                 {
-                                    num2 = num6;
-                                    num4 = num5;
+                                    rangeEnd = propValue;
+                                    argEnd = argValue;
                                 }
-                                else if (num6 > num2)
+                                else if (propValue > rangeEnd)
                                 {
-                                    num2 = num6;
-                                    num4 = num5;
+                                    rangeEnd = propValue;
+                                    argEnd = argValue;
                                     continue;
                                 }
-                                if (num == 1E+30)
+                                if (rangeStart == 1E+30)
                                 {
-                                    num = num6;
-                                    num3 = num5;
+                                    rangeStart = propValue;
+                                    argStart = argValue;
                                 }
-                                else if (num6 < num)
+                                else if (propValue < rangeStart)
                                 {
-                                    num = num6;
-                                    num3 = num5;
+                                    rangeStart = propValue;
+                                    argStart = argValue;
                                 }
                             }
                         }
                         // The argument ranges are overwritten, even with 1E+30 if no row had a set
                         // argument value.
-                        propCalcTag.StartRanges[i] = num3;
-                        propCalcTag.EndRanges[i] = num4;
+                        propCalcTag.StartRanges[i] = argStart;
+                        propCalcTag.EndRanges[i] = argEnd;
                     }
                 }
                 // The range derived from the data is stored before widening. The spec scan below
                 // changes only the locals, and the differences are then reported.
-                propCalcTag.StartRange = num;
-                propCalcTag.EndRange = num2;
-                string text = "";
+                propCalcTag.StartRange = rangeStart;
+                propCalcTag.EndRange = rangeEnd;
+                string specRowName = "";
                 for (int j = 0; j < 2; j++)
                 {
                     if (j == 0)
                     {
-                        text = "N" + propCalcTag.Name;
+                        specRowName = "N" + propCalcTag.Name;
                     }
                     else
                     {
-                        text = "X" + propCalcTag.Name;
+                        specRowName = "X" + propCalcTag.Name;
                     }
-                    PimsTableRow pimsTableRow = BLNSPEC.Rows[text];
-                    if (pimsTableRow == null)
+                    PimsTableRow specRow = BLNSPEC.Rows[specRowName];
+                    if (specRow == null)
                     {
                         continue;
                     }
                     // Every entry in the spec rows widens the range. The same else-if pattern
                     // applies, so a value above the current maximum is never also tested as a
                     // minimum.
-                    IEnumerator sparseColumnEntries = pimsTableRow.SparseColumnEntries.GetEnumerator();
+                    IEnumerator sparseColumnEntries = specRow.SparseColumnEntries.GetEnumerator();
                     while (sparseColumnEntries.MoveNext())
                     {
-                        PimsTableColumn current2 = (PimsTableColumn)sparseColumnEntries.Current;
-                        num6 = pimsTableRow[current2];
-                        if (num2 == 1E+30)
+                        PimsTableColumn specColumn = (PimsTableColumn)sparseColumnEntries.Current;
+                        propValue = specRow[specColumn];
+                        if (rangeEnd == 1E+30)
                         {
-                            num2 = num6;
+                            rangeEnd = propValue;
                         }
-                        else if (num6 > num2)
+                        else if (propValue > rangeEnd)
                         {
-                            num2 = num6;
+                            rangeEnd = propValue;
                             continue;
                         }
-                        if (num == 1E+30)
+                        if (rangeStart == 1E+30)
                         {
-                            num = num6;
+                            rangeStart = propValue;
                         }
-                        else if (num6 < num)
+                        else if (propValue < rangeStart)
                         {
-                            num = num6;
+                            rangeStart = propValue;
                         }
                     }
                 }
@@ -1074,49 +1074,49 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 {
                     if (propCalcTag.Name == "RVI" && propCalcTag.NArgs == 1 && propCalcTag.StrArgs[0] == "RVP")
                     {
-                        arrayList.Clear();
-                        arrayList.Add(1);
-                        num = GetPropCalcResult(propCalcTag.Name, propCalcTag.PropertyExpression, arrayList);
-                        propCalcTag.StartRange = num;
-                        arrayList2.Clear();
-                        arrayList2.Add(100);
-                        num2 = GetPropCalcResult(propCalcTag.Name, propCalcTag.PropertyExpression, arrayList2);
-                        propCalcTag.EndRange = num2;
+                        startArgs.Clear();
+                        startArgs.Add(1);
+                        rangeStart = GetPropCalcResult(propCalcTag.Name, propCalcTag.PropertyExpression, startArgs);
+                        propCalcTag.StartRange = rangeStart;
+                        endArgs.Clear();
+                        endArgs.Add(100);
+                        rangeEnd = GetPropCalcResult(propCalcTag.Name, propCalcTag.PropertyExpression, endArgs);
+                        propCalcTag.EndRange = rangeEnd;
                         if (doMsg)
                         {
-                            PimsMessage value3 = new PimsMessage("IDS_W613", new string[0], "", "", new string[0]);
-                            PimsSession.Singleton.PimsMessages.Add(value3);
+                            PimsMessage rviMessage = new PimsMessage("IDS_W613", new string[0], "", "", new string[0]);
+                            PimsSession.Singleton.PimsMessages.Add(rviMessage);
                         }
                     }
                     else if (doMsg)
                     {
-                        PimsMessage value4 = new PimsMessage("IDS_W614", new string[0], "", "", new string[1] { propCalcTag.Name });
-                        PimsSession.Singleton.PimsMessages.Add(value4);
+                        PimsMessage noRangeMessage = new PimsMessage("IDS_W614", new string[0], "", "", new string[1] { propCalcTag.Name });
+                        PimsSession.Singleton.PimsMessages.Add(noRangeMessage);
                     }
                 }
                 else if (doMsg)
                 {
                     // Warns when the spec values reach beyond the range derived from the data. The
                     // stored range is not changed.
-                    if (propCalcTag.StartRange != num)
+                    if (propCalcTag.StartRange != rangeStart)
                     {
-                        PimsMessage value = new PimsMessage("IDS_W615", new string[0], "", "", new string[3]
+                        PimsMessage startMessage = new PimsMessage("IDS_W615", new string[0], "", "", new string[3]
                         {
                             propCalcTag.Name,
-                            num.ToString(),
+                            rangeStart.ToString(),
                             propCalcTag.StartRange.ToString()
                         });
-                        PimsSession.Singleton.PimsMessages.Add(value);
+                        PimsSession.Singleton.PimsMessages.Add(startMessage);
                     }
-                    if (propCalcTag.EndRange != num2)
+                    if (propCalcTag.EndRange != rangeEnd)
                     {
-                        PimsMessage value2 = new PimsMessage("IDS_W616", new string[0], "", "", new string[3]
+                        PimsMessage endMessage = new PimsMessage("IDS_W616", new string[0], "", "", new string[3]
                         {
                             propCalcTag.Name,
-                            num2.ToString(),
+                            rangeEnd.ToString(),
                             propCalcTag.EndRange.ToString()
                         });
-                        PimsSession.Singleton.PimsMessages.Add(value2);
+                        PimsSession.Singleton.PimsMessages.Add(endMessage);
                     }
                 }
             }
