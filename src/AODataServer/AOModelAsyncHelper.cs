@@ -131,11 +131,12 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.AODataServer
 			}
 			curCancelSource = cts;
 		}
-		private void UnregisterCurrentTask()
+		private void UnregisterCurrentTask(System.Threading.CancellationTokenSource cts)
 		{
 			// Runs in each task's finally block; the field is cleared even if Dispose throws, so a
-			// later RegisterCurrentTask starts from null.
-			if (curCancelSource != null)
+			// later RegisterCurrentTask starts from null. A step that the client started after this
+			// one's ended callback has already replaced the source, and keeps it.
+			if (curCancelSource != null && curCancelSource == cts)
 			{
 				try
 				{
@@ -249,7 +250,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.AODataServer
 				}
 				finally
 				{
-					UnregisterCurrentTask();
+					UnregisterCurrentTask(cts);
 					UnregisterEventHandlers();
 				}
 			});
@@ -341,7 +342,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.AODataServer
 				}
 				finally
 				{
-					UnregisterCurrentTask();
+					UnregisterCurrentTask(cts);
 					UnregisterEventHandlers();
 				}
 			});
@@ -401,7 +402,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.AODataServer
 				}
 				finally
 				{
-					UnregisterCurrentTask();
+					UnregisterCurrentTask(cts);
 					UnregisterEventHandlers();
 				}
 			});
@@ -460,7 +461,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.AODataServer
 				}
 				finally
 				{
-					UnregisterCurrentTask();
+					UnregisterCurrentTask(cts);
 					UnregisterEventHandlers();
 				}
 			});
@@ -507,7 +508,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.AODataServer
 				}
 				finally
 				{
-					UnregisterCurrentTask();
+					UnregisterCurrentTask(cts);
 					UnregisterEventHandlers();
 				}
 			});
