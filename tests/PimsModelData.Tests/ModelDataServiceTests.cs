@@ -315,6 +315,36 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Tests
         }
 
         [Fact]
+        public void PCALCRowsThatLeadBackToEachOther_StillEndValidation()
+        {
+            using (ServiceSession s = new ServiceSession(open: false))
+            {
+                // PCALC rows RESDSL and DSLRES lead to each other from DSLURG, each with its value in another column.
+                string file = Path.Combine(s.ModelFolder, "Process.xlsx");
+                IAspenWorkbook book = new CommonWorkbook().getWorkbook(file, true);
+                string[][] cells = { new[] { "ROWNAMES", "TEXT", "RON", "RVP", "SPG" }, new[] { "DSLURG", "", "1" }, new[] { "RESDSL", "", "", "1" }, new[] { "DSLRES", "", "", "", "1" } };
+                for (int r = 0; r < cells.Length; r++)
+                {
+                    for (int c = 0; c < cells[r].Length; c++)
+                    {
+                        book.getAspenSheet("PCALC").SetCellValue(r, c, cells[r][c]);
+                    }
+                }
+                book.Save(file);
+                string model = Path.Combine(s.ModelFolder, "PimsModel.pimx");
+                XDocument pimx = XDocument.Load(model);
+                pimx.Root.Element("Tables").Add(XElement.Parse("<Table><Name>PCALC</Name><File>Process.xlsx[PCALC]</File><Enabled>1</Enabled><TableType>1</TableType></Table>"));
+                pimx.Save(model);
+                s.Service.OpenModel("PimsModel", model);
+                s.Loaded();
+
+                ValidateModelEndedEventArgs ended = s.Run(() => s.Service.ValidateModelAsync(false, false, string.Empty)).ValidateModelArgs;
+
+                Assert.False(ended.ValidateError, ended.ErrorMessage + " " + string.Join(" | ", s.Errors));
+            }
+        }
+
+        [Fact]
         public void CancelDuringLoad_EndsCanceledAndKeepsTheModelLoadedBefore()
         {
             using (ServiceSession s = new ServiceSession().Loaded())
