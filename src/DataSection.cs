@@ -6,6 +6,6 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
     /// </summary>
     public enum DataSection
     {
-        RowsSection = (int)SysKeys.rCCAP,
+        RowsSection = SysKeys.rCCAP,
     }
 }

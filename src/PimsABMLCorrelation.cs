@@ -165,7 +165,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             // own list.
             if (this.TableReferenceList != null)
                 foreach (string sRef in this.TableReferenceList)
-                    newObj.TableReferenceList.Add((string)String.Copy(sRef));
+                    newObj.TableReferenceList.Add(String.Copy(sRef));
 
             return newObj;
         }

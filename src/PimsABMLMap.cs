@@ -59,7 +59,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
             if (this.TableReferenceList != null)
                 foreach (string sRef in this.TableReferenceList)
-                    newObj.TableReferenceList.Add((string)String.Copy(sRef));
+                    newObj.TableReferenceList.Add(String.Copy(sRef));
 
             return newObj;
         }

@@ -47,7 +47,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             // Table references held by the base object are copied into the clone's own list.
             if (this.TableReferenceList != null)
                 foreach (string sRef in this.TableReferenceList)
-                    newObj.TableReferenceList.Add((string)String.Copy(sRef));
+                    newObj.TableReferenceList.Add(String.Copy(sRef));
 
             return newObj;
         }

@@ -340,7 +340,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 						else
 							tinEquation = pModel.pXLP.MakeAddReturnEquation(pModel.nameConcat(pModel.Keys[45], balName, pModel.Name));
 						BalEqns.Add(tinEquation);
-						tinEquation.Type = (int) MaterialBalanceType;
+						tinEquation.Type = MaterialBalanceType;
 					}
 				}
 			}
@@ -365,7 +365,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 				else
 					balanceEquation = Model.pXLP.MakeAddReturnEquation(Model.nameConcat(Model.Keys[45], this.Name, period.PeriodName, depotName));
 				BalEqns.Add(balanceEquation);
-				balanceEquation.Type = (int) MaterialBalanceType;
+				balanceEquation.Type = MaterialBalanceType;
 			}
 		}
 

@@ -1468,12 +1468,12 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             PimsTableColumn aGroupID_F = aGroups.AddColumn("GROUP");
 
             char aX = 'F';
-            int aI = (int)aX;
+            int aI = aX;
             string aName = "INF";
             PimsMaterial aMaterial = Tags.Materials(aName);
             // The group takes the first name from INF through INy that is not already a material;
             // reaching 'z' gives up without changes.
-            while (aMaterial != null && aI < (int)'z')
+            while (aMaterial != null && aI < 'z')
             {
                 aI++;
                 aX = (char)aI;
@@ -1481,7 +1481,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 aMaterial = Tags.Materials(aName);
             }
 
-            if (aI == (int)'z')
+            if (aI == 'z')
             {
                 return;
             }
@@ -1635,7 +1635,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                             }
 
                             // This is an infeasibility breaker type group, that is always part of the feed group activity.
-                            aBuySellRow[aReferenceF] = (double)aGroupID; 
+                            aBuySellRow[aReferenceF] = aGroupID; 
                         }
                     }
 

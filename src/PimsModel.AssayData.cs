@@ -1796,7 +1796,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                            i--)
                         {
                            lowerCutu = (PimsCrudeCut)crudeUnit.CrudeCuts[i];
-                           if ((object)lowerCutu != (object)lowerCut
+                           if (lowerCutu != lowerCut
                               && lowerCutu.CutType != (int)cutOption.DROPLINE)
                            {
                               break;

@@ -366,7 +366,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                         if ((crdValueInt >= 0 && crdValueInt <= 5) || (crdValueInt == -5 || (crdValueInt == 9)))
                         {
                             pimsCrudeCut = new PimsCrudeCut(crdRow.Name);
-                            pimsCrudeCut.CutType = (int)crdValueInt;
+                            pimsCrudeCut.CutType = crdValueInt;
                             pimsCrudeCut.Description = crdRow.Text;
                             pimsCrudeUnit.CrudeCuts.Add(pimsCrudeCut);
                             if (crdValueInt == 2)
@@ -389,7 +389,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                             if (crdValueInt >= nLastITN)
                             {
                                 /* Cuts in same order, so far */
-                                nLastITN = (int)crdValueInt;
+                                nLastITN = crdValueInt;
                             }
                             else
                             {

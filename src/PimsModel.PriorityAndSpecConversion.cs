@@ -430,8 +430,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                     // with the same GROUP and TYPE.
                     PimsTableRow aHrm = holdingTable.AddRow(pmatgroup);
                     aHrm.Text = pName;
-                    aHrm["GROUP"] = (Double)groupIdx;
-                    aHrm["TYPE"] = (Double)tIdx;
+                    aHrm["GROUP"] = groupIdx;
+                    aHrm["TYPE"] = tIdx;
                     // collect alternate codes for this material/utility
                     if (pName.Substring(0, 1) == "U")
                     {      // utilities
@@ -441,7 +441,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                             PimsTableRow sHrm = holdingTable.AddRow(us);
                             sHrm.Text = pName;
                             sHrm["GROUP"] = aHrm["GROUP"];
-                            sHrm["TYPE"] = (Double)tIdx;
+                            sHrm["TYPE"] = tIdx;
                         }
                     }
                     else
@@ -452,7 +452,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                             PimsTableRow sHrm = holdingTable.AddRow(s);
                             sHrm.Text = pName;
                             sHrm["GROUP"] = aHrm["GROUP"];
-                            sHrm["TYPE"] = (Double)tIdx;
+                            sHrm["TYPE"] = tIdx;
                         }
                     }
                 } // end foreach pTmpRow

@@ -242,7 +242,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                     {
                         if (r[sts] == 1.0 && r[c] > 0.0)
                         {
-                            r[c] = (double)zerocounter;
+                            r[c] = zerocounter;
                         }
                     }
                 }
@@ -331,8 +331,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                             }
                         }
                         r[sts] = -1.0;
-                        r[iord] = (double)order;
-                        r[iend] = (double)done;
+                        r[iord] = order;
+                        r[iend] = done;
                     }
                 }
                 order++;

@@ -45,7 +45,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 							PimsCrudeCut cutTag = null;
 							foreach (PimsCrudeCut cutTest in cuTag.CrudeCuts)
 							{
-								if ((String)(cutTest.Name) == (String)(cuRow.Material.Value))
+								if (cutTest.Name == cuRow.Material.Value)
 								{
 									cutTag = cutTest;
 									break;
@@ -159,7 +159,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 							PimsCrudeCut cutTag = null;
 							foreach (PimsCrudeCut cutTest in cuTag.CrudeCuts)
 							{
-								if (cutTest.Name == (String)(cuRow.Material.Value))
+								if (cutTest.Name == cuRow.Material.Value)
 								{
 									cutTag = cutTest;
 									break;

@@ -224,7 +224,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 			for (int i = 0; i < nCount; i++)
 			{
 				cArg = sArg[i];
-				nArg = (int)cArg;
+				nArg = cArg;
 				if ((nArg >= 65 && nArg <= 90) || (nArg >= 97 && nArg <= 122))
 				{
 					return true;
@@ -287,7 +287,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 			for (int i = 0; i < nCount; i++)
 			{
 				cArg = sArg[i];
-				nArg = (int)cArg;
+				nArg = cArg;
 				if ((nArg >= 65 && nArg <= 90) || (nArg >= 97 && nArg <= 122))
 				{
 					if (nArg >= 65 && nArg <= 90)

@@ -549,7 +549,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             {
                 sNT = sOld.ToUpper();
             }
-            found = (PimsQuality)Tags.Qualities(sNT);
+            found = Tags.Qualities(sNT);
             if (found == null)
             {
                 return sNT;
@@ -560,7 +560,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 // position i. The name needs at least 3 characters here, and at least 3 for the
                 // two-character pass below, or Substring throws.
                 sNT = sNT.Replace(sNT.Substring(i, 1), sNT.Substring(i, 1).ToLower());
-                found = (PimsQuality)Tags.Qualities(sNT);
+                found = Tags.Qualities(sNT);
             }
             if (found == null)
             {
@@ -569,7 +569,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             for (i = 0; (found != null && i < 2); i++)
             {
                 sNT = sNT.Replace(sNT.Substring(i, 2), sNT.Substring(i, 2).ToLower());
-                found = (PimsQuality)Tags.Qualities(sNT);
+                found = Tags.Qualities(sNT);
             }
             if (found == null)
             {
@@ -582,7 +582,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             while (found != null)
             {
                 sNT = sNT.Replace(sNT.Substring(0, 1), Convert.ToString(Convert.ToChar(i)));
-                found = (PimsQuality)Tags.Qualities(sNT);
+                found = Tags.Qualities(sNT);
                 i++;
                 if (i == 91)
                 {

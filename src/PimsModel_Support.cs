@@ -936,7 +936,7 @@ public partial class PimsModel : PimsGlobalObject {
 		mip.ParseRowColTags();
 		bool fixtargets = false;
 		if (fixtargets && pinv != null) {
-			PimsPeriod j = (PimsPeriod)Tags.PeriodTagList[nPeriods - 1];
+			PimsPeriod j = Tags.PeriodTagList[nPeriods - 1];
 			string targcol = nameConcat("TARG", j.Name);
 			foreach (PimsTableColumn col in pinv.Columns) {
 				if (col.Name.Substring(0, 4) == "TARG" && col.Name != targcol) {

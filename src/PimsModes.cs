@@ -7,8 +7,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
     /// </summary>
     public enum PimsModes
     {
-        RTPMode = (int)PimsModelType.PPIMS,
-        SPOPMode = (int)PimsModelType.MPIMS,
-        RTPSPOPMode = (int)PimsModelType.XPIMS,
+        RTPMode = PimsModelType.PPIMS,
+        SPOPMode = PimsModelType.MPIMS,
+        RTPSPOPMode = PimsModelType.XPIMS,
     }
 }

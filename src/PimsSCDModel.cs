@@ -228,7 +228,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
       short feedSourceType)
     {
       int status = _scdAccess.AddColumnBottomFeedSource(colName,
-        feedSourceName, (int)feedSourceType);
+        feedSourceName, feedSourceType);
       if (status == 0)
         return true;
       return false;
@@ -245,7 +245,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
       short mixSourceType)
     {
       int status = _scdAccess.AddCrudeMixSource(crudeMixName,
-        mixSourceName, (int)mixSourceType);
+        mixSourceName, mixSourceType);
       if (status == 0)
         return true;
       return false;
@@ -882,7 +882,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             if (r.Field[0] != "I") continue;
             if (r.Field[1] == "FVT" || r.Field[1] == "SPG" || r.Field[1] == "SPV") continue;
             {
-              rowOrColName = (string)r.Field[1];
+              rowOrColName = r.Field[1];
               if ((t_TESTRUN.Columns[rowOrColName] == null))
                 r.MarkRowForDelete = true;
             }
@@ -3372,11 +3372,11 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
               }
               else
                 continue;
-              if ((string)r.Field[i] == "FVT")
+              if (r.Field[i] == "FVT")
                 continue;                       // skip FVTS, special handling
               // Rows must be grouped by property. Each group is sent once, with the array zeroed
               // between groups, so micro-cuts that are absent stay at 0.
-              if ((string)r.Field[i] != priorName)
+              if (r.Field[i] != priorName)
               {
                 if (priorName != "")
                 {
@@ -3386,7 +3386,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                     return false;
                   }
                 }
-                priorName = (string)r.Field[i];
+                priorName = r.Field[i];
                 // zero out all crude assay values
                 Array.Clear(crude_props, 0, crude_props.GetLength(0));
                 // Next, iterate over each micro-cut, set the crude-property value
@@ -3496,7 +3496,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
           }
           else
           {
-            if (!AddColumnBottomFeedSource(name2, (string)strmNames[0], COLFEED_SRCTYPE_CRDFEED))
+            if (!AddColumnBottomFeedSource(name2, strmNames[0], COLFEED_SRCTYPE_CRDFEED))
             {
               errMsg = "Cannot AddColumnBottomFeedSource " + pCCtag + " for " + name2;
               return false;
@@ -3841,7 +3841,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
           autoSolvableSplits.TryGetValue(pCCtag, out parseSplit);
           // The starting fractions are even and bounded 0 to 1, so with 3 consumers each starts at
           // 1/3.
-          double cutFrac = 1.0 / (double) ct;
+          double cutFrac = 1.0 / ct;
           short smplus = COLFEED_SRCTYPE_COLCUT;
           PimsMaterial mtl = pimsModel.Tags.Materials(s.Substring(4));
           if (mtl != null)

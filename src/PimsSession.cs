@@ -597,7 +597,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
         /// </summary>
         int IComparer.Compare(object x, object y)
         {
-            return ((string)x.ToString()).CompareTo((string)y.ToString());
+            return x.ToString().CompareTo(y.ToString());
         }
     }
 
@@ -790,8 +790,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             // Only the first numx entries of the inputs are read.
             for (index = 0; index <= nxs; index++)
             {							// x == axis:Depletion,  a == y == Yield
-                x[index] = (double)inx[index];
-                a[index] = (double)ina[index];
+                x[index] = inx[index];
+                a[index] = ina[index];
             }
             /* calculate primary spline equations */
             for (index = 0; index < nxs; index++)
@@ -919,10 +919,10 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
         /// </summary>
         public int Compare(object x, object y)
         {
-            if (CompType == (int)StructureExporter.SORT_BY_COL)
+            if (CompType == StructureExporter.SORT_BY_COL)
                 return ((PimsSxTerm)x).sxColname.CompareTo(((PimsSxTerm)y).sxColname);
             else
-                return ((string)x.ToString()).CompareTo(((string)y.ToString()));			
+                return x.ToString().CompareTo(y.ToString());			
         }
         /// <summary>
         /// Delegates to Compare, so the ordering follows the current static CompType.

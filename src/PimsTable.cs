@@ -166,7 +166,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                     // Only the first other row whose name starts with the new name supplies the
                     // values, and the break stops after it. The other period rows are deleted
                     // without being merged.
-                    if ((object) checkRow != (object) addRow && checkRow.Name.StartsWith(addRowName))
+                    if (checkRow != addRow && checkRow.Name.StartsWith(addRowName))
                     {
                         foreach (PimsTableColumn col in Columns)
                             addRow[col] = checkRow[col];
@@ -234,7 +234,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 {
                     // Values come only from the first matching column. A warning records which
                     // column was folded into which.
-                    if ((object) checkCol != (object) addCol && checkCol.Name.StartsWith(addColName))
+                    if (checkCol != addCol && checkCol.Name.StartsWith(addColName))
                     {
                         foreach (PimsTableRow row in Rows)
                             addCol[row] = checkCol[row];
@@ -1204,7 +1204,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
             // Submodel tables are matched by column name, but a column is disabled only when it
             // has a UBAL row for this utility.
-            bool isSubModelTable = ((object) this is PimsTableSubmodel);
+            bool isSubModelTable = (this is PimsTableSubmodel);
 
             foreach (PimsTableColumn col in Columns)
             {
@@ -1251,7 +1251,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
         /* Cogen - Start */
         public virtual void DisableMaterial(string materialTag)
         {
-            bool isSubModelTable = ((object) this is PimsTableSubmodel);
+            bool isSubModelTable = (this is PimsTableSubmodel);
 
             foreach (PimsTableRow pRow in Rows)
             {

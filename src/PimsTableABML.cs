@@ -245,9 +245,9 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
             PimsTable pPGUESS = m_ParentModel.PGUESS;
 
-            Belnelia.SupplyChain.PIMS.ManagedXLP.XLPBMLCorrelation pBmlCorr = null as Belnelia.SupplyChain.PIMS.ManagedXLP.XLPBMLCorrelation;
-            PimsABMLCorrelation pABmlCorr = null as PimsABMLCorrelation;
-            PimsTableRow pRow = null as PimsTableRow;
+            Belnelia.SupplyChain.PIMS.ManagedXLP.XLPBMLCorrelation pBmlCorr = null;
+            PimsABMLCorrelation pABmlCorr = null;
+            PimsTableRow pRow = null;
 
             // Iterate over the data
             for (int i = 0; i < Rows.RowList.Count; ++i)
@@ -723,22 +723,22 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                 if (pRow.Field[0].Length >= 5 && (pRow.Field[0].ToUpper().Substring(0, 5) == m_ParentModel.Keys[159] || pRow.Field[0].ToUpper().Substring(0, 5) == m_ParentModel.Keys[160]))
                                     strCoeffDef = m_ParentModel.Keys[159];
                                 else
-                                    strCoeffDef = pRow.Field[0].ToUpper().Substring(0, (int)Math.Min(pRow.Field[0].Length, 6));
+                                    strCoeffDef = pRow.Field[0].ToUpper().Substring(0, Math.Min(pRow.Field[0].Length, 6));
                             }
                             else if (strBml == "RBOB")
                             {
                                 if (pRow.Field[0].ToUpper().Substring(0, 1) == m_ParentModel.Keys[27])
                                 {
-                                    strCoeffDef = pRow.Field[0].ToUpper().Substring(0, (int)Math.Min(pRow.Field[0].Length, 2));
+                                    strCoeffDef = pRow.Field[0].ToUpper().Substring(0, Math.Min(pRow.Field[0].Length, 2));
                                 }
                                 else
                                 {
-                                    strCoeffDef = pRow.Field[0].ToUpper().Substring(0, (int)Math.Min(pRow.Field[0].Length, 6));
+                                    strCoeffDef = pRow.Field[0].ToUpper().Substring(0, Math.Min(pRow.Field[0].Length, 6));
                                 }
                             }
                             else if (strBml == "CARBOB3")
                             {
-                                strCoeffDef = pRow.Field[0].ToUpper().Substring(0, (int)Math.Min(pRow.Field[0].Length, 6));
+                                strCoeffDef = pRow.Field[0].ToUpper().Substring(0, Math.Min(pRow.Field[0].Length, 6));
                             }
                             else if (strBml == "DRIVEABILITYINDEXE")
                             {
@@ -1403,7 +1403,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                         // The middle input slot is floor(nInProps / 2); with 7 inputs that is
                         // index 3, with 6 inputs index 3 as well, so odd and even counts both land
                         // just past the lower half.
-                        int iIndex = (int)Math.Floor((double)pAC.nInProps/2.0);
+                        int iIndex = (int)Math.Floor(pAC.nInProps / 2.0);
                         pAC.InProps[iIndex] = InPropName;
                         pAC.InPropText[ iIndex] = "VOLETOH";
                     }
@@ -1620,12 +1620,12 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             if (0 == Rows.RowList.Count)
                 return bValid;
 
-            Belnelia.SupplyChain.PIMS.ManagedXLP.XLPEquation pAddLinEqn = null as Belnelia.SupplyChain.PIMS.ManagedXLP.XLPEquation;
-            Belnelia.SupplyChain.PIMS.ManagedXLP.XLPEquation pAddNonLinEqn = null as Belnelia.SupplyChain.PIMS.ManagedXLP.XLPEquation;
-            Belnelia.SupplyChain.PIMS.ManagedXLP.XLPVariable pQVbl = null as Belnelia.SupplyChain.PIMS.ManagedXLP.XLPVariable;
-            Belnelia.SupplyChain.PIMS.ManagedXLP.XLPVariable pOutProp = null as Belnelia.SupplyChain.PIMS.ManagedXLP.XLPVariable;
-            Belnelia.SupplyChain.PIMS.ManagedXLP.XLPVariable pInProp = null as Belnelia.SupplyChain.PIMS.ManagedXLP.XLPVariable;
-            PimsRecursion pRec = null as PimsRecursion;
+            Belnelia.SupplyChain.PIMS.ManagedXLP.XLPEquation pAddLinEqn = null;
+            Belnelia.SupplyChain.PIMS.ManagedXLP.XLPEquation pAddNonLinEqn = null;
+            Belnelia.SupplyChain.PIMS.ManagedXLP.XLPVariable pQVbl = null;
+            Belnelia.SupplyChain.PIMS.ManagedXLP.XLPVariable pOutProp = null;
+            Belnelia.SupplyChain.PIMS.ManagedXLP.XLPVariable pInProp = null;
+            PimsRecursion pRec = null;
             double [] dummyDoubleArray = new double[0];
             PimsTable pBLNSPEC = m_ParentModel.BLNSPEC;
 
@@ -1830,7 +1830,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                         {
                                                             // if not set it up normally
                                                             pAddNonLinEqn = m_ParentModel.pXLP.MakeAddReturnEquation(m_ParentModel.nameConcat("Q", pBmlCorr.OutProps[j], mtl.Name, pPer.PeriodName, m_ParentModel.Name));
-                                                            Belnelia.SupplyChain.PIMS.ManagedXLP.XLPNonlinearity pNonLin = null as Belnelia.SupplyChain.PIMS.ManagedXLP.XLPNonlinearity;
+                                                            Belnelia.SupplyChain.PIMS.ManagedXLP.XLPNonlinearity pNonLin = null;
                                                             // Built-in BML correlation
                                                             if (nCorrIndex >= 0)
                                                             {
@@ -1892,7 +1892,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                                 // Is this hardcopy
                                                                 foreach (PimsABMLMap pMap in m_ParentModel.Tags.ABMLMapTagList)
                                                                 {
-                                                                    Belnelia.SupplyChain.PIMS.ManagedXLP.XLPVariable pTemp = null as Belnelia.SupplyChain.PIMS.ManagedXLP.XLPVariable;
+                                                                    Belnelia.SupplyChain.PIMS.ManagedXLP.XLPVariable pTemp = null;
                                                                     if (pMap.InProp == OutProp && pMap.Blends.Contains(mtl.Name))
                                                                     {
                                                                         pTemp = m_ParentModel.pXLP.MakeAddReturnVariable(m_ParentModel.nameConcat("Q", pMap.OutProp, mtl.Name, pPer.PeriodName, m_ParentModel.Name));
@@ -1988,7 +1988,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                                     // (type 10). The X and Y values are added in an
                                                                     // order that depends on the direction of the
                                                                     // mapping.
-                                                                    pNonLin = m_ParentModel.pXLP.MakeNonLinearityFast((short)10, pAddNonLinEqn, -1.0);
+                                                                    pNonLin = m_ParentModel.pXLP.MakeNonLinearityFast(10, pAddNonLinEqn, -1.0);
                                                                     if (null == pNonLin)
                                                                         continue;
                                                                     m_ParentModel.NewXLPLinearNonZero(pAddNonLinEqn, pOutProp, 1.0);
@@ -1996,7 +1996,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                                     // Is this hardcopy
                                                                     foreach (PimsABMLMap pMap in m_ParentModel.Tags.ABMLMapTagList)
                                                                     {
-                                                                        Belnelia.SupplyChain.PIMS.ManagedXLP.XLPVariable pTemp = null as Belnelia.SupplyChain.PIMS.ManagedXLP.XLPVariable;
+                                                                        Belnelia.SupplyChain.PIMS.ManagedXLP.XLPVariable pTemp = null;
                                                                         if (pMap.InProp == OutProp && pMap.Blends.Contains(mtl.Name))
                                                                         {
                                                                             pTemp = m_ParentModel.pXLP.MakeAddReturnVariable(m_ParentModel.nameConcat("Q", pMap.OutProp, mtl.Name, pPer.PeriodName, m_ParentModel.Name));
@@ -2096,7 +2096,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                                     // With nInProps = 7, nHalf = 3 and slot 5 reads
                                                                     // InProps[5 - 3 - 1] = InProps[1], so each upper
                                                                     // slot mirrors a lower one.
-                                                                    int nHalf = (int)Math.Floor((double)pBmlCorr.nInProps / 2.0);
+                                                                    int nHalf = (int)Math.Floor(pBmlCorr.nInProps / 2.0);
                                                                     if (i > nHalf)
                                                                     {
                                                                         InProp = pBmlCorr.InProps[i - nHalf - 1];
@@ -2160,7 +2160,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                                     m_ParentModel.pXLP.AddNonLinearityVariable(pNonLin, pInProp);
                                                                     m_ParentModel.MakeCheckDerivedProperty(m_ParentModel.pXLP, pInProp); // Check for derived quality
                                                                     // Is this hardcopy
-                                                                    Belnelia.SupplyChain.PIMS.ManagedXLP.XLPVariable pTemp = null as Belnelia.SupplyChain.PIMS.ManagedXLP.XLPVariable;
+                                                                    Belnelia.SupplyChain.PIMS.ManagedXLP.XLPVariable pTemp = null;
                                                                     foreach (PimsABMLMap pMap in m_ParentModel.Tags.ABMLMapTagList)
                                                                     {
                                                                         if (pMap.InProp == InProp && pMap.Blends.Contains(mtl.Name))

@@ -367,7 +367,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
                                             // Special Ordered Set Type 2, defines variable as a piece wise linear funcion
                                             xlpSpOrdSetOut = m_ParentModel.pXLP.MakeSpecialOrderedSet(xlpPCVarOut.Name + "_DP", 7);
-                                            m_ParentModel.pXLP.AddSpecialOrderedSetVariable(xlpSpOrdSetOut, (XLPVariable)xlpPCVarOut);
+                                            m_ParentModel.pXLP.AddSpecialOrderedSetVariable(xlpSpOrdSetOut, xlpPCVarOut);
                                         }
                                         else if (corTag.nCorrUser == 1)
                                         {
@@ -459,16 +459,16 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                             // The quality index correlation uses nonlinearity type
                                             // 0x000A with the output variable at +1 on the
                                             // equation.
-                                            xlpNonLin = m_ParentModel.pXLP.MakeNonLinearityFast(0x000A, (XLPEquation)xlpPropCalcEq, -1);
+                                            xlpNonLin = m_ParentModel.pXLP.MakeNonLinearityFast(0x000A, xlpPropCalcEq, -1);
                                             if (xlpNonLin == null) continue;
 
                                             //make xlpPCVarOut equal to
                                             this.m_ParentModel.
-                                                NewXLPLinearNonZero(xlpPropCalcEq, (XLPVariable)xlpPCVarOut, 1);
+                                                NewXLPLinearNonZero(xlpPropCalcEq, xlpPCVarOut, 1);
 
                                             // Special Ordered Set Type 2, defines variable as a piece wise linear funcion
                                             xlpSpOrdSetOut = m_ParentModel.pXLP.MakeSpecialOrderedSet(xlpPCVarOut.Name + "_DP", 7);
-                                            m_ParentModel.pXLP.AddSpecialOrderedSetVariable(xlpSpOrdSetOut, (XLPVariable)xlpPCVarOut);
+                                            m_ParentModel.pXLP.AddSpecialOrderedSetVariable(xlpSpOrdSetOut, xlpPCVarOut);
 
                                             //looking for a QIND
                                             foreach (PimsQualityIndex oIndexTag in m_ParentModel.Tags.QualityIndexList)
@@ -477,11 +477,11 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                 {
                                                     for (int i = 0; i < oIndexTag.NValues; i++)
                                                     {
-                                                        m_ParentModel.pXLP.AddNonLinearityValue(xlpNonLin, (Double)oIndexTag.Xvalues[i]);
+                                                        m_ParentModel.pXLP.AddNonLinearityValue(xlpNonLin, oIndexTag.Xvalues[i]);
                                                     }
                                                     for (int i = 0; i < oIndexTag.NValues; i++)
                                                     {
-                                                        m_ParentModel.pXLP.AddNonLinearityValue(xlpNonLin, (Double)oIndexTag.Yvalues[i]);
+                                                        m_ParentModel.pXLP.AddNonLinearityValue(xlpNonLin, oIndexTag.Yvalues[i]);
                                                     }
                                                 }
                                                 // in case of inverse QIND
@@ -489,11 +489,11 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                 {
                                                     for (int i = 0; i < oIndexTag.NValues; i++)
                                                     {
-                                                        m_ParentModel.pXLP.AddNonLinearityValue(xlpNonLin, (Double)oIndexTag.Yvalues[i]);
+                                                        m_ParentModel.pXLP.AddNonLinearityValue(xlpNonLin, oIndexTag.Yvalues[i]);
                                                     }
                                                     for (int i = 0; i < oIndexTag.NValues; i++)
                                                     {
-                                                        m_ParentModel.pXLP.AddNonLinearityValue(xlpNonLin, (Double)oIndexTag.Xvalues[i]);
+                                                        m_ParentModel.pXLP.AddNonLinearityValue(xlpNonLin, oIndexTag.Xvalues[i]);
                                                     }
                                                 }
                                             }                                            
@@ -591,7 +591,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                     m_ParentModel.pXLP.AddNonLinearityVariable(xlpNonLin, xlpVarIn);
                                                     
                                                     xlpSpOrdSetOut = m_ParentModel.pXLP.MakeSpecialOrderedSet(xlpVarIn.Name + "_DP", 7);
-                                                    m_ParentModel.pXLP.AddSpecialOrderedSetVariable(xlpSpOrdSetOut, (XLPVariable)xlpVarIn);
+                                                    m_ParentModel.pXLP.AddSpecialOrderedSetVariable(xlpSpOrdSetOut, xlpVarIn);
 
                                                     // xlpPropCalcEq is reused here for the scaling
                                                     // equation. Everything after this point in the
@@ -622,7 +622,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                         // and value copied below are scaled but leave the
                                                         // offset out.
                                                         m_ParentModel.NewXLPLinearNonZero(xlpPropCalcEq, xlpVarOut2, -scale);
-                                                        m_ParentModel.NewXLPLinearNonZero(xlpPropCalcEq, (XLPVariable)xlpVarIn, 1);
+                                                        m_ParentModel.NewXLPLinearNonZero(xlpPropCalcEq, xlpVarIn, 1);
 
                                                         xlpPropCalcEq.RHS = offset;
 

@@ -47,11 +47,11 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 				}
 			}
 
-			pRow.Material.Value = (string)pRow.Field[0];
+			pRow.Material.Value = pRow.Field[0];
 
 			if (pRow.Field.Count > 1)
 			{
-				pRow.Period.Value = (string)pRow.Field[1];
+				pRow.Period.Value = pRow.Field[1];
 			}
 		}
 
@@ -76,11 +76,11 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 						
 								pCol.Field.Add(pCol.Name.Substring(0,1));
 								pCol.Field.Add(pCol.Name.Substring(1));
-								pCol.SystemKey.Value = (string)pCol.Field[0];
+								pCol.SystemKey.Value = pCol.Field[0];
 								// The letter must already be in systemColumnKeys, which
 								// LoadSystemKeys fills, or this lookup cannot be cast.
 								pCol.ColumnTypeCode = (int)(systemColumnKeys[pCol.Field[0]]);
-								pCol.Material.Value = (string)pCol.Field[1];
+								pCol.Material.Value = pCol.Field[1];
 							}
 							else
 							{
@@ -259,7 +259,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 								period.PeriodName, this.m_ParentModel.Name);
 
 							var = this.m_ParentModel.pXLP.GetXLPVariable(varName);
-							this.m_ParentModel.pXLP.NewXLPLinearNonZero(allocRow, var, (double)-1);
+							this.m_ParentModel.pXLP.NewXLPLinearNonZero(allocRow, var, -1);
 
 
 							// Add the allocation variable's upper bound, if we have one.
@@ -268,7 +268,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 								period.PeriodName, this.m_ParentModel.Name);
 
 							var = this.m_ParentModel.pXLP.GetXLPVariable(varName);
-							this.m_ParentModel.pXLP.NewXLPLinearNonZero(allocRow, var, (double)1);
+							this.m_ParentModel.pXLP.NewXLPLinearNonZero(allocRow, var, 1);
 
 							// 1E30 marks an absent target. Only real values get a penalty
 							// coefficient.
@@ -283,7 +283,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 								period.PeriodName, this.m_ParentModel.Name);
 
 							var = this.m_ParentModel.pXLP.GetXLPVariable(varName);
-							this.m_ParentModel.pXLP.NewXLPLinearNonZero(allocRow, var, (double)-1);
+							this.m_ParentModel.pXLP.NewXLPLinearNonZero(allocRow, var, -1);
 
 							if (dVal != 1E30d)
 							{
@@ -313,20 +313,20 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 					// The penalty variable shares the penalty row's name and closes it with −1. It
 					// is then charged to the objective.
 					var = this.m_ParentModel.pXLP.GetXLPVariable(pentryRow.Name);
-					this.m_ParentModel.pXLP.NewXLPLinearNonZero(pentryRow, var, (double)-1);
+					this.m_ParentModel.pXLP.NewXLPLinearNonZero(pentryRow, var, -1);
 
 					// Non-periodic models add the penalty to the period's objective and to MINOBJ.
 					// Periodic models use the next objective equation, so the index is shifted by
 					// one.
 					if (!this.m_ParentModel.IsPeriodic)
 					{
-						this.m_ParentModel.NewXLPLinearNonZero(m_MainModel.ObjEqns[i], var, (double)-1);
+						this.m_ParentModel.NewXLPLinearNonZero(m_MainModel.ObjEqns[i], var, -1);
 						XLPEquation objEq = this.m_ParentModel.pXLP.FindEquationObject("MINOBJ");
-						this.m_ParentModel.NewXLPLinearNonZero(objEq, var, (double)-1);
+						this.m_ParentModel.NewXLPLinearNonZero(objEq, var, -1);
 					}
 					else
 					{
-						this.m_ParentModel.NewXLPLinearNonZero(m_MainModel.ObjEqns[i + 1], var, (double)-1);
+						this.m_ParentModel.NewXLPLinearNonZero(m_MainModel.ObjEqns[i + 1], var, -1);
 					}
 					i++;
 				}

@@ -67,13 +67,13 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 {
                     switch (MainModel.Settings.PimsMode)
                     {
-                        case (int)PimsModeType.PERIODIC:
+                        case PimsModeType.PERIODIC:
                             pRow.Period.Value = pRow.Field[1];
                             break;
-                        case (int)PimsModeType.GLOBAL:
+                        case PimsModeType.GLOBAL:
                             pRow.Plant.Value = pRow.Field[1];
                             break;
-                        case (int)PimsModeType.VERTIP:
+                        case PimsModeType.VERTIP:
                             pRow.Plant.Value = pRow.Field[1];
                             break;
                     }
@@ -92,13 +92,13 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                     pRow.Field.Add(pRow.Name.Substring(7));
                     switch (MainModel.Settings.PimsMode)
                     {
-                        case (int)PimsModeType.PERIODIC:
+                        case PimsModeType.PERIODIC:
                             pRow.Period.Value = pRow.Field[1];
                             break;
-                        case (int)PimsModeType.GLOBAL:
+                        case PimsModeType.GLOBAL:
                             pRow.Plant.Value = pRow.Field[1];
                             break;
-                        case (int)PimsModeType.VERTIP:
+                        case PimsModeType.VERTIP:
                             pRow.Plant.Value = pRow.Field[1];
                             break;
                     }
@@ -435,7 +435,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                 // loop.
                                 m_ParentModel.PeriodContext = pPer;
 
-                                PimsTableRow	boundsRow = this.Rows[rowName] as PimsTableRow;
+                                PimsTableRow	boundsRow = this.Rows[rowName];
                                 if (boundsRow != null)
                                 {
 
@@ -551,7 +551,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                         foreach (PimsTableRow gBlendRow in gBlendTable.Rows)
                         {
                             string rowName = blendPrfx + gBlendRow.Name;
-                            PimsTableRow boundsRow = this.Rows[rowName] as PimsTableRow;
+                            PimsTableRow boundsRow = this.Rows[rowName];
 
                             if (boundsRow != null)
                             {

@@ -74,11 +74,11 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                     // Scheduler mode. In any other mode it is ignored.
                     switch ( MainModel.Settings.PimsMode )
                     {
-                        case (int)PimsMode.Operations:
+                        case PimsMode.Operations:
                             pRow.Period.Add(pRow.Field[2]);
                             break;
-                        case (int)PimsMode.Planning:
-                        case (int)PimsMode.Scheduler:
+                        case PimsMode.Planning:
+                        case PimsMode.Scheduler:
                             pRow.Plant.Add(pRow.Field[2]);
                             break;
                     }
@@ -110,11 +110,11 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                     pRow.Field.Add(pRow.Name.Substring(4));
                     switch ( MainModel.Settings.PimsMode )
                     {
-                        case (int)PimsMode.Operations:
+                        case PimsMode.Operations:
                             pRow.Period.Add(pRow.Field[2]);
                             break;
-                        case (int)PimsMode.Planning:
-                        case (int)PimsMode.Scheduler:
+                        case PimsMode.Planning:
+                        case PimsMode.Scheduler:
                             pRow.Plant.Add(pRow.Field[2]);
                             break;
                     }

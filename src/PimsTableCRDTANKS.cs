@@ -56,7 +56,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             // Only column materials are registered; row tank tags are not added as materials.
             foreach (PimsTableColumn c in this.Columns)
                 foreach (string v in c.Material)
-                    m_ParentModel.Tags.AddMaterial (v, (PimsTable)this, Model.Settings.FIXBAL || MainModel.Settings.FIXBAL);
+                    m_ParentModel.Tags.AddMaterial (v, this, Model.Settings.FIXBAL || MainModel.Settings.FIXBAL);
         }
         #endregion
     }

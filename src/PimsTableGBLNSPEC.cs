@@ -44,7 +44,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 if (rowType != null) {
                     pRow.RowTypeCode = (int)rowType;
                     switch (pRow.RowTypeCode) {
-                        case (int)TABLEIDEQPROD.X: case (int)TABLEIDEQPROD.N:
+                        case TABLEIDEQPROD.X: case TABLEIDEQPROD.N:
                             pRow.Quality.Add(pRow.Field[1]);
                             if (pRow.Field.Count == 3) {
                                 pRow.Period.Add(pRow.Field[2]);
@@ -70,7 +70,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                         pRow.RowTypeCode = (int)systemRowKeys[theKey];
                         string rem = pRow.Name.Substring(theKey.Length);
                         switch (pRow.RowTypeCode) {
-                            case (int)TABLEIDEQPROD.X: case (int)TABLEIDEQPROD.N:
+                            case TABLEIDEQPROD.X: case TABLEIDEQPROD.N:
                                 // A remainder shorter than three characters is taken whole as the
                                 // quality rather than failing.
                                 pRow.Field.Add(rem.Substring(0, System.Math.Min(rem.Length, 3)));
@@ -105,7 +105,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 }
                 // A name that matches no key keeps its whole name as field 0, and Validate later
                 // deletes it as an illegal row type.
-                if (pRow.RowTypeCode == (int)TABLEIDEQPROD.NOINDEX) {
+                if (pRow.RowTypeCode == TABLEIDEQPROD.NOINDEX) {
                     pRow.Field.Add(rowName);
                 }
             }

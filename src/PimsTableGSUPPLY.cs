@@ -178,7 +178,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
         /// </summary>
         public override bool Validate()
         {
-            bool retVal = (bool)base.Validate();
+            bool retVal = base.Validate();
 
             foreach (PimsTableRow pRow in Rows)
             {
@@ -462,7 +462,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
         /// </summary>
         public override bool Generate()
         {
-            bool retVal = (bool)base.Generate();
+            bool retVal = base.Generate();
 
             string tag;
             PimsTable pTable = Model.SUPPLY;
@@ -650,7 +650,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
         /// </summary>
         public override bool Modify(PimsCase pimsCase, PimsCase currentCase, List<string> errMsg, List<string> warMsg)
         {
-            bool retVal = (bool)base.Modify(pimsCase, currentCase, errMsg, warMsg);
+            bool retVal = base.Modify(pimsCase, currentCase, errMsg, warMsg);
 
             if (!retVal)
                 return retVal;

@@ -112,7 +112,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
         #region Validate
         public override bool Validate()
         {
-            bool retVal = (bool)base.Validate();
+            bool retVal = base.Validate();
 
             bool first = true;
             PimsTableRow q1Row = null;

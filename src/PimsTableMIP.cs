@@ -772,14 +772,14 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                 // A tiny objective coefficient on delta pushes the solver to
                                 // settle it. Without periods the first objective is used, and
                                 // MINOBJ is also used.
-                                m_ParentModel.NewXLPLinearNonZero(MainModel.ObjEqns[(int)period_seq], delta, 0.0001);
+                                m_ParentModel.NewXLPLinearNonZero(MainModel.ObjEqns[period_seq], delta, 0.0001);
                                 constraint = m_ParentModel.pXLP.FindEquationObject("MINOBJ");
                                 m_ParentModel.NewXLPLinearNonZero(constraint, delta, 0.0001);
                             }
                             else
                             {
                                 // Periodic objectives are indexed from 1, hence the offset.
-                                m_ParentModel.NewXLPLinearNonZero(MainModel.ObjEqns[(int)period_seq + 1], delta, 0.0001);
+                                m_ParentModel.NewXLPLinearNonZero(MainModel.ObjEqns[period_seq + 1], delta, 0.0001);
                             }
                         } // some level bound exists
                         period_seq++;

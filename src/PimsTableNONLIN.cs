@@ -284,10 +284,10 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                     (pRow.SystemKey.Value != "E") &&
                     (pRow.SystemKey.Value != "MINOBJ") &&
                     (pRow.SystemKey.Value != "OBJFN") &&
-                    (pRow.SystemKey.Value != (string)Model.Keys[(int)SysKeys.rUBAL]) &&
-                    (pRow.SystemKey.Value != (string)Model.Keys[(int)SysKeys.rVBAL]) &&
-                    (pRow.SystemKey.Value != (string)Model.Keys[(int)SysKeys.rMinObj]) &&
-                    (pRow.SystemKey.Value != (string)Model.Keys[(int)SysKeys.rComponent])
+                    (pRow.SystemKey.Value != Model.Keys[(int)SysKeys.rUBAL]) &&
+                    (pRow.SystemKey.Value != Model.Keys[(int)SysKeys.rVBAL]) &&
+                    (pRow.SystemKey.Value != Model.Keys[(int)SysKeys.rMinObj]) &&
+                    (pRow.SystemKey.Value != Model.Keys[(int)SysKeys.rComponent])
                     )
                 {
                     noError = false;

@@ -136,7 +136,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 					}				
 					// A row that matched no key still gets its whole name as Field[0], so Field[0]
 					// always exists for later code.
-					if (pRow.RowTypeCode == (int) -1)
+					if (pRow.RowTypeCode == -1)
 					{		
 						pRow.Field.Add(pRow.Name);	
 					}

@@ -138,7 +138,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 }
                 foreach (PimsTableRow pRow in rowDeleteList)
                 {
-                    tableRowCollection.RemoveRow(pRow as PimsTableRow);
+                    tableRowCollection.RemoveRow(pRow);
                 }
 
                 // A quality may not appear both here and as an INTERACT column. Such clashes are

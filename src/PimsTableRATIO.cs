@@ -35,7 +35,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData {
             systemkeylist.Add((int)ModelKeyValues.BAGAMT);// bag
             systemkeylist.Add((int)ModelKeyValues.BAGFXD);// bagfxd
             foreach (int i in systemkeylist)
-                systemRowKeys.Add(m_ParentModel.Keys[i], (int)i);
+                systemRowKeys.Add(m_ParentModel.Keys[i], i);
         }
         /// <summary>
         /// Finds tags

@@ -38,7 +38,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData {
             systemkeylist.Add((int)ModelKeyValues.WARDEL); // PWERR
             systemkeylist.Add((int)ModelKeyValues.DFWARN); // DEFWRN
             foreach (int i in systemkeylist)
-                systemColumnKeys.Add(m_ParentModel.Keys[i], (int)i);
+                systemColumnKeys.Add(m_ParentModel.Keys[i], i);
         }
         /// <summary>
         /// Finds tags

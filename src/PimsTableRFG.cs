@@ -39,7 +39,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData {
             systemkeylist.Add((int)ModelKeyValues.RFBLGPMT);// RFBLGPMT
             systemkeylist.Add((int)ModelKeyValues.RFBLGMT);// RFBLGMT
             foreach (int i in systemkeylist)
-                systemColumnKeys.Add(m_ParentModel.Keys[i], (int)i);
+                systemColumnKeys.Add(m_ParentModel.Keys[i], i);
         }
         /// <summary>
         /// Finds tags

@@ -54,14 +54,14 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 mergedDT = dateValue;
                 if (hasTime)
                 {
-                    mergedDT = mergedDT.AddHours((double) -dateValue.Hour);
-                    mergedDT = mergedDT.AddMinutes((double) -dateValue.Minute);
-                    mergedDT = mergedDT.AddSeconds((double) -dateValue.Second);
-                    mergedDT = mergedDT.AddMilliseconds((double) -dateValue.Millisecond);
-                    mergedDT = mergedDT.AddHours((double) timeValue.Hour);
-                    mergedDT = mergedDT.AddMinutes((double) timeValue.Minute);
-                    mergedDT = mergedDT.AddSeconds((double) timeValue.Second);
-                    mergedDT = mergedDT.AddMilliseconds((double) timeValue.Millisecond);
+                    mergedDT = mergedDT.AddHours(-dateValue.Hour);
+                    mergedDT = mergedDT.AddMinutes(-dateValue.Minute);
+                    mergedDT = mergedDT.AddSeconds(-dateValue.Second);
+                    mergedDT = mergedDT.AddMilliseconds(-dateValue.Millisecond);
+                    mergedDT = mergedDT.AddHours(timeValue.Hour);
+                    mergedDT = mergedDT.AddMinutes(timeValue.Minute);
+                    mergedDT = mergedDT.AddSeconds(timeValue.Second);
+                    mergedDT = mergedDT.AddMilliseconds(timeValue.Millisecond);
                 }
             }
             else

@@ -125,7 +125,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 {
                     XLPEquation equn = Model.pXLP.MakeAddReturnEquation(Model.nameConcat(Model.Keys[(int)XLPKeys.UTlALL], Name, per.PeriodName, Model.Name));
                     BalEqns.Add(equn);
-                    equn.Type = (int)MaterialBalanceType;
+                    equn.Type = MaterialBalanceType;
                 }
             }
             // An out-of-range period index falls back to the first period's equation rather than

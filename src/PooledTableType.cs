@@ -5,6 +5,6 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
     /// </summary>
     public enum PooledTableType
     {
-        Submodel = (int)PimsMarkers.Pool,
+        Submodel = PimsMarkers.Pool,
     }
 }

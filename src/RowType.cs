@@ -7,7 +7,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
     public enum RowType
     {
         GROUP = 15,
-        Min = (int)KeyCode.N,
-        BStMin = (int)KeyCode.X,
+        Min = KeyCode.N,
+        BStMin = KeyCode.X,
     }
 }

@@ -242,7 +242,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.PimsTableSubclasses
                             {
                                 // Column indexes follow the XDataTable order, so the inserted TEXT
                                 // column has index 0.
-                                PimsTableColumn pmt_col = new PimsTableColumn((PimsTable)blnPimsTable, xcol, c);
+                                PimsTableColumn pmt_col = new PimsTableColumn(blnPimsTable, xcol, c);
                                 blnPimsTable.Columns.Add(pmt_col);
                                 ++c;
                             }
@@ -250,7 +250,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.PimsTableSubclasses
                             int r = 0;
                             foreach (XDataRow xRow in xTable.Rows)
                             {
-                                PimsTableRow pmt_row = new PimsTableRow((PimsTable)blnPimsTable, xRow, r);
+                                PimsTableRow pmt_row = new PimsTableRow(blnPimsTable, xRow, r);
                                 blnPimsTable.Rows.Add(pmt_row);
                                 ++r;
                             }

@@ -351,7 +351,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.PimsTableSubclasses
             foreach (TableData td in list)
             {
                 var bBeginIndex = false;
-                var tr0 = (TableRow)td.Rows[0];
+                var tr0 = td.Rows[0];
                 for (var k = 0; k < tr0.Cells.Count; k++)
                 {
                     var cellText = tr0[k].Text;
