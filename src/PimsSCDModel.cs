@@ -540,8 +540,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
     /// <returns> Returns the status of processing the configuration. </returns>
     public int ProcessConfiguration()
     {
-      int status = _scdAccess.ProcessConfiguration();
-      return status;
+      return _scdAccess.ProcessConfiguration();
     }
 
     /// <summary>

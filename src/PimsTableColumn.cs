@@ -510,8 +510,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             get
             {
                 KeyValuePair<String, XDataColEntry> curr = (KeyValuePair<String, XDataColEntry>)sparseRowCollectionEnumerator.Current;
-                PimsTableRow pRow = curr.Value.XRow.PimsRow;
-                    return (pRow);
+                return curr.Value.XRow.PimsRow;
             }
         }
 

@@ -82,8 +82,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData {
         /// </summary>
         /// <returns></returns>
         public override bool Generate() {
-            bool result = base.Generate();
-            return result;
+            return base.Generate();
         }
     }
 }

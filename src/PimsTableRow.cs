@@ -625,8 +625,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             get
             {
                 KeyValuePair<String, XDataRowEntry> curr = (KeyValuePair<String, XDataRowEntry>)sparseColCollectionEnumerator.Current;
-                PimsTableColumn pCol = curr.Value.XColumn.PimsCol;
-                    return (pCol);
+                return curr.Value.XColumn.PimsCol;
             }
         }
 

@@ -617,8 +617,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 }
                 if ( row.ColCollection.ContainsKey(colName))
                 {       
-                    object result = row.ColCollection[ colName].ObjectValue;
-                    return result;
+                    return row.ColCollection[ colName].ObjectValue;
                 }
                 return null;
             }

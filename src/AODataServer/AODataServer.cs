@@ -259,23 +259,21 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.AODataServer {
                 conn.ConnectionPoolSettings.IdleTimeout = TimeSpan.FromMinutes(30);
             }
 
-            int tmp = Int32.MaxValue;
             // MaxBufferPoolSize and MaxReceivedMessageSize are long, while the other quotas are
             // int. Both take Int32.MaxValue, so the sizes stay consistent.
-            long bbb = tmp;
             // code below is (more or less) copied from settings in WCF Type Converter TestHost
-            binding.ReaderQuotas.MaxArrayLength        = tmp;
-            binding.ReaderQuotas.MaxBytesPerRead       = tmp;
+            binding.ReaderQuotas.MaxArrayLength        = Int32.MaxValue;
+            binding.ReaderQuotas.MaxBytesPerRead       = Int32.MaxValue;
             // Depth is capped at 32768 instead of Int32.MaxValue. Every other quota is raised to
             // Int32.MaxValue so large tables and DataTables are not rejected.
             binding.ReaderQuotas.MaxDepth              = 32768;
-            binding.ReaderQuotas.MaxNameTableCharCount = tmp;
-            binding.ReaderQuotas.MaxStringContentLength = tmp;
-            binding.MaxBufferPoolSize = bbb;
+            binding.ReaderQuotas.MaxNameTableCharCount = Int32.MaxValue;
+            binding.ReaderQuotas.MaxStringContentLength = Int32.MaxValue;
+            binding.MaxBufferPoolSize = Int32.MaxValue;
             // With buffered transfer, MaxBufferSize must equal MaxReceivedMessageSize. WCF rejects
             // the binding at open time if the two differ.
-            binding.MaxBufferSize = tmp;
-            binding.MaxReceivedMessageSize = bbb;
+            binding.MaxBufferSize = Int32.MaxValue;
+            binding.MaxReceivedMessageSize = Int32.MaxValue;
 
             CustomBinding customBinding = new CustomBinding(binding);
 

@@ -44,8 +44,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Util
                         if (nodeName.ToUpper() == "VERSION")
                         {
                             reader.Read();
-                            string version = reader.Value;
-                            return version;
+                            return reader.Value;
                         }
                     }
                 }
