@@ -881,7 +881,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 										// The same coefficient goes to each such market column.
 										if (MainModel.IsGlobal && tmp.Field[0] == Keys[63] && mat1 != null && mat2 != null)
 										{
-											string colPrefix = nameConcat(Keys[155], tmp.Field[1]);
+											string colPrefix = nameConcat(Keys[(int)ModelKeyValues.BAGFXD], tmp.Field[1]);
 											foreach (string marketTag in mat1.MarketTags)
 											{
 												foreach (PimsTableRow demandAlloc in specificMarketTable.Rows)
@@ -896,7 +896,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 													r[c] = 1 / denominator;
 												}
 											}
-											colPrefix = nameConcat(Keys[155], tmpRatio.Field[1]);
+											colPrefix = nameConcat(Keys[(int)ModelKeyValues.BAGFXD], tmpRatio.Field[1]);
 											foreach (string marketTag in mat2.MarketTags)
 											{
 												foreach (PimsTableRow demandAlloc in specificMarketTable.Rows)
@@ -942,7 +942,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 									ratioNames.Add(ratioRowName);
 									if (MainModel.IsGlobal && tmp.Field[0] == Keys[63] && mat1 != null && mat2 != null)
 									{
-										string colPrefix = nameConcat(Keys[155], tmp.Field[1]);
+										string colPrefix = nameConcat(Keys[(int)ModelKeyValues.BAGFXD], tmp.Field[1]);
 										foreach (string marketTag in mat1.MarketTags)
 										{
 											foreach (PimsTableRow demandAlloc in specificMarketTable.Rows)
@@ -958,7 +958,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 											}
 										}
 
-										colPrefix = nameConcat(Keys[155], tmpRatio.Field[1]);
+										colPrefix = nameConcat(Keys[(int)ModelKeyValues.BAGFXD], tmpRatio.Field[1]);
 										foreach (string marketTag in mat2.MarketTags)
 										{
 											foreach (PimsTableRow demandAlloc in specificMarketTable.Rows)
