@@ -328,7 +328,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 						{
 							tinEquation = pModel.pXLP.MakeAddReturnEquation(pModel.nameConcat(pModel.KeyTable.LPRowPrefixTable[301], balName));
 							BalEqns.Add(tinEquation);
-							tinEquation.Type = 2;
+							tinEquation.Type = XLPConstraintType.E_EQ;
 						}
 					}
 					else

@@ -682,14 +682,14 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 										// row type.
 										linv = Model.pXLP.GetXLPEquation(Model.nameConcat(new string[]{"LINV",row.Material,period.Name,curDepot}));
 										Model.NewXLPLinearNonZero(linv, inventor,1.0);
-										linv.Type = 4;
+										linv.Type = (int)PimsEquationType.GE;
 										Model.NewXLPLinearNonZero(linv, xExtraInv,-(row.MIN * gasVol));									
 									}
 									if(row.MAX != PimsTable.EMPTYVAL)
 									{
 										ginv = Model.pXLP.GetXLPEquation(Model.nameConcat(new string[]{"GINV",row.Material,period.Name,curDepot}));
 										Model.NewXLPLinearNonZero(ginv, inventor,1.0);
-										ginv.Type = 3;
+										ginv.Type = (int)PimsEquationType.LE;
 										Model.NewXLPLinearNonZero(ginv, xExtraInv,-(row.MAX * gasVol));									
 									}
 									inventor.Value = targ * vtw;
@@ -784,7 +784,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 						Model.NewXLPLinearNonZero(edef, inventor, 1.0);
 						Model.NewXLPLinearNonZero(edef, idef, 1.0);
 						Model.NewXLPLinearNonZero(edef, iexc,-1.0);
-						edef.Type = 2;
+						edef.Type = XLPConstraintType.E_EQ;
 						if(SPGFlag > 0)
 						{
 							edef.RHS = 0.0;
@@ -832,7 +832,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 							// down, enters the next period's balance as opening stock.
 							balance = material.GetBalanceEqn(Model,period1-1);
 							Model.NewXLPLinearNonZero(balance, inventor,1.0/periodLength);
-							balance.Type = 2;
+							balance.Type = XLPConstraintType.E_EQ;
 							// Opening stock only exists for the first period, so it becomes the
 							// right side of that period's balance in stock units per unit time.
 							if(period1 == 1)
@@ -1063,7 +1063,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 								periodLength = secondPeriod.Length;
 								balance = material.GetBalanceEqn(Model,period1);
 								Model.NewXLPLinearNonZero(balance, inventor,-1.0/periodLength);
-								balance.Type = 2;
+								balance.Type = XLPConstraintType.E_EQ;
 								if(pguessDefined)
 								{
 									if(!dinvTag.IsBlend)

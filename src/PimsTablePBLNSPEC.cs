@@ -651,11 +651,11 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 								// bounded on one side only.
 								if (row.SystemKey.Value == "X")
 								{
-									nbleq_quality.Type = 4;
+									nbleq_quality.Type = (int)PimsEquationType.GE;
 								}
 								else if (row.SystemKey.Value == "N")
                                 {
-                                    nbleq_quality.Type = 3;
+                                    nbleq_quality.Type = (int)PimsEquationType.LE;
                                 }
 
                                 // A scale value makes the spec soft: a slack variable joins the

@@ -608,7 +608,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                 // An ABML output quality makes the equation type 5,
                                                 // overriding the bound-based type chosen above.
                                                 if (Qual.AbmlOutputQuality)
-                                                    recursiveEquation.Type = 5;
+                                                    recursiveEquation.Type = (int)XLPMatrixConst.ctFR;
                                             }
                                             else if (recursiveEquation == null && !Qual.InteractionQuality)
                                             {
@@ -617,7 +617,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                 if (pBonus != null && pBonus.Columns[Qual.Name] != null)
                                                 {
                                                     recursiveEquation = m_ParentModel.pXLP.MakeAddReturnEquation(eqName);
-                                                    recursiveEquation.Type = 5; // fix the variable at bounds
+                                                    recursiveEquation.Type = (int)XLPMatrixConst.ctFR; // fix the variable at bounds
 
                                                     xtypevar = m_ParentModel.pXLP.MakeAddReturnVariable(m_ParentModel.nameConcat("QVBL", blendMat.Name, pPer.PeriodName, m_ParentModel.Name));
                                                     recursivevar = recursiveColumn.GetXlpVar(m_ParentModel, cnt);
@@ -819,7 +819,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                 m_ParentModel.AddBilinearTerm(recursiveEquation, xtypevar, recursivevar, 1.0);
                                                 Model.AddComplementaritySet(xtypevar, recursivevar);
                                                 if (Qual.AbmlOutputQuality)
-                                                    recursiveEquation.Type = 5;
+                                                    recursiveEquation.Type = (int)XLPMatrixConst.ctFR;
                                             }
                                             else if (recursiveEquation == null && !Qual.InteractionQuality)
                                             {
@@ -828,7 +828,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                 if (pBonus != null && pBonus.Columns[Qual.Name] != null)
                                                 {
                                                     recursiveEquation = m_ParentModel.pXLP.MakeAddReturnEquation(eqName);
-                                                    recursiveEquation.Type = 5; // fix the variable at bounds
+                                                    recursiveEquation.Type = (int)XLPMatrixConst.ctFR; // fix the variable at bounds
 
                                                     xtypevar = m_ParentModel.pXLP.MakeAddReturnVariable(m_ParentModel.nameConcat("QWBL", blendMat.Name, pPer.PeriodName, m_ParentModel.Name));
                                                     recursivevar = recursiveColumn.GetXlpVar(m_ParentModel, cnt);

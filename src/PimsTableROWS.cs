@@ -1363,7 +1363,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
                         // adjust row type
                         if (bFree)
-                            curEquation.Type = 5;
+                            curEquation.Type = (int)XLPMatrixConst.ctFR;
 
                         // PeriodContext is set only while the type is decided from PROCLIM, and
                         // reset afterwards so later code does not see a stale period.
@@ -1372,13 +1372,13 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                         {
                             if (pLimRow == null || pLimRow.MAX != 1e+30)
                             {
-                                curEquation.Type = 4;
+                                curEquation.Type = (int)PimsEquationType.GE;
                             }
                         }
                         else if ((prow.Field[0] == "L") && !bFree)
                         {
                             if (pLimRow == null || pLimRow.MIN != 1e+30)
-                                curEquation.Type = 3;
+                                curEquation.Type = (int)PimsEquationType.LE;
                         }
                         m_ParentModel.PeriodContext = null;
 
@@ -1427,12 +1427,12 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                 if ((pCol.SystemKey.Value == "MIN") || (pCol.SystemKey.Value == "MAX") || (pCol.SystemKey.Value == "FIX") || (pCol.SystemKey.Value == "FREE"))
                                 {
                                     if (pCol.SystemKey.Value == "FIX")
-                                        curEquation.Type = 2;
+                                        curEquation.Type = XLPConstraintType.E_EQ;
                                     else
                                         if (pCol.SystemKey.Value == "MAX")
                                         {
                                             if ((Columns["FIX"] == null) || (prow["FIX"] == 1e+30))
-                                                curEquation.Type = 3;
+                                                curEquation.Type = (int)PimsEquationType.LE;
                                             else
                                                 if (!bMsgEmitted)
                                                 {
@@ -1447,7 +1447,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                 if ((Columns["FIX"] == null) || (prow["FIX"] == 1e+30))
                                                 {
                                                     if ((Columns["MAX"] == null) || (prow["MAX"] == 1e+30))
-                                                        curEquation.Type = 4;
+                                                        curEquation.Type = (int)PimsEquationType.GE;
                                                     else
                                                     {
                                                         if (!bMsgEmitted)
@@ -1475,7 +1475,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                     if ((Columns["MAX"] == null) || (prow["MAX"] == 1e+30))
                                                     {
                                                         if ((Columns["MIN"] == null) || (prow["MIN"] == 1e+30))
-                                                            curEquation.Type = 5;
+                                                            curEquation.Type = (int)XLPMatrixConst.ctFR;
                                                         else
                                                         {
                                                             if (!bMsgEmitted)
@@ -1511,7 +1511,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                 else if (pCol.SystemKey.Value == "SLACK")
                                 {
                                     // Basically this only happens for periodic B/L (bladen) or X (Xsum) rows
-                                    curEquation.Type = 2;
+                                    curEquation.Type = XLPConstraintType.E_EQ;
                                     // adding slack variables to balance/Xsum row.
                                     curVariable = Model.pXLP.GetXLPVariable(Model.nameConcat(prow.Name, pPer.Name, m_ParentModel.Name));
                                     if (prow.Field[0] == "X")
@@ -1580,19 +1580,19 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
                             // adjust row type
                             if (bFree)
-                                curEquation.Type = 5;
+                                curEquation.Type = (int)XLPMatrixConst.ctFR;
 
                             if ((prow.Field[0] == "G") && !bFree)
                             {
                                 if (pLimRow == null || pLimRow.MAX != 1e+30)
                                 {
-                                    curEquation.Type = 4;
+                                    curEquation.Type = (int)PimsEquationType.GE;
                                 }
                             }
                             else if ((prow.Field[0] == "L") && !bFree)
                             {
                                 if (pLimRow == null || pLimRow.MIN != 1e+30)
-                                    curEquation.Type = 3;
+                                    curEquation.Type = (int)PimsEquationType.LE;
                             }
 
                             curVariable = null;
@@ -1629,12 +1629,12 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                             if ((pCol.SystemKey.Value == "MIN") || (pCol.SystemKey.Value == "MAX") || (pCol.SystemKey.Value == "FIX") || (pCol.SystemKey.Value == "FREE"))
                                             {
                                                 if (pCol.SystemKey.Value == "FIX")
-                                                    curEquation.Type = 2;
+                                                    curEquation.Type = XLPConstraintType.E_EQ;
                                                 else
                                                     if (pCol.SystemKey.Value == "MAX")
                                                     {
                                                         if ((Columns["FIX"] == null) || (prow["FIX"] == 1e+30))
-                                                            curEquation.Type = 3;
+                                                            curEquation.Type = (int)PimsEquationType.LE;
                                                         else
                                                             if (!bMsgEmitted)
                                                             {
@@ -1649,7 +1649,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                             if ((Columns["FIX"] == null) || (prow["FIX"] == 1e+30))
                                                             {
                                                                 if ((Columns["MAX"] == null) || (prow["MAX"] == 1e+30))
-                                                                    curEquation.Type = 4;
+                                                                    curEquation.Type = (int)PimsEquationType.GE;
                                                                 else
                                                                 {
                                                                     if (!bMsgEmitted)
@@ -1677,7 +1677,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                                 if ((Columns["MAX"] == null) || (prow["MAX"] == 1e+30))
                                                                 {
                                                                     if ((Columns["MIN"] == null) || (prow["MIN"] == 1e+30))
-                                                                        curEquation.Type = 5;
+                                                                        curEquation.Type = (int)XLPMatrixConst.ctFR;
                                                                     else
                                                                     {
                                                                         if (!bMsgEmitted)
@@ -1713,7 +1713,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                             else if (pCol.SystemKey.Value == "SLACK")
                                             {
                                                 // Basically this only happens for periodic B/L (bladen) or X (Xsum) rows
-                                                curEquation.Type = 2;
+                                                curEquation.Type = XLPConstraintType.E_EQ;
                                                 // adding slack variables to balance/Xsum row - once for the row.
                                                 curVariable = Model.pXLP.GetXLPVariable(Model.nameConcat(prow.Name, m_ParentModel.Name));
                                                 if (prow.Field[0] == "X")
@@ -1781,12 +1781,12 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                         if ((pCol.SystemKey.Value == "MIN") || (pCol.SystemKey.Value == "MAX") || (pCol.SystemKey.Value == "FIX") || (pCol.SystemKey.Value == "FREE"))
                                         {
                                             if (pCol.SystemKey.Value == "FIX")
-                                                curEquation.Type = 2;
+                                                curEquation.Type = XLPConstraintType.E_EQ;
                                             else
                                                 if (pCol.SystemKey.Value == "MAX")
                                                 {
                                                     if ((Columns["FIX"] == null) || (prow["FIX"] == 1e+30))
-                                                        curEquation.Type = 3;
+                                                        curEquation.Type = (int)PimsEquationType.LE;
                                                     else
                                                         if (!bMsgEmitted)
                                                         {
@@ -1801,7 +1801,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                         if ((Columns["FIX"] == null) || (prow["FIX"] == 1e+30))
                                                         {
                                                             if ((Columns["MAX"] == null) || (prow["MAX"] == 1e+30))
-                                                                curEquation.Type = 4;
+                                                                curEquation.Type = (int)PimsEquationType.GE;
                                                             else
                                                             {
                                                                 if (!bMsgEmitted)
@@ -1829,7 +1829,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                             if ((Columns["MAX"] == null) || (prow["MAX"] == 1e+30))
                                                             {
                                                                 if ((Columns["MIN"] == null) || (prow["MIN"] == 1e+30))
-                                                                    curEquation.Type = 5;
+                                                                    curEquation.Type = (int)XLPMatrixConst.ctFR;
                                                                 else
                                                                 {
                                                                     if (!bMsgEmitted)
@@ -1865,7 +1865,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                         else if (pCol.SystemKey.Value == "SLACK")
                                         {
                                             // Basically this only happens for periodic B/L (bladen) or X (Xsum) rows
-                                            curEquation.Type = 2;
+                                            curEquation.Type = XLPConstraintType.E_EQ;
                                             // adding slack variables to balance/Xsum row.
                                             curVariable = Model.pXLP.GetXLPVariable(Model.nameConcat(prow.Name, pCol.Period.Value, m_ParentModel.Name));
                                             // This slack variable is named with the column's
@@ -1926,18 +1926,18 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                 curEquation = Model.pXLP.MakeAddReturnEquation(Model.nameConcat(prow.Name, pPer.Name, m_ParentModel.Name));
                                 // adjust row type
                                 if (bFree)
-                                    curEquation.Type = 5;
+                                    curEquation.Type = (int)XLPMatrixConst.ctFR;
 
                                 m_ParentModel.PeriodContext = pPer;
                                 if ((prow.Field[0] == "G") && !bFree)
                                 {
                                     if (pLimRow == null || pLimRow.MAX != 1e+30)
-                                        curEquation.Type = 4;
+                                        curEquation.Type = (int)PimsEquationType.GE;
                                 }
                                 else if ((prow.Field[0] == "L") && !bFree)
                                 {
                                     if (pLimRow == null || pLimRow.MIN != 1e+30)
-                                        curEquation.Type = 3;
+                                        curEquation.Type = (int)PimsEquationType.LE;
                                 }
                                 m_ParentModel.PeriodContext = null;
 
@@ -1971,11 +1971,11 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                     else if ((pCol.SystemKey.Value == "MIN") || (pCol.SystemKey.Value == "MAX") || (pCol.SystemKey.Value == "FIX") || (pCol.SystemKey.Value == "FREE"))
                                     {
                                         if (pCol.SystemKey.Value == "FIX")
-                                            curEquation.Type = 2;
+                                            curEquation.Type = XLPConstraintType.E_EQ;
                                         else if (pCol.SystemKey.Value == "MAX")
                                         {
                                             if ((Columns["FIX"] == null) || (prow["FIX"] == 1e+30))
-                                                curEquation.Type = 3;
+                                                curEquation.Type = (int)PimsEquationType.LE;
                                             else if (!bMsgEmitted)
                                             {
                                                 bMsgEmitted = true;
@@ -1985,7 +1985,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                         else if (pCol.SystemKey.Value == "MIN")
                                         {
                                             if (((Columns["FIX"] == null) || (prow["FIX"] == 1e+30)) && ((Columns["MAX"] == null) || (prow["MAX"] == 1e+30)))
-                                                curEquation.Type = 4;
+                                                curEquation.Type = (int)PimsEquationType.GE;
                                             else if (!bMsgEmitted)
                                             {
                                                 bMsgEmitted = true;
@@ -1995,7 +1995,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                         else if (pCol.SystemKey.Value == "FREE")
                                         {
                                             if (((Columns["FIX"] == null) || (prow["FIX"] == 1e+30)) && ((Columns["MAX"] == null) || (prow["MAX"] == 1e+30)) && ((Columns["MIN"] == null) || (prow["MIN"] == 1e+30)))
-                                                curEquation.Type = 5;
+                                                curEquation.Type = (int)XLPMatrixConst.ctFR;
                                             else if (!bMsgEmitted)
                                             {
                                                 bMsgEmitted = true;
@@ -2006,7 +2006,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                     else if (pCol.SystemKey.Value == "SLACK")
                                     {
                                         // adding slack variables to balance/Xsum row.
-                                        curEquation.Type = 2;
+                                        curEquation.Type = XLPConstraintType.E_EQ;
                                         curVariable = Model.pXLP.GetXLPVariable(Model.nameConcat(prow.Name, pPer.Name, m_ParentModel.Name));
                                         if (prow.Field[0] == "X")
                                             Model.NewXLPLinearNonZero(curEquation, curVariable, 1);
@@ -2052,19 +2052,19 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
                     // adjust row type
                     if (bFree)
-                        curEquation.Type = 5;
+                        curEquation.Type = (int)XLPMatrixConst.ctFR;
 
                     if ((prow.Field[0] == "G") && !bFree)
                     {
                         if (pLimRow == null || pLimRow.MAX != 1e+30)
                         {
-                            curEquation.Type = 4;
+                            curEquation.Type = (int)PimsEquationType.GE;
                         }
                     }
                     else if ((prow.Field[0] == "L") && !bFree)
                     {
                         if (pLimRow == null || pLimRow.MIN != 1e+30)
-                            curEquation.Type = 3;
+                            curEquation.Type = (int)PimsEquationType.LE;
                     }
 
                     curVariable = null;
@@ -2085,12 +2085,12 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                         else if ((pCol.SystemKey.Value == "MIN") || (pCol.SystemKey.Value == "MAX") || (pCol.SystemKey.Value == "FIX") || (pCol.SystemKey.Value == "FREE"))
                         {
                             if (pCol.SystemKey.Value == "FIX")
-                                curEquation.Type = 2;
+                                curEquation.Type = XLPConstraintType.E_EQ;
                             else
                                 if (pCol.SystemKey.Value == "MAX")
                                 {
                                     if ((Columns["FIX"] == null) || (prow["FIX"] == 1e+30))
-                                        curEquation.Type = 3;
+                                        curEquation.Type = (int)PimsEquationType.LE;
                                     else
                                         if (!bMsgEmited)
                                         {
@@ -2105,7 +2105,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                         if ((Columns["FIX"] == null) || (prow["FIX"] == 1e+30))
                                         {
                                             if ((Columns["MAX"] == null) || (prow["MAX"] == 1e+30))
-                                                curEquation.Type = 4;
+                                                curEquation.Type = (int)PimsEquationType.GE;
                                             else
                                             {
                                                 if (!bMsgEmited)
@@ -2134,7 +2134,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                             if ((Columns["MAX"] == null) || (prow["MAX"] == 1e+30))
                                             {
                                                 if ((Columns["MIN"] == null) || (prow["MIN"] == 1e+30))
-                                                    curEquation.Type = 5;
+                                                    curEquation.Type = (int)XLPMatrixConst.ctFR;
                                                 else
                                                 {
                                                     if (!bMsgEmited)
@@ -2170,7 +2170,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                         else if (pCol.SystemKey.Value == "SLACK")
                         {
                             // Basically this only happens for B/L (bladen) or X (Xsum) rows
-                            curEquation.Type = 2;
+                            curEquation.Type = XLPConstraintType.E_EQ;
                             // adding slack variables to balance/Xsum row.
                             curVariable = Model.pXLP.GetXLPVariable(Model.nameConcat(prow.Name, m_ParentModel.Name));
                             if (prow.Field[0] == "X")
@@ -2223,18 +2223,18 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
                         // adjust row type
                         if (bFree)
-                            curEquation.Type = 5;
+                            curEquation.Type = (int)XLPMatrixConst.ctFR;
 
                         m_ParentModel.PeriodContext = rowPer;
                         if ((prow.Field[0] == "G") && !bFree)
                         {
                             if (pLimRow == null || pLimRow.MAX != 1e+30)
-                                curEquation.Type = 4;
+                                curEquation.Type = (int)PimsEquationType.GE;
                         }
                         else if ((prow.Field[0] == "L") && !bFree)
                         {
                             if (pLimRow == null || pLimRow.MIN != 1e+30)
-                                curEquation.Type = 3;
+                                curEquation.Type = (int)PimsEquationType.LE;
                         }
                         m_ParentModel.PeriodContext = null;
 
@@ -2284,11 +2284,11 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                 else if ((pCol.SystemKey.Value == "MIN") || (pCol.SystemKey.Value == "MAX") || (pCol.SystemKey.Value == "FIX") || (pCol.SystemKey.Value == "FREE"))
                                 {
                                     if (pCol.SystemKey.Value == "FIX")
-                                        curEquation.Type = 2;
+                                        curEquation.Type = XLPConstraintType.E_EQ;
                                     else if (pCol.SystemKey.Value == "MAX")
                                     {
                                         if ((Columns["FIX"] == null) || (prow["FIX"] == 1e+30))
-                                            curEquation.Type = 3;
+                                            curEquation.Type = (int)PimsEquationType.LE;
                                         else if (!bMsgEmitted)
                                         {
                                             bMsgEmitted = true;
@@ -2298,7 +2298,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                     else if (pCol.SystemKey.Value == "MIN")
                                     {
                                         if (((Columns["FIX"] == null) || (prow["FIX"] == 1e+30)) && ((Columns["MAX"] == null) || (prow["MAX"] == 1e+30)))
-                                            curEquation.Type = 4;
+                                            curEquation.Type = (int)PimsEquationType.GE;
                                         else if (!bMsgEmitted)
                                         {
                                             bMsgEmitted = true;
@@ -2308,7 +2308,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                     else if (pCol.SystemKey.Value == "FREE")
                                     {
                                         if (((Columns["FIX"] == null) || (prow["FIX"] == 1e+30)) && ((Columns["MAX"] == null) || (prow["MAX"] == 1e+30)) && ((Columns["MIN"] == null) || (prow["MIN"] == 1e+30)))
-                                            curEquation.Type = 5;
+                                            curEquation.Type = (int)XLPMatrixConst.ctFR;
                                         else if (!bMsgEmitted)
                                         {
                                             bMsgEmitted = true;
@@ -2319,7 +2319,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                 else if (pCol.SystemKey.Value == "SLACK")
                                 {
                                     // adding slack variables to balance/Xsum row.
-                                    curEquation.Type = 2;
+                                    curEquation.Type = XLPConstraintType.E_EQ;
                                     // A row bound to one period has a single slack variable named
                                     // without a period, so every pass over the periods adds to the
                                     // same variable.

@@ -1184,9 +1184,9 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                             // when CAPS has no row for it and the equation is still an equality
                             // with a zero RHS. That column takes up the usage, so the capacity
                             // works like an unbounded accounting row.
-                            if (pEq3 != null && (Model.CAPS.Rows[m_ParentModel.nameConcat("C", pCap.Name)] == null) && pEq3.RHS == 0 && pEq3.Type == 2)  // Add the capacity to the capacity table if it doesn't exist
+                            if (pEq3 != null && (Model.CAPS.Rows[m_ParentModel.nameConcat("C", pCap.Name)] == null) && pEq3.RHS == 0 && pEq3.Type == XLPConstraintType.E_EQ)  // Add the capacity to the capacity table if it doesn't exist
                             {
-                                pEq3.Type = 2;
+                                pEq3.Type = XLPConstraintType.E_EQ;
                                 pEq3.RHS = 0.0;
                                 // The slack variable's name is taken from the balance equation's
                                 // name, so the row and column of the capacity share one
@@ -1373,17 +1373,17 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                         else if (pRow.SystemKey.Value == "G")
                                         {
                                             m_ParentModel.pXLP.SetLinearNonZeroEntry(pEq3, pEqVar, zMax);
-                                            pEq3.Type = 4;
+                                            pEq3.Type = (int)PimsEquationType.GE;
                                         }
                                         else
                                         {
                                             m_ParentModel.pXLP.SetLinearNonZeroEntry(pEq3, pEqVar, zMin);
-                                            pEq3.Type = 3;
+                                            pEq3.Type = (int)PimsEquationType.LE;
                                         }
                                         if (pRow.Field[0] == "G" && z_Min.MAX == 1e30)
-                                            pEq3.Type = 5;       // Mark equation completly free since the row is free
+                                            pEq3.Type = (int)XLPMatrixConst.ctFR;       // Mark equation completly free since the row is free
                                         if (pRow.Field[0] == "L" && z_Min.MIN == 1e30)
-                                            pEq3.Type = 5;       // Mark equation completly free since the row is free
+                                            pEq3.Type = (int)XLPMatrixConst.ctFR;       // Mark equation completly free since the row is free
                                         foreach (PimsTableColumn pCol in pRow.SparseColumnEntries)
                                         {
                                             if (m_ParentModel.IsPeriodic && pCol.Period.Value == null && this.Columns[m_ParentModel.nameConcat(pCol.Field[0], pPer.PeriodName)] != null)
@@ -1490,11 +1490,11 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                     if (zMax == 1e30)
                                         zMax = 0;
                                     pEq3 = m_ParentModel.pXLP.GetXLPEquation(tName);
-                                    pEq3.Type = 4;                   // Make equation greater than
+                                    pEq3.Type = (int)PimsEquationType.GE;                   // Make equation greater than
                                     // A missing maximum makes the G equation free instead of
                                     // leaving a >= 0 bound.
                                     if (z_Min.MAX == 1e30)
-                                        pEq3.Type = 5;     // Make Equation blank since the row is unbounded
+                                        pEq3.Type = (int)XLPMatrixConst.ctFR;     // Make Equation blank since the row is unbounded
                                     pEqVar = m_ParentModel.pXLP.GetXLPVariable(m_ParentModel.nameConcat("Z", tName2));
                                     if (m_ParentModel.pXLP.FindNonZeroObject(pEq3, pEqVar) == null)
                                     {
@@ -1554,10 +1554,10 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                     if (zMin == 1e30)
                                         zMin = 0;
                                     pEq3 = m_ParentModel.pXLP.GetXLPEquation(tName);
-                                    pEq3.Type = 3;                   // Make equation less than
+                                    pEq3.Type = (int)PimsEquationType.LE;                   // Make equation less than
                                     // A missing minimum makes the L equation free.
                                     if (z_Min.MIN == 1e30)
-                                        pEq3.Type = 5;     // Make Equation blank since the row is unbounded
+                                        pEq3.Type = (int)XLPMatrixConst.ctFR;     // Make Equation blank since the row is unbounded
                                     pEqVar = m_ParentModel.pXLP.GetXLPVariable(m_ParentModel.nameConcat("Z", tName2));
                                     if (m_ParentModel.pXLP.FindNonZeroObject(pEq3, pEqVar) == null)
                                     {
@@ -1627,15 +1627,15 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                             }
                             pEq3 = m_ParentModel.pXLP.MakeAddReturnEquation(tName);
                             if (pRow.SystemKey.Value == "X")
-                                pEq3.Type = 4;   // > type equation
+                                pEq3.Type = (int)PimsEquationType.GE;   // > type equation
                             else if (pRow.SystemKey.Value == "N")
-                                pEq3.Type = 3;   // < type equation
+                                pEq3.Type = (int)PimsEquationType.LE;   // < type equation
                             else if (eFlag)
-                                pEq3.Type = 5;   // Free Type
+                                pEq3.Type = (int)XLPMatrixConst.ctFR;   // Free Type
                             // Rows whose names start with NVAC are always made free, whatever type
                             // was set above.
                             if (pRow.Name.StartsWith("NVAC"))
-                                pEq3.Type = 5;   // Make the equation unbounded free (which it is), which just goes into the const vector
+                                pEq3.Type = (int)XLPMatrixConst.ctFR;   // Make the equation unbounded free (which it is), which just goes into the const vector
 
                             AddMatrixStructure(pEq3, pRow, pPer, balCount, iConvert, tBlnxxx, tCrdcuts, tTransfer, false);
 
@@ -1723,7 +1723,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                         // The original R SPG equation is made free. The weighted
                                         // version built next becomes the one that carries the
                                         // balance.
-                                        pEq3.Type = 5;       // Set free type since a blend of weighted roles is not valid to normalize to 1 relative
+                                        pEq3.Type = (int)XLPMatrixConst.ctFR;       // Set free type since a blend of weighted roles is not valid to normalize to 1 relative
                                         bool rFlag = false; // flag for duplicate pool equations
                                         // Checks for the equation before MakeAddReturnEquationNew
                                         // runs, so rFlag records whether an earlier row or period
@@ -1875,12 +1875,12 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                 {
                                     // A type of 5 (free) set earlier on a shared equation is kept
                                     // rather than tightened back to an inequality.
-                                    if (pEq3.Type != 5)
-                                        pEq3.Type = 4;
+                                    if (pEq3.Type != (int)XLPMatrixConst.ctFR)
+                                        pEq3.Type = (int)PimsEquationType.GE;
                                 }
-                                else if (pRow.SystemKey.Value == "L" && pEq3.Type != 5)
+                                else if (pRow.SystemKey.Value == "L" && pEq3.Type != (int)XLPMatrixConst.ctFR)
                                 {
-                                    pEq3.Type = 3;
+                                    pEq3.Type = (int)PimsEquationType.LE;
                                 }
                                 AddMatrixStructure(pEq3, pRow, pPer, balCount, iConvert, tBlnxxx, tCrdcuts, tTransfer, false);
                                 balCount++;
@@ -2589,7 +2589,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                 // because the bounds already enforce it.
                                 if (pEquate != null && pVar4 != null && pVar3 != null && pVar4.UpperBnd == pVar4.LowerBnd && pVar3.UpperBnd == pVar3.LowerBnd)
                                 {
-                                    pEquate.Type = 5;
+                                    pEquate.Type = (int)XLPMatrixConst.ctFR;
                                 }
                             }
                             if (zzz != 1e30)
