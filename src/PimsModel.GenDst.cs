@@ -43,38 +43,38 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 				PimsTable assayTable = GetTable(unit.ZAssay.TableName);
 
 				//  CHECK THAT ROWS EXIST AND VALUES NOT 1E30
-				string m_cutkey = "";									//Used for segregations
-				string m_dstkey = "";									//Used for segregations
+				string cutkey = "";									//Used for segregations
+				string dstkey = "";									//Used for segregations
 				ArrayList delCuts = new ArrayList();
 				foreach (PimsCrudeCut crudeCut in unit.CrudeCuts) 
 				{
-					string m_cutid  = crudeCut.Name;				//Cut name in crude assay
-					int m_cutType = crudeCut.CutType;		//Cut type in crude assay
-					string m_layerCode = layerCode;					// Default layer code
+					string cutid  = crudeCut.Name;				//Cut name in crude assay
+					int cutType = crudeCut.CutType;		//Cut type in crude assay
+					string cutLayerCode = layerCode;					// Default layer code
 
 					// swing cuts use the DBAL layer
-					if (m_cutType == (int)pimsCrudeCutTypes.SWINGCUT)
+					if (cutType == (int)pimsCrudeCutTypes.SWINGCUT)
 					{
-						m_layerCode = "DBAL";
+						cutLayerCode = "DBAL";
 					}
 
-					string m_zcut = nameConcat(m_layerCode, m_cutid);	//cut row in zassay to check for 1E30
-					PimsTableRow zrow = assayTable.Rows[m_zcut];		//row in zassay for cut
-					bool xyesnot = (zrow == null);							//Is cut in blend?
-					if (!xyesnot)
+					string zcut = nameConcat(cutLayerCode, cutid);	//cut row in zassay to check for 1E30
+					PimsTableRow zrow = assayTable.Rows[zcut];		//row in zassay for cut
+					bool cutMissingOrBlank = (zrow == null);							//Is cut in blend?
+					if (!cutMissingOrBlank)
 					{
-						foreach (PimsTableColumn m_tag in assayTable.Columns)
+						foreach (PimsTableColumn tag in assayTable.Columns)
 						{
-							if (zrow[m_tag] == 1E30)
+							if (zrow[tag] == 1E30)
 							{
-								xyesnot = true;
+								cutMissingOrBlank = true;
 								break;
 							}
 						}
 					}
 
 					//  If cut not in zassay, remove it.
-					if (xyesnot)
+					if (cutMissingOrBlank)
 					{
 						delCuts.Add(crudeCut);
 						PimsMessage errorMessage = new PimsMessage(
@@ -82,7 +82,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 								new string[] {unit.Name, assayTable.TableName},
 								string.Empty,
 								String.Empty,
-								new string[] {m_cutid, assayName, m_layerCode, assayTable.TableName});
+								new string[] {cutid, assayName, cutLayerCode, assayTable.TableName});
 						PimsSession.Singleton.PimsMessages.Add(errorMessage);
 					}
 
@@ -103,82 +103,82 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 				// findCutAbove/findCutBelow see only the cuts that remain.
 				foreach (PimsCrudeCut crudeCut in unit.CrudeCuts) 
 				{
-					string m_cutid = crudeCut.Name;					//Cut name in crude assay
+					string cutid = crudeCut.Name;					//Cut name in crude assay
 					// The position is taken in the pruned list. It is the index later passed to
 					// findCutAbove and findCutBelow, not the original assay column.
-					int m_assaycol = unit.CrudeCuts.IndexOf(crudeCut);	//Cut position relative to other cuts in assay
-					int m_poolnum = crudeCut.PoolNumber;		//Pool number in dCUT
-					int m_cutType = crudeCut.CutType;			//Cut type in dCUT
+					int assaycol = unit.CrudeCuts.IndexOf(crudeCut);	//Cut position relative to other cuts in assay
+					int poolnum = crudeCut.PoolNumber;		//Pool number in dCUT
+					int cutType = crudeCut.CutType;			//Cut type in dCUT
 					// Every later PGUESS and PDST name is keyed on the segregated cut id, not the
 					// raw cut name.
-					string m_segp = segregateCut(m_cutid, m_poolnum);	//Segregated cut id
+					string segp = segregateCut(cutid, poolnum);	//Segregated cut id
 
-					if (m_cutType == (int)pimsCrudeCutTypes.NAP)
+					if (cutType == (int)pimsCrudeCutTypes.NAP)
 					{
-						pguess.AddRow(m_segp, "cut description");
-						m_cutkey = m_segp;	//Rows in PGUESS depend on this value
+						pguess.AddRow(segp, "cut description");
+						cutkey = segp;	//Rows in PGUESS depend on this value
 						// The destination name keeps the first character of the segregated id,
 						// puts the first bang character in the second position, and keeps the
 						// rest. So the segregated id must be at least two characters long, or
 						// Substring throws. For example, a four-character id "ABCD" becomes "A" +
 						// bang + "CD".
-						string destCut = m_segp.Substring(0,1) + m_keyTable.bangChar[0] +  (m_segp.Substring(2, m_segp.Length - 2));
+						string destCut = segp.Substring(0,1) + m_keyTable.bangChar[0] +  (segp.Substring(2, segp.Length - 2));
 						// This key is kept across later iterations. NDN, RUP and BUP cuts that
 						// follow the NAP cut write into this same PDST row.
-						pspDestCutType = nameConcat(destCut, m_segp);
-						string destDescription = destCut + " In terms of " + m_segp;
+						pspDestCutType = nameConcat(destCut, segp);
+						string destDescription = destCut + " In terms of " + segp;
 						pdst.AddRow(pspDestCutType, destDescription);
 					}
 
 					//  If cut type is NDN, just add the column
-					else if (m_cutType == (int)pimsCrudeCutTypes.NDN)
+					else if (cutType == (int)pimsCrudeCutTypes.NDN)
 					{	
 						// An NDN, RUP or BUP cut is tied to a marquee row only when a NAP cut came
-						// earlier in this unit. m_cutkey is declared per unit, so a cut that
+						// earlier in this unit. cutkey is declared per unit, so a cut that
 						// precedes the first NAP cut gets nothing here.
-						if (m_cutkey.Length > 0) 
+						if (cutkey.Length > 0) 
 						{
-							pguess.AddColumn(m_segp);
+							pguess.AddColumn(segp);
 							// 999 marks the cut as a quality column of the marquee cut, not as a
 							// real guessed value.
-							pguess[m_cutkey, m_segp] = 999;
-							Tags.AddQuality(m_segp, pguess);
-							pdst.AddColumn(m_segp);
-							pdst[pspDestCutType, m_segp] = 1;
+							pguess[cutkey, segp] = 999;
+							Tags.AddQuality(segp, pguess);
+							pdst.AddColumn(segp);
+							pdst[pspDestCutType, segp] = 1;
 						}
 					}
 
 					//  IF CUT TYPE IS 4 OR 34, DETERMINE POINT TO INDICATE SEGREGATE
-					else if ((m_cutType == (int)pimsCrudeCutTypes.RUP) || 
-							 (m_cutType == (int)pimsCrudeCutTypes.BUP)) 
+					else if ((cutType == (int)pimsCrudeCutTypes.RUP) || 
+							 (cutType == (int)pimsCrudeCutTypes.BUP)) 
 					{	
-						if (m_cutkey.Length > 0) 
+						if (cutkey.Length > 0) 
 						{
-							pguess.AddColumn(m_segp);
-							pguess[m_cutkey, m_segp] = 999;
-							Tags.AddQuality(m_segp, pguess);
-							pdst.AddColumn(m_segp);
-							pdst[pspDestCutType, m_segp] = 1;
+							pguess.AddColumn(segp);
+							pguess[cutkey, segp] = 999;
+							Tags.AddQuality(segp, pguess);
+							pdst.AddColumn(segp);
+							pdst[pspDestCutType, segp] = 1;
 						}
 						// For each RUP or BUP cut, qualities that the neighbours above and below
 						// carry in PGUESS, but that this cut lacks, are seeded from the assay. The
 						// seed is the plain average of the cut's "I" quality row over its nonblank
 						// columns.
-						for (int m_sign = 1; m_sign <= 2; m_sign ++) //top (1) and bot (2)
+						for (int sign = 1; sign <= 2; sign ++) //top (1) and bot (2)
 						{
-							int m_crudeCol;
-							if (m_sign == 1)
-								m_crudeCol = findCutAbove(m_assaycol, unit);
+							int crudeCol;
+							if (sign == 1)
+								crudeCol = findCutAbove(assaycol, unit);
 							else
-								m_crudeCol = findCutBelow(m_assaycol, unit);
+								crudeCol = findCutBelow(assaycol, unit);
 
 							// findCutAbove and findCutBelow must return a valid index into
 							// CrudeCuts. The cast assumes the list holds only PimsCrudeCut
 							// objects.
-							PimsCrudeCut assayAdjacentCut = (PimsCrudeCut)unit.CrudeCuts[m_crudeCol];
+							PimsCrudeCut assayAdjacentCut = (PimsCrudeCut)unit.CrudeCuts[crudeCol];
 							string cutName = assayAdjacentCut.Name;						//Adjacent cut name in crude assay
-							string m_cutm = segregateCut(cutName, assayAdjacentCut.PoolNumber);		//Adjacent segregated name
-							PimsTableRow pguessRow = pguess.Rows[m_cutm];
+							string cutm = segregateCut(cutName, assayAdjacentCut.PoolNumber);		//Adjacent segregated name
+							PimsTableRow pguessRow = pguess.Rows[cutm];
 							if (pguessRow != null) 
 							{
 								foreach (PimsTableColumn pguessColumn in pguessRow.SparseColumnEntries)
@@ -186,30 +186,30 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 									// A guess is only filled when this cut has none yet (1E30
 									// marks blank). The second neighbour therefore cannot
 									// overwrite what the first one seeded.
-									if (pguess[m_segp, pguessColumn.Name] == 1E30)
+									if (pguess[segp, pguessColumn.Name] == 1E30)
 									{
-										string m_zcut2 = nameConcat("I", pguessColumn.Name,
-											m_cutid);
-										PimsTableRow zrow2 = assayTable.Rows[m_zcut2];
+										string zcut2 = nameConcat("I", pguessColumn.Name,
+											cutid);
+										PimsTableRow zrow2 = assayTable.Rows[zcut2];
 										if (zrow2 != null) 
 										{
-											double m_zval = 0;
+											double zval = 0;
 											int cutNum = 0;
 											foreach(PimsTableColumn zRow2Col in zrow2.SparseColumnEntries) 
 											{
-												m_zval = m_zval + zrow2[zRow2Col];
+												zval = zval + zrow2[zRow2Col];
 												cutNum ++;   
 											}
 											// This guard stops a division by zero. If the "I" row
 											// exists but has no entries, the seed stays 0.
 											if (cutNum > 0) 
-												m_zval = m_zval / cutNum;
+												zval = zval / cutNum;
 
-											PimsTableRow destRow = pguess.AddRow(m_segp);
+											PimsTableRow destRow = pguess.AddRow(segp);
 											PimsTableColumn destColumn = pguess.AddColumn(pguessColumn.Name);
-											destRow[destColumn] = m_zval;
+											destRow[destColumn] = zval;
 											Tags.AddQuality(pguessColumn.Name, pguess);
-											PimsMessage pimsMessage = new PimsMessage("IDS_W755", new string[] {unit.Name, pguess.TableName}, string.Empty, string.Empty, new string[] {pguessColumn.Name, m_segp, cutName});
+											PimsMessage pimsMessage = new PimsMessage("IDS_W755", new string[] {unit.Name, pguess.TableName}, string.Empty, string.Empty, new string[] {pguessColumn.Name, segp, cutName});
 											PimsSession.Singleton.PimsMessages.Add(pimsMessage);
 										}
 									}
@@ -224,20 +224,20 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 						// these tables.
 						for (int j = 0; j < 2; j ++)
 						{
-							string m_destCut = "";
+							string destCut = "";
 							if (j == 0) {
-								m_destCut = m_segp.Substring(0, (m_segp.Length - 1)) + m_keyTable.upChar[m_poolnum - 1];
+								destCut = segp.Substring(0, (segp.Length - 1)) + m_keyTable.upChar[poolnum - 1];
 							}
 							else  {
-								m_destCut = m_segp.Substring(0, (m_segp.Length - 1)) + m_keyTable.dnChar[m_poolnum - 1];
+								destCut = segp.Substring(0, (segp.Length - 1)) + m_keyTable.dnChar[poolnum - 1];
 							}
-							m_dstkey = nameConcat(m_destCut, m_segp);
-							string destDescription = m_destCut + " In terms of " + m_segp;
-							pdst.AddRow(m_dstkey, destDescription);
+							dstkey = nameConcat(destCut, segp);
+							string destDescription = destCut + " In terms of " + segp;
+							pdst.AddRow(dstkey, destDescription);
 							// The edge rows get 1 in every PDST column that exists at this point.
 							// Columns added later for other cuts are not filled in these rows.
 							foreach (PimsTableColumn pdstColumn in pdst.Columns)
-								pdst[m_dstkey, pdstColumn.Name] = 1;
+								pdst[dstkey, pdstColumn.Name] = 1;
 						}
 					}	
 				}	//	NEXT LOOP i FROM 1 TO NUM OF CRUDE ASSAYS
@@ -404,24 +404,24 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 				ArrayList chargeTags = new ArrayList();
 				foreach (PimsCrudeUnitTagValue chrg in unit.CrudeCharges)
 				{
-					string m_feed = chrg.TagName;
+					string feed = chrg.TagName;
 
 					// Disabled charges get no column. Every later loop iterates over chargeTags,
 					// so they are left out of the whole submodel.
-					if (!disableTagList.Contains(m_feed))
+					if (!disableTagList.Contains(feed))
 					{
-						chargeTags.Add(m_feed);
-						subTable.AddColumn(m_feed);
-						string supplierName = nameConcat(layerCode, m_feed);
-						string description = m_Tags.Materials(m_feed).Description;
+						chargeTags.Add(feed);
+						subTable.AddColumn(feed);
+						string supplierName = nameConcat(layerCode, feed);
+						string description = m_Tags.Materials(feed).Description;
 						subTable.AddRow(supplierName, description);
-						subTable[supplierName, m_feed] = 1;
+						subTable[supplierName, feed] = 1;
 						// The first assignment is overwritten right away by the second one. Only
 						// Submodel remains as the tag type.
-						m_Tags.Materials(m_feed).TagType = MaterialType.Crude;
-						m_Tags.Materials(m_feed).TagType = MaterialType.Submodel;
-						m_Tags.Materials(m_feed).TagMap[(int)PooledTableType.Submodel] = m_Tags.Materials(m_feed).TagMap[(int)PooledTableType.Submodel] | MaterialUsage.Consumed;
-						m_Tags.Materials(m_feed).Consumed.Add(subTable.TableName);
+						m_Tags.Materials(feed).TagType = MaterialType.Crude;
+						m_Tags.Materials(feed).TagType = MaterialType.Submodel;
+						m_Tags.Materials(feed).TagMap[(int)PooledTableType.Submodel] = m_Tags.Materials(feed).TagMap[(int)PooledTableType.Submodel] | MaterialUsage.Consumed;
+						m_Tags.Materials(feed).Consumed.Add(subTable.TableName);
 					}
 
 
@@ -430,14 +430,14 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 				//  FIRST LOOP TO ADD COLUMNS FOR TOP AND BOTTOM VALUES FOR CUTS
 				foreach (PimsCrudeCut crudeCut in unit.CrudeCuts)
 				{
-					string m_cutName = crudeCut.Name;
+					string cutName = crudeCut.Name;
 					int cutType = crudeCut.CutType;
 					int actPool2 = crudeCut.PoolNumber;
 					if ( (cutType == (int)pimsCrudeCutTypes.RUP) || 
 						 (cutType == (int)pimsCrudeCutTypes.BUP))
 					{
-						string cutCol = m_cutName.Substring(0, (m_cutName.Length - 1)) + m_keyTable.upChar[actPool2 - 1];
-						string btmCol = m_cutName.Substring(0, (m_cutName.Length - 1)) + m_keyTable.dnChar[actPool2 - 1];
+						string cutCol = cutName.Substring(0, (cutName.Length - 1)) + m_keyTable.upChar[actPool2 - 1];
+						string btmCol = cutName.Substring(0, (cutName.Length - 1)) + m_keyTable.dnChar[actPool2 - 1];
 						subTable.AddColumn(cutCol);
 						subTable.AddColumn(btmCol);
 					}
@@ -446,19 +446,19 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 				//  SECOND LOOP TO CHECK CUTS IN OUTPUTS AND ADD SEGREGATED COLUMNS
 				foreach (PimsCrudeCut crudeCut in unit.CrudeCuts)
 				{
-					string m_cutName = crudeCut.Name;
+					string cutName = crudeCut.Name;
 					int cutType = crudeCut.CutType;
 					int poolNo = crudeCut.PoolNumber;
-					string m_segp = segregateCut(m_cutName, poolNo);
+					string segp = segregateCut(cutName, poolNo);
 					// A segregated column is added only for cuts that have guessed qualities.
 					// cutVisit spans all units, so a cut shared by several units gets its column
 					// only in the first submodel that sees it.
-					if (pguess.Rows[m_segp] != null) 
+					if (pguess.Rows[segp] != null) 
 					{
-						if (!cutVisit.Contains(m_segp))
+						if (!cutVisit.Contains(segp))
 						{
-							subTable.AddColumn(m_segp);
-							cutVisit.Add(m_segp);
+							subTable.AddColumn(segp);
+							cutVisit.Add(segp);
 						}
 					}
 				}
@@ -469,15 +469,15 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 				{
 					if (crudeCut.CutType != (int)pimsCrudeCutTypes.LPG)  
 					{
-						string m_cutName = crudeCut.Name;
-						string modCutName = m_cutName;
+						string cutName = crudeCut.Name;
+						string modCutName = cutName;
 						string tagName;
 						int poolNo = crudeCut.PoolNumber;
 						// Pool 1 cuts keep their plain name. Higher pools are registered as new
 						// materials under their segregated name.
 						if (poolNo > 1) 
 						{
-							modCutName = segregateCut(m_cutName, poolNo);
+							modCutName = segregateCut(cutName, poolNo);
 							PimsMaterial postMat = Tags.AddMaterial(modCutName, subTable, (Settings.FIXBAL || MainModel.Settings.FIXBAL));
 							if (postMat != null) 
 								postMat.Description = crudeCut.Description;
@@ -487,12 +487,12 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 						if (cutType == (int)pimsCrudeCutTypes.SWINGCUT) 
 						{
 							supplierName = nameConcat(Keys[8], modCutName);
-							tagName = nameConcat(Keys[8], m_cutName);
+							tagName = nameConcat(Keys[8], cutName);
 						}
 						else 
 						{
 							supplierName = nameConcat(layerCode, modCutName);
-							tagName = nameConcat(layerCode, m_cutName);
+							tagName = nameConcat(layerCode, cutName);
 						}
                         if (!m_Tags.MaterialHash.ContainsKey(modCutName))
                         {
@@ -511,7 +511,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 							}
 							else 
 							{
-								string description = m_Tags.Materials(m_cutName).Description;
+								string description = m_Tags.Materials(cutName).Description;
 								subTable.AddRow(supplierName, description);
 							}
 
@@ -521,24 +521,24 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 							if ((cutType != (int)pimsCrudeCutTypes.FVT
 								&& cutType != (int)pimsCrudeCutTypes.LVT) || !lightEnd)
 							{
-								foreach (string m_feed in chargeTags)
+								foreach (string feed in chargeTags)
 								{
 									// A blank yield does not stop the build: it logs a warning and
 									// leaves the cell empty.
-									if (assayTable[tagName, m_feed] != 1E30)
+									if (assayTable[tagName, feed] != 1E30)
 									{
 										// Yields go in as negatives on the supplier rows, because
 										// the submodel rows balance production against the charge
 										// columns.
-										subTable[supplierName, m_feed] = -assayTable[tagName, m_feed];
+										subTable[supplierName, feed] = -assayTable[tagName, feed];
 									}
 									else 
 									{
 										PimsMessage errorMessage = new PimsMessage("IDS_W743", 
 											new string[]{assayTable.TableName},
 											tagName, 
-											m_feed,
-											new string[]{m_cutName, m_feed, tagName, assayTable.TableName});
+											feed,
+											new string[]{cutName, feed, tagName, assayTable.TableName});
 										PimsSession.Singleton.PimsMessages.Add(errorMessage);
 									}
 								}
@@ -571,35 +571,35 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 						{
 
 							//  Find cut above content of sR
-							int m_crudeCol = findCutAbove(pos, unit);
-							bcutSwing = (PimsCrudeCut)unit.CrudeCuts[m_crudeCol];
+							int crudeCol = findCutAbove(pos, unit);
+							bcutSwing = (PimsCrudeCut)unit.CrudeCuts[crudeCol];
 
 							//  Find cut below content of sL
-							m_crudeCol = findCutBelow(pos, unit);
-							acutSwing = (PimsCrudeCut)unit.CrudeCuts[m_crudeCol];
+							crudeCol = findCutBelow(pos, unit);
+							acutSwing = (PimsCrudeCut)unit.CrudeCuts[crudeCol];
 
-							string m_cp = nameConcat(layerCode, segregatedCutName);
-							string m_cl = segregateCut(bcutSwing.Name, bcutSwing.PoolNumber);					//Cut Above
-							string m_cr = segregateCut(acutSwing.Name, acutSwing.PoolNumber);					//Cut Below
-							string m_sa = nameConcat(layerCode, m_cl);
-							string m_sb = nameConcat(layerCode, m_cr);
+							string cp = nameConcat(layerCode, segregatedCutName);
+							string cl = segregateCut(bcutSwing.Name, bcutSwing.PoolNumber);					//Cut Above
+							string cr = segregateCut(acutSwing.Name, acutSwing.PoolNumber);					//Cut Below
+							string sa = nameConcat(layerCode, cl);
+							string sb = nameConcat(layerCode, cr);
 							// The swing-cut rows are written only when all three materials exist.
 							// The +1/-1 pairs move swing volume into the cut above through the up
 							// column and into the cut below through the down column.
 							if (m_Tags.MaterialHash.ContainsKey(segregatedCutName) &&
-								m_Tags.MaterialHash.ContainsKey(m_cr) &&
-								m_Tags.MaterialHash.ContainsKey(m_cl))
+								m_Tags.MaterialHash.ContainsKey(cr) &&
+								m_Tags.MaterialHash.ContainsKey(cl))
 							{
-								subTable[m_cp, cutCol] = 1;
-								subTable[m_sa, cutCol] = -1;
-								subTable[m_cp, btmCol] = 1;
-								subTable[m_sb, btmCol] = -1;
-								m_Tags.Materials(m_cl).TagType = MaterialType.Submodel;
-								m_Tags.Materials(m_cl).TagMap[(int)PooledTableType.Submodel] = m_Tags.Materials(m_cl).TagMap[(int)PooledTableType.Submodel] | MaterialUsage.Produced;
-								m_Tags.Materials(m_cl).Produced.Add(unit.Name);  //submodel
-								m_Tags.Materials(m_cr).TagType = MaterialType.Submodel;
-								m_Tags.Materials(m_cr).TagMap[(int)PooledTableType.Submodel] = m_Tags.Materials(m_cr).TagMap[(int)PooledTableType.Submodel] | MaterialUsage.Produced;
-								m_Tags.Materials(m_cr).Produced.Add(unit.Name);  //submodel
+								subTable[cp, cutCol] = 1;
+								subTable[sa, cutCol] = -1;
+								subTable[cp, btmCol] = 1;
+								subTable[sb, btmCol] = -1;
+								m_Tags.Materials(cl).TagType = MaterialType.Submodel;
+								m_Tags.Materials(cl).TagMap[(int)PooledTableType.Submodel] = m_Tags.Materials(cl).TagMap[(int)PooledTableType.Submodel] | MaterialUsage.Produced;
+								m_Tags.Materials(cl).Produced.Add(unit.Name);  //submodel
+								m_Tags.Materials(cr).TagType = MaterialType.Submodel;
+								m_Tags.Materials(cr).TagMap[(int)PooledTableType.Submodel] = m_Tags.Materials(cr).TagMap[(int)PooledTableType.Submodel] | MaterialUsage.Produced;
+								m_Tags.Materials(cr).Produced.Add(unit.Name);  //submodel
 								m_Tags.Materials(segregatedCutName).TagType = MaterialType.Submodel;
 								m_Tags.Materials(segregatedCutName).TagMap[(int)PooledTableType.Submodel] = m_Tags.Materials(segregatedCutName).TagMap[(int)PooledTableType.Submodel] | MaterialUsage.Consumed;		//fixed bal
 								m_Tags.Materials(segregatedCutName).Consumed.Add(unit.Name);  //submodel
@@ -611,21 +611,21 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 				//  FOURTH LOOP TO ADD PREHEAT UTILITY
 				foreach (PimsCrudeUnitTagValue tag in unit.AtmosUtilities)
 				{
-					string m_pe = tag.TagName;					//Utility name
-					PimsUtility utilA = Tags.Utilities(m_pe);
+					string pe = tag.TagName;					//Utility name
+					PimsUtility utilA = Tags.Utilities(pe);
 					string description = utilA.Description;
-					string supplierName = nameConcat(Keys[40], m_pe);
+					string supplierName = nameConcat(Keys[40], pe);
 					subTable.AddRow(supplierName, description);
-					foreach (string m_tag in chargeTags)
+					foreach (string chargeTag in chargeTags)
 					{
 						// The default is the value from the unit. An assay preheat row with a
 						// nonblank entry for this charge overrides it.
 						double utilx = tag.TagValue;
-						string m_pf = nameConcat(Keys[39], m_pe);
-						PimsTableRow pfRow = assayTable.GetRowByName(m_pf);
-						if (pfRow != null && (pfRow[m_tag] != 1E30))
-							utilx = pfRow[m_tag];
-						subTable[supplierName, m_tag] = utilx;
+						string pf = nameConcat(Keys[39], pe);
+						PimsTableRow pfRow = assayTable.GetRowByName(pf);
+						if (pfRow != null && (pfRow[chargeTag] != 1E30))
+							utilx = pfRow[chargeTag];
+						subTable[supplierName, chargeTag] = utilx;
 					}
 				}
 
@@ -633,10 +633,10 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
 				foreach (PimsCrudeUnitTagValue tag in unit.VacUtilities)
 				{
-					string m_pe = tag.TagName;					//Utility name
-					PimsUtility utilV = Tags.Utilities(m_pe);
+					string pe = tag.TagName;					//Utility name
+					PimsUtility utilV = Tags.Utilities(pe);
 					string description = utilV.Description;
-					string supplierName = nameConcat(Keys[40], m_pe);
+					string supplierName = nameConcat(Keys[40], pe);
 					// Vacuum utility rows are only created here. Their coefficients come from the
 					// vacuum tower loop below, or from the include columns in marquee mode.
 					subTable.AddRow(supplierName, description);					
@@ -653,33 +653,33 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 						{
 							foreach (string tag in chargeTags) 
 							{
-								double m_sum = 0;
+								double sum = 0;
 								foreach (PimsCrudeCut crudeCut in unit.CrudeCuts)
 								{
 									if (crudeCut.CutType == (int)pimsCrudeCutTypes.FVT ||
 											crudeCut.CutType == (int)pimsCrudeCutTypes.LVT)
 									{
 										string colCheck = nameConcat(layerCode, crudeCut.Name);
-										double m_pb = assayTable[colCheck, tag];
-										if (m_pb != 1E30)
-											m_sum = m_sum + m_pb;
+										double pb = assayTable[colCheck, tag];
+										if (pb != 1E30)
+											sum = sum + pb;
 									}
 								}
 								// Vacuum utility per charge equals the unit rate times the total
 								// FVT+LVT yield. For example, a rate of 0.5 and yields of 0.2 and
 								// 0.1 give 0.15.
-								double m_ve = vtag.TagValue * m_sum;
-								if (m_ve != 1E30 && m_ve != 0) 
+								double ve = vtag.TagValue * sum;
+								if (ve != 1E30 && ve != 0) 
 								{
-									string m_pe = nameConcat(Keys[40], vtag.TagName);
-									if (subTable.Rows[m_pe] != null) 
+									string pe = nameConcat(Keys[40], vtag.TagName);
+									if (subTable.Rows[pe] != null) 
 									{
-										double m_ee = subTable[m_pe, tag];
+										double ee = subTable[pe, tag];
 										// A blank cell is treated as 0, so the utility adds to any
 										// value already in the cell instead of replacing it.
-										if (m_ee == 1E30)
-											m_ee = 0;
-										subTable[m_pe, tag] = m_ee + m_ve;
+										if (ee == 1E30)
+											ee = 0;
+										subTable[pe, tag] = ee + ve;
 									}
 								}
 							}
@@ -691,10 +691,10 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
 				foreach (PimsCrudeUnitTagValue vtag in unit.VacUtilities)
 				{
-					string m_uatm = nameConcat("UATM", vtag.TagName);
-					string m_uvac = nameConcat("UVAC", vtag.TagName);
-					PimsTableRow uatmRow = assayTable.Rows[m_uatm];
-					PimsTableRow uvacRow = assayTable.Rows[m_uvac];
+					string uatm = nameConcat("UATM", vtag.TagName);
+					string uvac = nameConcat("UVAC", vtag.TagName);
+					PimsTableRow uatmRow = assayTable.Rows[uatm];
+					PimsTableRow uvacRow = assayTable.Rows[uvac];
 					PimsCrudeUnitTagValue pTag = null;
 					// If the name appears more than once among the atmospheric utilities, the last
 					// match wins.
@@ -706,9 +706,9 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
 					if (uatmRow != null || uvacRow != null) 
 					{
-						foreach (string m_tag in chargeTags) 
+						foreach (string tag in chargeTags) 
 						{
-							double m_xusum = 0;
+							double xusum = 0;
 							if (!lightEnd)
 							{
 								foreach (PimsCrudeCut crudeCut in unit.CrudeCuts) 
@@ -716,44 +716,44 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 									if (crudeCut.CutType == (int)pimsCrudeCutTypes.FVT || 
 										crudeCut.CutType == (int)pimsCrudeCutTypes.LVT) 
 									{
-										string m_cutx = crudeCut.Name;
-										string m_pb = nameConcat(layerCode, m_cutx);
-										double m_ebal = assayTable[m_pb, m_tag];
-										if (m_ebal != 1E30) 
-											m_xusum = m_xusum + m_ebal;
+										string cutx = crudeCut.Name;
+										string pb = nameConcat(layerCode, cutx);
+										double ebal = assayTable[pb, tag];
+										if (ebal != 1E30) 
+											xusum = xusum + ebal;
 									}
 								}
 							}
 
-							double m_uatmval = 1E30;
+							double uatmval = 1E30;
 							if (uatmRow != null) 
-								m_uatmval = assayTable[uatmRow.Name, m_tag];
+								uatmval = assayTable[uatmRow.Name, tag];
 
-							double m_uvacval = 1E30;
+							double uvacval = 1E30;
 							if (uvacRow != null) 
-								m_uvacval = assayTable[uvacRow.Name, m_tag];
+								uvacval = assayTable[uvacRow.Name, tag];
 
 							// The UBAL row is written only when the assay gives an atmospheric or
 							// vacuum value. A missing side falls back to the rate from the unit;
 							// the atmospheric side first tries the matching atmospheric utility.
-							if (m_uatmval != 1E30 || m_uvacval != 1E30) 
+							if (uatmval != 1E30 || uvacval != 1E30) 
 							{
-								if (m_uatmval == 1E30) 
+								if (uatmval == 1E30) 
 								{
 									if (pTag != null) 
-										m_uatmval = pTag.TagValue;
+										uatmval = pTag.TagValue;
 									else
-										m_uatmval = vtag.TagValue;
+										uatmval = vtag.TagValue;
 								}
 								
-								if (m_uvacval == 1E30)
-									m_uvacval = vtag.TagValue;
+								if (uvacval == 1E30)
+									uvacval = vtag.TagValue;
 
-								double m_utilx = m_uatmval;
+								double utilx = uatmval;
 								if (!lightEnd)
-									m_utilx = m_utilx + (m_uvacval * m_xusum);
-								string m_ubal = nameConcat("UBAL", vtag.TagName);
-								subTable[m_ubal, m_tag] = m_utilx;
+									utilx = utilx + (uvacval * xusum);
+								string ubal = nameConcat("UBAL", vtag.TagName);
+								subTable[ubal, tag] = utilx;
 							}
 						}
 					}
@@ -762,48 +762,48 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
 				if (unit.AtmosTowerNumber > 0) 
 				{
-					string m_towerchar = m_keyTable.crudeChar[unit.AtmosTowerNumber - 1].ToString();
-					string m_towername = "AT" + m_towerchar;
-					string m_descrip = "Capacity " + m_towername;
-					string supplierName = nameConcat(Keys[5], m_towername);
-					subTable.AddRow(supplierName, m_descrip);
-					foreach (string m_feedx in chargeTags) 
+					string towerchar = m_keyTable.crudeChar[unit.AtmosTowerNumber - 1].ToString();
+					string towername = "AT" + towerchar;
+					string descrip = "Capacity " + towername;
+					string supplierName = nameConcat(Keys[5], towername);
+					subTable.AddRow(supplierName, descrip);
+					foreach (string feedx in chargeTags) 
 					{
-						double m_val = assayTable[supplierName, m_feedx];
+						double val = assayTable[supplierName, feedx];
 						// Atmospheric capacity defaults to 1 per unit of charge when the assay
 						// leaves it blank.
-						if (m_val == 1E30)
-							m_val = 1;
-						subTable[supplierName, m_feedx] = m_val;
+						if (val == 1E30)
+							val = 1;
+						subTable[supplierName, feedx] = val;
 					}
 				}
-				string m_towerSide = "";
+				string towerSide = "";
 				if (unit.VacTowerNumber > 0) 
 				{
-					string m_towerchar = m_keyTable.crudeChar[unit.VacTowerNumber - 1].ToString();
-					string m_towername = "VT" + m_towerchar;
-					string supplierName = nameConcat(Keys[5], m_towername);
-					m_towerSide = m_towername;
-					string m_descrip = "Capacity " + m_towername;
-					subTable.AddRow(supplierName, m_descrip);
+					string towerchar = m_keyTable.crudeChar[unit.VacTowerNumber - 1].ToString();
+					string towername = "VT" + towerchar;
+					string supplierName = nameConcat(Keys[5], towername);
+					towerSide = towername;
+					string descrip = "Capacity " + towername;
+					subTable.AddRow(supplierName, descrip);
 					if (!lightEnd) 
 					{
-						foreach (string m_feedx in chargeTags) 
+						foreach (string feedx in chargeTags) 
 						{
-							double m_sumx = 0;
+							double sumx = 0;
 							foreach (PimsCrudeCut crudeCut in unit.CrudeCuts) 
 							{
 								if (crudeCut.CutType == (int)pimsCrudeCutTypes.FVT
 									|| crudeCut.CutType == (int)pimsCrudeCutTypes.LVT) 
 								{
-									string m_cutx = crudeCut.Name;
-									string m_pb = nameConcat(layerCode, m_cutx);
+									string cutx = crudeCut.Name;
+									string pb = nameConcat(layerCode, cutx);
 									// Unlike the utility sums, blanks are not screened out here. A
 									// 1E30 yield would make the capacity coefficient enormous.
-									m_sumx = m_sumx + assayTable[m_pb, m_feedx];
+									sumx = sumx + assayTable[pb, feedx];
 								}
 							}
-							subTable[supplierName, m_feedx] = m_sumx;
+							subTable[supplierName, feedx] = sumx;
 						}
 					}
 				}
@@ -814,14 +814,14 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 				PimsCrudeCut pcrudeCut = null;
 				foreach (PimsCrudeCut crudeCut in unit.CrudeCuts)
 				{
-					string m_cutName = crudeCut.Name;
-					int m_type = crudeCut.CutType;
-					int m_poolNumber = crudeCut.PoolNumber;
-					string m_segp = segregateCut(m_cutName, m_poolNumber);
+					string cutName = crudeCut.Name;
+					int type = crudeCut.CutType;
+					int poolNumber = crudeCut.PoolNumber;
+					string segp = segregateCut(cutName, poolNumber);
 					
 					if (lightEnd) 
 					{
-						if (m_type == (int)pimsCrudeCutTypes.NAP || m_type == (int)pimsCrudeCutTypes.FVT || m_type == (int)pimsCrudeCutTypes.LVT) 
+						if (type == (int)pimsCrudeCutTypes.NAP || type == (int)pimsCrudeCutTypes.FVT || type == (int)pimsCrudeCutTypes.LVT) 
 						{
 							ct ++;
 							// At most 16 bang characters are used. The 17th marquee or vacuum cut
@@ -832,44 +832,44 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 							// id for the bang character at index ct. The vacuum driver loop
 							// repeats this same counting, so both loops must walk the cuts in the
 							// same order.
-							string m_incp = m_segp.Substring(0,1) + m_keyTable.bangChar[ct] + (m_segp.Substring(2, m_segp.Length - 2));
-							subTable.AddColumn(m_incp);
-							string supplierName = nameConcat(layerCode, m_segp);
-							if (m_Tags.MaterialHash.ContainsKey(m_segp)) 
+							string incp = segp.Substring(0,1) + m_keyTable.bangChar[ct] + (segp.Substring(2, segp.Length - 2));
+							subTable.AddColumn(incp);
+							string supplierName = nameConcat(layerCode, segp);
+							if (m_Tags.MaterialHash.ContainsKey(segp)) 
 							{
 								double deltaBal = -1;
-								if (m_type == (int)pimsCrudeCutTypes.NAP)
+								if (type == (int)pimsCrudeCutTypes.NAP)
 									deltaBal = 1;
 								// NAP gets +1 and FVT gets -1 in its own include column. LVT gets
 								// only a column and a material link, with no coefficient.
-								if (m_type == (int)pimsCrudeCutTypes.NAP || m_type == (int)pimsCrudeCutTypes.FVT)
-									subTable[supplierName, m_incp] = deltaBal;
-								m_Tags.Materials(m_segp).TagType = MaterialType.Submodel;
+								if (type == (int)pimsCrudeCutTypes.NAP || type == (int)pimsCrudeCutTypes.FVT)
+									subTable[supplierName, incp] = deltaBal;
+								m_Tags.Materials(segp).TagType = MaterialType.Submodel;
 								if (deltaBal > 0)
 								{
-									m_Tags.Materials(m_segp).TagMap[(int)PooledTableType.Submodel] = m_Tags.Materials(m_segp).TagMap[(int)PooledTableType.Submodel] | MaterialUsage.Consumed;
-									m_Tags.Materials(m_segp).Consumed.Add(unit.Name);
+									m_Tags.Materials(segp).TagMap[(int)PooledTableType.Submodel] = m_Tags.Materials(segp).TagMap[(int)PooledTableType.Submodel] | MaterialUsage.Consumed;
+									m_Tags.Materials(segp).Consumed.Add(unit.Name);
 								}
 								else 
 								{
-									m_Tags.Materials(m_segp).TagMap[(int)PooledTableType.Submodel] = m_Tags.Materials(m_segp).TagMap[(int)PooledTableType.Submodel] | MaterialUsage.Produced;
-									m_Tags.Materials(m_segp).Produced.Add(unit.Name);
+									m_Tags.Materials(segp).TagMap[(int)PooledTableType.Submodel] = m_Tags.Materials(segp).TagMap[(int)PooledTableType.Submodel] | MaterialUsage.Produced;
+									m_Tags.Materials(segp).Produced.Add(unit.Name);
 								}
-								if (m_type == (int)pimsCrudeCutTypes.NAP) 
+								if (type == (int)pimsCrudeCutTypes.NAP) 
 								{
 									foreach (PimsCrudeUnitTagValue vtag in unit.VacUtilities) 
 									{
-										string m_pu = vtag.TagName;
-										PimsUtility tag = Tags.Utilities(m_pu);
-										supplierName = nameConcat(Keys[40], m_pu);
-										subTable[supplierName, m_incp] = vtag.TagValue;
+										string pu = vtag.TagName;
+										PimsUtility tag = Tags.Utilities(pu);
+										supplierName = nameConcat(Keys[40], pu);
+										subTable[supplierName, incp] = vtag.TagValue;
 									}
 									if (unit.VacTowerNumber > 0) 
 									{
-										string m_towerchar = m_keyTable.crudeChar[unit.VacTowerNumber - 1].ToString();
-										string m_towername = "VT" + m_towerchar;
-										supplierName = nameConcat(Keys[5], m_towername);
-										subTable[supplierName, m_incp] = 1;
+										string towerchar = m_keyTable.crudeChar[unit.VacTowerNumber - 1].ToString();
+										string towername = "VT" + towerchar;
+										supplierName = nameConcat(Keys[5], towername);
+										subTable[supplierName, incp] = 1;
 									}
 								}
 							}
@@ -878,22 +878,22 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
 					// Without a marquee cut, when an FVT cut directly follows a RUP cut, the RUP
 					// down-edge column also takes up vacuum tower capacity and vacuum utilities.
-					if (!lightEnd && m_type == (int)pimsCrudeCutTypes.FVT && pcrudeCut != null && 
+					if (!lightEnd && type == (int)pimsCrudeCutTypes.FVT && pcrudeCut != null && 
 						pcrudeCut.CutType == (int)pimsCrudeCutTypes.RUP) 
 					{
 						string botcol = pcrudeCut.Name.Substring(0, pcrudeCut.Name.Length - 1) + m_keyTable.dnChar[pcrudeCut.PoolNumber - 1];
 						if (unit.VacTowerNumber > 0) 
 						{
-							string m_towerchar = m_keyTable.crudeChar[unit.VacTowerNumber - 1].ToString();
-							string m_towername = "VT" + m_towerchar;
-							string supplierName = nameConcat(Keys[5], m_towername);
+							string towerchar = m_keyTable.crudeChar[unit.VacTowerNumber - 1].ToString();
+							string towername = "VT" + towerchar;
+							string supplierName = nameConcat(Keys[5], towername);
 							subTable[supplierName, botcol] = 1;
 						}
 						foreach (PimsCrudeUnitTagValue tag in unit.VacUtilities)
 						{
-							string m_pu = tag.TagName;
-							PimsUtility util = Tags.Utilities(m_pu);
-							string supplierName = nameConcat(Keys[40], m_pu);
+							string pu = tag.TagName;
+							PimsUtility util = Tags.Utilities(pu);
+							string supplierName = nameConcat(Keys[40], pu);
 							subTable[supplierName, botcol] = tag.TagValue;
 						}
 					}
@@ -906,28 +906,28 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
 				foreach (PimsCrudeCut crudeCut in unit.CrudeCuts)
 				{
-					string m_cutName = crudeCut.Name;
-					int m_type = crudeCut.CutType;
-					if (m_type == (int)pimsCrudeCutTypes.SRG)
+					string cutName = crudeCut.Name;
+					int type = crudeCut.CutType;
+					if (type == (int)pimsCrudeCutTypes.SRG)
 					{
 						int poolNos = crudeCut.PoolNumber;
-						string m_fullName = m_cutName;
+						string fullName = cutName;
 						if (poolNos > 1) 
 						{
-							m_fullName = segregateCut(m_cutName, poolNos);
+							fullName = segregateCut(cutName, poolNos);
 						}
                         // Sat gas driver rows carry negative yields of each SRG cut. The
                         // segregated name is used only for pools above 1.
-                        string supplierName = nameConcat("ESGP", m_fullName);
+                        string supplierName = nameConcat("ESGP", fullName);
 
-						string m_zqsp = nameConcat(layerCode, m_cutName);
-						string description = "Sat Gas Driver " + m_cutName;
+						string zqsp = nameConcat(layerCode, cutName);
+						string description = "Sat Gas Driver " + cutName;
 						subTable.AddRow(supplierName, description);
-						foreach (string m_tag in chargeTags)
+						foreach (string tag in chargeTags)
 						{
-							if (assayTable[m_zqsp, m_tag] != 1E30)
+							if (assayTable[zqsp, tag] != 1E30)
 							{
-								subTable[supplierName, m_tag] = -assayTable[m_zqsp, m_tag];
+								subTable[supplierName, tag] = -assayTable[zqsp, tag];
 							}
 						}
 					}
@@ -935,31 +935,31 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
 				foreach (PimsCrudeCut crudeCut in unit.CrudeCuts)
 				{
-					string m_cutName = crudeCut.Name;
-					int m_type = crudeCut.CutType;
-					if (m_type != (int)pimsCrudeCutTypes.LPG)
+					string cutName = crudeCut.Name;
+					int type = crudeCut.CutType;
+					if (type != (int)pimsCrudeCutTypes.LPG)
 					{
 						int poolNos = crudeCut.PoolNumber;
-						string m_segp = segregateCut(m_cutName, poolNos);
-						PimsTableRow qmrow = pguess.Rows[m_segp];
+						string segp = segregateCut(cutName, poolNos);
+						PimsTableRow qmrow = pguess.Rows[segp];
 						if (qmrow != null) 
 						{
-                            string supplierName = nameConcat(Keys[33], m_segp);
-							string description = "Balance on " + m_segp;
+                            string supplierName = nameConcat(Keys[33], segp);
+							string description = "Balance on " + segp;
 							subTable.AddRow(supplierName, description);
-							string m_zcpp = nameConcat(layerCode, m_cutName);
-                            if (m_type == (int)pimsCrudeCutTypes.SWINGCUT)
-                                m_zcpp = nameConcat(Keys[8], m_cutName);
-							foreach (string m_tag in chargeTags)
+							string zcpp = nameConcat(layerCode, cutName);
+                            if (type == (int)pimsCrudeCutTypes.SWINGCUT)
+                                zcpp = nameConcat(Keys[8], cutName);
+							foreach (string tag in chargeTags)
 							{
-								if (assayTable[m_zcpp, m_tag] != 1E30) 
+								if (assayTable[zcpp, tag] != 1E30) 
 								{
-									subTable[supplierName, m_tag] = -assayTable[m_zcpp, m_tag];
+									subTable[supplierName, tag] = -assayTable[zcpp, tag];
 								}
 							}
 							// Each quality balance row (Keys[33]) has -yield on the charges and +1
 							// on the cut's own segregated column.
-							subTable[supplierName, m_segp] = 1;
+							subTable[supplierName, segp] = 1;
 			
 							//  Return bal rows for all qualities in current segregated cut
 							foreach (PimsTableColumn pTableColumn in pguess.Columns)
@@ -968,71 +968,71 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 								// guess for this cut.
 								if (qmrow[pTableColumn] != 1E30)
 								{
-									supplierName = nameConcat("R", pTableColumn.Name, m_segp);
-									description = pTableColumn.Name + " in " + m_segp;
+									supplierName = nameConcat("R", pTableColumn.Name, segp);
+									description = pTableColumn.Name + " in " + segp;
 									subTable.AddRow(supplierName, description);
 									string qualityCol = nameConcat("I", pTableColumn.Name,
-										m_cutName);
-									string m_cutx = "";
-									string m_segm = "";
-									bool m_fvtYN = false;
+										cutName);
+									string cutx = "";
+									string segm = "";
+									bool fvtYN = false;
 									// For a NAP cut, a quality column named after a segregated FVT
 									// or LVT cut becomes a yield fraction of that cut, not an
 									// assay quality.
-									if (m_type == (int)pimsCrudeCutTypes.NAP) 
+									if (type == (int)pimsCrudeCutTypes.NAP) 
 									{
-										m_fvtYN = false;
+										fvtYN = false;
 										foreach (PimsCrudeCut crudeCut2 in unit.CrudeCuts)
 										{
-											int m_type2 = crudeCut2.CutType;
-											if (m_type2 == (int)pimsCrudeCutTypes.FVT || 
-												m_type2 == (int)pimsCrudeCutTypes.LVT) 
+											int type2 = crudeCut2.CutType;
+											if (type2 == (int)pimsCrudeCutTypes.FVT || 
+												type2 == (int)pimsCrudeCutTypes.LVT) 
 											{
 												int poolNos2 = crudeCut2.PoolNumber;
-												m_cutx = crudeCut2.Name;
-												m_segm = segregateCut(m_cutx, poolNos2);
-												if (m_segm == pTableColumn.Name) 
+												cutx = crudeCut2.Name;
+												segm = segregateCut(cutx, poolNos2);
+												if (segm == pTableColumn.Name) 
 												{
-													m_fvtYN = true;
+													fvtYN = true;
 													break;
 												}
 											}
 										}
 									}
 									
-									foreach (string m_tag in chargeTags)
+									foreach (string tag in chargeTags)
 									{
-										double m_qz = assayTable[m_zcpp, m_tag];
-										double m_dz = assayTable[qualityCol, m_tag];
+										double qz = assayTable[zcpp, tag];
+										double dz = assayTable[qualityCol, tag];
 										// Yields that are blank or at most 1E-8 count as zero. A
 										// zero yield blanks the quality, so a missing quality on a
 										// cut with no yield raises no warning.
-										if (m_qz == 1E30 || m_qz <= 1E-8) 
-											m_qz = 0;
-										if (m_qz == 0)
-											m_dz = 1E30;
-										if (m_fvtYN) 
+										if (qz == 1E30 || qz <= 1E-8) 
+											qz = 0;
+										if (qz == 0)
+											dz = 1E30;
+										if (fvtYN) 
 										{
-											qualityCol = nameConcat(layerCode, m_cutx);
-											m_dz = assayTable[qualityCol, m_tag];
-											if (m_dz != 1E30 && m_qz > (double)1E-8)
-												m_dz = m_dz / m_qz;
+											qualityCol = nameConcat(layerCode, cutx);
+											dz = assayTable[qualityCol, tag];
+											if (dz != 1E30 && qz > (double)1E-8)
+												dz = dz / qz;
 											else
-												m_dz = 1E30;
+												dz = 1E30;
 										}
-										if (m_dz != 1E30) 
+										if (dz != 1E30) 
 										{
-											subTable[supplierName, m_tag] = -m_qz * m_dz;
+											subTable[supplierName, tag] = -qz * dz;
 										}
-										else if (m_qz != 0) 
+										else if (qz != 0) 
 										{
-											PimsMessage errorMessage = new PimsMessage("IDS_W070", new string[]{subTable.TableName}, string.Empty, String.Empty, new string[]{pTableColumn.Name, m_segp, m_tag});
+											PimsMessage errorMessage = new PimsMessage("IDS_W070", new string[]{subTable.TableName}, string.Empty, String.Empty, new string[]{pTableColumn.Name, segp, tag});
 											PimsSession.Singleton.PimsMessages.Add(errorMessage);
 										}
 									}
 									//  Populate quality row for cut with recoverable end-point indicators.
-									subTable[supplierName, m_segp] = 999;
-									if (m_fvtYN) 
+									subTable[supplierName, segp] = 999;
+									if (fvtYN) 
 									{
 										PimsQuality assayQuality = Tags.Qualities(pTableColumn.Name);
 										if (assayQuality != null) 
@@ -1052,105 +1052,105 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
 				//  TENTH LOOP TO ADD SUPPLIER ROWS FOR INTERCUT POSITIVE 
 
-				string m_bott = "";
+				string bott = "";
 				foreach (PimsCrudeCut crudeCut in unit.CrudeCuts)
 				{
-					string m_cutName = crudeCut.Name;
-					int m_type = crudeCut.CutType;
-					int m_poolNumber = crudeCut.PoolNumber;
-					string m_segp = segregateCut(m_cutName, m_poolNumber);
-					if (m_type == (int)pimsCrudeCutTypes.NAP)
+					string cutName = crudeCut.Name;
+					int type = crudeCut.CutType;
+					int poolNumber = crudeCut.PoolNumber;
+					string segp = segregateCut(cutName, poolNumber);
+					if (type == (int)pimsCrudeCutTypes.NAP)
 					{
-						// m_bott records the most recent NAP cut. BUP edge rows written after it
+						// bott records the most recent NAP cut. BUP edge rows written after it
 						// are tied to that marquee.
-						m_bott = m_segp;
+						bott = segp;
 					}
-                    if (m_type == (int)pimsCrudeCutTypes.RUP || m_type == (int)pimsCrudeCutTypes.BUP)
+                    if (type == (int)pimsCrudeCutTypes.RUP || type == (int)pimsCrudeCutTypes.BUP)
 					{
-						string m_edgeCol = "";
+						string edgeCol = "";
 						PimsCrudeCut adjCut = null;
 						PimsCrudeCut vacCut = null;
 						int pos = unit.CrudeCuts.IndexOf(crudeCut);
 						if (pos > 0 && pos < (unit.CrudeCuts.Count - 1)) 
 						{
-							bool xsky = false;
+							bool marqueeBelow = false;
 							// Pass 0 handles the up edge and the cut above it. Pass 1 handles the
 							// down edge and the cut below it. Pass 2 runs only when the cut below
 							// is a marquee NAP cut; it then reaches one cut further down.
 							// Otherwise pass 2 reuses the adjCut and edge of pass 1.
-							for (int m_sign = 0; m_sign < 3; m_sign ++)  //top, bottom, and swing cut
+							for (int sign = 0; sign < 3; sign ++)  //top, bottom, and swing cut
 							{
 								int cutPos;
-								if (m_sign == 0) 
+								if (sign == 0) 
 								{
 									cutPos = findCutAbove(pos, unit);
 									adjCut = (PimsCrudeCut)unit.CrudeCuts[cutPos];
-									m_edgeCol = m_cutName.Substring(0, m_cutName.Length - 1) + 
-										m_keyTable.upChar[m_poolNumber - 1];
-                                    if (m_type == (int)pimsCrudeCutTypes.BUP && m_bott.Length > 0)
+									edgeCol = cutName.Substring(0, cutName.Length - 1) + 
+										m_keyTable.upChar[poolNumber - 1];
+                                    if (type == (int)pimsCrudeCutTypes.BUP && bott.Length > 0)
 									{
-										string supplierName = nameConcat("R", m_segp, m_bott);
-										subTable[supplierName, m_edgeCol] = 1;
-										supplierName = nameConcat("R", segregateCut(adjCut.Name, adjCut.PoolNumber), m_bott);
-										subTable[supplierName, m_edgeCol] = -1;
+										string supplierName = nameConcat("R", segp, bott);
+										subTable[supplierName, edgeCol] = 1;
+										supplierName = nameConcat("R", segregateCut(adjCut.Name, adjCut.PoolNumber), bott);
+										subTable[supplierName, edgeCol] = -1;
 									}
 								}
-								else if (m_sign == 1)
+								else if (sign == 1)
 								{
 									cutPos = findCutBelow(pos, unit);
 									adjCut = (PimsCrudeCut)unit.CrudeCuts[cutPos];
 									if (adjCut.CutType == (int)pimsCrudeCutTypes.NAP) 
 									{
-										xsky = true;
-										int m_czk = findCutBelow(cutPos, unit);
-										vacCut = (PimsCrudeCut)unit.CrudeCuts[m_czk];
+										marqueeBelow = true;
+										int czk = findCutBelow(cutPos, unit);
+										vacCut = (PimsCrudeCut)unit.CrudeCuts[czk];
 
 									}
-									m_edgeCol = m_cutName.Substring(0, m_cutName.Length - 1) + 
-										m_keyTable.dnChar[m_poolNumber - 1];
-                                    if (m_type == (int)pimsCrudeCutTypes.BUP && m_bott.Length > 0)
+									edgeCol = cutName.Substring(0, cutName.Length - 1) + 
+										m_keyTable.dnChar[poolNumber - 1];
+                                    if (type == (int)pimsCrudeCutTypes.BUP && bott.Length > 0)
 									{
-										string supplierName = nameConcat("R", m_segp, m_bott);
-										subTable[supplierName, m_edgeCol] = 1;
-										supplierName = nameConcat("R", segregateCut(adjCut.Name, adjCut.PoolNumber), m_bott);
-										subTable[supplierName, m_edgeCol] = -1;
+										string supplierName = nameConcat("R", segp, bott);
+										subTable[supplierName, edgeCol] = 1;
+										supplierName = nameConcat("R", segregateCut(adjCut.Name, adjCut.PoolNumber), bott);
+										subTable[supplierName, edgeCol] = -1;
 									}
 								}
 								else  // swing cut
 								{
-									if (xsky) 
+									if (marqueeBelow) 
 									{
-										int m_yl = findCutBelow(pos, unit);
-										int m_yx = findCutBelow(m_yl, unit);
-										adjCut = (PimsCrudeCut)unit.CrudeCuts[m_yx];
-										m_edgeCol = m_cutName.Substring(0,m_cutName.Length - 1) + 
-											m_keyTable.dnChar[m_poolNumber - 1];
+										int yl = findCutBelow(pos, unit);
+										int yx = findCutBelow(yl, unit);
+										adjCut = (PimsCrudeCut)unit.CrudeCuts[yx];
+										edgeCol = cutName.Substring(0,cutName.Length - 1) + 
+											m_keyTable.dnChar[poolNumber - 1];
 									}
 								}
-								string m_cutp = adjCut.Name;
-								int m_poolp = adjCut.PoolNumber;
-								m_cutp = segregateCut(m_cutp, m_poolp);
-								string supplierName2 = nameConcat(Keys[33], m_cutp);
+								string cutp = adjCut.Name;
+								int poolp = adjCut.PoolNumber;
+								cutp = segregateCut(cutp, poolp);
+								string supplierName2 = nameConcat(Keys[33], cutp);
 								// An edge column draws -1 from the balance row of the adjacent
 								// cut. Quality rows get -999 below as a marker, unless changed.
-								subTable[supplierName2, m_edgeCol] = -1;
-								string m_cutx = "";
+								subTable[supplierName2, edgeCol] = -1;
+								string cutx = "";
 								if (vacCut != null)
 								{
-									m_cutx = vacCut.Name;
-									m_cutx = segregateCut(m_cutx, vacCut.PoolNumber);
+									cutx = vacCut.Name;
+									cutx = segregateCut(cutx, vacCut.PoolNumber);
 								}
 								foreach (PimsTableColumn pTableColumn in pguess.Columns)
 								{
 									bool badWay = false;
-									if (pguess[m_cutp, pTableColumn.Name] != 1E30)
+									if (pguess[cutp, pTableColumn.Name] != 1E30)
 									{
-										double m_sign2 = -999d;
-										if (xsky && m_sign == 1) 
+										double sign2 = -999d;
+										if (marqueeBelow && sign == 1) 
 										{
-											if (vacCut != null && m_cutx == pTableColumn.Name)
+											if (vacCut != null && cutx == pTableColumn.Name)
 											{
-												m_sign2 = -1;
+												sign2 = -1;
 												badWay = true;
 											}
 											else 
@@ -1164,9 +1164,9 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 												//If the quality and cut combination is in a fractionation
 												//column that uses this assay, then it is skipped
 												bool qualoff = false;
-												foreach (PimsCrudeCut fationCut in unit.CrudeCuts)
+												foreach (PimsCrudeCut fractionationCut in unit.CrudeCuts)
 												{
-													if (fationCut.CutType == (int)pimsCrudeCutTypes.FVT && segregateCut(fationCut.Name, fationCut.PoolNumber) == pTableColumn.Name)
+													if (fractionationCut.CutType == (int)pimsCrudeCutTypes.FVT && segregateCut(fractionationCut.Name, fractionationCut.PoolNumber) == pTableColumn.Name)
 													{
 														qualoff = true;
 														break;
@@ -1176,14 +1176,14 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 													continue;
 											}
 										}
-										supplierName2 = nameConcat("R", pTableColumn.Name, m_cutp);
-										subTable[supplierName2, m_edgeCol] = m_sign2;
+										supplierName2 = nameConcat("R", pTableColumn.Name, cutp);
+										subTable[supplierName2, edgeCol] = sign2;
 
 										// This reports a swing cut that lacks a quality its
 										// neighbour has. Rows marked badWay are exempt.
-										if (pguess[m_segp, pTableColumn.Name] == 1E30 && !badWay) 
+										if (pguess[segp, pTableColumn.Name] == 1E30 && !badWay) 
 										{
-											PimsMessage errorMessage = new PimsMessage("IDS_E287", new string[]{subTable.TableName}, string.Empty, string.Empty, new string[]{m_segp, m_cutp, pTableColumn.Name});
+											PimsMessage errorMessage = new PimsMessage("IDS_E287", new string[]{subTable.TableName}, string.Empty, string.Empty, new string[]{segp, cutp, pTableColumn.Name});
 											PimsSession.Singleton.PimsMessages.Add(errorMessage);
 										}
 									}
@@ -1198,43 +1198,43 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 				if (lightEnd) 
 				{
 					ct = -1;
-					string m_cin = "";
-					string m_vac = "";
+					string cin = "";
+					string vac = "";
 					foreach (PimsCrudeCut crudeCut in unit.CrudeCuts)
 					{
-						string m_cutName = crudeCut.Name;
-						int m_type = crudeCut.CutType;
-						int m_poolNumber = crudeCut.PoolNumber;
-						string m_segp = segregateCut(m_cutName, m_poolNumber);
-						if (m_type == (int)pimsCrudeCutTypes.NAP || m_type == (int)pimsCrudeCutTypes.FVT || m_type == (int)pimsCrudeCutTypes.LVT)
+						string cutName = crudeCut.Name;
+						int type = crudeCut.CutType;
+						int poolNumber = crudeCut.PoolNumber;
+						string segp = segregateCut(cutName, poolNumber);
+						if (type == (int)pimsCrudeCutTypes.NAP || type == (int)pimsCrudeCutTypes.FVT || type == (int)pimsCrudeCutTypes.LVT)
 						{
 							ct ++;
 							if (ct == 16)
 								ct = 0;
-							string m_inc = m_segp.Substring(0, 1) + m_keyTable.bangChar[ct] +
-								(m_segp.Substring(2, m_segp.Length - 2));
-							if (m_type == (int)pimsCrudeCutTypes.NAP)			//Marquee cut
+							string inc = segp.Substring(0, 1) + m_keyTable.bangChar[ct] +
+								(segp.Substring(2, segp.Length - 2));
+							if (type == (int)pimsCrudeCutTypes.NAP)			//Marquee cut
 							{
-								m_cin = m_inc;
-								string supplierName = nameConcat("NVAC", m_segp);
-								string description = "Vac Driver for " + m_segp;
+								cin = inc;
+								string supplierName = nameConcat("NVAC", segp);
+								string description = "Vac Driver for " + segp;
 								subTable.AddRow(supplierName, description);
 								// The NVAC row has -1 on the NAP include column and +1 on each
 								// FVT/LVT include column.
-								subTable[supplierName, m_cin] = -1;
-								m_vac = supplierName;
+								subTable[supplierName, cin] = -1;
+								vac = supplierName;
 							}
 							else
 							{
-								string supplierName = nameConcat("E", m_segp, m_towerSide);
-								string description = "Vac Driver for " + m_segp;
+								string supplierName = nameConcat("E", segp, towerSide);
+								string description = "Vac Driver for " + segp;
 								subTable.AddRow(supplierName, description);
-								subTable[supplierName, m_inc] = 1;
+								subTable[supplierName, inc] = 1;
 								// Each FVT/LVT cut has its own E row: +1 on its include column and
-								// -999 on the NAP include column. m_towerSide is empty when there
+								// -999 on the NAP include column. towerSide is empty when there
 								// is no vacuum tower.
-								subTable[supplierName, m_cin] = -999;
-								subTable[m_vac, m_inc] = 1;
+								subTable[supplierName, cin] = -999;
+								subTable[vac, inc] = 1;
 							}
 						}
 					}  //end crude cut loop
@@ -1245,7 +1245,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 				if (numEnd > 0) 
 				{
 
-					bool xnar = false;
+					bool hasFvtRow = false;
 					foreach (PimsTableRow tableRow in assayTable.Rows)
 					{
 						// Swing-cut end points are built only when the assay has a row with
@@ -1253,86 +1253,86 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 						if (tableRow.SystemKey.Value == Keys[16] && tableRow.Field[1] == 
 								"FVT") 
 						{
-							xnar = true;
+							hasFvtRow = true;
 							break;
 						}
 					}
-					if (xnar) 
+					if (hasFvtRow) 
 					{
-						string m_supplierName = "PFVTRE1";
-						string m_description = "Swing Cut End Points";
-						subTable.AddRow(m_supplierName, m_description);
-						m_supplierName = "PFVTRE2";
-						m_description = "--------------------";
-						subTable.AddRow(m_supplierName, m_description);
+						string supplierName = "PFVTRE1";
+						string descriptionText = "Swing Cut End Points";
+						subTable.AddRow(supplierName, descriptionText);
+						supplierName = "PFVTRE2";
+						descriptionText = "--------------------";
+						subTable.AddRow(supplierName, descriptionText);
 						bcutSwing = null;				//Cut above swing cut
 						acutSwing = null;				//Cut below swing cut
 						foreach (PimsCrudeCut crudeCut in unit.CrudeCuts)
 						{
-							string m_cutName = crudeCut.Name;
-							int m_type = crudeCut.CutType;
-							if (m_type == (int)pimsCrudeCutTypes.RUP || m_type == (int)pimsCrudeCutTypes.BUP) //cut is RUP or BUP'
+							string cutName = crudeCut.Name;
+							int type = crudeCut.CutType;
+							if (type == (int)pimsCrudeCutTypes.RUP || type == (int)pimsCrudeCutTypes.BUP) //cut is RUP or BUP'
 							{
-								int m_poolNumber = crudeCut.PoolNumber;
-								string m_segp = segregateCut(m_cutName, m_poolNumber);
-								string m_cutp = m_segp.Substring(0, (m_segp.Length - 1)) + m_keyTable.upChar[m_poolNumber - 1];
-								string m_bttmp = m_segp.Substring(0, (m_segp.Length - 1)) + m_keyTable.dnChar[m_poolNumber - 1];
+								int poolNumber = crudeCut.PoolNumber;
+								string segp = segregateCut(cutName, poolNumber);
+								string cutp = segp.Substring(0, (segp.Length - 1)) + m_keyTable.upChar[poolNumber - 1];
+								string bttmp = segp.Substring(0, (segp.Length - 1)) + m_keyTable.dnChar[poolNumber - 1];
 								int pos = unit.CrudeCuts.IndexOf(crudeCut);
 								if (pos > 0 && pos < (unit.CrudeCuts.Count - 1)) 
 								{
 									//  Find cut above content of sR
-									int m_crudeCol = findCutAbove(pos, unit);
-									bcutSwing = (PimsCrudeCut)unit.CrudeCuts[m_crudeCol];
-									m_poolNumber = bcutSwing.PoolNumber;
-									string m_cutName2 = bcutSwing.Name;
-									string m_soc = segregateCut(m_cutName2, m_poolNumber);
+									int crudeCol = findCutAbove(pos, unit);
+									bcutSwing = (PimsCrudeCut)unit.CrudeCuts[crudeCol];
+									poolNumber = bcutSwing.PoolNumber;
+									string cutName2 = bcutSwing.Name;
+									string soc = segregateCut(cutName2, poolNumber);
 
 									//  Find cut below content of sL
-									m_crudeCol = findCutBelow(pos, unit);
-									acutSwing = (PimsCrudeCut)unit.CrudeCuts[m_crudeCol];
-									m_poolNumber = acutSwing.PoolNumber;
-									string m_cutName3 = acutSwing.Name;
-									string m_sod = segregateCut(m_cutName3, m_poolNumber);
+									crudeCol = findCutBelow(pos, unit);
+									acutSwing = (PimsCrudeCut)unit.CrudeCuts[crudeCol];
+									poolNumber = acutSwing.PoolNumber;
+									string cutName3 = acutSwing.Name;
+									string sod = segregateCut(cutName3, poolNumber);
 
-									string m_cqkl =  nameConcat("I", "FVT", crudeCut.Name);
-									string m_cqsc = nameConcat("I", "FVT", m_cutName2);
-									double m_endp = 0;
-									double m_beginp = 0;
+									string cqkl =  nameConcat("I", "FVT", crudeCut.Name);
+									string cqsc = nameConcat("I", "FVT", cutName2);
+									double endp = 0;
+									double beginp = 0;
 									// Only the first assay column in which both FVT rows are
 									// nonblank is used. If there is none, both values stay 0.
-									foreach (PimsTableColumn m_tag in assayTable.Columns)
+									foreach (PimsTableColumn tag in assayTable.Columns)
 									{
-										if (assayTable[m_cqkl, m_tag.Name] != 1E30 && 
-												assayTable[m_cqsc, m_tag.Name] != 1E30) 
+										if (assayTable[cqkl, tag.Name] != 1E30 && 
+												assayTable[cqsc, tag.Name] != 1E30) 
 										{
-											m_endp = assayTable[m_cqkl, m_tag.Name];
-											m_beginp = assayTable[m_cqsc, m_tag.Name];
+											endp = assayTable[cqkl, tag.Name];
+											beginp = assayTable[cqsc, tag.Name];
 											break;
 										}
 									}
 
-									m_supplierName = nameConcat("P", m_soc, "NUM");
-									m_description = "  " + m_soc + " End Point";
-									subTable.AddRow(m_supplierName, m_description);
+									supplierName = nameConcat("P", soc, "NUM");
+									descriptionText = "  " + soc + " End Point";
+									subTable.AddRow(supplierName, descriptionText);
 									// The cut above's end point moves linearly from its begin
 									// point toward the end point as up-edge volume grows. The
 									// numerator coefficient is end minus begin and the denominator
 									// is the swing volume. For example, 350 and 300 give 50 on the
 									// edge column.
-									subTable[m_supplierName, m_cutp] = m_endp - m_beginp;
-									subTable[m_supplierName, m_segp] = m_beginp;
-									m_supplierName = nameConcat("P", m_soc, "DEN");
-									subTable.AddRow(m_supplierName);
-									subTable[m_supplierName, m_segp] = 1;
+									subTable[supplierName, cutp] = endp - beginp;
+									subTable[supplierName, segp] = beginp;
+									supplierName = nameConcat("P", soc, "DEN");
+									subTable.AddRow(supplierName);
+									subTable[supplierName, segp] = 1;
 
-									m_supplierName = nameConcat("P", m_segp, "NUM");
-									m_description = "  " + m_segp + " End Point";
-									subTable.AddRow(m_supplierName, m_description);
-									subTable[m_supplierName, m_bttmp] = -m_endp + m_beginp;
-									subTable[m_supplierName, m_segp] = m_endp;
-									m_supplierName = nameConcat("P", m_segp, "DEN");
-									subTable.AddRow(m_supplierName);
-									subTable[m_supplierName, m_segp] = 1;
+									supplierName = nameConcat("P", segp, "NUM");
+									descriptionText = "  " + segp + " End Point";
+									subTable.AddRow(supplierName, descriptionText);
+									subTable[supplierName, bttmp] = -endp + beginp;
+									subTable[supplierName, segp] = endp;
+									supplierName = nameConcat("P", segp, "DEN");
+									subTable.AddRow(supplierName);
+									subTable[supplierName, segp] = 1;
 								}
 							}
 						}
@@ -1340,7 +1340,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 				}
 
 				//  Twelfth LOOP TO VALIDATE CURVE TAGS	
-				bool xhasu = false;
+				bool hasUbalRow = false;
 				foreach (PimsTableRow tableRow in assayTable.Rows)
 				{
 					if (tableRow.SystemKey.Value == layerCode || 
@@ -1353,7 +1353,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 					}
 					else if (tableRow.Name.Substring(0, 4) == "UBAL")
 					{
-						xhasu = true;
+						hasUbalRow = true;
 					}
 					else
 					{
@@ -1371,7 +1371,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 						}
 					}
 				}
-				if (xhasu) 
+				if (hasUbalRow) 
 				{
 					PimsMessage errorMessage = new PimsMessage("IDS_W695", new string[]{subTable.TableName}, string.Empty, string.Empty, new string[]{assayTable.TableName});
 					PimsSession.Singleton.PimsMessages.Add(errorMessage);
