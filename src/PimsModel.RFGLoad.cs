@@ -17,119 +17,119 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
         /// </summary>
         public void LoadRFG()
         {
-            PimsTable xBLNSPEC = this.BLNSPEC;
-            PimsTable xRFG = this.RFG;
-            PimsTable xPGUESS = this.PGUESS;
+            PimsTable blnspecTable = this.BLNSPEC;
+            PimsTable rfgTable = this.RFG;
+            PimsTable pguessTable = this.PGUESS;
             // No type-code row means no reformulated blends are defined, so nothing is loaded and
             // no messages are raised.
-            PimsTableRow bdgCODE = xBLNSPEC.Rows[this.Keys[38]]; // DEFINITE RFG": "BDG CODE",
-            if (bdgCODE == null)
+            PimsTableRow typeCodeRow = blnspecTable.Rows[this.Keys[38]]; // DEFINITE RFG": "BDG CODE",
+            if (typeCodeRow == null)
             {
                 return;
             }
-            string sEXTRA = "";
-            int iPOOL = 0;
-            int iSPEC = 0;
+            string propName = "";
+            int poolSize = 0;
+            int specCount = 0;
             // This list lives for the whole load so that each duplicate property is reported only
             // once.
-            List<String> badEXTRAs = new List<string>();
+            List<String> reportedDuplicates = new List<string>();
             PimsMessage msg = null;
-            PimsTableRow aREA = xBLNSPEC.Rows[this.Keys[51]];
-            PimsTableRow pHASE = xBLNSPEC.Rows[this.Keys[53]];
-            PimsTableRow sEASON = xBLNSPEC.Rows[this.Keys[52]];
-            PimsTableRow eQUATION = xBLNSPEC.Rows[this.Keys[54]];
-            PimsTableRow pRFGCST = xBLNSPEC.Rows[this.Keys[50]];
-            PimsTableRow rFG_IS_CARB = xBLNSPEC.Rows[this.Keys[132]];
-            PimsTableColumn sTD = xRFG.Columns[this.Keys[129]]; // RFG","STD"
-            PimsTableColumn sTDV = xRFG.Columns[this.Keys[127]]; // RFG","CARVAL";
-            PimsTableColumn pROP = xRFG.Columns[this.Keys[68]]; // RFG","PROP";
-            PimsTableColumn pROPV = xRFG.Columns[this.Keys[130]]; // RFG","IDXVAL";
-            PimsTableColumn sPROP = xRFG.Columns[this.Keys[128]]; // RFG","IPROP";
-            PimsTableRow sEASONREC = sEASON;
+            PimsTableRow areaRow = blnspecTable.Rows[this.Keys[51]];
+            PimsTableRow phaseRow = blnspecTable.Rows[this.Keys[53]];
+            PimsTableRow seasonRow = blnspecTable.Rows[this.Keys[52]];
+            PimsTableRow equationRow = blnspecTable.Rows[this.Keys[54]];
+            PimsTableRow percentReductionRow = blnspecTable.Rows[this.Keys[50]];
+            PimsTableRow rfgIsCarbRow = blnspecTable.Rows[this.Keys[132]];
+            PimsTableColumn stdColumn = rfgTable.Columns[this.Keys[129]]; // RFG","STD"
+            PimsTableColumn carvalColumn = rfgTable.Columns[this.Keys[127]]; // RFG","CARVAL";
+            PimsTableColumn propColumn = rfgTable.Columns[this.Keys[68]]; // RFG","PROP";
+            PimsTableColumn idxvalColumn = rfgTable.Columns[this.Keys[130]]; // RFG","IDXVAL";
+            PimsTableColumn ipropColumn = rfgTable.Columns[this.Keys[128]]; // RFG","IPROP";
+            PimsTableRow seasonRec = seasonRow;
             // n81s counts extra-property matches across all blends. Any match requires the RECURSE
             // setting, which is checked at the end.
             int n81s = 0;
             // Only columns that name a material or a group are considered. Other columns are
             // ignored.
-            foreach (PimsTableColumn gC1 in xBLNSPEC.Columns.ColumnList)
+            foreach (PimsTableColumn blendColumn in blnspecTable.Columns.ColumnList)
             {
-                PimsMaterial mAT;
-                PimsGroup gC;
-                mAT = this.Tags.Materials(gC1.Name);
-                gC = this.Tags.Groups(gC1.Name);
-                if (mAT != null || gC != null)
+                PimsMaterial blendMaterial;
+                PimsGroup blendGroup;
+                blendMaterial = this.Tags.Materials(blendColumn.Name);
+                blendGroup = this.Tags.Groups(blendColumn.Name);
+                if (blendMaterial != null || blendGroup != null)
                 {
                     // A cell value of 1E+30 marks a blank cell throughout this loader.
-                    double RECID = bdgCODE[gC1];
-                    int EXTRA;
+                    double typeCode = typeCodeRow[blendColumn];
+                    int extraMatchCount;
                     // For a group column, the first member material that has its own type code
                     // overrides the group's code.
-                    if (gC != null)
+                    if (blendGroup != null)
                     {
-                        foreach (PimsMaterial m in gC.MemberList)
+                        foreach (PimsMaterial m in blendGroup.MemberList)
                         {
-                            PimsTableColumn cT = xBLNSPEC.Columns[m.Name];
-                            if (cT != null && bdgCODE[cT] != 1.0E+30)
+                            PimsTableColumn memberColumn = blnspecTable.Columns[m.Name];
+                            if (memberColumn != null && typeCodeRow[memberColumn] != 1.0E+30)
                             {
-                                RECID = bdgCODE[cT];
+                                typeCode = typeCodeRow[memberColumn];
                                 break;
                             }
                         }
                     }
-                    if (RECID != 1.0E+30)
+                    if (typeCode != 1.0E+30)
                     {
                         // Type codes must lie in 1..14. Any other set value is reported via E260
                         // and the column is skipped.
-                        if (RECID < 1 || RECID > 14)
+                        if (typeCode < 1 || typeCode > 14)
                         {
-                            msg = new PimsMessage("IDS_E260", new string[1] { "BLNSPEC" }, bdgCODE.Name, gC1.Name, new string[2] { gC1.Name, "TYPE" });
+                            msg = new PimsMessage("IDS_E260", new string[1] { "BLNSPEC" }, typeCodeRow.Name, blendColumn.Name, new string[2] { blendColumn.Name, "TYPE" });
                             PimsSession.Singleton.PimsMessages.Add(msg);
                         }
                         else
                         {
-                            EXTRA = 0;
+                            extraMatchCount = 0;
                             // Settings are validated only for type 1 on a material column. Each
                             // check reports E260 or E651 and skips the whole column, so no record
                             // is built for it.
-                            if (RECID == 1 && mAT != null)
+                            if (typeCode == 1 && blendMaterial != null)
                             {
                                 // Area, phase and season must each be 1 or 2 when set. A blank
                                 // cell (1E+30) fails this test as well.
-                                if (aREA != null && aREA[gC1] != 1.0 && aREA[gC1] != 2.0)
+                                if (areaRow != null && areaRow[blendColumn] != 1.0 && areaRow[blendColumn] != 2.0)
                                 {
-                                    msg = new PimsMessage("IDS_E260", new string[1] { "BLNSPEC" }, aREA.Name, gC1.Name, new string[2] { gC1.Name, "AREA" });
+                                    msg = new PimsMessage("IDS_E260", new string[1] { "BLNSPEC" }, areaRow.Name, blendColumn.Name, new string[2] { blendColumn.Name, "AREA" });
                                     PimsSession.Singleton.PimsMessages.Add(msg);
                                     continue;
                                 }
-                                if (pHASE != null && pHASE[gC1] != 1.0 && pHASE[gC1] != 2.0)
+                                if (phaseRow != null && phaseRow[blendColumn] != 1.0 && phaseRow[blendColumn] != 2.0)
                                 {
-                                    msg = new PimsMessage("IDS_E260", new string[1] { "BLNSPEC" }, pHASE.Name, gC1.Name, new string[2] { gC1.Name, "PHASE" });
+                                    msg = new PimsMessage("IDS_E260", new string[1] { "BLNSPEC" }, phaseRow.Name, blendColumn.Name, new string[2] { blendColumn.Name, "PHASE" });
                                     PimsSession.Singleton.PimsMessages.Add(msg);
                                     continue;
                                 }
-                                if (sEASON != null && sEASON[gC1] != 1.0 && sEASON[gC1] != 2.0)
+                                if (seasonRow != null && seasonRow[blendColumn] != 1.0 && seasonRow[blendColumn] != 2.0)
                                 {
-                                    msg = new PimsMessage("IDS_E260", new string[1] { "BLNSPEC" }, sEASON.Name, gC1.Name, new string[2] { gC1.Name, "SEASON" });
+                                    msg = new PimsMessage("IDS_E260", new string[1] { "BLNSPEC" }, seasonRow.Name, blendColumn.Name, new string[2] { blendColumn.Name, "SEASON" });
                                     PimsSession.Singleton.PimsMessages.Add(msg);
                                     continue;
                                 }
-                                if (eQUATION != null && eQUATION[gC1] != 1.0E+30 && (eQUATION[gC1] < 0 || eQUATION[gC1] > 3))
+                                if (equationRow != null && equationRow[blendColumn] != 1.0E+30 && (equationRow[blendColumn] < 0 || equationRow[blendColumn] > 3))
                                 {
-                                    msg = new PimsMessage("IDS_E260", new string[1] { "BLNSPEC" }, eQUATION.Name, gC1.Name, new string[2] { gC1.Name, "EQUATION" });
+                                    msg = new PimsMessage("IDS_E260", new string[1] { "BLNSPEC" }, equationRow.Name, blendColumn.Name, new string[2] { blendColumn.Name, "EQUATION" });
                                     PimsSession.Singleton.PimsMessages.Add(msg);
                                     continue;
                                 }
                                 // Percent reduction type 1 and Canadian flag 2 each require
                                 // equation 0 or 1.
-                                if (pRFGCST != null && pRFGCST[gC1] == 1 && eQUATION != null && eQUATION[gC1] != 1 && eQUATION[gC1] != 0)
+                                if (percentReductionRow != null && percentReductionRow[blendColumn] == 1 && equationRow != null && equationRow[blendColumn] != 1 && equationRow[blendColumn] != 0)
                                 {
-                                    msg = new PimsMessage("IDS_E651", new string[1] { "BLNSPEC" }, pRFGCST.Name, gC1.Name, new string[2] { gC1.Name, "Percent Reduction Constraint Type" });
+                                    msg = new PimsMessage("IDS_E651", new string[1] { "BLNSPEC" }, percentReductionRow.Name, blendColumn.Name, new string[2] { blendColumn.Name, "Percent Reduction Constraint Type" });
                                     PimsSession.Singleton.PimsMessages.Add(msg);
                                     continue;
                                 }
-                                if (rFG_IS_CARB != null && rFG_IS_CARB[gC1] == 2 && eQUATION != null && eQUATION[gC1] != 1 && eQUATION[gC1] != 0)
+                                if (rfgIsCarbRow != null && rfgIsCarbRow[blendColumn] == 2 && equationRow != null && equationRow[blendColumn] != 1 && equationRow[blendColumn] != 0)
                                 {
-                                    msg = new PimsMessage("IDS_E651", new string[1] { "BLNSPEC" }, rFG_IS_CARB.Name, gC1.Name, new string[2] { gC1.Name, "Canadian RFG" });
+                                    msg = new PimsMessage("IDS_E651", new string[1] { "BLNSPEC" }, rfgIsCarbRow.Name, blendColumn.Name, new string[2] { blendColumn.Name, "Canadian RFG" });
                                     PimsSession.Singleton.PimsMessages.Add(msg);
                                     continue;
                                 }
@@ -137,49 +137,49 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                             // Codes 6 and above need their fallback correlation to exist: CARBOB
                             // for 6 and 7, RBOB for 11, and CARBOB2 otherwise. Without it, E691 is
                             // reported and the column is skipped.
-                            if (RECID >= 6)
+                            if (typeCode >= 6)
                             {
-                                string cORR = "";
-                                if (RECID == 6 || RECID == 7)
+                                string fallbackCorrName = "";
+                                if (typeCode == 6 || typeCode == 7)
                                 {
-                                    cORR = "CARBOB";
+                                    fallbackCorrName = "CARBOB";
                                 }
-                                else if (RECID == 11)
+                                else if (typeCode == 11)
                                 {
-                                    cORR = "RBOB";
+                                    fallbackCorrName = "RBOB";
                                 }
                                 else
                                 {
-                                    cORR = "CARBOB2";
+                                    fallbackCorrName = "CARBOB2";
                                 }
-                                if (this.Tags.ABMLCorrs(cORR) == null)
+                                if (this.Tags.ABMLCorrs(fallbackCorrName) == null)
                                 {
-                                    msg = new PimsMessage("IDS_E691", new string[2] { "BLNSPEC", "ABML" }, "TYPE", gC1.Name, new string[3] { RECID.ToString(), gC1.Name, cORR });
+                                    msg = new PimsMessage("IDS_E691", new string[2] { "BLNSPEC", "ABML" }, "TYPE", blendColumn.Name, new string[3] { typeCode.ToString(), blendColumn.Name, fallbackCorrName });
                                     PimsSession.Singleton.PimsMessages.Add(msg);
                                     continue;
                                 }
                             }
-                            foreach (PimsTableRow SRE in gC1.SparseRowEntries)
+                            foreach (PimsTableRow specRow in blendColumn.SparseRowEntries)
                             {
                                 // The control rows (area, phase, equation, type, percent
                                 // reduction, Canadian) and any row whose name starts with the
                                 // season key are settings, not properties, so they are skipped.
                                 // Field[1] is read below, so at least two fields are required.
-                                if (SRE != aREA && SRE != pHASE && !SRE.Name.StartsWith(this.Keys[52], false, englishCulture)
-                                    && SRE != eQUATION && (SRE != bdgCODE)
-                                    && SRE != pRFGCST && SRE != rFG_IS_CARB && SRE.Field.Count >= 2)
+                                if (specRow != areaRow && specRow != phaseRow && !specRow.Name.StartsWith(this.Keys[52], false, englishCulture)
+                                    && specRow != equationRow && (specRow != typeCodeRow)
+                                    && specRow != percentReductionRow && specRow != rfgIsCarbRow && specRow.Field.Count >= 2)
                                 {
                                     // Only X and N rows become records, which gives one record per
                                     // such row and season.
-                                    if (SRE.SystemKey.Value == "X" || SRE.SystemKey.Value == "N")
+                                    if (specRow.SystemKey.Value == "X" || specRow.SystemKey.Value == "N")
                                     {
-                                        string[] cOEFFUNIT = new string[] { };
-                                        string[] cOEFF = new string[] { };
-                                        int sEASONVAL = 0;
+                                        string[] origPropNames = new string[] { };
+                                        string[] propNames = new string[] { };
+                                        int rowSeason = 0;
                                         // A row without a period value applies to both seasons.
-                                        if (SRE.Period != null && SRE.Period.Value != null && SRE.Period.Value.Length > 0)
+                                        if (specRow.Period != null && specRow.Period.Value != null && specRow.Period.Value.Length > 0)
                                         {
-                                            sEASONVAL = ((PimsTableBLNSPEC)xBLNSPEC).GetSeason(gC1, SRE.Period.Value);
+                                            rowSeason = ((PimsTableBLNSPEC)blnspecTable).GetSeason(blendColumn, specRow.Period.Value);
                                         }
                                         // Seasons 1 and 2 are both built unless the row's period
                                         // maps to a positive season, in which case only that
@@ -187,227 +187,227 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                         // the row applies to both.
                                         for (int s = 1; s <= 2; s++)
                                         {
-                                            if (sEASONVAL <= 0 || s == sEASONVAL)
+                                            if (rowSeason <= 0 || s == rowSeason)
                                             {
                                                 // Each code group fixes the pool size, the
                                                 // extra-property count and the property list.
-                                                // cOEFFUNIT and cOEFF start identical, but cOEFF is
+                                                // origPropNames and propNames start identical, but propNames is
                                                 // rewritten with resolved names below. The lists are
                                                 // rebuilt every season, so names rewritten in one
                                                 // season do not carry into the next.
-                                                if (RECID <= 2 || RECID == 11)
+                                                if (typeCode <= 2 || typeCode == 11)
                                                 {
-                                                    iPOOL = 11; // CalcCarbPool;
-                                                    iSPEC = 5; // NumCalcCarbSpecs;
-                                                    cOEFFUNIT = new string[] { "MTO", "ETO", "EHO", "TMO", "SUL", "RVP", "E20", "E30", "ARO", "OLF", "BNZ", "VOC", "TOX", "NOX", "EXB", "EXT" };
-                                                    cOEFF = new string[] { "MTO", "ETO", "EHO", "TMO", "SUL", "RVP", "E20", "E30", "ARO", "OLF", "BNZ", "VOC", "TOX", "NOX", "EXB", "EXT" };
+                                                    poolSize = 11; // CalcCarbPool;
+                                                    specCount = 5; // NumCalcCarbSpecs;
+                                                    origPropNames = new string[] { "MTO", "ETO", "EHO", "TMO", "SUL", "RVP", "E20", "E30", "ARO", "OLF", "BNZ", "VOC", "TOX", "NOX", "EXB", "EXT" };
+                                                    propNames = new string[] { "MTO", "ETO", "EHO", "TMO", "SUL", "RVP", "E20", "E30", "ARO", "OLF", "BNZ", "VOC", "TOX", "NOX", "EXB", "EXT" };
                                                 }
-                                                else if (RECID == 3 || RECID == 10)
+                                                else if (typeCode == 3 || typeCode == 10)
                                                 {
-                                                    iPOOL = 8; // CalcGasPool;
-                                                    iSPEC = 3; // NumCalcGasSpecs;
-                                                    cOEFFUNIT = new string[] { "RVP", "T50", "T90", "ARO", "OLF", "OXY", "SUL", "BNZ", "cnx", "thc", "pot" };
-                                                    cOEFF = new string[] { "RVP", "T50", "T90", "ARO", "OLF", "OXY", "SUL", "BNZ", "cnx", "thc", "pot" };
+                                                    poolSize = 8; // CalcGasPool;
+                                                    specCount = 3; // NumCalcGasSpecs;
+                                                    origPropNames = new string[] { "RVP", "T50", "T90", "ARO", "OLF", "OXY", "SUL", "BNZ", "cnx", "thc", "pot" };
+                                                    propNames = new string[] { "RVP", "T50", "T90", "ARO", "OLF", "OXY", "SUL", "BNZ", "cnx", "thc", "pot" };
                                                 }
-                                                else if (RECID > 3 && RECID < 10) // RECID = 4, 6, 8, or 9
+                                                else if (typeCode > 3 && typeCode < 10) // typeCode = 4, 6, 8, or 9
                                                 {
-                                                    iPOOL = 9; // CalcDsilPool;
-                                                    iSPEC = 3; // NumCalcDsilSpecs;
-                                                    cOEFFUNIT = new string[] { "RVP", "T50", "T90", "ARO", "OLF", "OXY", "EHO", "SUL", "BNZ", "CNX", "THC", "POT" };
-                                                    cOEFF = new string[] { "RVP", "T50", "T90", "ARO", "OLF", "OXY", "EHO", "SUL", "BNZ", "CNX", "THC", "POT" };
+                                                    poolSize = 9; // CalcDsilPool;
+                                                    specCount = 3; // NumCalcDsilSpecs;
+                                                    origPropNames = new string[] { "RVP", "T50", "T90", "ARO", "OLF", "OXY", "EHO", "SUL", "BNZ", "CNX", "THC", "POT" };
+                                                    propNames = new string[] { "RVP", "T50", "T90", "ARO", "OLF", "OXY", "EHO", "SUL", "BNZ", "CNX", "THC", "POT" };
                                                 }
-                                                else if (RECID == 12 || RECID == 13 || RECID == 14)
+                                                else if (typeCode == 12 || typeCode == 13 || typeCode == 14)
                                                 {
-                                                    iPOOL = 8; // CalcCarbNGPool;
-                                                    iSPEC = 3; // NumCalcCarbNGSpecs;
-                                                    cOEFFUNIT = new string[] { "RVP", "T50", "T90", "ARO", "OLF", "OXY", "SUL", "BNZ", "Cnx", "Thc", "Pot" };
-                                                    cOEFF = new string[] { "RVP", "T50", "T90", "ARO", "OLF", "OXY", "SUL", "BNZ", "Cnx", "Thc", "Pot" };
+                                                    poolSize = 8; // CalcCarbNGPool;
+                                                    specCount = 3; // NumCalcCarbNGSpecs;
+                                                    origPropNames = new string[] { "RVP", "T50", "T90", "ARO", "OLF", "OXY", "SUL", "BNZ", "Cnx", "Thc", "Pot" };
+                                                    propNames = new string[] { "RVP", "T50", "T90", "ARO", "OLF", "OXY", "SUL", "BNZ", "Cnx", "Thc", "Pot" };
                                                 }
                                                 bool isXC = false;
-                                                // iXC stays -1 when no extra property matches, but
+                                                // extraIndex stays -1 when no extra property matches, but
                                                 // in that case no record is built.
-                                                int iXC = -1;
+                                                int extraIndex = -1;
                                                 #region Extra Index
-                                                // The extra (index) properties sit after the iPOOL
-                                                // pool properties, so only cOEFF[iPOOL ..
-                                                // iPOOL+iSPEC-1] are searched. For EPA-type codes
+                                                // The extra (index) properties sit after the poolSize
+                                                // pool properties, so only propNames[poolSize ..
+                                                // poolSize+specCount-1] are searched. For EPA-type codes
                                                 // that is 11..15 (VOC, TOX, NOX, EXB, EXT). The
-                                                // comparison ignores case. iXC becomes the position
+                                                // comparison ignores case. extraIndex becomes the position
                                                 // within that tail, for example NOX gives 13 - 11 =
                                                 // 2.
-                                                for (int i = iSPEC + iPOOL - 1; i >= iPOOL; i--)
+                                                for (int i = specCount + poolSize - 1; i >= poolSize; i--)
                                                 {
-                                                    sEXTRA = cOEFF[i];
+                                                    propName = propNames[i];
                                                     // Field[1] of the sparse row must name one of the
                                                     // extra properties. Rows naming a pool property or
                                                     // anything else produce no record for this season.
-                                                    if (sEXTRA.ToUpper() == SRE.Field[1].ToUpper()) // Column.field like "%Index%
+                                                    if (propName.ToUpper() == specRow.Field[1].ToUpper()) // Column.field like "%Index%
                                                     {
                                                         n81s++;
-                                                        iXC = i - iPOOL;
+                                                        extraIndex = i - poolSize;
                                                         isXC = true;
                                                         break;
                                                     }
                                                 }
                                                 #endregion
                                                 // A record is built only for rows that matched an
-                                                // extra property. EXTRA counts these matches so that
+                                                // extra property. extraMatchCount counts these matches so that
                                                 // a material with none can be warned about after the
                                                 // row loop.
                                                 if (isXC)
                                                 {
-                                                    EXTRA++;
-                                                    double xCOST = 0.0;
-                                                    int COEFFNUM = 0;
-                                                    double[] cOEFFDAT = new double[0];
-                                                    if (RECID <= 2 || RECID == 11)
+                                                    extraMatchCount++;
+                                                    double coeffValue = 0.0;
+                                                    int coeffCount = 0;
+                                                    double[] coeffData = new double[0];
+                                                    if (typeCode <= 2 || typeCode == 11)
                                                     {
                                                         // The EPA-type record carries seven settings rather
                                                         // than per-property coefficients: area, phase,
                                                         // season, equation, type, percent reduction flag and
                                                         // Canadian flag. Blank cells take the defaults 1, 2,
-                                                        // s, 1, RECID, 0 and 0.
-                                                        COEFFNUM = 7;
-                                                        cOEFFDAT = new double[COEFFNUM];
-                                                        if (aREA == null || aREA[gC1] == 1E+30)
+                                                        // s, 1, typeCode, 0 and 0.
+                                                        coeffCount = 7;
+                                                        coeffData = new double[coeffCount];
+                                                        if (areaRow == null || areaRow[blendColumn] == 1E+30)
                                                         {
-                                                            xCOST = 1.0;
+                                                            coeffValue = 1.0;
                                                         }
                                                         else
                                                         {
-                                                            xCOST = aREA[gC1];
+                                                            coeffValue = areaRow[blendColumn];
                                                         }
-                                                        cOEFFDAT[0] = xCOST;
-                                                        if (pHASE == null || pHASE[gC1] == 1E+30)
+                                                        coeffData[0] = coeffValue;
+                                                        if (phaseRow == null || phaseRow[blendColumn] == 1E+30)
                                                         {
-                                                            xCOST = 2.0;
+                                                            coeffValue = 2.0;
                                                         }
                                                         else
                                                         {
-                                                            xCOST = pHASE[gC1];
+                                                            coeffValue = phaseRow[blendColumn];
                                                         }
-                                                        cOEFFDAT[1] = xCOST;
+                                                        coeffData[1] = coeffValue;
                                                         // The season slot holds the loop season s, not the
                                                         // SEASON row value. A blend with no season
                                                         // restriction therefore yields one record for season
                                                         // 1 and one for season 2.
-                                                        cOEFFDAT[2] = s;
-                                                        if (eQUATION == null || eQUATION[gC1] == 1E+30)
+                                                        coeffData[2] = s;
+                                                        if (equationRow == null || equationRow[blendColumn] == 1E+30)
                                                         {
-                                                            xCOST = 1.0;
+                                                            coeffValue = 1.0;
                                                         }
                                                         else
                                                         {
-                                                            xCOST = eQUATION[gC1];
+                                                            coeffValue = equationRow[blendColumn];
                                                         }
-                                                        cOEFFDAT[3] = xCOST;
-                                                        if (bdgCODE == null || RECID == 1E+30)
+                                                        coeffData[3] = coeffValue;
+                                                        if (typeCodeRow == null || typeCode == 1E+30)
                                                         {
-                                                            xCOST = 1.0;
+                                                            coeffValue = 1.0;
                                                         }
                                                         // Code 11 is stored with type 2. Every other code is
                                                         // stored as its own value.
-                                                        if (RECID == 11)
+                                                        if (typeCode == 11)
                                                         {
-                                                            xCOST = 2.0;
+                                                            coeffValue = 2.0;
                                                         }
                                                         else
                                                         {
-                                                            xCOST = RECID;
+                                                            coeffValue = typeCode;
                                                         }
-                                                        cOEFFDAT[4] = xCOST;
-                                                        if (pRFGCST == null || pRFGCST[gC1] == 1E+30)
+                                                        coeffData[4] = coeffValue;
+                                                        if (percentReductionRow == null || percentReductionRow[blendColumn] == 1E+30)
                                                         {
-                                                            xCOST = 0.0;
+                                                            coeffValue = 0.0;
                                                         }
                                                         else
                                                         {
-                                                            xCOST = pRFGCST[gC1];
+                                                            coeffValue = percentReductionRow[blendColumn];
                                                         }
-                                                        cOEFFDAT[5] = xCOST;
-                                                        if (rFG_IS_CARB == null || rFG_IS_CARB[gC1] == 1E+30)
+                                                        coeffData[5] = coeffValue;
+                                                        if (rfgIsCarbRow == null || rfgIsCarbRow[blendColumn] == 1E+30)
                                                         {
-                                                            xCOST = 0.0;
+                                                            coeffValue = 0.0;
                                                         }
                                                         else
                                                         {
-                                                            xCOST = rFG_IS_CARB[gC1];
+                                                            coeffValue = rfgIsCarbRow[blendColumn];
                                                         }
-                                                        cOEFFDAT[6] = xCOST;
+                                                        coeffData[6] = coeffValue;
                                                     }
-                                                    else if (RECID == 3 || RECID == 10)
+                                                    else if (typeCode == 3 || typeCode == 10)
                                                     {
                                                         // With pool 8, RVP and OXY are excluded from the
                                                         // fill below, so 8 - 2 = 6 slots hold one
                                                         // coefficient each.
-                                                        COEFFNUM = iPOOL - 2;
-                                                        cOEFFDAT = new double[COEFFNUM];
+                                                        coeffCount = poolSize - 2;
+                                                        coeffData = new double[coeffCount];
                                                     }
-                                                    else if (RECID > 3 && RECID < 10)
+                                                    else if (typeCode > 3 && typeCode < 10)
                                                     {
                                                         // With pool 9, RVP, OXY and EHO are excluded,
                                                         // leaving 6 coefficients. The extra slot, 9 - 3 + 1
                                                         // = 7, holds the type flag written after the pool
                                                         // loop.
-                                                        COEFFNUM = iPOOL - 3 + 1;
-                                                        cOEFFDAT = new double[COEFFNUM];
+                                                        coeffCount = poolSize - 3 + 1;
+                                                        coeffData = new double[coeffCount];
                                                     }
-                                                    else if (RECID == 12 || RECID == 13 || RECID == 14)
+                                                    else if (typeCode == 12 || typeCode == 13 || typeCode == 14)
                                                     {
                                                         // With pool 8, RVP and OXY are excluded, leaving 6
                                                         // coefficients. The extra slot, 8 - 2 + 1 = 7, holds
                                                         // the type flag written after the pool loop.
-                                                        COEFFNUM = iPOOL - 2 + 1;
-                                                        cOEFFDAT = new double[COEFFNUM];
+                                                        coeffCount = poolSize - 2 + 1;
+                                                        coeffData = new double[coeffCount];
                                                     }
                                                     // The per-property arrays are indexed by pool
                                                     // position. Bounds default to ±1E+20, which means
                                                     // unbounded; scale defaults to 1 and offset to 0
                                                     // until the tables below override them.
-                                                    double[] xPDAT = new double[iPOOL];
-                                                    double[] xPRAT = new double[iPOOL];
-                                                    double[] xSCAL = new double[iPOOL];
-                                                    double[] xOFFS = new double[iPOOL];
-                                                    double[] xMCAL = new double[iPOOL];
-                                                    double[] xMOFF = new double[iPOOL];
+                                                    double[] lowerBounds = new double[poolSize];
+                                                    double[] upperBounds = new double[poolSize];
+                                                    double[] scales = new double[poolSize];
+                                                    double[] offsets = new double[poolSize];
+                                                    double[] propCalcRefs = new double[poolSize];
+                                                    double[] indexRefs = new double[poolSize];
                                                     int s8 = 0;
-                                                    for (int i = 0; i < iPOOL; i++)
+                                                    for (int i = 0; i < poolSize; i++)
                                                     {
-                                                        sEXTRA = cOEFF[i];
-                                                        string sOEFF2 = sEXTRA;
-                                                        xSCAL[i] = 1.0;
-                                                        xOFFS[i] = 0.0;
-                                                        xPDAT[i] = -100000000000000000000.0;
-                                                        xPRAT[i] = 100000000000000000000.0;
+                                                        propName = propNames[i];
+                                                        string origPropName = propName;
+                                                        scales[i] = 1.0;
+                                                        offsets[i] = 0.0;
+                                                        lowerBounds[i] = -100000000000000000000.0;
+                                                        upperBounds[i] = 100000000000000000000.0;
                                                         // The primary correlation is chosen per code group:
                                                         // EPA for 1, 2 and 11; CARB for 3 and 10; CARB3 for
                                                         // 4 to 9; CARB3M for 12 to 14. It maps the property
                                                         // code through its input properties.
-                                                        PimsABMLCorrelation cORRS = null;
-                                                        if (RECID <= 2 || RECID == 11)
+                                                        PimsABMLCorrelation correlation = null;
+                                                        if (typeCode <= 2 || typeCode == 11)
                                                         {
-                                                            cORRS = this.Tags.ABMLCorrs("EPA");
+                                                            correlation = this.Tags.ABMLCorrs("EPA");
                                                         }
-                                                        else if (RECID == 3 || RECID == 10)
+                                                        else if (typeCode == 3 || typeCode == 10)
                                                         {
-                                                            cORRS = this.Tags.ABMLCorrs("CARB");
+                                                            correlation = this.Tags.ABMLCorrs("CARB");
                                                         }
-                                                        else if (RECID > 3 && RECID < 10)
+                                                        else if (typeCode > 3 && typeCode < 10)
                                                         {
-                                                            cORRS = this.Tags.ABMLCorrs("CARB3");
+                                                            correlation = this.Tags.ABMLCorrs("CARB3");
                                                         }
-                                                        else if (RECID == 12 || RECID == 13 || RECID == 14)
+                                                        else if (typeCode == 12 || typeCode == 13 || typeCode == 14)
                                                         {
-                                                            cORRS = this.Tags.ABMLCorrs("CARB3M");
+                                                            correlation = this.Tags.ABMLCorrs("CARB3M");
                                                         }
                                                         bool GotABML = false;
-                                                        if (cORRS != null)
+                                                        if (correlation != null)
                                                         {
-                                                            for (int j = 0; j < cORRS.nInProps; j++)
+                                                            for (int j = 0; j < correlation.nInProps; j++)
                                                             {
-                                                                if (cORRS.InPropText[j] == sEXTRA)
+                                                                if (correlation.InPropText[j] == propName)
                                                                 {
-                                                                    sEXTRA = cORRS.InProps[j];
+                                                                    propName = correlation.InProps[j];
                                                                     GotABML = true;
                                                                     break;
                                                                 }
@@ -418,28 +418,28 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                         // absent. Either an exact match or a text that
                                                         // starts with the code is accepted, and the first
                                                         // hit wins.
-                                                        if (cORRS == null)
+                                                        if (correlation == null)
                                                         {
-                                                            if (RECID == 11)
+                                                            if (typeCode == 11)
                                                             {
-                                                                cORRS = this.Tags.ABMLCorrs("RBOB");
+                                                                correlation = this.Tags.ABMLCorrs("RBOB");
                                                             }
-                                                            else if (RECID == 6 || RECID == 7)
+                                                            else if (typeCode == 6 || typeCode == 7)
                                                             {
-                                                                cORRS = this.Tags.ABMLCorrs("CARBOB");
+                                                                correlation = this.Tags.ABMLCorrs("CARBOB");
                                                             }
-                                                            else if ((RECID >= 8 && RECID <= 10)
-                                                                      || (RECID == 12 || RECID == 13 || RECID == 14))
+                                                            else if ((typeCode >= 8 && typeCode <= 10)
+                                                                      || (typeCode == 12 || typeCode == 13 || typeCode == 14))
                                                             {
-                                                                cORRS = this.Tags.ABMLCorrs("CARBOB2");
+                                                                correlation = this.Tags.ABMLCorrs("CARBOB2");
                                                             }
-                                                            if (cORRS != null)
+                                                            if (correlation != null)
                                                             {
-                                                                for (int j = 0; j < cORRS.nOutProps; j++)
+                                                                for (int j = 0; j < correlation.nOutProps; j++)
                                                                 {
-                                                                    if (cORRS.OutPropText[j] == sEXTRA || cORRS.OutPropText[j].StartsWith(sEXTRA))
+                                                                    if (correlation.OutPropText[j] == propName || correlation.OutPropText[j].StartsWith(propName))
                                                                     {
-                                                                        sEXTRA = cORRS.OutProps[j];
+                                                                        propName = correlation.OutProps[j];
                                                                         break;
                                                                     }
                                                                 }
@@ -449,19 +449,19 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                         // first and then by the original code. If no
                                                         // correlation renamed the code, the row's Text, when
                                                         // present, becomes the name.
-                                                        PimsTableRow iNDEX = xRFG.Rows[sEXTRA];
-                                                        if (iNDEX == null)
+                                                        PimsTableRow rfgRow = rfgTable.Rows[propName];
+                                                        if (rfgRow == null)
                                                         {
-                                                            iNDEX = xRFG.Rows[sOEFF2];
+                                                            rfgRow = rfgTable.Rows[origPropName];
                                                         }
-                                                        if (sEXTRA == sOEFF2 && iNDEX != null && iNDEX.Text != null)
+                                                        if (propName == origPropName && rfgRow != null && rfgRow.Text != null)
                                                         {
-                                                            sEXTRA = iNDEX.Text;
+                                                            propName = rfgRow.Text;
                                                         }
-                                                        // cOEFF now holds resolved names. Both the duplicate
+                                                        // propNames now holds resolved names. Both the duplicate
                                                         // check and the record use these names, not the
                                                         // original codes.
-                                                        cOEFF[i] = sEXTRA;
+                                                        propNames[i] = propName;
                                                         // Only the first four EPA pool properties (MTO, ETO,
                                                         // EHO, TMO) can be dropped. Such a property is kept
                                                         // if PGUESS has a column for it with a set value for
@@ -470,38 +470,38 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                         // blend's column.
                                                         if (i < 4)
                                                         {
-                                                            if (RECID <= 2 || RECID == 11)
+                                                            if (typeCode <= 2 || typeCode == 11)
                                                             {
-                                                                PimsTableColumn polColSMS = xPGUESS.Columns[sEXTRA];
-                                                                PimsTableRow polRowSMS = xPGUESS.Rows[gC1.Name];
-                                                                bool polSMS = true;
-                                                                if (polColSMS == null || (polColSMS != null && polRowSMS != null && polRowSMS[polColSMS] == 1E+30))
+                                                                PimsTableColumn pguessColumn = pguessTable.Columns[propName];
+                                                                PimsTableRow pguessRow = pguessTable.Rows[blendColumn.Name];
+                                                                bool keepProperty = true;
+                                                                if (pguessColumn == null || (pguessColumn != null && pguessRow != null && pguessRow[pguessColumn] == 1E+30))
                                                                 {
-                                                                    PimsTableColumn cT = xBLNSPEC.Columns[gC1.Name];
-                                                                    PimsTableRow xEPA1 = xBLNSPEC.Rows[nameConcat(new string[] { "X", sEXTRA })];
-                                                                    PimsTableRow nEPA1 = xBLNSPEC.Rows[nameConcat(new string[] { "N", sEXTRA })];
-                                                                    if (nEPA1 == null && xEPA1 == null)
+                                                                    PimsTableColumn blendSpecColumn = blnspecTable.Columns[blendColumn.Name];
+                                                                    PimsTableRow maxSpecRow = blnspecTable.Rows[nameConcat(new string[] { "X", propName })];
+                                                                    PimsTableRow minSpecRow = blnspecTable.Rows[nameConcat(new string[] { "N", propName })];
+                                                                    if (minSpecRow == null && maxSpecRow == null)
                                                                     {
-                                                                        polSMS = false;
+                                                                        keepProperty = false;
                                                                     }
                                                                     else
                                                                     {
-                                                                        polSMS = false;
-                                                                        if (nEPA1 != null && cT != null && nEPA1[cT] != 1E+30)
+                                                                        keepProperty = false;
+                                                                        if (minSpecRow != null && blendSpecColumn != null && minSpecRow[blendSpecColumn] != 1E+30)
                                                                         {
-                                                                            polSMS = true;
+                                                                            keepProperty = true;
                                                                         }
-                                                                        if (xEPA1 != null && cT != null && xEPA1[cT] != 1E+30)
+                                                                        if (maxSpecRow != null && blendSpecColumn != null && maxSpecRow[blendSpecColumn] != 1E+30)
                                                                         {
-                                                                            polSMS = true;
+                                                                            keepProperty = true;
                                                                         }
                                                                     }
-                                                                    if (polSMS == false)
+                                                                    if (keepProperty == false)
                                                                     {
                                                                         // A dropped property gets an empty name and skips
                                                                         // its coefficient, bound, scale and offset lookups.
                                                                         // Empty names are ignored by the duplicate check.
-                                                                        cOEFF[i] = "";
+                                                                        propNames[i] = "";
                                                                         continue;
                                                                     }
                                                                 }
@@ -511,106 +511,106 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                         // value, or 1 when there is no row or column. A
                                                         // matching correlation coefficient replaces it
                                                         // unless that coefficient is blank. Note that s8
-                                                        // advances only for kept properties, so the cOEFFDAT
-                                                        // order follows cOEFF with the excluded codes
+                                                        // advances only for kept properties, so the coeffData
+                                                        // order follows propNames with the excluded codes
                                                         // skipped.
-                                                        if (RECID == 3 || RECID == 10)
+                                                        if (typeCode == 3 || typeCode == 10)
                                                         {
-                                                            if (iNDEX == null || sTD == null)
+                                                            if (rfgRow == null || stdColumn == null)
                                                             {
-                                                                xCOST = 1.0;
+                                                                coeffValue = 1.0;
                                                             }
                                                             else
                                                             {
-                                                                xCOST = iNDEX[sTD];
+                                                                coeffValue = rfgRow[stdColumn];
                                                             }
-                                                            if (cORRS != null)
+                                                            if (correlation != null)
                                                             {
-                                                                for (int j = 0; j < cORRS.nCoeffs; j++)
+                                                                for (int j = 0; j < correlation.nCoeffs; j++)
                                                                 {
-                                                                    if (cORRS.Coeffs[j] == sOEFF2)
+                                                                    if (correlation.Coeffs[j] == origPropName)
                                                                     {
-                                                                        if (cORRS.CoeffValues[j] == 1E+30)
+                                                                        if (correlation.CoeffValues[j] == 1E+30)
                                                                         {
                                                                             break;
                                                                         }
                                                                         else
                                                                         {
-                                                                            xCOST = cORRS.CoeffValues[j];
+                                                                            coeffValue = correlation.CoeffValues[j];
                                                                         }
                                                                         break;
                                                                     }
                                                                 }
                                                             }
-                                                            if (sOEFF2 != "RVP" && sOEFF2 != "OXY")
+                                                            if (origPropName != "RVP" && origPropName != "OXY")
                                                             {
-                                                                cOEFFDAT[s8++] = xCOST;
+                                                                coeffData[s8++] = coeffValue;
                                                             }
                                                         }
-                                                        else if (RECID > 3 && RECID < 10)
+                                                        else if (typeCode > 3 && typeCode < 10)
                                                         {
-                                                            if (iNDEX == null || sTD == null)
+                                                            if (rfgRow == null || stdColumn == null)
                                                             {
-                                                                xCOST = 1.0;
+                                                                coeffValue = 1.0;
                                                             }
                                                             else
                                                             {
-                                                                xCOST = iNDEX[sTD];
+                                                                coeffValue = rfgRow[stdColumn];
                                                             }
-                                                            if (cORRS != null)
+                                                            if (correlation != null)
                                                             {
-                                                                for (int j = 0; j < cORRS.nCoeffs; j++)
+                                                                for (int j = 0; j < correlation.nCoeffs; j++)
                                                                 {
-                                                                    if (cORRS.Coeffs[j] == sOEFF2)
+                                                                    if (correlation.Coeffs[j] == origPropName)
                                                                     {
-                                                                        if (cORRS.CoeffValues[j] == 1E+30)
+                                                                        if (correlation.CoeffValues[j] == 1E+30)
                                                                         {
                                                                             break;
                                                                         }
                                                                         else
                                                                         {
-                                                                            xCOST = cORRS.CoeffValues[j];
+                                                                            coeffValue = correlation.CoeffValues[j];
                                                                         }
                                                                         break;
                                                                     }
                                                                 }
                                                             }
-                                                            if (sOEFF2 != "RVP" && sOEFF2 != "OXY" && sOEFF2 != "EHO")
+                                                            if (origPropName != "RVP" && origPropName != "OXY" && origPropName != "EHO")
                                                             {
-                                                                cOEFFDAT[s8++] = xCOST;
+                                                                coeffData[s8++] = coeffValue;
                                                             }
                                                         }
-                                                        else if (RECID == 12 || RECID == 13 || RECID == 14)
+                                                        else if (typeCode == 12 || typeCode == 13 || typeCode == 14)
                                                         {
-                                                            if (iNDEX == null || sTD == null)
+                                                            if (rfgRow == null || stdColumn == null)
                                                             {
-                                                                xCOST = 1.0;
+                                                                coeffValue = 1.0;
                                                             }
                                                             else
                                                             {
-                                                                xCOST = iNDEX[sTD];
+                                                                coeffValue = rfgRow[stdColumn];
                                                             }
-                                                            if (cORRS != null)
+                                                            if (correlation != null)
                                                             {
-                                                                for (int j = 0; j < cORRS.nCoeffs; j++)
+                                                                for (int j = 0; j < correlation.nCoeffs; j++)
                                                                 {
-                                                                    if (cORRS.Coeffs[j] == sOEFF2)
+                                                                    if (correlation.Coeffs[j] == origPropName)
                                                                     {
-                                                                        if (cORRS.CoeffValues[j] == 1E+30)
+                                                                        if (correlation.CoeffValues[j] == 1E+30)
                                                                         {
                                                                             break;
                                                                         }
                                                                         else
                                                                         {
-                                                                            xCOST = cORRS.CoeffValues[j];
+                                                                            coeffValue = correlation.CoeffValues[j];
                                                                         }
                                                                         break;
                                                                     }
                                                                 }
                                                             }
-                                                            if (sOEFF2 != "RVP" && sOEFF2 != "OXY")
+                                                            if (origPropName != "RVP" && origPropName != "OXY")
                                                             {
-                                                                cOEFFDAT[s8++] = xCOST;
+                                                                coeffData[s8++] = coeffValue;
                                                             }
                                                         }
                                                         // Default bounds for EPA-type codes depend on the
@@ -618,333 +618,333 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                         // limits, code 1 a tighter set, and the remaining
                                                         // codes a wider set. Matching is by either the
                                                         // resolved or the original name, and the array slot
-                                                        // follows the pool order of cOEFF.
-                                                        if (RECID <= 2 || RECID == 11)
+                                                        // follows the pool order of propNames.
+                                                        if (typeCode <= 2 || typeCode == 11)
                                                         {
-                                                            if (eQUATION != null && eQUATION[gC1] == 2)
+                                                            if (equationRow != null && equationRow[blendColumn] == 2)
                                                             {
-                                                                if (sEXTRA == "MTO" || sOEFF2 == "MTO")
+                                                                if (propName == "MTO" || origPropName == "MTO")
                                                                 {
-                                                                    xPDAT[0] = 0.0;
-                                                                    xPRAT[0] = 4.0;
+                                                                    lowerBounds[0] = 0.0;
+                                                                    upperBounds[0] = 4.0;
                                                                 }
-                                                                else if (sEXTRA == "ETO" || sOEFF2 == "ETO")
+                                                                else if (propName == "ETO" || origPropName == "ETO")
                                                                 {
-                                                                    xPDAT[1] = 0.0;
-                                                                    xPRAT[1] = 4.0;
+                                                                    lowerBounds[1] = 0.0;
+                                                                    upperBounds[1] = 4.0;
                                                                 }
-                                                                else if (sEXTRA == "EHO" || sOEFF2 == "EHO")
+                                                                else if (propName == "EHO" || origPropName == "EHO")
                                                                 {
-                                                                    xPDAT[2] = 0.0;
-                                                                    xPRAT[2] = 4.0;
+                                                                    lowerBounds[2] = 0.0;
+                                                                    upperBounds[2] = 4.0;
                                                                 }
-                                                                else if (sEXTRA == "TMO" || sOEFF2 == "TMO")
+                                                                else if (propName == "TMO" || origPropName == "TMO")
                                                                 {
-                                                                    xPDAT[3] = 0.0;
-                                                                    xPRAT[3] = 4.0;
+                                                                    lowerBounds[3] = 0.0;
+                                                                    upperBounds[3] = 4.0;
                                                                 }
-                                                                else if (sEXTRA == "SUL" || sOEFF2 == "SUL")
+                                                                else if (propName == "SUL" || origPropName == "SUL")
                                                                 {
-                                                                    xPDAT[4] = 0.0;
-                                                                    xPRAT[4] = 10000.0;
+                                                                    lowerBounds[4] = 0.0;
+                                                                    upperBounds[4] = 10000.0;
                                                                 }
-                                                                else if (sEXTRA == "RVP" || sOEFF2 == "RVP")
+                                                                else if (propName == "RVP" || origPropName == "RVP")
                                                                 {
-                                                                    xPDAT[5] = 6.6;
-                                                                    xPRAT[5] = 9.0;
+                                                                    lowerBounds[5] = 6.6;
+                                                                    upperBounds[5] = 9.0;
                                                                     // In season 2 the RVP bounds open to 0.001..1E+20,
                                                                     // whichever limits applied in season 1.
                                                                     if (s == 2)
                                                                     {
-                                                                        xPDAT[5] = 0.001;
-                                                                        xPRAT[5] = 100000000000000000000.0;
+                                                                        lowerBounds[5] = 0.001;
+                                                                        upperBounds[5] = 100000000000000000000.0;
                                                                     }
                                                                 }
-                                                                else if (sEXTRA == "E20" || sOEFF2 == "E20")
+                                                                else if (propName == "E20" || origPropName == "E20")
                                                                 {
-                                                                    xPDAT[6] = 0.0;
-                                                                    xPRAT[6] = 100.0;
+                                                                    lowerBounds[6] = 0.0;
+                                                                    upperBounds[6] = 100.0;
                                                                 }
-                                                                else if (sEXTRA == "E30" || sOEFF2 == "E30")
+                                                                else if (propName == "E30" || origPropName == "E30")
                                                                 {
-                                                                    xPDAT[7] = 0.0;
-                                                                    xPRAT[7] = 100.0;
+                                                                    lowerBounds[7] = 0.0;
+                                                                    upperBounds[7] = 100.0;
                                                                 }
-                                                                else if (sEXTRA == "ARO" || sOEFF2 == "ARO")
+                                                                else if (propName == "ARO" || origPropName == "ARO")
                                                                 {
-                                                                    xPDAT[8] = 0.0;
-                                                                    xPRAT[8] = 45.0;
+                                                                    lowerBounds[8] = 0.0;
+                                                                    upperBounds[8] = 45.0;
                                                                 }
-                                                                else if (sEXTRA == "OLF" || sOEFF2 == "OLF")
+                                                                else if (propName == "OLF" || origPropName == "OLF")
                                                                 {
-                                                                    xPDAT[9] = 0.0;
-                                                                    xPRAT[9] = 100.0;
+                                                                    lowerBounds[9] = 0.0;
+                                                                    upperBounds[9] = 100.0;
                                                                 }
-                                                                else if (sEXTRA == "BNZ" || sOEFF2 == "BNZ")
+                                                                else if (propName == "BNZ" || origPropName == "BNZ")
                                                                 {
-                                                                    xPDAT[10] = 0.0;
-                                                                    xPRAT[10] = 2.5;
+                                                                    lowerBounds[10] = 0.0;
+                                                                    upperBounds[10] = 2.5;
                                                                 }
                                                             }
-                                                            else if (RECID == 1)
+                                                            else if (typeCode == 1)
                                                             {
-                                                                if (sEXTRA == "MTO" || sOEFF2 == "MTO")
+                                                                if (propName == "MTO" || origPropName == "MTO")
                                                                 {
-                                                                    xPDAT[0] = 0.0;
-                                                                    xPRAT[0] = 4.0;
+                                                                    lowerBounds[0] = 0.0;
+                                                                    upperBounds[0] = 4.0;
                                                                 }
-                                                                else if (sEXTRA == "ETO" || sOEFF2 == "ETO")
+                                                                else if (propName == "ETO" || origPropName == "ETO")
                                                                 {
-                                                                    xPDAT[1] = 0.0;
-                                                                    xPRAT[1] = 4.0;
+                                                                    lowerBounds[1] = 0.0;
+                                                                    upperBounds[1] = 4.0;
                                                                 }
-                                                                else if (sEXTRA == "EHO" || sOEFF2 == "EHO")
+                                                                else if (propName == "EHO" || origPropName == "EHO")
                                                                 {
-                                                                    xPDAT[2] = 0.0;
-                                                                    xPRAT[2] = 4.0;
+                                                                    lowerBounds[2] = 0.0;
+                                                                    upperBounds[2] = 4.0;
                                                                 }
-                                                                else if (sEXTRA == "TMO" || sOEFF2 == "TMO")
+                                                                else if (propName == "TMO" || origPropName == "TMO")
                                                                 {
-                                                                    xPDAT[3] = 0.0;
-                                                                    xPRAT[3] = 4.0;
+                                                                    lowerBounds[3] = 0.0;
+                                                                    upperBounds[3] = 4.0;
                                                                 }
-                                                                else if (sEXTRA == "SUL" || sOEFF2 == "SUL")
+                                                                else if (propName == "SUL" || origPropName == "SUL")
                                                                 {
-                                                                    xPDAT[4] = 0.0;
-                                                                    xPRAT[4] = 500.0;
+                                                                    lowerBounds[4] = 0.0;
+                                                                    upperBounds[4] = 500.0;
                                                                 }
-                                                                else if (sEXTRA == "RVP" || sOEFF2 == "RVP")
+                                                                else if (propName == "RVP" || origPropName == "RVP")
                                                                 {
-                                                                    xPDAT[5] = 6.4;
-                                                                    xPRAT[5] = 10.0;
+                                                                    lowerBounds[5] = 6.4;
+                                                                    upperBounds[5] = 10.0;
                                                                     if (s == 2)
                                                                     {
-                                                                        xPDAT[5] = 0.001;
-                                                                        xPRAT[5] = 100000000000000000000.0;
+                                                                        lowerBounds[5] = 0.001;
+                                                                        upperBounds[5] = 100000000000000000000.0;
                                                                     }
                                                                 }
-                                                                else if (sEXTRA == "E20" || sOEFF2 == "E20")
+                                                                else if (propName == "E20" || origPropName == "E20")
                                                                 {
-                                                                    xPDAT[6] = 30.0;
-                                                                    xPRAT[6] = 70.0;
+                                                                    lowerBounds[6] = 30.0;
+                                                                    upperBounds[6] = 70.0;
                                                                 }
-                                                                else if (sEXTRA == "E30" || sOEFF2 == "E30")
+                                                                else if (propName == "E30" || origPropName == "E30")
                                                                 {
-                                                                    xPDAT[7] = 70.0;
-                                                                    xPRAT[7] = 100.0;
+                                                                    lowerBounds[7] = 70.0;
+                                                                    upperBounds[7] = 100.0;
                                                                 }
-                                                                else if (sEXTRA == "ARO" || sOEFF2 == "ARO")
+                                                                else if (propName == "ARO" || origPropName == "ARO")
                                                                 {
-                                                                    xPDAT[8] = 0.0;
-                                                                    xPRAT[8] = 50.0;
+                                                                    lowerBounds[8] = 0.0;
+                                                                    upperBounds[8] = 50.0;
                                                                 }
-                                                                else if (sEXTRA == "OLF" || sOEFF2 == "OLF")
+                                                                else if (propName == "OLF" || origPropName == "OLF")
                                                                 {
-                                                                    xPDAT[9] = 0.0;
-                                                                    xPRAT[9] = 25.0;
+                                                                    lowerBounds[9] = 0.0;
+                                                                    upperBounds[9] = 25.0;
                                                                 }
-                                                                else if (sEXTRA == "BNZ" || sOEFF2 == "BNZ")
+                                                                else if (propName == "BNZ" || origPropName == "BNZ")
                                                                 {
-                                                                    xPDAT[10] = 0.0;
-                                                                    xPRAT[10] = 2.0;
+                                                                    lowerBounds[10] = 0.0;
+                                                                    upperBounds[10] = 2.0;
                                                                 }
                                                             }
                                                             else
                                                             {
-                                                                if (sEXTRA == "MTO" || sOEFF2 == "MTO")
+                                                                if (propName == "MTO" || origPropName == "MTO")
                                                                 {
-                                                                    xPDAT[0] = 0.0;
-                                                                    xPRAT[0] = 4.0;
+                                                                    lowerBounds[0] = 0.0;
+                                                                    upperBounds[0] = 4.0;
                                                                 }
-                                                                else if (sEXTRA == "ETO" || sOEFF2 == "ETO")
+                                                                else if (propName == "ETO" || origPropName == "ETO")
                                                                 {
-                                                                    xPDAT[1] = 0.0;
-                                                                    xPRAT[1] = 4.0;
+                                                                    lowerBounds[1] = 0.0;
+                                                                    upperBounds[1] = 4.0;
                                                                 }
-                                                                else if (sEXTRA == "EHO" || sOEFF2 == "EHO")
+                                                                else if (propName == "EHO" || origPropName == "EHO")
                                                                 {
-                                                                    xPDAT[2] = 0.0;
-                                                                    xPRAT[2] = 4.0;
+                                                                    lowerBounds[2] = 0.0;
+                                                                    upperBounds[2] = 4.0;
                                                                 }
-                                                                else if (sEXTRA == "TMO" || sOEFF2 == "TMO")
+                                                                else if (propName == "TMO" || origPropName == "TMO")
                                                                 {
-                                                                    xPDAT[3] = 0.0;
-                                                                    xPRAT[3] = 4.0;
+                                                                    lowerBounds[3] = 0.0;
+                                                                    upperBounds[3] = 4.0;
                                                                 }
-                                                                else if (sEXTRA == "SUL" || sOEFF2 == "SUL")
+                                                                else if (propName == "SUL" || origPropName == "SUL")
                                                                 {
-                                                                    xPDAT[4] = 0.0;
-                                                                    xPRAT[4] = 1000.0;
+                                                                    lowerBounds[4] = 0.0;
+                                                                    upperBounds[4] = 1000.0;
                                                                 }
-                                                                else if (sEXTRA == "RVP" || sOEFF2 == "RVP")
+                                                                else if (propName == "RVP" || origPropName == "RVP")
                                                                 {
-                                                                    xPDAT[5] = 6.4;
-                                                                    xPRAT[5] = 11.0;
+                                                                    lowerBounds[5] = 6.4;
+                                                                    upperBounds[5] = 11.0;
                                                                     if (s == 2)
                                                                     {
-                                                                        xPDAT[5] = 0.001;
-                                                                        xPRAT[5] = 100000000000000000000.0;
+                                                                        lowerBounds[5] = 0.001;
+                                                                        upperBounds[5] = 100000000000000000000.0;
                                                                     }
                                                                 }
-                                                                else if (sEXTRA == "E20" || sOEFF2 == "E20")
+                                                                else if (propName == "E20" || origPropName == "E20")
                                                                 {
-                                                                    xPDAT[6] = 30.0;
-                                                                    xPRAT[6] = 70.0;
+                                                                    lowerBounds[6] = 30.0;
+                                                                    upperBounds[6] = 70.0;
                                                                 }
-                                                                else if (sEXTRA == "E30" || sOEFF2 == "E30")
+                                                                else if (propName == "E30" || origPropName == "E30")
                                                                 {
-                                                                    xPDAT[7] = 70.0;
-                                                                    xPRAT[7] = 100.0;
+                                                                    lowerBounds[7] = 70.0;
+                                                                    upperBounds[7] = 100.0;
                                                                 }
-                                                                else if (sEXTRA == "ARO" || sOEFF2 == "ARO")
+                                                                else if (propName == "ARO" || origPropName == "ARO")
                                                                 {
-                                                                    xPDAT[8] = 0.0;
-                                                                    xPRAT[8] = 55.0;
+                                                                    lowerBounds[8] = 0.0;
+                                                                    upperBounds[8] = 55.0;
                                                                 }
-                                                                else if (sEXTRA == "OLF" || sOEFF2 == "OLF")
+                                                                else if (propName == "OLF" || origPropName == "OLF")
                                                                 {
-                                                                    xPDAT[9] = 0.0;
-                                                                    xPRAT[9] = 30.0;
+                                                                    lowerBounds[9] = 0.0;
+                                                                    upperBounds[9] = 30.0;
                                                                 }
-                                                                else if (sEXTRA == "BNZ" || sOEFF2 == "BNZ")
+                                                                else if (propName == "BNZ" || origPropName == "BNZ")
                                                                 {
-                                                                    xPDAT[10] = 0.0;
-                                                                    xPRAT[10] = 4.9;
+                                                                    lowerBounds[10] = 0.0;
+                                                                    upperBounds[10] = 4.9;
                                                                 }
                                                             }
                                                         }
-                                                        else if (RECID == 3 || RECID == 10)
+                                                        else if (typeCode == 3 || typeCode == 10)
                                                         {
-                                                            if (sEXTRA == "RVP" || sOEFF2 == "RVP")
+                                                            if (propName == "RVP" || origPropName == "RVP")
                                                             {
-                                                                xPDAT[0] = 0.001;
-                                                                xPRAT[0] = 20.0;
+                                                                lowerBounds[0] = 0.001;
+                                                                upperBounds[0] = 20.0;
                                                             }
-                                                            else if (sEXTRA == "T50" || sOEFF2 == "T50")
+                                                            else if (propName == "T50" || origPropName == "T50")
                                                             {
-                                                                xPDAT[1] = 0.0;
-                                                                xPRAT[1] = 220.0;
+                                                                lowerBounds[1] = 0.0;
+                                                                upperBounds[1] = 220.0;
                                                             }
-                                                            else if (sEXTRA == "T90" || sOEFF2 == "T90")
+                                                            else if (propName == "T90" || origPropName == "T90")
                                                             {
-                                                                xPDAT[2] = 0.0;
-                                                                xPRAT[2] = 330.0;
+                                                                lowerBounds[2] = 0.0;
+                                                                upperBounds[2] = 330.0;
                                                             }
-                                                            else if (sEXTRA == "ARO" || sOEFF2 == "ARO")
+                                                            else if (propName == "ARO" || origPropName == "ARO")
                                                             {
-                                                                xPDAT[3] = 0.0;
-                                                                xPRAT[3] = 30.0;
+                                                                lowerBounds[3] = 0.0;
+                                                                upperBounds[3] = 30.0;
                                                             }
-                                                            else if (sEXTRA == "OLF" || sOEFF2 == "OLF")
+                                                            else if (propName == "OLF" || origPropName == "OLF")
                                                             {
-                                                                xPDAT[4] = 0.0;
-                                                                xPRAT[4] = 10.0;
+                                                                lowerBounds[4] = 0.0;
+                                                                upperBounds[4] = 10.0;
                                                             }
-                                                            else if (sEXTRA == "OXY" || sOEFF2 == "OXY")
+                                                            else if (propName == "OXY" || origPropName == "OXY")
                                                             {
-                                                                xPDAT[5] = 0.0;
-                                                                xPRAT[5] = 4.0;
+                                                                lowerBounds[5] = 0.0;
+                                                                upperBounds[5] = 4.0;
                                                             }
-                                                            else if (sEXTRA == "SUL" || sOEFF2 == "SUL")
+                                                            else if (propName == "SUL" || origPropName == "SUL")
                                                             {
-                                                                xPDAT[6] = 0.0;
-                                                                xPRAT[6] = 80.0;
+                                                                lowerBounds[6] = 0.0;
+                                                                upperBounds[6] = 80.0;
                                                             }
-                                                            else if (sEXTRA == "BNZ" || sOEFF2 == "BNZ")
+                                                            else if (propName == "BNZ" || origPropName == "BNZ")
                                                             {
-                                                                xPDAT[7] = 0.0;
-                                                                xPRAT[7] = 1.2;
+                                                                lowerBounds[7] = 0.0;
+                                                                upperBounds[7] = 1.2;
                                                             }
                                                         }
-                                                        else if (RECID > 3 && RECID < 10)
+                                                        else if (typeCode > 3 && typeCode < 10)
                                                         {
                                                             // For these codes RVP gets only a 0.001 lower bound.
                                                             // Its upper bound stays at the 1E+20 default.
-                                                            if (sEXTRA == "RVP" || sOEFF2 == "RVP")
+                                                            if (propName == "RVP" || origPropName == "RVP")
                                                             {
-                                                                xPDAT[0] = 0.001;
+                                                                lowerBounds[0] = 0.001;
                                                             }
-                                                            if (sEXTRA == "T50" || sOEFF2 == "T50")
+                                                            if (propName == "T50" || origPropName == "T50")
                                                             {
-                                                                xPDAT[1] = 0.0;
-                                                                xPRAT[1] = 220.0;
+                                                                lowerBounds[1] = 0.0;
+                                                                upperBounds[1] = 220.0;
                                                             }
-                                                            else if (sEXTRA == "T90" || sOEFF2 == "T90")
+                                                            else if (propName == "T90" || origPropName == "T90")
                                                             {
-                                                                xPDAT[2] = 0.0;
-                                                                xPRAT[2] = 330.0;
+                                                                lowerBounds[2] = 0.0;
+                                                                upperBounds[2] = 330.0;
                                                             }
-                                                            else if (sEXTRA == "ARO" || sOEFF2 == "ARO")
+                                                            else if (propName == "ARO" || origPropName == "ARO")
                                                             {
-                                                                xPDAT[3] = 0.0;
-                                                                xPRAT[3] = 35.0;
+                                                                lowerBounds[3] = 0.0;
+                                                                upperBounds[3] = 35.0;
                                                             }
-                                                            else if (sEXTRA == "OLF" || sOEFF2 == "OLF")
+                                                            else if (propName == "OLF" || origPropName == "OLF")
                                                             {
-                                                                xPDAT[4] = 0.0;
-                                                                xPRAT[4] = 10.0;
+                                                                lowerBounds[4] = 0.0;
+                                                                upperBounds[4] = 10.0;
                                                             }
-                                                            else if (sEXTRA == "OXY" || sOEFF2 == "OXY")
+                                                            else if (propName == "OXY" || origPropName == "OXY")
                                                             {
-                                                                xPDAT[5] = 0.0;
-                                                                xPRAT[5] = 4.0;
+                                                                lowerBounds[5] = 0.0;
+                                                                upperBounds[5] = 4.0;
                                                             }
-                                                            else if (sEXTRA == "EHO" || sOEFF2 == "EHO")
+                                                            else if (propName == "EHO" || origPropName == "EHO")
                                                             {
-                                                                xPDAT[6] = 0.0;
-                                                                xPRAT[6] = 4.0;
+                                                                lowerBounds[6] = 0.0;
+                                                                upperBounds[6] = 4.0;
                                                             }
-                                                            else if (sEXTRA == "SUL" || sOEFF2 == "SUL")
+                                                            else if (propName == "SUL" || origPropName == "SUL")
                                                             {
-                                                                xPDAT[7] = 0.0;
-                                                                xPRAT[7] = 60.0;
+                                                                lowerBounds[7] = 0.0;
+                                                                upperBounds[7] = 60.0;
                                                             }
-                                                            else if (sEXTRA == "BNZ" || sOEFF2 == "BNZ")
+                                                            else if (propName == "BNZ" || origPropName == "BNZ")
                                                             {
-                                                                xPDAT[8] = 0.0;
-                                                                xPRAT[8] = 1.2;
+                                                                lowerBounds[8] = 0.0;
+                                                                upperBounds[8] = 1.2;
                                                             }
                                                         }
-                                                        else if (RECID == 12 || RECID == 13 || RECID == 14)
+                                                        else if (typeCode == 12 || typeCode == 13 || typeCode == 14)
                                                         {
-                                                            if (sEXTRA == "RVP" || sOEFF2 == "RVP")
+                                                            if (propName == "RVP" || origPropName == "RVP")
                                                             {
-                                                                xPDAT[0] = 0.001;
+                                                                lowerBounds[0] = 0.001;
                                                             }
-                                                            if (sEXTRA == "T50" || sOEFF2 == "T50")
+                                                            if (propName == "T50" || origPropName == "T50")
                                                             {
-                                                                xPDAT[1] = 0.0;
-                                                                xPRAT[1] = 220.0;
+                                                                lowerBounds[1] = 0.0;
+                                                                upperBounds[1] = 220.0;
                                                             }
-                                                            else if (sEXTRA == "T90" || sOEFF2 == "T90")
+                                                            else if (propName == "T90" || origPropName == "T90")
                                                             {
-                                                                xPDAT[2] = 0.0;
-                                                                xPRAT[2] = 330.0;
+                                                                lowerBounds[2] = 0.0;
+                                                                upperBounds[2] = 330.0;
                                                             }
-                                                            else if (sEXTRA == "ARO" || sOEFF2 == "ARO")
+                                                            else if (propName == "ARO" || origPropName == "ARO")
                                                             {
-                                                                xPDAT[3] = 0.0;
-                                                                xPRAT[3] = 35.0;
+                                                                lowerBounds[3] = 0.0;
+                                                                upperBounds[3] = 35.0;
                                                             }
-                                                            else if (sEXTRA == "OLF" || sOEFF2 == "OLF")
+                                                            else if (propName == "OLF" || origPropName == "OLF")
                                                             {
-                                                                xPDAT[4] = 0.0;
-                                                                xPRAT[4] = 10.0;
+                                                                lowerBounds[4] = 0.0;
+                                                                upperBounds[4] = 10.0;
                                                             }
-                                                            else if (sEXTRA == "OXY" || sOEFF2 == "OXY")
+                                                            else if (propName == "OXY" || origPropName == "OXY")
                                                             {
-                                                                xPDAT[5] = 0.0;
-                                                                xPRAT[5] = 4.0;
+                                                                lowerBounds[5] = 0.0;
+                                                                upperBounds[5] = 4.0;
                                                             }
-                                                            else if (sEXTRA == "SUL" || sOEFF2 == "SUL")
+                                                            else if (propName == "SUL" || origPropName == "SUL")
                                                             {
-                                                                xPDAT[6] = 0.0;
-                                                                xPRAT[6] = 20.0;
+                                                                lowerBounds[6] = 0.0;
+                                                                upperBounds[6] = 20.0;
                                                             }
-                                                            else if (sEXTRA == "BNZ" || sOEFF2 == "BNZ")
+                                                            else if (propName == "BNZ" || origPropName == "BNZ")
                                                             {
-                                                                xPDAT[7] = 0.0;
-                                                                xPRAT[7] = 1.1;
+                                                                lowerBounds[7] = 0.0;
+                                                                upperBounds[7] = 1.1;
                                                             }
                                                         }
                                                         #region Scale/Offset
@@ -953,24 +953,24 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                         // for another.
                                                         bool isFPC = false;
                                                         bool isRC = false;
-                                                        xMCAL[i] = 0.0;
-                                                        xMOFF[i] = 0.0;
+                                                        propCalcRefs[i] = 0.0;
+                                                        indexRefs[i] = 0.0;
                                                         // Each property gets a calculation reference only
-                                                        // when the RFG row has a CARVAL value. xMCAL takes
+                                                        // when the RFG row has a CARVAL value. propCalcRefs takes
                                                         // the 1-based position of a property calculator with
                                                         // the resolved name, for example the third
-                                                        // calculator gives 3. If there is none, xMOFF takes
+                                                        // calculator gives 3. If there is none, indexRefs takes
                                                         // the Index of an INDEX row with that name. If
                                                         // neither exists, W674 names the property and both
                                                         // stay 0.
-                                                        if (iNDEX != null && sTDV != null && iNDEX[sTDV] != 1E+30)
+                                                        if (rfgRow != null && carvalColumn != null && rfgRow[carvalColumn] != 1E+30)
                                                         {
                                                             int PropCalcIndex = 1;
                                                             foreach (PimsPropertyCalculator PropCalc in this.Tags.PropCalcTagList)
                                                             {
-                                                                if (PropCalc.Name == sEXTRA)
+                                                                if (PropCalc.Name == propName)
                                                                 {
-                                                                    xMCAL[i] = PropCalcIndex;
+                                                                    propCalcRefs[i] = PropCalcIndex;
                                                                     isFPC = true;
                                                                     break;
                                                                 }
@@ -980,9 +980,9 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                             {
                                                                 foreach (PimsTableRow aTarget in this.INDEX.Rows.RowList)
                                                                 {
-                                                                    if (aTarget.Name == sEXTRA)
+                                                                    if (aTarget.Name == propName)
                                                                     {
-                                                                        xMOFF[i] = aTarget.Index;
+                                                                        indexRefs[i] = aTarget.Index;
                                                                         isRC = true;
                                                                         break;
                                                                     }
@@ -990,7 +990,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                             }
                                                             if (!isFPC && !isRC)
                                                             {
-                                                                msg = new PimsMessage("IDS_W674", new string[2] { "RFG", "INDEX" }, "", "", new string[1] { sEXTRA });
+                                                                msg = new PimsMessage("IDS_W674", new string[2] { "RFG", "INDEX" }, "", "", new string[1] { propName });
                                                                 PimsSession.Singleton.PimsMessages.Add(msg);
                                                             }
                                                         }
@@ -998,26 +998,26 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                         // starts blank so that the fallback applies only
                                                         // when the row has a value.
                                                         double xCost2 = 1.0E+30;
-                                                        if (iNDEX != null && pROP != null && iNDEX[pROP] != 1E+30)
+                                                        if (rfgRow != null && propColumn != null && rfgRow[propColumn] != 1E+30)
                                                         {
-                                                            xSCAL[i] = iNDEX[pROP];
+                                                            scales[i] = rfgRow[propColumn];
                                                         }
-                                                        if (iNDEX != null && pROPV != null && iNDEX[pROPV] != 1E+30)
+                                                        if (rfgRow != null && idxvalColumn != null && rfgRow[idxvalColumn] != 1E+30)
                                                         {
-                                                            xCost2 = iNDEX[pROPV];
+                                                            xCost2 = rfgRow[idxvalColumn];
                                                         }
-                                                        if (iNDEX != null && sPROP != null && iNDEX[sPROP] != 1E+30)
+                                                        if (rfgRow != null && ipropColumn != null && rfgRow[ipropColumn] != 1E+30)
                                                         {
-                                                            xOFFS[i] = iNDEX[sPROP];
+                                                            offsets[i] = rfgRow[ipropColumn];
                                                         }
                                                         // IDXVAL replaces the scale only when PROP left it
                                                         // at 0 or at the blank marker. A PROP value of 1
                                                         // therefore wins over IDXVAL.
                                                         if (xCost2 != 1.0E+30)
                                                         {
-                                                            if (xSCAL[i] == 1E+30 || xSCAL[i] == 0.0)
+                                                            if (scales[i] == 1E+30 || scales[i] == 0.0)
                                                             {
-                                                                xSCAL[i] = xCost2;
+                                                                scales[i] = xCost2;
                                                             }
                                                         }
                                                         // ABML scale and offset are applied only when the
@@ -1027,94 +1027,94 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                         // differ from the neutral 1 for scale and 0 for
                                                         // offset, and only when they are not the 1E+30 blank
                                                         // marker.
-                                                        if (cORRS != null & GotABML)
+                                                        if (correlation != null & GotABML)
                                                         {
-                                                            if (cORRS.Scale[i] != 1E+30 && cORRS.Scale[i] != 1)
+                                                            if (correlation.Scale[i] != 1E+30 && correlation.Scale[i] != 1)
                                                             {
-                                                                xSCAL[i] = cORRS.Scale[i];
+                                                                scales[i] = correlation.Scale[i];
                                                             }
-                                                            if (cORRS.Offset[i] != 1E+30 && cORRS.Offset[i] != 0)
+                                                            if (correlation.Offset[i] != 1E+30 && correlation.Offset[i] != 0)
                                                             {
-                                                                xOFFS[i] = cORRS.Offset[i];
+                                                                offsets[i] = correlation.Offset[i];
                                                             }
                                                         }
                                                         #endregion
                                                     }
                                                     // The final slot encodes the code: 4, 6 and 8 give
-                                                    // 2, and 5, 7 and 9 give 1. This is why COEFFNUM
+                                                    // 2, and 5, 7 and 9 give 1. This is why coeffCount
                                                     // reserved one extra slot.
-                                                    if (RECID > 3 && RECID < 10)
+                                                    if (typeCode > 3 && typeCode < 10)
                                                     {
-                                                        xCOST = 1.0;
-                                                        if (RECID == 4 || RECID == 6 || RECID == 8)
+                                                        coeffValue = 1.0;
+                                                        if (typeCode == 4 || typeCode == 6 || typeCode == 8)
                                                         {
-                                                            xCOST = 2.0;
+                                                            coeffValue = 2.0;
                                                         }
-                                                        cOEFFDAT[s8++] = xCOST;
+                                                        coeffData[s8++] = coeffValue;
                                                     }
-                                                    else if (RECID == 12 || RECID == 13 || RECID == 14)
+                                                    else if (typeCode == 12 || typeCode == 13 || typeCode == 14)
                                                     {
                                                         // The final slot encodes the code: 12 gives 2, 13
                                                         // gives 1 and 14 gives 3.
-                                                        xCOST = 1.0;
-                                                        if (RECID == 12)
+                                                        coeffValue = 1.0;
+                                                        if (typeCode == 12)
                                                         {
-                                                            xCOST = 2.0;
+                                                            coeffValue = 2.0;
                                                         }
-                                                        else if (RECID == 14)
+                                                        else if (typeCode == 14)
                                                         {
-                                                            xCOST = 3.0;
+                                                            coeffValue = 3.0;
                                                         }
-                                                        cOEFFDAT[s8++] = xCOST;
+                                                        coeffData[s8++] = coeffValue;
                                                     }
                                                     // B2230. WarnDupes - start
-                                                    for (int iA = 0; iA < cOEFF.Length; iA++)
+                                                    for (int iA = 0; iA < propNames.Length; iA++)
                                                     {
-                                                        for (int iB = iA + 1; iB < cOEFF.Length; iB++)
+                                                        for (int iB = iA + 1; iB < propNames.Length; iB++)
                                                         {
                                                             // Duplicate resolved names are reported through E649
-                                                            // once per load, because badEXTRAs spans all blends
+                                                            // once per load, because reportedDuplicates spans all blends
                                                             // and seasons. Blank names never count as
                                                             // duplicates.
-                                                            if (cOEFF[iA] != "" && cOEFF[iA] == cOEFF[iB] && !badEXTRAs.Contains(cOEFF[iA]))
+                                                            if (propNames[iA] != "" && propNames[iA] == propNames[iB] && !reportedDuplicates.Contains(propNames[iA]))
                                                             {
-                                                                badEXTRAs.Add(cOEFF[iA]);
-                                                                msg = new PimsMessage("IDS_E649", new string[1] { "RFG" }, "", "", new string[1] { cOEFF[iA] });
+                                                                reportedDuplicates.Add(propNames[iA]);
+                                                                msg = new PimsMessage("IDS_E649", new string[1] { "RFG" }, "", "", new string[1] { propNames[iA] });
                                                                 PimsSession.Singleton.PimsMessages.Add(msg);
                                                             }
                                                         }
                                                     }
                                                     // B2230. WarnDupes - end
-                                                    string sREID;
-                                                    string sRFGNAME;
+                                                    string periodId;
+                                                    string rfgName;
 
-                                                    if (SRE.Period != null && SRE.Period.Value != null)
+                                                    if (specRow.Period != null && specRow.Period.Value != null)
                                                     {
-                                                        sREID = SRE.Period.Value;
-                                                        sRFGNAME = SRE.Name.Substring(0, SRE.Name.Length - sREID.Length);
+                                                        periodId = specRow.Period.Value;
+                                                        rfgName = specRow.Name.Substring(0, specRow.Name.Length - periodId.Length);
                                                     }
                                                     else
                                                     {
-                                                        sREID = "";
-                                                        sRFGNAME = SRE.Name;
+                                                        periodId = "";
+                                                        rfgName = specRow.Name;
                                                     }
                                                     // The record name drops the period suffix from the
                                                     // row name. For example, a row "XVOC1" with period
                                                     // "1" is stored under "XVOC" with period id "1". A
                                                     // row with no period keeps its full name and an
                                                     // empty period id.
-                                                    PimsRFG rFG = this.Tags.AddRFG(SRE.Name, sRFGNAME, gC1.Name, s, sREID, (int)RECID, iXC, iPOOL, iSPEC, cOEFF, cOEFFUNIT, COEFFNUM, cOEFFDAT, xPDAT, xPRAT, xSCAL, xOFFS, xMCAL, xMOFF);
+                                                    PimsRFG rfgTag = this.Tags.AddRFG(specRow.Name, rfgName, blendColumn.Name, s, periodId, (int)typeCode, extraIndex, poolSize, specCount, propNames, origPropNames, coeffCount, coeffData, lowerBounds, upperBounds, scales, offsets, propCalcRefs, indexRefs);
                                                 }
                                             }
                                         }           // for each season
                                     }
-                                }                   // SRE not RECID, ...
-                            }                       // add SREs (foreach gc1.sparseRowEntry)
+                                }                   // specRow not typeCode, ...
+                            }                       // add specRows (foreach blendColumn.sparseRowEntry)
                             // Only material columns are warned about. A group column with no
                             // matching rows produces no message.
-                            if (EXTRA == 0 && mAT != null)
+                            if (extraMatchCount == 0 && blendMaterial != null)
                             {
-                                msg = new PimsMessage("IDS_W728", new string[1] { "BLNSPEC" }, "", mAT.Name, new string[2] { mAT.Name, RECID.ToString() });
+                                msg = new PimsMessage("IDS_W728", new string[1] { "BLNSPEC" }, "", blendMaterial.Name, new string[2] { blendMaterial.Name, typeCode.ToString() });
                                 PimsSession.Singleton.PimsMessages.Add(msg);
                             }
                         }

@@ -70,8 +70,8 @@ public partial class PimsModel : PimsGlobalObject {
 				DateTime dt;
 				// Rows without a usable date, and rows with blank or non-positive Days, add no
 				// shutdown time.
-				bool flag = it.GetDateTimeValue(out dt);
-				if (flag) {
+				bool hasDate = it.GetDateTimeValue(out dt);
+				if (hasDate) {
 					double days = it["Days"];
 					if (days == noValue || days <= 0) {
 						continue;
@@ -152,17 +152,17 @@ public partial class PimsModel : PimsGlobalObject {
 					PimsSession.Singleton.PimsMessages.Add(message);
 				}
 				string tank = it.TextValue("StaticTank");
-				bool flag2 = false;
+				bool hasStaticValue = false;
 				PimsTableRow inv = pinv.Rows[tank];
 				if (inv != null && column != null) {
 					dbl = inv[column];
 					if (dbl != noValue) {
-						flag2 = true;
+						hasStaticValue = true;
 					}
 				}
 				// A static tank must also exist in PINV with a non-blank SXStatic value. Otherwise
 				// it is warned about and removed.
-				if (!flag2) {
+				if (!hasStaticValue) {
 					it.MarkRowForDelete = true;
 					PimsMessage message =
 					new PimsMessage("IDS_W628", new string[0],"","",
@@ -292,12 +292,12 @@ public partial class PimsModel : PimsGlobalObject {
 			slice3 = slice2;
 			slice = seq.Name;
 			if (irow > 0) {
-				bool flag3 = false;
-				flag3 = (slice.Substring(0, 4) == slice1.Substring(0, 4));
-				if (flag3) {
-					bool flag4 = false;
-					flag4 = (slice.Substring(5, 1) == slice1.Substring(5, 1));
-					if (flag4) {
+				bool sameUnit = false;
+				sameUnit = (slice.Substring(0, 4) == slice1.Substring(0, 4));
+				if (sameUnit) {
+					bool sameRun = false;
+					sameRun = (slice.Substring(5, 1) == slice1.Substring(5, 1));
+					if (sameRun) {
 						if (slice3 == "") {
 							slice2 = slice1;
 						} else {

@@ -462,8 +462,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             }
 
             string currentPeriod;
-            XLPVariable xlpVariable, xlpVariable2, xlpVariable3, xlpVariable4, xlpVariable5, xlpVariable6;
-            XLPEquation xlpEquation, xlpEquation2, xlpEquation3, xlpEquation4, intermedEqu;
+            XLPVariable xlpVariable, xlpVariable2, plantLinkVar, qualityContribVar, xlpVariable5, recQualityVar;
+            XLPEquation xlpEquation, xlpEquation2, plantLinkEqu, qualityContribEqu, intermedEqu;
 
             foreach (PimsTableColumn col in Columns) {
                 if (col.SystemKey.Value == null) {
@@ -565,33 +565,33 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                     if (xlpVariable2 != null) {
                                                         // Set up the D-links
                                                         if (qual.WeightQuality) {
-                                                            xlpVariable3 = Model.pXLP.MakeAddReturnVariable(Model.nameConcat(new string[] { "eWBL", col.Name, currentPeriod, mixRow.Plant }));
-                                                            xlpEquation3 = Model.pXLP.MakeAddReturnEquation(Model.nameConcat(new string[] { "eWBL", col.Name, currentPeriod, mixRow.Plant }));
+                                                            plantLinkVar = Model.pXLP.MakeAddReturnVariable(Model.nameConcat(new string[] { "eWBL", col.Name, currentPeriod, mixRow.Plant }));
+                                                            plantLinkEqu = Model.pXLP.MakeAddReturnEquation(Model.nameConcat(new string[] { "eWBL", col.Name, currentPeriod, mixRow.Plant }));
                                                         } else {
-                                                            xlpVariable3 = Model.pXLP.MakeAddReturnVariable(Model.nameConcat(new string[] { "eVBL", col.Name, currentPeriod, mixRow.Plant }));
-                                                            xlpEquation3 = Model.pXLP.MakeAddReturnEquation(Model.nameConcat(new string[] { "eVBL", col.Name, currentPeriod, mixRow.Plant }));
+                                                            plantLinkVar = Model.pXLP.MakeAddReturnVariable(Model.nameConcat(new string[] { "eVBL", col.Name, currentPeriod, mixRow.Plant }));
+                                                            plantLinkEqu = Model.pXLP.MakeAddReturnEquation(Model.nameConcat(new string[] { "eVBL", col.Name, currentPeriod, mixRow.Plant }));
                                                         }
                                                         
                                                         // Each plant gets a link variable equal to that
                                                         // plant's blend variable (equation 3). The pooled
                                                         // equation takes -1 per plant link, so the pooled
                                                         // blend variable is tied to the plant contributions.
-                                                        Model.pXLP.SetLinearNonZeroEntry(xlpEquation3, xlpVariable3, 1.0);
-                                                        Model.pXLP.SetLinearNonZeroEntry(xlpEquation, xlpVariable3, -1.0);
-                                                        Model.pXLP.SetLinearNonZeroEntry(xlpEquation3, xlpVariable2, -1.0);
+                                                        Model.pXLP.SetLinearNonZeroEntry(plantLinkEqu, plantLinkVar, 1.0);
+                                                        Model.pXLP.SetLinearNonZeroEntry(xlpEquation, plantLinkVar, -1.0);
+                                                        Model.pXLP.SetLinearNonZeroEntry(plantLinkEqu, xlpVariable2, -1.0);
                                                         
-                                                        xlpVariable4 = Model.pXLP.MakeAddReturnVariable(Model.nameConcat(new string[] { "e", row.Quality, theDLinkName }));
+                                                        qualityContribVar = Model.pXLP.MakeAddReturnVariable(Model.nameConcat(new string[] { "e", row.Quality, theDLinkName }));
                                                         // The quality contribution may be negative, so its
                                                         // default lower bound of zero is lifted to
                                                         // effectively unbounded.
-                                                        xlpVariable4.LowerBnd = -1e+20;
-                                                        xlpEquation4 = Model.pXLP.MakeAddReturnEquation(Model.nameConcat(new string[] { "e", row.Quality, theDLinkName }));
-                                                        Model.pXLP.SetLinearNonZeroEntry(xlpEquation4, xlpVariable4, 1.0);
+                                                        qualityContribVar.LowerBnd = -1e+20;
+                                                        qualityContribEqu = Model.pXLP.MakeAddReturnEquation(Model.nameConcat(new string[] { "e", row.Quality, theDLinkName }));
+                                                        Model.pXLP.SetLinearNonZeroEntry(qualityContribEqu, qualityContribVar, 1.0);
                                                         // Each plant's quality contribution is subtracted
                                                         // from the spec equation. The spec then compares the
                                                         // value times the pooled blend against the sum of
                                                         // plant contributions.
-                                                        Model.pXLP.SetLinearNonZeroEntry(intermedEqu, xlpVariable4, -1.0);
+                                                        Model.pXLP.SetLinearNonZeroEntry(intermedEqu, qualityContribVar, -1.0);
 
                                                         // Sweat the material blend lines.
                                                         PimsTableColumn blCol = par.BLNMIX.Columns[mixRow.Material];
@@ -651,7 +651,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                                             // scaled by the material's fixed volume-to-weight
                                                                             // factor. For example, a value of 2.0 with a VTW of
                                                                             // 0.8 gives a coefficient of -1.6.
-                                                                            Model.pXLP.SetLinearNonZeroEntry(xlpEquation4, xlpVariable2, -quValue*corMatSpg.VTW);
+                                                                            Model.pXLP.SetLinearNonZeroEntry(qualityContribEqu, xlpVariable2, -quValue*corMatSpg.VTW);
                                                                         } else if (recSpg != null) {
                                                                             // qai is the position of the current period in the
                                                                             // period list, so the recursion variable chosen
@@ -661,36 +661,36 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                                             // exists yet for this equation and blend variable.
                                                                             // This stops a second spec row that reaches the same
                                                                             // equation from stacking a duplicate term.
-                                                                            if (Model.pXLP.FindNonZeroObject(xlpEquation4, xlpVariable2) == null) {
-                                                                                Model.AddBilinearTerm(xlpEquation4, xlpVariable2, xlpVariable5, -quValue*verValue);
+                                                                            if (Model.pXLP.FindNonZeroObject(qualityContribEqu, xlpVariable2) == null) {
+                                                                                Model.AddBilinearTerm(qualityContribEqu, xlpVariable2, xlpVariable5, -quValue*verValue);
                                                                             }
                                                                         }
                                                                     } else if (recData != null) {
-                                                                        xlpVariable6 = recData.GetXlpVar(par, qai);
-                                                                        if (Model.pXLP.FindNonZeroObject(xlpEquation4, xlpVariable2) == null) {
+                                                                        recQualityVar = recData.GetXlpVar(par, qai);
+                                                                        if (Model.pXLP.FindNonZeroObject(qualityContribEqu, xlpVariable2) == null) {
                                                                             if (recSpg == null) {
-                                                                                Model.AddBilinearTerm(xlpEquation4, xlpVariable2, xlpVariable6, -corMatSpg.VTW);
+                                                                                Model.AddBilinearTerm(qualityContribEqu, xlpVariable2, recQualityVar, -corMatSpg.VTW);
                                                                             } else {
                                                                                 xlpVariable5 = recSpg.GetXlpVar(par, qai);
                                                                                 // When both the quality and the SPG are recursed,
                                                                                 // the term is the product of the blend variable, the
                                                                                 // quality and the density, scaled by the default
                                                                                 // conversion factor.
-                                                                                Model.AddTrilinearTerm(xlpEquation4, xlpVariable2, xlpVariable6, xlpVariable5, -verValue);
+                                                                                Model.AddTrilinearTerm(qualityContribEqu, xlpVariable2, recQualityVar, xlpVariable5, -verValue);
                                                                             }
                                                                         }
                                                                     }
                                                                 } else {
                                                                     if (recData == null && quValue != EMPTYVAL && quValue != 0) {
-                                                                        Model.pXLP.SetLinearNonZeroEntry(xlpEquation4, xlpVariable2, -quValue);
+                                                                        Model.pXLP.SetLinearNonZeroEntry(qualityContribEqu, xlpVariable2, -quValue);
                                                                     } else if (recData != null) {
-                                                                        xlpVariable6 = recData.GetXlpVar(par, qai);
+                                                                        recQualityVar = recData.GetXlpVar(par, qai);
                                                                         // Model coefficient continuity
-                                                                        if (Model.pXLP.FindNonZeroObject(xlpEquation4, xlpVariable2) == null) { 
+                                                                        if (Model.pXLP.FindNonZeroObject(qualityContribEqu, xlpVariable2) == null) { 
                                                                             // For a volume quality, a recursed value becomes a
                                                                             // bilinear term with coefficient -1, meaning the
                                                                             // blend amount times the recursed quality.
-                                                                            Model.AddBilinearTerm(xlpEquation4, xlpVariable2, xlpVariable6, -1.0);
+                                                                            Model.AddBilinearTerm(qualityContribEqu, xlpVariable2, recQualityVar, -1.0);
                                                                         }
                                                                     }
                                                                     
@@ -789,22 +789,22 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                         if (xlpVariable2 != null) {
                                                             // Set up the D-links
                                                             if (qual.WeightQuality) {
-                                                                xlpVariable3 = Model.pXLP.MakeAddReturnVariable(Model.nameConcat(new string[] { "eWBL", col.Name, mixPeriod.PeriodName, mixRow.Plant }));
-                                                                xlpEquation3 = Model.pXLP.MakeAddReturnEquation(Model.nameConcat(new string[] { "eWBL", col.Name, mixPeriod.PeriodName, mixRow.Plant }));
+                                                                plantLinkVar = Model.pXLP.MakeAddReturnVariable(Model.nameConcat(new string[] { "eWBL", col.Name, mixPeriod.PeriodName, mixRow.Plant }));
+                                                                plantLinkEqu = Model.pXLP.MakeAddReturnEquation(Model.nameConcat(new string[] { "eWBL", col.Name, mixPeriod.PeriodName, mixRow.Plant }));
                                                             } else {
-                                                                xlpVariable3 = Model.pXLP.MakeAddReturnVariable(Model.nameConcat(new string[] { "eVBL", col.Name, mixPeriod.PeriodName, mixRow.Plant }));
-                                                                xlpEquation3 = Model.pXLP.MakeAddReturnEquation(Model.nameConcat(new string[] { "eVBL", col.Name, mixPeriod.PeriodName, mixRow.Plant }));
+                                                                plantLinkVar = Model.pXLP.MakeAddReturnVariable(Model.nameConcat(new string[] { "eVBL", col.Name, mixPeriod.PeriodName, mixRow.Plant }));
+                                                                plantLinkEqu = Model.pXLP.MakeAddReturnEquation(Model.nameConcat(new string[] { "eVBL", col.Name, mixPeriod.PeriodName, mixRow.Plant }));
                                                             }
                                                             
-                                                            Model.pXLP.SetLinearNonZeroEntry(xlpEquation3, xlpVariable3, 1.0);
-                                                            Model.pXLP.SetLinearNonZeroEntry(xlpEquation, xlpVariable3, -1.0);
-                                                            Model.pXLP.SetLinearNonZeroEntry(xlpEquation3, xlpVariable2, -1.0);
+                                                            Model.pXLP.SetLinearNonZeroEntry(plantLinkEqu, plantLinkVar, 1.0);
+                                                            Model.pXLP.SetLinearNonZeroEntry(xlpEquation, plantLinkVar, -1.0);
+                                                            Model.pXLP.SetLinearNonZeroEntry(plantLinkEqu, xlpVariable2, -1.0);
                                                             
-                                                            xlpVariable4 = Model.pXLP.MakeAddReturnVariable(Model.nameConcat(new string[] { "e", row.Quality, theDLinkName }));
-                                                            xlpVariable4.LowerBnd = -1e+20;
-                                                            xlpEquation4 = Model.pXLP.MakeAddReturnEquation(Model.nameConcat(new string[] { "e", row.Quality, theDLinkName }));
-                                                            Model.pXLP.SetLinearNonZeroEntry(xlpEquation4, xlpVariable4, 1.0);
-                                                            Model.pXLP.SetLinearNonZeroEntry(intermedEqu, xlpVariable4, -1.0);
+                                                            qualityContribVar = Model.pXLP.MakeAddReturnVariable(Model.nameConcat(new string[] { "e", row.Quality, theDLinkName }));
+                                                            qualityContribVar.LowerBnd = -1e+20;
+                                                            qualityContribEqu = Model.pXLP.MakeAddReturnEquation(Model.nameConcat(new string[] { "e", row.Quality, theDLinkName }));
+                                                            Model.pXLP.SetLinearNonZeroEntry(qualityContribEqu, qualityContribVar, 1.0);
+                                                            Model.pXLP.SetLinearNonZeroEntry(intermedEqu, qualityContribVar, -1.0);
 
                                                             // Sweat the material blend lines.
                                                             PimsTableColumn blCol = par.BLNMIX.Columns[mixRow.Material];
@@ -853,35 +853,35 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                                         PimsMaterial corMatSpg = par.Tags.Materials(lnRow.Name);
                                                                         if (recData == null && quValue != EMPTYVAL && quValue != 0) {
                                                                             if (recSpg == null && corMatSpg != null) {
-                                                                                Model.pXLP.SetLinearNonZeroEntry(xlpEquation4, xlpVariable2, -quValue*corMatSpg.VTW);
+                                                                                Model.pXLP.SetLinearNonZeroEntry(qualityContribEqu, xlpVariable2, -quValue*corMatSpg.VTW);
                                                                             } else if (recSpg != null) {
                                                                                     // In pooled mode the recursion variable is picked by
                                                                                     // the period's own order, not by a loop counter,
                                                                                     // because only the listed periods are visited.
                                                                                     xlpVariable5 = recSpg.GetXlpVar(par, mixPeriod.Order);
-                                                                                    if (Model.pXLP.FindNonZeroObject(xlpEquation4, xlpVariable2) == null) {
-                                                                                        Model.AddBilinearTerm(xlpEquation4, xlpVariable2, xlpVariable5, -quValue*verValue);
+                                                                                    if (Model.pXLP.FindNonZeroObject(qualityContribEqu, xlpVariable2) == null) {
+                                                                                        Model.AddBilinearTerm(qualityContribEqu, xlpVariable2, xlpVariable5, -quValue*verValue);
                                                                                     }
                                                                             }
                                                                         } else if (recData != null) {
-                                                                            xlpVariable6 = recData.GetXlpVar(par, mixPeriod.Order);
-                                                                            if (Model.pXLP.FindNonZeroObject(xlpEquation4, xlpVariable2) == null) {
+                                                                            recQualityVar = recData.GetXlpVar(par, mixPeriod.Order);
+                                                                            if (Model.pXLP.FindNonZeroObject(qualityContribEqu, xlpVariable2) == null) {
                                                                                 if (recSpg == null) {
-                                                                                    Model.AddBilinearTerm(xlpEquation4, xlpVariable2, xlpVariable6, -corMatSpg.VTW);
+                                                                                    Model.AddBilinearTerm(qualityContribEqu, xlpVariable2, recQualityVar, -corMatSpg.VTW);
                                                                                 } else {
                                                                                      xlpVariable5 = recSpg.GetXlpVar(par, mixPeriod.Order);
-                                                                                     Model.AddTrilinearTerm(xlpEquation4, xlpVariable2, xlpVariable6, xlpVariable5, -verValue);
+                                                                                     Model.AddTrilinearTerm(qualityContribEqu, xlpVariable2, recQualityVar, xlpVariable5, -verValue);
                                                                                 }
                                                                             }
                                                                         }
                                                                     } else {
                                                                         if (recData == null && quValue != EMPTYVAL && quValue != 0) {
-                                                                            Model.pXLP.SetLinearNonZeroEntry(xlpEquation4, xlpVariable2, -quValue);
+                                                                            Model.pXLP.SetLinearNonZeroEntry(qualityContribEqu, xlpVariable2, -quValue);
                                                                         } else if (recData != null) {
-                                                                            xlpVariable6 = recData.GetXlpVar(par, mixPeriod.Order);
+                                                                            recQualityVar = recData.GetXlpVar(par, mixPeriod.Order);
                                                                             // Model coefficient continuity
-                                                                            if (Model.pXLP.FindNonZeroObject(xlpEquation4, xlpVariable2) == null) {
-                                                                                Model.AddBilinearTerm(xlpEquation4, xlpVariable2, xlpVariable6, -1.0);
+                                                                            if (Model.pXLP.FindNonZeroObject(qualityContribEqu, xlpVariable2) == null) {
+                                                                                Model.AddBilinearTerm(qualityContribEqu, xlpVariable2, recQualityVar, -1.0);
                                                                             }
                                                                         }
                                                                     }
