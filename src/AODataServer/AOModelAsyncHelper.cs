@@ -136,7 +136,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.AODataServer
 			// Runs in each task's finally block; the field is cleared even if Dispose throws, so a
 			// later RegisterCurrentTask starts from null. A step that the client started after this
 			// one's ended callback has already replaced the source, and keeps it.
-			if (curCancelSource != null && curCancelSource == cts)
+			if (curCancelSource == cts)
 			{
 				try
 				{
