@@ -58,26 +58,26 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             }
             else
             {
-                foreach (PimsTableRow row2 in base.Rows)
+                foreach (PimsTableRow row in base.Rows)
                 {
                     // Field is filled here so Material and later lookups read the same first field
                     // in both tag modes.
-                    row2.Field.Add(row2.Name);
-                    row2.Material.Value = row2.Field[0];
+                    row.Field.Add(row.Name);
+                    row.Material.Value = row.Field[0];
                 }
-                foreach (PimsTableColumn column2 in base.Columns)
+                foreach (PimsTableColumn column in base.Columns)
                 {
-                    if (this.systemColumnKeys.ContainsKey(column2.Name))
+                    if (this.systemColumnKeys.ContainsKey(column.Name))
                     {
-                        column2.Field.Add(column2.Name);
-                        column2.SystemKey.Value = column2.Name;
-                        column2.ColumnTypeCode = (int) this.systemColumnKeys[column2.SystemKey.Value];
+                        column.Field.Add(column.Name);
+                        column.SystemKey.Value = column.Name;
+                        column.ColumnTypeCode = (int) this.systemColumnKeys[column.SystemKey.Value];
                     }
                     else
                     {
                         // Non-system columns still get a Field entry so Field[0] exists for every
                         // column.
-                        column2.Field.Add(column2.Name);
+                        column.Field.Add(column.Name);
                     }
                 }
             }
@@ -102,15 +102,15 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
         {
             bool flag = base.Validate();
             PimsTableColumn col = base.Columns["VTW"];
-            PimsTableColumn column2 = base.m_ParentModel.BLNPROP.Columns["SPG"];
+            PimsTableColumn spgCol = base.m_ParentModel.BLNPROP.Columns["SPG"];
             // Either column may be absent; then there is nothing to compare and only the base
             // result is returned.
-            if ((col != null) && (column2 != null))
+            if ((col != null) && (spgCol != null))
             {
                 foreach (PimsTableRow row in base.Rows)
                 {
-                    PimsTableRow row2 = base.m_ParentModel.BLNPROP.Rows[row.Name];
-                    if ((row2 != null) && ((row2[column2] != PimsTable.EMPTYVAL) && (row[col] != PimsTable.EMPTYVAL)))
+                    PimsTableRow blnpropRow = base.m_ParentModel.BLNPROP.Rows[row.Name];
+                    if ((blnpropRow != null) && ((blnpropRow[spgCol] != PimsTable.EMPTYVAL) && (row[col] != PimsTable.EMPTYVAL)))
                     {
                         row[col] = PimsTable.EMPTYVAL;
                         flag = false;

@@ -68,27 +68,27 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             }
             else
             {
-                foreach (PimsTableRow row2 in base.Rows)
+                foreach (PimsTableRow row in base.Rows)
                 {
                     // Without extended tags, a three-character name is read as a material;
                     // otherwise a name starting with the quality key loses its first character to
                     // give the quality, for example "Xabc" gives "abc".
-                    if (row2.Name.Length == 3)
+                    if (row.Name.Length == 3)
                     {
-                        row2.Field.Add(row2.Name);
-                        row2.Material.Add(row2.Name);
+                        row.Field.Add(row.Name);
+                        row.Material.Add(row.Name);
                     }
-                    else if (row2.Name.StartsWith(base.m_ParentModel.Keys[0x20], false, base.m_ParentModel.englishCulture))
+                    else if (row.Name.StartsWith(base.m_ParentModel.Keys[0x20], false, base.m_ParentModel.englishCulture))
                     {
-                        row2.Field.Add(base.m_ParentModel.Keys[0x20]);
-                        row2.Field.Add(row2.Name.Substring(1));
-                        row2.Quality.Add(row2.Field[1]);
+                        row.Field.Add(base.m_ParentModel.Keys[0x20]);
+                        row.Field.Add(row.Name.Substring(1));
+                        row.Quality.Add(row.Field[1]);
                     }
                 }
-                foreach (PimsTableColumn column2 in base.Columns)
+                foreach (PimsTableColumn column in base.Columns)
                 {
-                    column2.Field.Add(column2.Name);
-                    column2.Material.Value = column2.Field.Value;
+                    column.Field.Add(column.Name);
+                    column.Material.Value = column.Field.Value;
                 }
             }
         }

@@ -37,9 +37,9 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 // A column qualifies if some row is not in SELL, or is in SELL but VPNOT's SELL
                 // row holds zero or less for the column.
                 columnQualifies = false;
-                foreach (PimsTableRow row3 in column.SparseRowEntries)
+                foreach (PimsTableRow row in column.SparseRowEntries)
                 {
-                    sellRow = base.m_ParentModel.SELL.Rows[row3.Name];
+                    sellRow = base.m_ParentModel.SELL.Rows[row.Name];
                     if (sellRow != null)
                     {
                         if (table != null)
@@ -67,16 +67,16 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 foreach (PimsTableSubmodel submodel in base.m_ParentModel.Submodels)
                 {
                     suffixFound = true;
-                    foreach (PimsTableRow row5 in column.SparseRowEntries)
+                    foreach (PimsTableRow row in column.SparseRowEntries)
                     {
-                        if (submodel.Columns[row5.Name] == null)
+                        if (submodel.Columns[row.Name] == null)
                         {
                             suffixFound = false;
                         }
                     }
                     if ((suffixFound && (submodel.TableName != "Svpl")) && (submodel.TableName != "vpl"))
                     {
-                        foreach (PimsTableRow row6 in column.SparseRowEntries)
+                        foreach (PimsTableRow row in column.SparseRowEntries)
                         {
                             foreach (PimsPeriod period in base.m_ParentModel.Tags.PeriodTagList)
                             {
@@ -84,7 +84,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                 // Example: row "ABC" and submodel "SCRU" give "G" + "abc" + "CRU",
                                 // then the period name if the model is periodic, then the model
                                 // name.
-                                strName = base.m_ParentModel.nameConcat(new string[] { "G", row6.Name.ToLower(), submodel.TableName.Substring(1, Math.Min(submodel.TableName.Length - 1, 3)) });
+                                strName = base.m_ParentModel.nameConcat(new string[] { "G", row.Name.ToLower(), submodel.TableName.Substring(1, Math.Min(submodel.TableName.Length - 1, 3)) });
                                 if (base.m_ParentModel.IsPeriodic)
                                 {
                                     strName = base.m_ParentModel.nameConcat(new string[] { strName, period.Name });
@@ -102,18 +102,18 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 // instead, with the VPNOT "S" + column rows able to exclude a blend.
                 if (!suffixFound)
                 {
-                    foreach (PimsTableRow row7 in column.SparseRowEntries)
+                    foreach (PimsTableRow row in column.SparseRowEntries)
                     {
                         suffixFound = false;
-                        PimsTableRow row8 = base.m_ParentModel.BLNMIX.Rows[row7.Name];
-                        if (row8 != null)
+                        PimsTableRow blnmixRow = base.m_ParentModel.BLNMIX.Rows[row.Name];
+                        if (blnmixRow != null)
                         {
-                            foreach (PimsTableColumn column2 in row8.SparseColumnEntries)
+                            foreach (PimsTableColumn blend in blnmixRow.SparseColumnEntries)
                             {
-                                XLPEquation equation2;
+                                XLPEquation equation;
                                 if (table != null)
                                 {
-                                    vpnotRow = table.Rows[base.m_ParentModel.nameConcat(new string[] { "S", column2.Name.ToLower() })];
+                                    vpnotRow = table.Rows[base.m_ParentModel.nameConcat(new string[] { "S", blend.Name.ToLower() })];
                                     if ((vpnotRow != null) && (vpnotRow[column.Name] <= 0.0))
                                     {
                                         continue;
@@ -125,16 +125,16 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                 {
                                     continue;
                                 }
-                                foreach (PimsPeriod period2 in base.m_ParentModel.Tags.PeriodTagList)
+                                foreach (PimsPeriod period in base.m_ParentModel.Tags.PeriodTagList)
                                 {
-                                    strName = base.m_ParentModel.nameConcat(new string[] { "G", row7.Name.ToLower(), column2.Name });
+                                    strName = base.m_ParentModel.nameConcat(new string[] { "G", row.Name.ToLower(), blend.Name });
                                     if (base.m_ParentModel.IsPeriodic)
                                     {
-                                        strName = base.m_ParentModel.nameConcat(new string[] { strName, period2.Name });
+                                        strName = base.m_ParentModel.nameConcat(new string[] { strName, period.Name });
                                     }
                                     strName = base.m_ParentModel.nameConcat(new string[] { strName, base.m_ParentModel.Name });
-                                    equation2 = base.m_ParentModel.pXLP.MakeAddReturnEquation(strName);
-                                    equation2.Type = XLPConstraintType.E_EQ;
+                                    equation = base.m_ParentModel.pXLP.MakeAddReturnEquation(strName);
+                                    equation.Type = XLPConstraintType.E_EQ;
                                     suffixFound = true;
                                 }
                             }
@@ -199,41 +199,41 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             }
             else
             {
-                foreach (PimsTableRow row2 in base.Rows)
+                foreach (PimsTableRow row in base.Rows)
                 {
-                    if (this.systemRowKeys.ContainsKey(row2.Name))
+                    if (this.systemRowKeys.ContainsKey(row.Name))
                     {
-                        row2.Field.Add(row2.Name);
-                        row2.SystemKey.Value = row2.Name;
-                        row2.RowTypeCode = (int) this.systemRowKeys[row2.SystemKey.Value];
+                        row.Field.Add(row.Name);
+                        row.SystemKey.Value = row.Name;
+                        row.RowTypeCode = (int) this.systemRowKeys[row.SystemKey.Value];
                     }
                     else
                     {
-                        string name = row2.Name;
+                        string name = row.Name;
                         // Names shorter than four characters are never matched by keyword prefix
                         // and become material rows.
                         if (name.Length >= 4)
                         {
-                            foreach (string str2 in this.systemRowKeys.Keys)
+                            foreach (string rowKey in this.systemRowKeys.Keys)
                             {
-                                if (name.StartsWith(str2, false, base.m_ParentModel.englishCulture))
+                                if (name.StartsWith(rowKey, false, base.m_ParentModel.englishCulture))
                                 {
-                                    row2.Field.Add(str2);
-                                    row2.SystemKey.Value = str2;
-                                    row2.RowTypeCode = (int) this.systemRowKeys[str2];
+                                    row.Field.Add(rowKey);
+                                    row.SystemKey.Value = rowKey;
+                                    row.RowTypeCode = (int) this.systemRowKeys[rowKey];
                                     // Type 0x41 keeps the whole name as its user field; type 0x40
                                     // keeps the part after the keyword as its material. Type 0x3f
                                     // adds nothing.
-                                    switch (row2.RowTypeCode)
+                                    switch (row.RowTypeCode)
                                     {
                                         case 0x41:
-                                            row2.Field.Add(name);
-                                            row2.User.Add(row2.Field[1]);
+                                            row.Field.Add(name);
+                                            row.User.Add(row.Field[1]);
                                             break;
 
                                         case 0x40:
-                                            row2.Field.Add(name.Substring(str2.Length));
-                                            row2.Material.Add(row2.Field[1]);
+                                            row.Field.Add(name.Substring(rowKey.Length));
+                                            row.Material.Add(row.Field[1]);
                                             break;
                                     }
                                     break;
@@ -242,17 +242,17 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                         }
                         // A row type code still at -1 means no keyword matched, so the row is
                         // taken as a material.
-                        if (row2.RowTypeCode == -1)
+                        if (row.RowTypeCode == -1)
                         {
-                            row2.Field.Add(row2.Name);
-                            row2.Material.Add(row2.Name);
+                            row.Field.Add(row.Name);
+                            row.Material.Add(row.Name);
                         }
                     }
                 }
-                foreach (PimsTableColumn column2 in base.Columns)
+                foreach (PimsTableColumn column in base.Columns)
                 {
-                    column2.Field.Add(column2.Name);
-                    column2.Material.Add(column2.Name);
+                    column.Field.Add(column.Name);
+                    column.Material.Add(column.Name);
                 }
             }
         }
