@@ -1043,14 +1043,14 @@ public partial class PimsModel : PimsGlobalObject {
 			// A unit in SHUTDOWN with no slice in SEQUENCE is warned about.
 			foreach (PimsTableThNormRow it in shutdown.Rows) {
 				unit = it.TextValue("Unit");
-				bool flag5 = false;
+				bool hasSlice = false;
 				foreach (PimsTimeslice seq in seqs) {
 					if (seq.Name.Substring(0, 4) == unit) {
-						flag5 = true;
+						hasSlice = true;
 						break;
 					}
 				}
-				if (!flag5) {
+				if (!hasSlice) {
 					PimsMessage message =
 						new PimsMessage("IDS_W567", new string[0], "", "",
 						new string[] { unit });

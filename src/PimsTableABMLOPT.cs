@@ -90,23 +90,23 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                         // "X". Only the first character after the digits is kept.
                         if (rowKey == m_ParentModel.Keys[157] || rowKey == m_ParentModel.Keys[27])
                         {
-                            string str1 = rowKey;
+                            string fieldKey = rowKey;
                             // This throws if the row name is exactly the key, because there is no
                             // character after it.
-                            string str2 = pRow.Name.Substring(rowKey.Length, 1);
-                            while (str2.Length > 0 && m_ParentModel.isNumber(str2))
+                            string nextChar = pRow.Name.Substring(rowKey.Length, 1);
+                            while (nextChar.Length > 0 && m_ParentModel.isNumber(nextChar))
                             {
-                                str1 += str2;
-                                if (pRow.Name.Length > str1.Length)
-                                    str2 = pRow.Name.Substring(str1.Length, 1);
+                                fieldKey += nextChar;
+                                if (pRow.Name.Length > fieldKey.Length)
+                                    nextChar = pRow.Name.Substring(fieldKey.Length, 1);
                                 else
-                                    str2 = "";
+                                    nextChar = "";
                             }
 
-                            pRow.Field.Add(str1);
-                            if (str2.Length > 0)
+                            pRow.Field.Add(fieldKey);
+                            if (nextChar.Length > 0)
                             {
-                                pRow.Field.Add(str2);
+                                pRow.Field.Add(nextChar);
                             }
 
                             break;
@@ -116,10 +116,10 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                             pRow.Field.Add(rowKey);
                             // For every other key, the remainder of the name becomes the second
                             // field. If nothing remains, only the key is stored.
-                            string str1 = pRow.Name.Substring(rowKey.Length);
-                            if (str1.Length > 0)
+                            string remainder = pRow.Name.Substring(rowKey.Length);
+                            if (remainder.Length > 0)
                             {
-                                pRow.Field.Add(str1);
+                                pRow.Field.Add(remainder);
                             }
                             
                             break;

@@ -88,7 +88,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
         public string TextValue(string colname)
         {
-            object obj2;
+            object value;
             // The exact name is tried first; otherwise a column whose upper-cased name equals
             // colname is used, which matches only when colname is itself upper case.
             if (base.xRow.ParentTable.Columns[colname] == null)
@@ -97,10 +97,10 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 {
                     if (column.Name.ToUpper() == colname)
                     {
-                        obj2 = base.xRow[column.Name];
-                        if ((obj2 != null) && (obj2 is string))
+                        value = base.xRow[column.Name];
+                        if ((value != null) && (value is string))
                         {
-                            return (string) obj2;
+                            return (string) value;
                         }
                         // A missing column, a null cell or a non-string value all give "" and not
                         // null.
@@ -109,10 +109,10 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                 }
                 return "";
             }
-            obj2 = base.xRow[colname];
-            if ((obj2 != null) && (obj2 is string))
+            value = base.xRow[colname];
+            if ((value != null) && (value is string))
             {
-                return (string) obj2;
+                return (string) value;
             }
             return "";
         }
