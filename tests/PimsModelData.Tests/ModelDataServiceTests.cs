@@ -244,18 +244,22 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Tests
 
         #region Rules and error paths
 
+        private static void RenameHeader(string file, string sheetName, string header, string newHeader)
+        {
+            IAspenWorkbook book = new CommonWorkbook().getWorkbook(file, false);
+            object[,] cells = book.getAspenSheet(sheetName).GetUsedRange();
+            int col = Enumerable.Range(0, cells.GetLength(1)).Single(c => (string)cells[0, c] == header);
+            book.getAspenSheet(sheetName).SetCellValue(0, col, newHeader);
+            book.Save(file);
+        }
+
         [Fact]
         public void BlendWithoutItsBLNMIXColumn_FailsValidationWithE020()
         {
             using (ServiceSession s = new ServiceSession())
             {
                 // A broken copy of the BLNMIX sheet: its URG column renamed, so blend URG has no recipe.
-                string file = Path.Combine(s.ModelFolder, "Blending.xlsx");
-                IAspenWorkbook book = new CommonWorkbook().getWorkbook(file, false);
-                object[,] cells = book.getAspenSheet("BLNMIX").GetUsedRange();
-                int col = Enumerable.Range(0, cells.GetLength(1)).Single(c => (string)cells[0, c] == "URG");
-                book.getAspenSheet("BLNMIX").SetCellValue(0, col, "UXX");
-                book.Save(file);
+                RenameHeader(Path.Combine(s.ModelFolder, "Blending.xlsx"), "BLNMIX", "URG", "UXX");
                 s.Loaded();
 
                 ValidateModelEndedEventArgs ended = s.Run(() => s.Service.ValidateModelAsync(false, false, string.Empty)).ValidateModelArgs;
@@ -271,12 +275,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Tests
             using (ServiceSession s = new ServiceSession())
             {
                 // A broken copy of the BLNSPEC sheet: its URG column renamed, so blend URG has no specifications.
-                string file = Path.Combine(s.ModelFolder, "Blending.xlsx");
-                IAspenWorkbook book = new CommonWorkbook().getWorkbook(file, false);
-                object[,] cells = book.getAspenSheet("BLNSPEC").GetUsedRange();
-                int col = Enumerable.Range(0, cells.GetLength(1)).Single(c => (string)cells[0, c] == "URG");
-                book.getAspenSheet("BLNSPEC").SetCellValue(0, col, "UXX");
-                book.Save(file);
+                RenameHeader(Path.Combine(s.ModelFolder, "Blending.xlsx"), "BLNSPEC", "URG", "UXX");
                 s.Loaded();
 
                 ValidateModelEndedEventArgs ended = s.Run(() => s.Service.ValidateModelAsync(false, false, string.Empty)).ValidateModelArgs;
