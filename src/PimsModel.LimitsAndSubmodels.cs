@@ -544,7 +544,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                             subtemp.SetAttributes();
                         }
                         else
-                            if (! disabledoubleerror284 && subtemp != null) // Table 'SUBMODS' has disabled a table which does not exist
+                            if (! disabledoubleerror284) // Table 'SUBMODS' has disabled a table which does not exist
                             {
                                 // An entry whose DISABLE cell is set is not reported as missing.
                                 if (dcol == null || psubrow[dcol] == PimsTable.EMPTYVAL)   // Only error if disabled attribute is off

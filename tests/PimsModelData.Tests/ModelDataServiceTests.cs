@@ -374,6 +374,31 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData.Tests
         }
 
         [Fact]
+        public void SubmodelTableListedBeforeTheOthersAndMissing_IsALoadErrorWithE284()
+        {
+            using (ServiceSession s = new ServiceSession())
+            {
+                // SUBMODS lists a table XYZ that no sheet holds, ahead of SCD1.
+                string file = Path.Combine(s.ModelFolder, "Process.xlsx");
+                IAspenWorkbook book = new CommonWorkbook().getWorkbook(file, false);
+                string[][] cells = { new[] { "XYZ", "No such table" }, new[] { "SCD1", "Crude distillation unit" } };
+                for (int r = 0; r < cells.Length; r++)
+                {
+                    for (int c = 0; c < cells[r].Length; c++)
+                    {
+                        book.getAspenSheet("SUBMODS").SetCellValue(r + 1, c, cells[r][c]);
+                    }
+                }
+                book.Save(file);
+
+                LoadDataEndedEventArgs ended = s.LoadData();
+
+                Assert.True(ended.LoadError);
+                Assert.Contains(s.Errors, m => m.Contains("E284") && m.Contains("XYZ"));
+            }
+        }
+
+        [Fact]
         public void CasesThatCantBeStacked_AreProcessErrorsAndTheOthersAreGenerated()
         {
             using (ServiceSession s = new ServiceSession().Loaded())
