@@ -912,33 +912,33 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                             break;
                                         }
 
-                                        // The up and down slack variables are named only when the
-                                        // original row had MAX or MIN set. Otherwise zindex keeps
-                                        // its previous value from the lookup above.
+                                        // The up and down slack variables exist only when the
+                                        // original row had MAX or MIN set, so each one is edited
+                                        // only then.
                                         if (orgRow.MAX != 1e+30)
                                         {
                                             if (row.Name.Length > 5)
                                                 zindex = this.Model.nameConcat("u", row.Quality.Value, row.Material.Value, period1.PeriodName, plant);
                                             else
                                                 zindex = this.Model.nameConcat("uLIM", row.User.Value, period1.PeriodName, plant);
-                                        }
 
-                                        XLPVariable varUp = pimsCase.PimsModel.pXLP.FindVariableObject(zindex);
-                                        if (varUp == null)
-                                        {
-                                            Msg = string.Format(PimsTableStrings.ErrorApplyingCaseUpdateVariable, TableName, zindex);
-                                            errMsg.Add(Msg);
-                                            bModSuccessful = false;
-                                            if ((skippedPeriods + 1) == m_ParentModel.Tags.PeriodTagList.Count)
-                                                bColOff = true;
-                                            break;
-                                        }
+                                            XLPVariable varUp = pimsCase.PimsModel.pXLP.FindVariableObject(zindex);
+                                            if (varUp == null)
+                                            {
+                                                Msg = string.Format(PimsTableStrings.ErrorApplyingCaseUpdateVariable, TableName, zindex);
+                                                errMsg.Add(Msg);
+                                                bModSuccessful = false;
+                                                if ((skippedPeriods + 1) == m_ParentModel.Tags.PeriodTagList.Count)
+                                                    bColOff = true;
+                                                break;
+                                            }
 
-                                        // The penalty enters the penalty row with a negative sign,
-                                        // matching the sign of dImpactFactor in
-                                        // AddPenaltyStructures.
-                                        if (row[col] != -1e+30)
-                                            pimsCase.CaseMgr.AddMatrixCoeffEdit(equationRPROCPP, varUp, -value);
+                                            // The penalty enters the penalty row with a negative sign,
+                                            // matching the sign of dImpactFactor in
+                                            // AddPenaltyStructures.
+                                            if (row[col] != -1e+30)
+                                                pimsCase.CaseMgr.AddMatrixCoeffEdit(equationRPROCPP, varUp, -value);
+                                        }
 
                                         if (orgRow.MIN != 1e+30)
                                         {
@@ -946,20 +946,20 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                                 zindex = this.Model.nameConcat("d", row.Quality.Value, row.Material.Value, period1.PeriodName, plant);
                                             else
                                                 zindex = this.Model.nameConcat("dLIM", row.User.Value, period1.PeriodName, plant);
-                                        }
 
-                                        XLPVariable varDown = pimsCase.PimsModel.pXLP.FindVariableObject(zindex);
-                                        if (varDown == null)
-                                        {
-                                            Msg = string.Format(PimsTableStrings.ErrorApplyingCaseUpdateVariable, TableName, zindex);
-                                            errMsg.Add(Msg);
-                                            bModSuccessful = false;
-                                            if ((skippedPeriods + 1) == m_ParentModel.Tags.PeriodTagList.Count)
-                                                bColOff = true;
-                                        }
-                                        else if (row[col] != -1e+30)
-                                        {
-                                            pimsCase.CaseMgr.AddMatrixCoeffEdit(equationRPROCPP, varDown, -value);
+                                            XLPVariable varDown = pimsCase.PimsModel.pXLP.FindVariableObject(zindex);
+                                            if (varDown == null)
+                                            {
+                                                Msg = string.Format(PimsTableStrings.ErrorApplyingCaseUpdateVariable, TableName, zindex);
+                                                errMsg.Add(Msg);
+                                                bModSuccessful = false;
+                                                if ((skippedPeriods + 1) == m_ParentModel.Tags.PeriodTagList.Count)
+                                                    bColOff = true;
+                                            }
+                                            else if (row[col] != -1e+30)
+                                            {
+                                                pimsCase.CaseMgr.AddMatrixCoeffEdit(equationRPROCPP, varDown, -value);
+                                            }
                                         }
                                     }
                                     break;
