@@ -255,7 +255,7 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
                     // Check whether minimum is bigger than the maximum, then error and delete
                     double minVal = pRow.MIN;
-                    // An empty minimum counts as zero for every check below.
+                    // An empty minimum counts as zero in the checks below, except against FIX.
                     if (minVal == PimsTable.EMPTYVAL)
                     {
                         minVal = 0;
@@ -285,9 +285,8 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                     if (pRow.FIX != EMPTYVAL)
                     {
                         // && binds tighter than ||, so this reads (MAX set and MAX≠FIX) or
-                        // (min≠FIX). With FIX set and MIN empty, min is 0, so any nonzero FIX
-                        // triggers the message.
-                        if (pRow.MAX != EMPTYVAL && pRow.MAX != pRow.FIX || minVal != pRow.FIX)
+                        // (MIN set and MIN≠FIX). An empty MIN or MAX does not disagree with FIX.
+                        if (pRow.MAX != EMPTYVAL && pRow.MAX != pRow.FIX || pRow.MIN != EMPTYVAL && pRow.MIN != pRow.FIX)
                         {
                             retVal = false;
                             PimsMessage pErr;
