@@ -151,17 +151,15 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
                     string reconRowName = nameConcat(cGPMassBal, column.Name);
                     // The balance row is the chosen prefix joined with the column name. When the
-                    // target table has no such row, the driver row is left as it stands.
+                    // target table has no such row, the driver row is left as it stands; a column
+                    // with no driver entry has no driver row to line up.
                     PimsTableRow reconRow = tm.Rows[reconRowName];      // Get which row for balance
 
-                    if (reconRow != null)
+                    if (reconRow != null && row[column] != 1e+30)
                     {
                         foreach (PimsTableColumn c in tm.Columns)
                         {
                             double reconValue = reconRow[c];                // Recorded value in the recon row
-                            // tmRow is the driver row most recently added in this method, which
-                            // may come from an earlier column or row when this column's cell had
-                            // no entry.
                             double newValue = tmRow[c];
 
                             // A warning is logged when the driver and balance values are both
@@ -503,10 +501,10 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
             }
 
             // MIN and MAX rows are added to BLNXXX here. Each pooled alias gets bounds of 0 and
-            // 100 further down.
+            // 100 further down; without a BLNXXX table no bounds are written.
             PimsTable m = GetTable("BLNXXX");
-            PimsTableRow m1 = m.AddRow("MIN");
-            PimsTableRow m2 = m.AddRow("MAX");
+            PimsTableRow m1 = m?.AddRow("MIN");
+            PimsTableRow m2 = m?.AddRow("MAX");
 
             bool newVP = false;
             // Check for Vp Tag Problem, also handle old version VP (SELL/S/B)
@@ -775,9 +773,12 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
 
                             // Each alias is bounded from 0 to 100 in the MIN and MAX rows of
                             // BLNXXX.
-                            PimsTableColumn clColumn = m.AddColumn(aname);
-                            m[m1, clColumn] = 0.0;
-                            m[m2, clColumn] = 100;
+                            if (m != null)
+                            {
+                                PimsTableColumn clColumn = m.AddColumn(aname);
+                                m[m1, clColumn] = 0.0;
+                                m[m2, clColumn] = 100;
+                            }
                         }
                     }
                 } // When have rows inputs in this column
@@ -935,12 +936,14 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                 string columnName = segregateCut(entry.Key, segregation);
                                 // Only cells that are empty or hold the 999 placeholder are
                                 // overwritten, so values the user entered are kept.
-                                if ((targetRow[columnName] == 1e+30) ||
-                                    (targetRow[columnName] == 999))
+                                // A target cut with no computed value is not in valueMap and
+                                // keeps its cell.
+                                double cutValue;
+                                if (((targetRow[columnName] == 1e+30) ||
+                                    (targetRow[columnName] == 999)) &&
+                                    valueMap.TryGetValue(entry.Key, out cutValue))
                                 {
-                                    // A target cut with no computed value is not in valueMap, so
-                                    // this indexer throws when its cell is open for writing.
-                                    targetRow[columnName] = valueMap[entry.Key];
+                                    targetRow[columnName] = cutValue;
                                 }
                             }
                         }
@@ -988,6 +991,9 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                     if (col2 != null)
                     {
                         PimsTableSubmodel pimsSM = null;
+                        // Selector columns are numbered from 101 across all pools of this table,
+                        // so two pools never share a selector name.
+                        int selectorNumber = 100;
 
                         foreach (PimsTableColumn i in vpools.Columns)
                         {
@@ -1086,16 +1092,15 @@ namespace Belnelia.SupplyChain.PIMS.PimsModelData
                                         PimsTableRow rowE = pimsSM.AddRow(rowName, rowText);
                                         pimsSM[rowE, col] = -1;
 
-                                        // j restarts at 100 for every pool, so selector columns
-                                        // are "x01", "x02" and so on. j.ToString().Substring(1, 2)
-                                        // keeps the last two digits of the three-digit number.
-                                        int j = 100;
+                                        // Selector columns are "x01", "x02" and so on.
+                                        // Substring(1, 2) keeps the last two digits of the
+                                        // three-digit number.
                                         foreach (PimsTableRow row in vpools.Rows)
                                         {
                                             if (vpools[row, i] != 1e+30)
                                             {
-                                                j = j + 1;
-                                                string jIdx = "x" + (j.ToString()).Substring(1, 2);
+                                                selectorNumber = selectorNumber + 1;
+                                                string jIdx = "x" + (selectorNumber.ToString()).Substring(1, 2);
                                                 col = pimsSM.AddColumn(jIdx);
                                                 pimsSM[penRow, col] = -vpPenvalue;
                                                 rowName = nameConcat("G", changeCase(row.Name, row.Name.Length), m.Name);
